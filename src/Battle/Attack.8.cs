@@ -1,0 +1,26 @@
+namespace Battle
+{
+    namespace Skill_0416
+    {
+        /// <summary>
+        /// Attack skill built on DefaultAttack with draw 1 to hand and power 5000 (0x1388) on the
+        /// leader target.
+        /// </summary>
+        public class Attack : DefaultAttack
+        {
+            private const int DRAW_PARAM = 1;
+            private const int POWER_UP_PARAM = 0x1388;
+
+            public Attack()
+            {
+            }
+
+            public static SkillBase Create()
+            {
+                Attack attack = new Attack();
+                attack.SetParam(1, 0x1388, DefaultAttack.TARGET_TYPE.LEADER, 0, DefaultAttack.DRAW_TYPE.HAND);
+                return attack;
+            }
+        }
+    }
+}

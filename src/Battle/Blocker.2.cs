@@ -1,0 +1,25 @@
+using SkillFunction;
+using Battle;
+using Battle.Skill_NA_0025;
+
+namespace Battle
+{
+namespace Skill_NA_0025
+{
+    /// <summary> ブロッカー:相手のアタックフェイズ </summary>
+    public class Blocker : DefaultBlocker
+    {
+        public Blocker()
+            : base()
+        {
+        }
+
+        /// <summary> インスタンス生成 </summary>
+        public static new SkillBase Create()
+        {
+            return new Blocker();
+        }
+
+    } // Blocker
+} // Skill_NA_0025
+} // Battle

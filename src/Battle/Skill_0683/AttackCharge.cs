@@ -1,0 +1,12 @@
+using Battle;
+using SkillInfo;
+
+namespace Battle.Skill_0683
+{
+    /// <summary>
+    /// Same behaviour as Skill_0682's attack charge.
+    /// </summary>
+    public class AttackCharge : Battle.Skill_0682.AttackCharge
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using Battle;
+using Protocol_BattleParam;
+
+namespace Battle.Skill_0717
+{
+	/// <summary>
+	/// Barricade with parameter 1.
+	/// </summary>
+	public class Barricade : DefaultBarricade
+	{
+		public static SkillBase Create()
+		{
+			Barricade anti = new Barricade();
+			anti.SetParam(1);
+			return anti;
+		}
+	};
+}

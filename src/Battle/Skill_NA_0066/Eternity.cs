@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Battle.Skill_NA_0066
+{
+	/// <summary>
+	/// Marker skill with no behaviour of its own beyond its factory.
+	/// </summary>
+	public class Eternity : SkillBase
+	{
+		public static new SkillBase Create()
+		{
+			return new Eternity();
+		}
+	}
+}

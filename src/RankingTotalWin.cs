@@ -1,0 +1,276 @@
+using LitJson;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Win-count ranking screen with one data set per tab, filtered to a rank-order range chosen by
+/// buttons.
+/// </summary>
+class RankingTotalWin : MonoBehaviour
+{
+  [SerializeField]
+  private CustomScrollRect m_CustomScrollRect;
+  [SerializeField]
+  private InfiniteScroll m_InfiniteScroll;
+  [SerializeField]
+  private RectTransform m_ContentRect;
+  [SerializeField]
+  private Scrollbar m_Scrollbar;
+  [SerializeField]
+  private Text m_TopicText;
+  [SerializeField]
+  private Text m_MyRankTopicText;
+  [SerializeField]
+  private RankingTotalWinItem m_MyRankItem;
+  [SerializeField]
+  public RankingTotalWin.RankSelectBtn[] m_RankSelectBtns;
+  private readonly Color BTN_COLOR_ACTIVE = new Color(0.5f, 0.5f, 0.5f, 1f);
+  private readonly Color BTN_COLOR_INACTIVE = new Color(0.12f, 0.12f, 0.12f, 1f);
+  private Dictionary<string, RankingTotalWin.Data> m_Data = new Dictionary<string, RankingTotalWin.Data>();
+  private Dictionary<int, RankingTotalWinItem> m_Item = new Dictionary<int, RankingTotalWinItem>();
+  private bool m_IsInitilized;
+  private string m_ViewTabName;
+  private int m_ViewRankOrderStart;
+  private int m_ViewRankOrderEnd;
+  private int m_ViewDataStartIdx;
+  private int m_ViewDataEndIdx;
+
+  public Dictionary<string, RankingTotalWin.Data> GetData()
+  {
+    return this.m_Data;
+  }
+
+  public string GetTabName()
+  {
+    return this.m_ViewTabName;
+  }
+
+  public void SetScrollEnable(bool enable)
+  {
+    this.m_CustomScrollRect.vertical = enable;
+  }
+
+  /// <summary>
+  /// Runs only once; later calls keep the first tab name and listeners.
+  /// </summary>
+  public void Init(string tab_name)
+  {
+    if (this.m_IsInitilized)
+      return;
+    this.m_IsInitilized = true;
+    ((Component) this).gameObject.SetActive(true);
+    this.m_ViewTabName = tab_name;
+    this.m_InfiniteScroll.onSetupItem.AddListener(new UnityAction(this.OnSetupItem));
+    this.m_InfiniteScroll.onUpdateItem.AddListener(new UnityAction<int, GameObject>(this.OnUpdateItem));
+    this.m_InfiniteScroll.Init();
+    StringTable instance = StringTable.Instance;
+    this.m_TopicText.text = instance.GetText("menu_battle_ranking_total_win_topic");
+    this.m_MyRankTopicText.text = instance.GetText("menu_battle_ranking_total_win_myrank");
+    int index = 0;
+    for (int length = this.m_RankSelectBtns.Length; index < length; ++index)
+    {
+      RankingTotalWin.RankSelectBtn btn = this.m_RankSelectBtns[index];
+      // Copied per iteration so each click handler captures its own button index.
+      int idx = index;
+      btn.m_Btn.SetText(instance.GetFormat("menu_battle_ranking_total_win_view_rank_button_format", new object[2]
+      {
+        (object) btn.m_Start,
+        (object) btn.m_End
+      }), false);
+      ((Graphic) btn.m_Btn.m_BtnImage).color = this.BTN_COLOR_INACTIVE;
+      btn.m_Btn.m_EventBtn.SetPointerClickProc((UnityAction) (() =>
+      {
+        this.SetViewRank(this.m_ViewTabName, this.m_RankSelectBtns[idx], true);
+      }));
+    }
+  }
+
+  /// <summary>
+  /// Returns false when the tab is unknown, after falling back to the first parsed tab; m_Data must
+  /// not be empty or First throws.
+  /// </summary>
+  public bool SetViewRank(string tab_name, RankingTotalWin.RankSelectBtn btn, bool refresh = true)
+  {
+    this.m_ViewRankOrderStart = btn.m_Start;
+    this.m_ViewRankOrderEnd = btn.m_End;
+    // Sentinels: start stays 999999 if no row reaches the range start, which makes the second loop
+    // skip and the end fall back to the last row.
+    this.m_ViewDataStartIdx = 999999;
+    this.m_ViewDataEndIdx = -1;
+    bool flag = this.m_Data.ContainsKey(tab_name);
+    if (!flag)
+      tab_name = ((IEnumerable<KeyValuePair<string, RankingTotalWin.Data>>) this.m_Data).First<KeyValuePair<string, RankingTotalWin.Data>>().Key;
+    this.m_ViewTabName = tab_name;
+    this.m_MyRankItem.SetData(this.m_Data[tab_name].m_MyRank);
+    int index1 = 0;
+    for (int length = this.m_RankSelectBtns.Length; index1 < length; ++index1)
+    {
+      if (btn == this.m_RankSelectBtns[index1])
+        ((Graphic) this.m_RankSelectBtns[index1].m_Btn.m_BtnImage).color = this.BTN_COLOR_ACTIVE;
+      else
+        ((Graphic) this.m_RankSelectBtns[index1].m_Btn.m_BtnImage).color = this.BTN_COLOR_INACTIVE;
+    }
+    // Rows are assumed sorted by rank order; the range becomes a contiguous index slice, e.g.
+    // ranks 1,2,5,9 with range 2..5 give indices 1..2.
+    int count = this.m_Data[tab_name].m_Rank.Count;
+    for (int index2 = 0; index2 < count; ++index2)
+    {
+      if (this.m_Data[tab_name].m_Rank[index2].m_RankOrder >= this.m_ViewRankOrderStart)
+      {
+        this.m_ViewDataStartIdx = index2;
+        break;
+      }
+    }
+    for (int index2 = this.m_ViewDataStartIdx; index2 < count; ++index2)
+    {
+      if (this.m_Data[tab_name].m_Rank[index2].m_RankOrder > this.m_ViewRankOrderEnd)
+      {
+        this.m_ViewDataEndIdx = index2 - 1;
+        break;
+      }
+    }
+    // No row past the range end means the slice runs to the last row.
+    if (this.m_ViewDataEndIdx == -1)
+      this.m_ViewDataEndIdx = count - 1;
+    if (refresh)
+    {
+      this.m_InfiniteScroll.RefreshAllItem();
+      this.ContentSizeStretch();
+      // Resets to the top after a refresh so the new slice starts from its first row.
+      this.m_Scrollbar.value = 1f;
+      this.m_ContentRect.anchoredPosition = Vector2.zero;
+      this.m_CustomScrollRect.velocity = Vector2.zero;
+    }
+    return flag;
+  }
+
+  public void SetMyRankData(RankingTotalWin.Rank rank)
+  {
+    this.m_MyRankItem.SetData(rank);
+  }
+
+  /// <summary>
+  /// Replaces all tabs; tabs sharing a name keep only the last one parsed.
+  /// </summary>
+  public void ParseJson(JsonData data)
+  {
+    this.m_Data.Clear();
+    JsonData obj1 = JsonDataExtensions.GetField(data, "WinCountTotalRankingData");
+    int index1 = 0;
+    for (int count = obj1.Count; index1 < count; ++index1)
+    {
+      JsonData obj2 = obj1[index1];
+      RankingTotalWin.Data data1 = new RankingTotalWin.Data();
+      JsonData field1 = JsonDataExtensions.GetField(obj2, "tab_name");
+      if (field1 != null)
+        data1.m_TabName = ConnectBase.ReplaceUTF16(((object) field1).ToString());
+      JsonData field2 = JsonDataExtensions.GetField(obj2, "ranking_data");
+      if (field2 != null)
+      {
+        data1.m_Rank = new List<RankingTotalWin.Rank>();
+        int index2 = 0;
+        for (int count1 = field2.Count; index2 < count1; ++index2)
+        {
+          RankingTotalWin.Rank rank = new RankingTotalWin.Rank();
+          rank.ParseJson(field2[index2]);
+          data1.m_Rank.Add(rank);
+        }
+      }
+      JsonData field3 = JsonDataExtensions.GetField(obj2, "user_ranking_data");
+      if (field3 != null)
+        data1.m_MyRank.ParseJson(field3);
+      this.m_Data[data1.m_TabName] = data1;
+    }
+  }
+
+  private void OnSetupItem()
+  {
+    this.ContentSizeStretch();
+  }
+
+  private void OnUpdateItem(int idx, GameObject go)
+  {
+    // Items outside the slice are hidden; idx is an offset into the slice, not into the full list.
+    if (this.m_Data[this.m_ViewTabName].m_Rank.Count <= 0 || idx < 0 || (idx > this.m_Data[this.m_ViewTabName].m_Rank.Count || idx > this.m_ViewDataEndIdx - this.m_ViewDataStartIdx))
+    {
+      go.SetActive(false);
+    }
+    else
+    {
+      if (!go.activeSelf)
+        go.SetActive(true);
+      // Converts the slice offset to a row index in the tab's list.
+      int index = idx + this.m_ViewDataStartIdx;
+      RankingTotalWin.Rank rank = this.m_Data[this.m_ViewTabName].m_Rank[index];
+      if (!this.m_Item.ContainsKey(idx))
+        this.m_Item[idx] = go.GetComponent<RankingTotalWinItem>();
+      this.m_Item[idx].SetData(rank);
+    }
+  }
+
+  private void ContentSizeStretch()
+  {
+    Vector2 sizeDelta = this.m_ContentRect.sizeDelta;
+    // Height is item size times slice length; an empty slice (end below start) is clamped to zero.
+    sizeDelta.y = Mathf.Max(0.0f, this.m_InfiniteScroll.ItemScale * (float) (this.m_ViewDataEndIdx - this.m_ViewDataStartIdx + 1));
+    this.m_ContentRect.sizeDelta = sizeDelta;
+  }
+
+  [Serializable]
+  public class RankSelectBtn
+  {
+    public int m_Start;
+    public int m_End;
+    public CanvasButton m_Btn;
+  }
+
+  public class Rank
+  {
+    public int m_RankOrder;
+    public string m_PlayerName;
+    public int m_Win;
+
+    public Rank()
+    {
+      this.m_RankOrder = 0;
+      this.m_PlayerName = "PLAYER_NAME";
+      this.m_Win = 0;
+    }
+
+    public void ParseJson(JsonData json)
+    {
+      // A missing field keeps its default, so an absent rank stays 0 and displays as outside the
+      // ranking.
+      if ((JsonData) null == json)
+        return;
+      JsonData field1 = JsonDataExtensions.GetField(json, "rank");
+      if (field1 != null)
+        this.m_RankOrder = int.Parse(((object) field1).ToString());
+      JsonData field2 = JsonDataExtensions.GetField(json, "name");
+      if (field2 != null)
+        this.m_PlayerName = ConnectBase.ReplaceUTF16(((object) field2).ToString());
+      JsonData field3 = JsonDataExtensions.GetField(json, "win_count");
+      if (field3 == null)
+        return;
+      this.m_Win = (int) field3;
+    }
+  }
+
+  public class Data
+  {
+    public string m_TabName;
+    public List<RankingTotalWin.Rank> m_Rank;
+    public RankingTotalWin.Rank m_MyRank;
+
+    public Data()
+    {
+      this.m_TabName = "TAB_NAME";
+      this.m_Rank = new List<RankingTotalWin.Rank>();
+      this.m_MyRank = new RankingTotalWin.Rank();
+    }
+  }
+}
