@@ -1,4 +1,3 @@
-using EventUIUtility;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -243,7 +243,7 @@ public class CardRentalScroll : UIBehaviour
 				Debug.LogWarning("decoration is null");
 			}
 
-			card_event.SetGetTypeFrame(card_event.m_CardInfo.m_IsScanedCard ? CardSystemInfo.GET_TYPE.SCAN : CardSystemInfo.GET_TYPE.GET);
+			card_event.SetGetTypeFrame(card_event.m_CardInfo.m_IsScanedCard ? CardSystemInfo.GET_TYPE.SCAN : CardSystemInfo.GET_TYPE.DIGITAL);
 
 			m_CardSpriteManager.LoadAsyncCache(card_event.m_CardInfo.m_Card.id, (sprite)
 				=>

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 using UnityEngine.EventSystems;
-using ScenarioConst;
 
 /// <summary>
 /// カードスクロール

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ScenarioConst;
 
 /// <summary>
 /// カードのSpriteを管理するクラス

@@ -130,7 +130,7 @@ public abstract class ConnectBase
 		if (response.result)
 		{
 			JsonData data = response.dataJson;
-			if (data != null && data.GetJsonType() != JsonType.NONE)
+			if (data != null && data.GetJsonType() != JsonType.None)
 			{
 				JsonData registerData = data.GetField("RegisterData");
 				if (registerData != null)
@@ -434,7 +434,7 @@ public abstract class ConnectBase
 	/// </summary>
 	public static string GetJsonParam( JsonData obj )
 	{
-		if( obj.GetJsonType() != JsonType.NONE ) return obj.ToString();
+		if( obj.GetJsonType() != JsonType.None ) return obj.ToString();
 		else return null;
 	}
 

@@ -70,7 +70,7 @@ public class ESSCircleEmitter : ESSEmitter
 		my.offset_chaos	= node.offset_chaos*scale;
 
 		// なんか色々
-		LinkedListNode<Runtime> child_runtime = runtime.children.First;
+		Runtime child_runtime = runtime.children.First;
 		while( child_runtime != null )
 		{
 			Runtime next_child_runtime = child_runtime.Value;

@@ -52,7 +52,7 @@ public class ESSDirectionalEmittter : ESSEmitter
 		my.spread += node.spread_variation*unit_time;
 		
 		// なんか色々
-		LinkedListNode<Runtime> child_runtime = runtime.children.First;
+		Runtime child_runtime = runtime.children.First;
 		while( child_runtime != null )
 		{
 			Runtime next_child_runtime = child_runtime.Value;

@@ -1,4 +1,3 @@
-using UniLinq;
 using UnityEngine;
 
  

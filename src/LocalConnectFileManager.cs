@@ -21,7 +21,7 @@ public class LocalConnectFileManager : BaseSaveFileManager
 		if( IS_ENCRYPTION )
 		{
 			// 暗号文に変換
-			string encryptName = StringEncrypter.GetEncryptString( name, PASSWORD, STAGEIV, true );
+			string encryptName = StringEncrypter.GetEncryptString( name, PASSWORD, STAGEIV, false );
 			return IsExists( encryptName );
 		}
 		else
@@ -37,7 +37,7 @@ public class LocalConnectFileManager : BaseSaveFileManager
 		if( IS_ENCRYPTION )
 		{
 			// データファイル名を暗号化して取得
-			string data = StringEncrypter.GetEncryptString( name, PASSWORD, STAGEIV, true );
+			string data = StringEncrypter.GetEncryptString( name, PASSWORD, STAGEIV, false );
 			bRet = _Delete( data );
 		}
 		else

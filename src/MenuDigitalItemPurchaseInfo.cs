@@ -1,5 +1,4 @@
 using UnityEngine;
-using Csv;
 
 /// <summary>
 /// デジタルアイテムの購入情報

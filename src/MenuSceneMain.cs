@@ -72,6 +72,7 @@ public class MenuSceneMain : MonoBehaviour
 		OptionAccountChangePassword,//パスワード変更
 		OptionGameSetting,	//ゲーム設定
 		FreeBattleSelectCpu,	//CPUとのフリーバトル選択
+		Opening,			//オープニング (Home skips its slide-in after it)
 		Max,
 
 	}

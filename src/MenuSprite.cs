@@ -230,9 +230,10 @@ public class MenuSprite : MenuPlaneBase
 	}
 
 	// 再生.
-	public void Play( int start, int end, bool loop )
+	public void Play( int start = -1, int end = -1, bool loop = false )
 	{
-		// -1 means the current frame for start, or the clip's full end for end.
+		// -1 means the current frame for start, or the clip's full end for end; left out, both
+		// are -1 and the clip plays once from the current frame to its end.
 		if( start == -1 ) 
 		{
 			start = (int)m_SsSprite.AnimFrame;

@@ -135,9 +135,9 @@ public abstract class MenuStateBase : MonoBehaviour {
 		return m_IsFinishState;
 	}
 
-	public void SetFinishState( bool finish ) {
-		Debug.Log( this.GetType().Name + ": SetFinishState(" + finish + ")");
-		m_IsFinishState = finish;
+	public void SetFinishState( bool flag = true ) {
+		Debug.Log( this.GetType().Name + ": SetFinishState(" + flag + ")");
+		m_IsFinishState = flag;
 	}
 
 	public void ReqChangeState( MenuSceneMain.MenuState state ) {

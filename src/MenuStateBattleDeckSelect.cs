@@ -241,7 +241,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
                         // closing cannot run the choice twice.
                         dialog.SetOnClickProc(delegate(bool is_yes)
                         {
-                            dialog.SetOnClickProc(null);
+                            dialog.SetOnClickProc((System.Action)null);
                             if (is_yes)
                             {
                                 m_ParentScene.SetUIBtnEnable(false);
@@ -428,7 +428,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         
         // カードリストの位置を一番左に
         var position = m_CardScroll.m_CustomScrollRect.content.anchoredPosition;
-        m_CardScroll.m_CustomScrollRect.content.anchoredPosition = new Vector3(0, position.y, position.z);
+        m_CardScroll.m_CustomScrollRect.content.anchoredPosition = new Vector2(0, position.y);
         m_CardScroll.m_CustomScrollRect.velocity = Vector2.zero;
     }
 
@@ -454,7 +454,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
                 m_CanvasCardDetail = go.GetComponent<CanvasCardDetail>();
                 m_CanvasCardDetail.SetSortingLayerName("GUI");
                 m_CanvasCardDetail.SetOrderInLayer(75);
-                m_CanvasCardDetail.SetOnClickProc(delegate { m_CanvasCardDetail.Close(delegate { SetPhase(PHASE.UPDATE); }); });
+                m_CanvasCardDetail.SetOnClickProc(delegate () { m_CanvasCardDetail.Close(delegate { SetPhase(PHASE.UPDATE); }); });
             }
 
             // カード詳細更新
@@ -484,7 +484,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
                 m_CanvasCardDetail = go.GetComponent<CanvasCardDetail>();
                 m_CanvasCardDetail.SetSortingLayerName("GUI");
                 m_CanvasCardDetail.SetOrderInLayer(75);
-                m_CanvasCardDetail.SetOnClickProc(delegate { m_CanvasCardDetail.Close(delegate { SetPhase(PHASE.UPDATE); }); });
+                m_CanvasCardDetail.SetOnClickProc(delegate () { m_CanvasCardDetail.Close(delegate { SetPhase(PHASE.UPDATE); }); });
             }
 
             // カード詳細更新
@@ -729,7 +729,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
             // The layout is rebuilt before the content is reset to the left, so the position is
             // not overwritten by a pending layout pass.
             m_CardScroll.m_CustomScrollRect.Rebuild(UnityEngine.UI.CanvasUpdate.PostLayout);
-            m_CardScroll.m_CustomScrollRect.content.anchoredPosition = new Vector3(0, position.y, position.z);
+            m_CardScroll.m_CustomScrollRect.content.anchoredPosition = new Vector2(0, position.y);
             m_CardScroll.m_CustomScrollRect.velocity = Vector2.zero;
             m_CardScroll.m_CustomScrollRect.horizontal = false;
         }
@@ -759,8 +759,8 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         }
 
         //左右ボタン
-        m_ArrowBtnLeft.SetPointerClickProc(delegate { AutoScroll(m_ArrowBtnLeft, false); });
-        m_ArrowBtnRight.SetPointerClickProc(delegate { AutoScroll(m_ArrowBtnRight, true); });
+        m_ArrowBtnLeft.SetPointerClickProc(delegate () { AutoScroll(m_ArrowBtnLeft, false); });
+        m_ArrowBtnRight.SetPointerClickProc(delegate () { AutoScroll(m_ArrowBtnRight, true); });
 
         // カードリスト詳細ダイアログ作成
         {

@@ -65,7 +65,7 @@ public class MenuStateBattleMissionMatching : MenuStateBase
 					{
 						m_CanvasDialog.Init(response.error, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 						m_CanvasDialog.Open();
-						m_CanvasDialog.SetOnClickProc(delegate
+						m_CanvasDialog.SetOnClickProc(delegate ()
 						{
 							m_CanvasDialog.Close(delegate
 							{
@@ -112,7 +112,7 @@ public class MenuStateBattleMissionMatching : MenuStateBase
 			info2.menuCharaID = m_solo_adventure.enemy_menu_char_id;
 			info2.message = m_solo_adventure.enemy_matching_message_id;
 			m_AnimObject.SetupUserInfo(info, info2);
-			m_AnimObject.SetupBattleInfo(Battle.Setting.Instance.m_BattleType);
+			m_AnimObject.SetupBattleInfo(Battle.Setting.Instance.m_BattleType, false);
 			m_AnimObject.AnimationStart();
 			SetPhase(PHASE.UPDATE);
 			break;

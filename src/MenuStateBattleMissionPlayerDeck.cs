@@ -49,7 +49,7 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 		m_ParentScene.SetUserStatusVisible(visible: true);
 		// Scrolling stays off until the slide-in finishes, so the list cannot move while it is
 		// animating.
-		m_DeckCardObject.SetEnableScroll(enable: false);
+		m_DeckCardObject.SetEnableScroll(false);
 		SlideInReady();
 		m_StateInfoText.text = StringTable.Instance.GetText("menu_battle_mission_player_deck_state_info");
 		m_StateTipsText.text = StringTable.Instance.GetText("menu_battle_mission_player_deck_state_tips");
@@ -117,7 +117,7 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 				list.Add(new CardSystemInfo(item.Value));
 			}
 			m_DeckCardObject.m_CardScroll.SetDecorationVisible(CardScroll.DECOLATION.CARD_NUM_ONLY);
-			m_DeckCardObject.SetDeckData(list);
+			m_DeckCardObject.SetDeckData(list, true);
 			SlideIn();
 			SetPhase(PHASE.IN);
 			break;
@@ -130,7 +130,7 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 			}
 			if (!m_IsSlide)
 			{
-				m_DeckCardObject.SetEnableScroll(enable: true);
+				m_DeckCardObject.SetEnableScroll(true);
 				m_ParentScene.SetUIBtnEnable(enable: true);
 				SetPhase(PHASE.UPDATE);
 			}
@@ -224,7 +224,7 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 				dialog_script.Init(StringTable.Instance.GetText("menu_battle_mission_is_closed"), CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 				dialog_script.AddFade();
 				dialog_script.Open();
-				dialog_script.SetOnClickProc(delegate
+				dialog_script.SetOnClickProc(delegate ()
 				{
 					ReqChangeState(MenuSceneMain.MenuState.BattleTop);
 					StateOut();

@@ -474,7 +474,7 @@ public class MenuStateBattleMissionSelect : MenuStateBase
             canvas_dialog.AddFade();
 
             // ダイアログの背景だと中央寄せになってしまうので、テキスト設置用の空オブジェクトを追加する
-            CanvasDialogText text_info = canvas_dialog.GetText(canvas_dialog.AddText(string.Empty));
+            HyphenationJpn text_info = canvas_dialog.GetText(canvas_dialog.AddText(string.Empty));
             text_info.GetComponent<Text>().alignment = TextAnchor.MiddleLeft;
 
             canvas_dialog.Init(text, CanvasDialogScroll.BTN_TYPE.OK, CanvasDialogScroll.SIZE_TYPE.MEDIUM);

@@ -120,7 +120,7 @@ public class MenuStateBattleRanking : MenuStateBase {
 							m_CanvasDialog.Init (response.error, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 							m_CanvasDialog.Open ();
 							// OKボタンが押されたら
-							m_CanvasDialog.SetOnClickProc (delegate {
+							m_CanvasDialog.SetOnClickProc (delegate () {
 								m_CanvasDialog.Close (delegate {
 									if( m_IsSlideIn ){
 										SlideInReady(null);
@@ -161,7 +161,7 @@ public class MenuStateBattleRanking : MenuStateBase {
 							m_CanvasDialog.Init (response.error, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 							m_CanvasDialog.Open ();
 							// OKボタンが押されたら
-							m_CanvasDialog.SetOnClickProc (delegate {
+							m_CanvasDialog.SetOnClickProc (delegate () {
 								m_CanvasDialog.Close (delegate {
 									if( m_IsSlideIn ){
 										SlideInReady(null);
@@ -199,7 +199,7 @@ public class MenuStateBattleRanking : MenuStateBase {
 							m_CanvasDialog.Init (response.error, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 							m_CanvasDialog.Open ();
 							// OKボタンが押されたら
-							m_CanvasDialog.SetOnClickProc (delegate {
+							m_CanvasDialog.SetOnClickProc (delegate () {
 								m_CanvasDialog.Close (delegate {
 									if( m_IsSlideIn ){
 										SlideInReady(null);
@@ -230,7 +230,7 @@ public class MenuStateBattleRanking : MenuStateBase {
 							m_CanvasDialog.Init (response.error, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 							m_CanvasDialog.Open ();
 							// OKボタンが押されたら
-							m_CanvasDialog.SetOnClickProc (delegate {
+							m_CanvasDialog.SetOnClickProc (delegate () {
 								m_CanvasDialog.Close (delegate {
 									SetPhase( (int)PHASE.CONNECT_REWARD_LIST );
 								});

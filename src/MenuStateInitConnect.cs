@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 
-using GameDataDefines;
 
 /// <summary>
 /// Startup step that makes no request: it moves from CONNECT straight to EXIT, so WAIT is never

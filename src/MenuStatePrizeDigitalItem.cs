@@ -302,7 +302,7 @@ public class MenuStatePrizeDigitalItem : MenuStateBase
 		}
 
 		//アイテム矢印設定
-		m_ArrowBtnLeft.SetPointerClickProc(delegate
+		m_ArrowBtnLeft.SetPointerClickProc(delegate ()
 		{
 			if (GetPhase() != (int)PHASE.UPDATE)
 			{
@@ -310,7 +310,7 @@ public class MenuStatePrizeDigitalItem : MenuStateBase
 			}
 			m_DigitalItemScroll.m_CustomScrollRect.StartAutoScrollLeft();
 		});
-		m_ArrowBtnRight.SetPointerClickProc(delegate
+		m_ArrowBtnRight.SetPointerClickProc(delegate ()
 		{
 			if (GetPhase() != (int)PHASE.UPDATE)
 			{
@@ -320,7 +320,7 @@ public class MenuStatePrizeDigitalItem : MenuStateBase
 		});
 
 		//タブ矢印設定
-		m_TabArrowBtnLeft.SetPointerClickProc(delegate
+		m_TabArrowBtnLeft.SetPointerClickProc(delegate ()
 		{
 			if (GetPhase() != (int)PHASE.UPDATE)
 			{
@@ -328,7 +328,7 @@ public class MenuStatePrizeDigitalItem : MenuStateBase
 			}
 			m_ItemTabScroll.m_CustomScrollRect.StartAutoScrollLeft();
 		});
-		m_TabArrowBtnRight.SetPointerClickProc(delegate
+		m_TabArrowBtnRight.SetPointerClickProc(delegate ()
 		{
 			if (GetPhase() != (int)PHASE.UPDATE)
 			{

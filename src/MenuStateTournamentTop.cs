@@ -2,9 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using SGNFW.GameTimer;
-using SGNFW.Common;
-using SGNFW.Http;
 using UnityEngine.EventSystems;
 using LitJson;
 

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 
 using System;
 
-using AmoebaLib;
 using UnityEngine.EventSystems;
 
 //----------------------------------------------

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AmoebaLib;
 
 /// <summary>
 /// メニュー固有のButtonTipsのプレハブを開始時に作成する

@@ -30,7 +30,7 @@ public class TouchScreen : MonoBehaviour
 		}
 	}
 
-	public TouchInfo GetTouchInfo(int idx)
+	public TouchInfo GetTouchInfo(int idx = 0)
 	{
 		// An out-of-range index returns null instead of throwing. Slots are also null until Start
 		// has run.

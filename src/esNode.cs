@@ -104,6 +104,14 @@ public partial class esNode : ScriptableObject
 	//=============
 	// util
 	//=============
+	// ptr の位置から T を1つ読み、ptr をその大きさだけ進める
+	public static T GetDataAndMovePtr<T>(ref IntPtr ptr)
+	{
+		T value = (T)Marshal.PtrToStructure(ptr, typeof(T));
+		ptr = new IntPtr(ptr.ToInt64() + Marshal.SizeOf(typeof(T)));
+		return value;
+	}
+
 	public static bool CheckAndProcVec3(NODE_ID chunk_class, CHUNK_ID chunk_id, ref Vector3 value, IntPtr ptr)
 	{
 		// A chunk matches only when its id equals the node class bits OR-ed with the chunk id.

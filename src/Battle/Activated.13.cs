@@ -1,5 +1,4 @@
 using Battle;
-using Protocol;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

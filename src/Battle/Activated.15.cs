@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Master;
-using Master.SkillParam;
-using SkillDefined;
 
 namespace Battle
 {

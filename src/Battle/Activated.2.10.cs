@@ -1,4 +1,3 @@
-using Datas.Battle;
 using System.Collections.Generic;
 
 namespace Battle

@@ -90,7 +90,7 @@ namespace Battle
                         m_SelectCard[m_MoveIndex].Info.Position = CardInfo.POSITION.ENERGY;
                         // The focus point depends on the side, so each player's card rises toward
                         // the middle.
-                        if (m_SelectCard[m_MoveIndex].Info.PlayerType == HERO.PLAYER1)
+                        if (m_SelectCard[m_MoveIndex].Info.PlayerType == Defines.PLAYER.PLAY)
                         {
                             m_SelectCard[m_MoveIndex].SetMoveTween(new Vector3(0.0f, -80.0f, -220.0f), 0.8f, 0.0f, true, () =>
                             {

@@ -193,7 +193,7 @@ namespace Battle
 						}
 
 						//フレームの有無で次へボタンの表示更新
-						Field.Instance.m_FieldUI.SetNextButtonType( m_DropCard != null ? FieldUI.NEXT_TYPE.DECIDE : FieldUI.NEXT_TYPE.DISABLE, false );
+						Field.Instance.m_FieldUI.SetNextButtonType( m_DropCard != null ? FieldUI.NEXT_TYPE.DECIDE : FieldUI.NEXT_TYPE.INVALID, false );
 						}
 				}
 

@@ -1,4 +1,3 @@
-using SkillFunction;
 using Battle;
 using Battle.Skill_NA_0018;
 
@@ -40,7 +39,7 @@ namespace Skill_NA_0018
 
             // Each Strike++ here must be matched by one Strike-- in Stop, or the count drifts each
             // time it is applied and removed.
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             Info.Strike++;
             Info.IsUpdateParam = true;
         }
@@ -50,7 +49,7 @@ namespace Skill_NA_0018
         /// </summary>
         public override void Stop()
         {
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             // Reverses the +1 from PlaySkillEffect; it runs before base.Stop so the count is fixed
             // first.
             Info.Strike--;

@@ -1,8 +1,5 @@
-using SkillFunction;
 using Battle;
 using Battle.Skill_NA_0042;
-using TableData;
-using ProtoTypeBattle;
 
 #region "#0042	アタック：相手リーダー３枚ドロー"
 namespace Battle
@@ -39,7 +36,7 @@ namespace Skill_NA_0042
         {
             EffectManager.Instance.Play(EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, Card.GetCardEffectRot());
 
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             Info.Strike++;
             Info.IsUpdateParam = true;
         }
@@ -49,7 +46,7 @@ namespace Skill_NA_0042
         /// </summary>
         public override void Stop()
         {
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             Info.Strike--;
             Info.IsUpdateParam = true;
 

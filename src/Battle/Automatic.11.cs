@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SkillFunction;
 using Battle;
 using Battle.Skill_NA_0018;
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Master;
-using Master.SkillParam;
-using SkillDefined;
 
 namespace Battle
 {

@@ -274,7 +274,7 @@ namespace Battle
                             bool is_play_player = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                             if(is_play_player == true)
                             {
-                                SelectCardList select_card_lise_flow = m_DropToBattle.SelectCardListFlow;
+                                PhaseBase.SelectCardListFlow select_card_lise_flow = m_DropToBattle.SelectCardListFlow;
                                 select_card_lise_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
                                 select_card_lise_flow.SetSelectType(SelectCardList.TYPE.TARGET_CHARA);
                                 // Three filters are combined: a count from 0 to SELECT_NUM, the

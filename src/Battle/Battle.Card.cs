@@ -698,7 +698,7 @@ namespace Battle {
     }
 
     // トィーンで移動
-    public void SetMoveTween(Vector3 target, float time, float delay, bool is_complete, Action comp_func)
+    public void SetMoveTween(Vector3 target, float time, float delay = 0f, bool is_complete = false, Action comp_func = null)
     {
       CardInfo info = GetCardInfo();
 
@@ -740,7 +740,7 @@ namespace Battle {
     }
 
     // トィーンで回転
-    public void SetRotateTween(Vector3 rotate, float time, float delay, bool is_complete, Action comp_func)
+    public void SetRotateTween(Vector3 rotate, float time, float delay = 0f, bool is_complete = false, Action comp_func = null)
     {
       CardInfo info = GetCardInfo();
 
@@ -760,7 +760,7 @@ namespace Battle {
     }
 
     // トィーンでスケール変更
-    public void SetScaleTween(Vector3 scale, float time, float delay, Action comp_func)
+    public void SetScaleTween(Vector3 scale, float time, float delay = 0f, Action comp_func = null)
     {
       CardInfo info = GetCardInfo();
 

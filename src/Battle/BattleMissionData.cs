@@ -2,7 +2,6 @@ using System.Collections;
 using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
 
 namespace Battle
 {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using GameDefine;
-using DCM;
-using DDCM;
+using static GameDefine;
 using Battle;
 
 namespace Battle
@@ -379,7 +377,7 @@ namespace Battle
 					break;
 				case STATE.NETWORK_ERROR_CONNECT:
 					// Normal battles report nothing to the server on disconnect and just leave.
-					if(Setting.Instance.m_BattleType == GameDefine.BATTLE_TYPE.NORMAL)
+					if(Setting.Instance.m_BattleType == GameDefine.BATTLE_TYPE.NONE)
 					{
 						m_State = STATE.OUT;
 						break;

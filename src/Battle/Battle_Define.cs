@@ -1,3 +1,4 @@
+global using SKILL_TYPE = Battle.SkillBase.SKILL_TYPE;
 using UnityEngine;
 
 namespace Battle
@@ -107,6 +108,22 @@ namespace Battle
 		NUM,					// ANIM_NAME_MAX
 	};
 
+	// The skill types are SkillBase.SKILL_TYPE; the global alias above lets every file name them
+	// SKILL_TYPE.
+	public partial class SkillBase
+	{
+	/// <summary>
+	/// Start frames in the target animation (Field.m_TargetAnim): a blocker taking the attack plays
+	/// the same frames as a decided target, 80 to 125.
+	/// </summary>
+	public static class BattleAnimation
+	{
+		public enum ANIM
+		{
+			TARGET_BLOCKER = 80,
+		}
+	}
+
 	/// <summary>
 	/// スキルの種類
 	/// </summary>
@@ -152,4 +169,5 @@ namespace Battle
 
 		NUM,
 	};
+	}
 }

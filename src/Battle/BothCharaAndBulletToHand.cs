@@ -1,5 +1,4 @@
 using UnityEngine;
-using Protocol = CardGameCommon.Protocol;
 using System;
 using System.Collections.Generic;
 

@@ -237,7 +237,7 @@ namespace Battle
                             bool is_exec_player = IsActiveTurnPlayer(StateInfo, current_player);
                             if (is_exec_player)
                             {
-                                SelectCardList select_card_lise_flow = m_DeckToBattle.SelectCardListFlow;
+                                PhaseBase.SelectCardListFlow select_card_lise_flow = m_DeckToBattle.SelectCardListFlow;
                                 // Both TYPE flags are applied: a count from 0 to SELECT_NUM,
                                 // limited to TARGET_SYS_ID, so choosing no card is allowed.
                                 select_card_lise_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);

@@ -104,6 +104,7 @@ namespace Battle {
 		public POSITION PrePosition {						// 一つ前のカード場所
 			get {return PrePositionType;}
 		}
+		public const int INDEX_INVALID = -1;		// どこも指さないindex
 		public int PosIndex;						// カード場所index
 		public int PosNum;							// カード場所内のカード数
 		public Defines.PLAYER PlayerType;			// 所有プレイヤーのタイプ
@@ -269,13 +270,17 @@ namespace Battle {
 			return ( ( State & flag ) != (UInt64)0 );
 		}
 
-		public void SetState( STATE state, bool enable ) {
+		// is_update: the card's view is refreshed from its new state as well.
+		public void SetState( STATE state, bool enable = true, bool is_update = false ) {
 			UInt64 flag = (UInt64)state;	// キャストの警告を回避
 			if( enable ) {
 				State |= flag;
 			}
 			else {
 				State &= ~flag;
+			}
+			if( is_update ) {
+				IsUpdateParam = true;
 			}
 		}
 
@@ -581,7 +586,7 @@ namespace Battle {
 			return (CardInfo)MemberwiseClone();
 		}
 		//--------------------------------------------
-		Object System.ICloneable.Clone() {
+		object System.ICloneable.Clone() {
 			return Clone();
 		}
 

@@ -1,4 +1,3 @@
-using SkillFunction;
 using Battle;
 using Battle.Skill_NA_0045;
 

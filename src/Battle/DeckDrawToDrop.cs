@@ -73,7 +73,7 @@ namespace Battle
 					m_DrawCard.SetState( CardInfo.STATE.HIDE, false );
 					// ソート順番編集
 					m_DrawCard.Card.SetLayer( LayerMask.NameToLayer("BattleTop") );
-					if( m_DrawCard.PlayerType == Player.TYPE.SELF )
+					if( m_DrawCard.PlayerType == Defines.PLAYER.SELF )
 					{
 						// The showcase tween callback sets DROP; until then DRAW_WAIT idles.
 						m_DrawCard.Card.SetMoveTween( new Vector3( 0.0f, -80.0f, -220.0f ), 0.8f, 0.0f, true, delegate{ m_State = STATE.DROP; } );

@@ -78,7 +78,7 @@ namespace Battle
 					m_DrawCard.SetState( CardInfo.STATE.CONTROL, true );
 					// ソート順番編集
 					m_DrawCard.Card.SetLayer( LayerMask.NameToLayer("BattleTop") );
-					if( m_DrawCard.PlayerType == Player.TYPE.SELF )
+					if( m_DrawCard.PlayerType == Defines.PLAYER.SELF )
 					{
 						// The tween callback moves the state on to ENERGY; until then DRAW_WAIT
 						// has no case and the flow idles.

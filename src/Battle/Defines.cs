@@ -162,6 +162,18 @@ namespace Battle
             PLAY = 0,	// プレイヤー
             ENEMY_1,	// 敵
             NUM,
+
+            // The same two sides under the other names the callers use; NONE is no side.
+            PLAYER = PLAY,
+            SELF = PLAY,
+            FIRST = PLAY,
+            FRONT = PLAY,
+            ALLY = PLAY,
+            MY = PLAY,
+            P1 = PLAY,
+            OPPONENT = ENEMY_1,
+            COM = ENEMY_1,
+            NONE = -1,
         }
     }
 }

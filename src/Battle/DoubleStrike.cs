@@ -1,4 +1,3 @@
-using SkillFunction;
 using Battle;
 using Battle.Skill_NA_0020;
 
@@ -40,7 +39,7 @@ namespace Skill_NA_0020
             EffectManager.Instance.Play(EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, Card.GetCardEffectRot());
 
             // Strike goes up by one here and down by one in Stop; these must stay paired.
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             Info.Strike++;
             Info.IsUpdateParam = true;
         }
@@ -50,7 +49,7 @@ namespace Skill_NA_0020
         /// </summary>
         public override void Stop()
         {
-            CheckUpdateStrikeParam(AvailableIcon, STRIKE_UP_PARAM);
+            CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
             // Reverses the +1 from PlaySkillEffect before base.Stop runs.
             Info.Strike--;
             Info.IsUpdateParam = true;

@@ -115,7 +115,7 @@ namespace Battle
         /// <param name="type">再生するエフェクトの種類</param>
         /// <param name="obj">再生するゲームオブジェクト</param>
         /// <param name="rot">回転させる量</param>
-        public ParticleSystem Play(EFFECT type, GameObject obj, Vector3 rot, float delay = 0.0f)
+        public ParticleSystem Play(EFFECT type, GameObject obj, Vector3 rot = default(Vector3), float delay = 0.0f)
         {
             EffectInfo info = new EffectInfo();
 

@@ -105,7 +105,7 @@ namespace Battle
 		public override SKILL_TYPE	GetSkillType()
 		{
 			return (m_Phase == StateInfo.PHASE.MAIN)
-				?	SKILL_TYPE.ACTIVE
+				?	SKILL_TYPE.ACTIVATED_MAIN
 				:	SKILL_TYPE.AUTOMATIC;
 		}
 

@@ -1,4 +1,3 @@
-using SkillDefined;
 
 namespace Battle
 {

@@ -1,4 +1,3 @@
-using Datas.Battle;
 
 namespace Battle
 {

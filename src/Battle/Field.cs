@@ -358,7 +358,7 @@ namespace Battle
 			{
 				fog_mat_array[i] = new Material( Shader.Find( "ICE/CardColor" ) );
 				fog_mat_array[i].color = new Color(1f, 1f, 1f, 0.5f);
-				Sprite sprite = SingletonMonoBehaviour<BattleResource>.Instance.GetDegitalItemSprite( ( DEGITAL_ITEM.BATTLE01 + i ) );
+				Sprite sprite = SingletonMonoBehaviour<BattleResource>.Instance.GetDegitalItemSprite( ( DEGITAL_ITEM.SLEEVE_PLAYER + i ) );
 				fog_mat_array[i].mainTexture = sprite.texture;
 			}
 			
@@ -402,7 +402,7 @@ namespace Battle
 					num.SetPosition();
 					
 					// Deck cards start off-screen on their owner's side until dealt.
-					if( num.GetCardInfo().PlayerType == CardInfo.PLAYER_TYPE.PLAYER )
+					if( num.GetCardInfo().PlayerType == Defines.PLAYER.PLAYER )
 					{
 						num.transform.localPosition = new Vector3( 810f, -5f, -60f );
 					}

@@ -888,15 +888,14 @@ namespace Battle
             current_player.AttackCard = null;
           }
 
-          float effectTime = 0f;
-          EffectManager.Instance.Play(
+          ParticleSystem effect = EffectManager.Instance.Play(
                 EffectManager.EFFECT.SKILL_BREAK,
                 m_DropCard.gameObject.transform.position,
                 m_DropCard.GetCardEffectRot(),
                 1.0f,
-                LayerMask.NameToLayer("BattleTop"),
-                out effectTime
+                LayerMask.NameToLayer("BattleTop")
           );
+          float effectTime = ( effect != null ) ? effect.duration : 0f;
           // The sound and the card's move share the same delay, 0.3 s past the effect length, so
           // both start after the effect.
           DSM.PlayDelayed("SE", "22_skill_attack", 0.3f + effectTime);

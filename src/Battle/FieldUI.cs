@@ -404,7 +404,7 @@ namespace Battle
 				GameObject Effect_obj = m_LifeButton[i].transform.Find("Effect").gameObject;
 				m_LifeDecAnim[i] = Effect_obj.GetComponent<MenuSprite>();
 				//演出
-				m_LifeDecAnim[i].ChangeAnime(BattleResource.Instance.GetAnim(i == 0 ? ANIM_NAME.PLAYER_LIFE_DEC : ANIM_NAME.ENEMY_LIFE_DEC), false);
+				m_LifeDecAnim[i].ChangeAnime(BattleResource.Instance.GetAnim(i == 0 ? ANIM_NAME.LIFE_DEC_BLUE : ANIM_NAME.LIFE_DEC_RED), false);
 				m_LifeDecAnim[i].SetRenderEnable(false, false);
 				m_LifeDecAnim[i].Stop(0);
 			}
@@ -422,7 +422,7 @@ namespace Battle
 				GameObject Effect_obj = m_EnergyButton[i].transform.Find("Effect").gameObject;
 				m_EnergyAddAnim[i] = Effect_obj.GetComponent<MenuSprite>();
 				//演出
-				m_EnergyAddAnim[i].ChangeAnime(BattleResource.Instance.GetAnim(i == 0 ? ANIM_NAME.PLAYER_ENERGY_ADD : ANIM_NAME.ENEMY_ENERGY_ADD), false);
+				m_EnergyAddAnim[i].ChangeAnime(BattleResource.Instance.GetAnim(i == 0 ? ANIM_NAME.ENERGY_UP_BLUE : ANIM_NAME.ENERGY_UP_RED), false);
 				m_EnergyAddAnim[i].SetRenderEnable(false, false);
 				m_EnergyAddAnim[i].Stop(0);
 			}
@@ -533,7 +533,7 @@ namespace Battle
 				m_PhaseCutInAnim[i].name = "PhaseCutInAnim";
 				
 				//演出
-				m_PhaseCutInAnim[i].ChangeAnime(BattleResource.Instance.GetAnim( i == 0 ? ANIM_NAME.PLAY_PHASE_CUT_IN : ANIM_NAME.ENEMY_PHASE_CUT_IN), false);
+				m_PhaseCutInAnim[i].ChangeAnime(BattleResource.Instance.GetAnim( i == 0 ? ANIM_NAME.PHASE_BLUE : ANIM_NAME.PHASE_RED), false);
 				// Renders on the Top layer and the SelectCard sorting layer so the band appears
 				// above the cards.
 				m_PhaseCutInAnim[i].SetLayer( LayerMask.NameToLayer("Top") );
@@ -553,7 +553,7 @@ namespace Battle
 				m_SkillCutInAnim[i].name = "SkillCutInAnim";
 
 				//演出
-				m_SkillCutInAnim[i].ChangeAnime(BattleResource.Instance.GetAnim( i == 0 ? ANIM_NAME.PLAY_SKILL_CUT_IN : ANIM_NAME.ENEMY_SKILL_CUT_IN), false);
+				m_SkillCutInAnim[i].ChangeAnime(BattleResource.Instance.GetAnim( i == 0 ? ANIM_NAME.SKILL_BLUE : ANIM_NAME.SKILL_RED), false);
 				m_SkillCutInAnim[i].SetLayer( LayerMask.NameToLayer("Top") );
 				m_SkillCutInAnim[i].SetSortingLayer( "SelectCard" );
 				//ローカル座標初期化
@@ -1221,7 +1221,7 @@ namespace Battle
 		/// スキルグループの表示設定
 		/// </summary>
 		////////////////////////////////////////////////////////////////////////
-		public void SetSkillConfirmActive(bool active, bool is_skill_1, bool is_skill_2, bool is_back = true)
+		public void SetSkillConfirmActive(bool active, bool is_skill_1 = false, bool is_skill_2 = false, bool is_back = true)
 		{
 			if (active == true)
 			{
@@ -1467,7 +1467,7 @@ namespace Battle
 			// sprite here.
 			if( sub_text != string.Empty && (int)player_type == 0 )
 			{
-				m_PhaseCutInSubImage.sprite = BattleResource.Instance.GetSprite((int)player_type == 0 ? SPRITE_NAME.PHASE_CUTIN_PLAYER : SPRITE_NAME.PHASE_CUTIN_ENEMY);
+				m_PhaseCutInSubImage.sprite = BattleResource.Instance.GetSprite((int)player_type == 0 ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
 				m_PhaseCutInSubImage.gameObject.SetActive(true);
 				m_PhaseCutInSubImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 				
@@ -1495,7 +1495,7 @@ namespace Battle
 			m_SkillCutInAnim[(int)player_type].SetRenderEnable(true,false);
 			m_SkillCutInAnim[(int)player_type].LoopPlay(0,20,9);
 
-			m_CutInSubImage.sprite = BattleResource.Instance.GetSprite((int)player_type == 0 ? SPRITE_NAME.PHASE_CUTIN_PLAYER : SPRITE_NAME.PHASE_CUTIN_ENEMY);
+			m_CutInSubImage.sprite = BattleResource.Instance.GetSprite((int)player_type == 0 ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
 			m_CutInSubImage.gameObject.SetActive(true);
 			m_CutInSubImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 			
@@ -1530,12 +1530,12 @@ namespace Battle
 			{
 			case StateInfo.PHASE.CHARGE:
 				m_PhaseText.SetActive( true );
-				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.PHASE_TEXT_CHARGE_PLAYER : SPRITE_NAME.PHASE_TEXT_CHARGE_ENEMY);
+				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.Tex_Phase00BLUE : SPRITE_NAME.Tex_Phase00RED);
 				break;
 
 			case StateInfo.PHASE.MAIN:
 				m_PhaseText.SetActive( true );
-				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.PHASE_TEXT_MAIN_PLAYER : SPRITE_NAME.PHASE_TEXT_MAIN_ENEMY);
+				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.Tex_Phase01BLUE : SPRITE_NAME.Tex_Phase01RED);
 				break;
 
 			// BATTLE and DEFENSE keep the sprite set by the previous phase and only re-show it.
@@ -1546,7 +1546,7 @@ namespace Battle
 
 			case StateInfo.PHASE.END:
 				m_PhaseText.SetActive( true );
-				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.PHASE_TEXT_END_PLAYER : SPRITE_NAME.PHASE_TEXT_END_ENEMY);
+				m_PhaseTextImage.sprite = BattleResource.Instance.GetSprite(player_index == 0 ? SPRITE_NAME.Tex_Phase02BLUE : SPRITE_NAME.Tex_Phase02RED);
 				break;
 			}
 		}
@@ -1614,13 +1614,13 @@ namespace Battle
 				// later.
 				m_PhaseText.SetActive( false );
 
-				m_PhaseChangeImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.BATTLE_PLAYER_CHANGE : SPRITE_NAME.BATTLE_ENEMY_CHANGE);
-				m_TelopImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.BATTLE_TEXT_OP : SPRITE_NAME.BATTLE_TEXT_ED);
+				m_PhaseChangeImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.Obj_FrameBLUE : SPRITE_NAME.Obj_FrameRED);
+				m_TelopImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.Obj_BLUE01 : SPRITE_NAME.Obj_RED01);
 			}
 			else 
 			{
-				m_PhaseChangeImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.BATTLE_PLAYER_CHANGE : SPRITE_NAME.BATTLE_ENEMY_CHANGE);
-				m_TelopImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.BATTLE_TEXT_OP : SPRITE_NAME.BATTLE_TEXT_ED);
+				m_PhaseChangeImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.Obj_FrameBLUE : SPRITE_NAME.Obj_FrameRED);
+				m_TelopImage.sprite = BattleResource.Instance.GetSprite(player_change ? SPRITE_NAME.Obj_BLUE01 : SPRITE_NAME.Obj_RED01);
 			}
 		}
 
@@ -1730,7 +1730,7 @@ namespace Battle
 		/// フェードアウト
 		/// </summary>
 		////////////////////////////////////////////////////////////////////////
-		public void FadeOut( System.Action comp_func, float delay = 0.0f )
+		public void FadeOut( System.Action comp_func = null, float delay = 0.0f )
 		{
 			// Fades from the current alpha, so it can start part way through a fade-in. comp_func
 			// runs before the panel is deactivated.

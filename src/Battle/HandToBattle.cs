@@ -56,7 +56,7 @@ namespace Battle
 			m_TargetLevel = -1;
 		}
 		
-		public void StartFlow( bool is_play )
+		public void StartFlow( bool is_play = false )
 		{
 			m_IsPlay = is_play;
 			m_SelectCard = null;

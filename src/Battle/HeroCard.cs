@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utility;
 
 namespace Battle
 {
@@ -99,7 +98,7 @@ namespace Battle
         /// </summary>
         public override void SetEvolutionPossible( bool enable )
         {
-            if( m_CardInfo.PlayerType == BATTLE_PLAYER_TYPE.PLAYER )
+            if( m_CardInfo.PlayerType == Defines.PLAYER.PLAYER )
             {
                 if( enable )
                 {
@@ -149,7 +148,7 @@ namespace Battle
 
         public override void SetCooperationPossible( bool enable )
         {
-            if( m_CardInfo.PlayerType == BATTLE_PLAYER_TYPE.PLAYER )
+            if( m_CardInfo.PlayerType == Defines.PLAYER.PLAYER )
             {
                 if( enable )
                 {
@@ -260,7 +259,7 @@ namespace Battle
                     if( is_evert )
                     {
                         rot = new Vector3( 330.0f, 180.0f, 0.0f );
-                        if( m_CardInfo.PlayerType != BATTLE_PLAYER_TYPE.PLAYER )
+                        if( m_CardInfo.PlayerType != Defines.PLAYER.PLAYER )
                         {
                             rot = new Vector3( -30.0f, 180.0f, 180.0f );
                         }
@@ -271,7 +270,7 @@ namespace Battle
                     if( is_attack && is_evert )
                     {
                         rot = new Vector3( 330.0f, 180.0f, 0.0f );
-                        if( m_CardInfo.PlayerType != BATTLE_PLAYER_TYPE.PLAYER )
+                        if( m_CardInfo.PlayerType != Defines.PLAYER.PLAYER )
                         {
                             rot += new Vector3( 0.0f, 0.0f, 180.0f );
                         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Network;
 
 namespace Battle
 {	
@@ -499,7 +498,7 @@ namespace Battle
 			/// Does nothing unless the list is showing, so calling it twice, or from the Update
 			/// close path after Out already ran, is harmless.
 			/// </summary>
-			public void Out( System.Action comp_func )
+			public void Out( System.Action comp_func = null )
 			{
 				if( m_ViewState == LIST_VIEW.WAIT )
 				{
@@ -535,7 +534,7 @@ namespace Battle
 		/// non-extra drop adds it to the character zone. The hand card is found by its position
 		/// having already been changed to CHARACTER or EXTRA.
 		/// </summary>
-		protected static void CommonEnergyDrop( ref PlayLogInfo log, PlayLogInfo.TYPE logType, Player player, CardInfo selectCard, EnergyPayFlow energyPayFlow, bool is_extra )
+		protected static void CommonEnergyDrop( ref PlayLogInfo log, PlayLogInfo.TYPE logType, Player player, CardInfo selectCard, EnergyPayFlow energyPayFlow, bool is_extra = false )
 		{
 			log.LogType = logType;
 			energyPayFlow.SetPlayLogSelectEnergy( log );
@@ -716,7 +715,7 @@ namespace Battle
 
 		public partial class CooperationFlow : EvertFlow
 		{
-			private COOPERATION			m_State = COOPERATION.INIT;
+			private COOPERATION			m_State = COOPERATION.NONE;
 			private COOPERATION			m_NextState;
 			private Boolean				m_IsAnim;
 		    private int[] m_SoundPlayID = new int[ 2 ];

@@ -31,24 +31,5 @@ namespace Battle
 			INDEX,
 		}
 		
-		//--------------------------------------------------------------------------
-		
-		/// <summary>
-		/// 共通
-		/// </summary>
-		public enum COMMON_STATE
-		{
-			NONE,
-			GIVEUP_VIEW,
-			GIVEUP,
-			DECKOUT,
-			LIFELESS,
-			INFO_VIEW,
-			DETAIL_VIEW,
-			LIST_VIEW,
-			TUTORIAL_DIALOG,
-			TUTORIAL_FINISH,
-			TUTORIAL_DEFEATED,
-		}
 	}
 }

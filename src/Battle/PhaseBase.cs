@@ -6,7 +6,7 @@ using System;
 namespace Battle
 {
 	//! フェイズ管理基底クラス
-	public class PhaseBase
+	public partial class PhaseBase
 	{
 		protected const float	AI_THINKING_TIME = 1.0f;
 
@@ -56,7 +56,6 @@ namespace Battle
 			MAX
 		}
 
-		public static COMMON_STATE	m_CommonState;
 
 
 		//! コンストラクタ
@@ -175,7 +174,7 @@ namespace Battle
                         // While the chess clock is counting for a player, outside the tutorial,
                         // the confirm dialog does not stop the phase: the code falls through so
                         // the phase keeps updating underneath.
-                        if( SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == ChessClock.CountPlayer.None || Setting.Instance.m_IsTutorial )
+                        if( SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == Defines.PLAYER.NONE || Setting.Instance.m_IsTutorial )
                         {
                             return false;
                         }
@@ -269,7 +268,7 @@ namespace Battle
                         // Like the give-up view, the detail view only blocks the phase in START,
                         // when no clock is counting, or in the tutorial. Otherwise phase logic
                         // keeps running under it.
-                        if( m_StateInfo.Phase == StateInfo.PHASE.START || SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == ChessClock.CountPlayer.None || Setting.Instance.m_IsTutorial )
+                        if( m_StateInfo.Phase == StateInfo.PHASE.START || SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == Defines.PLAYER.NONE || Setting.Instance.m_IsTutorial )
                         {
                             return false;
                         }
@@ -281,7 +280,7 @@ namespace Battle
 				case COMMON_STATE.LIST_VIEW:
 					{
 						CheckCardDetail();
-						ScrollCardViewBattle card_view = Field.Instance.m_CardListView;
+						CardListView card_view = Field.Instance.m_CardListView;
 						card_view.Update();
 
 						if( IsDefenseTimeOut() )
@@ -359,7 +358,7 @@ namespace Battle
 				case StateInfo.PHASE.RESULT:
 					// A stopped clock that counts for nobody means no input is accepted, so
 					// touches are skipped in this phase group.
-					if( SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == ChessClock.CountPlayer.None
+					if( SingletonMonoBehaviour<ChessClock>.Instance.GetCountPlayer() == Defines.PLAYER.NONE
 						&& SingletonMonoBehaviour<ChessClock>.Instance.IsStop() )
 					{
 						break;
@@ -738,7 +737,7 @@ namespace Battle
 					{
 						if( info.SkillList[i].IsReady )
 						{
-							if( info.SkillList[i].GetSkillType() == SKILL_TYPE.ACTIVATED || info.SkillList[i].GetSkillType() == SKILL_TYPE.ACTIVATED_BATTLE )
+							if( info.SkillList[i].GetSkillType() == SKILL_TYPE.ACTIVATED_MAIN || info.SkillList[i].GetSkillType() == SKILL_TYPE.ACTIVATED_BATTLE )
 							{
 								m_FieldUI.SetSkillButtonActive( true );
 								is_se = true;

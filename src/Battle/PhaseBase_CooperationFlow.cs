@@ -1,4 +1,3 @@
-using Defines;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Defines;
 using UnityEngine;
 
 namespace Battle

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Defines;
 using UnityEngine;
 
 namespace Battle
@@ -20,7 +19,7 @@ namespace Battle
             private ENERGY_PAY m_EnergyPayState;                    // エネルギー支払いステータス
             private ENERGY_PAY m_EnergyPayNextState;
             private Player m_EnergyPlayer;   // エネルギー支払いプレイヤー 
-            private PLAYER m_EnergyPlayerType;
+            private Defines.PLAYER m_EnergyPlayerType;
             private CardInfo m_EnergyPayCardInfo;
             private Card m_EnergyPayCard;
             private int m_NeedEnergyNum;
@@ -47,26 +46,26 @@ namespace Battle
             /// A combo payment charges ComboCost under the "0" colour key instead of the card's own
             /// cost.
             /// </summary>
-            public int InitCombo(PhaseBase phase, Player player, PLAYER player_type, CardInfo info, Card card, bool is_skill, PlayLogInfo log = null)
+            public int InitCombo(PhaseBase phase, Player player, Defines.PLAYER player_type, CardInfo info, Card card, bool is_skill, PlayLogInfo log = null)
             {
                 return this.Init(phase, player, player_type, info, card, is_skill, true, null, false, log);
             }
 
-            public int Init(PhaseBase phase, Player player, PLAYER player_type, CardInfo info, Card card, bool is_skill, PlayLogInfo log = null)
+            public int Init(PhaseBase phase, Player player, Defines.PLAYER player_type, CardInfo info, Card card, bool is_skill = false, PlayLogInfo log = null)
             {
                 return this.Init(phase, player, player_type, info, card, is_skill, false, null, false, log);
             }
 
-            public int Init(PhaseBase phase, Player player, PLAYER player_type, CardInfo info, Card card, bool is_skill, CardInfo.CostInfo costList, PlayLogInfo log = null)
+            public int Init(PhaseBase phase, Player player, Defines.PLAYER player_type, CardInfo info, Card card, bool is_skill, CardInfo.CostInfo costList, PlayLogInfo log = null)
             {
                 return this.Init(phase, player, player_type, info, card, is_skill, false, costList, false, log);
             }
 
-            public int Init(PhaseBase phase, Player player, PLAYER player_type, CardInfo info, Card card, bool is_skill, CardInfo.CostInfo costList, bool is_upgrade, PlayLogInfo log = null)
+            public int Init(PhaseBase phase, Player player, Defines.PLAYER player_type, CardInfo info, Card card, bool is_skill, CardInfo.CostInfo costList, bool is_upgrade, PlayLogInfo log = null)
             {
                 return this.Init(phase, player, player_type, info, card, is_skill, false, costList, is_upgrade, log);
             }
-            protected int Init(PhaseBase phase, Player player, PLAYER player_type, CardInfo info, Card card, bool is_skill, bool is_combo, CardInfo.CostInfo costList, bool is_upgrade, PlayLogInfo log = null)
+            protected int Init(PhaseBase phase, Player player, Defines.PLAYER player_type, CardInfo info, Card card, bool is_skill, bool is_combo, CardInfo.CostInfo costList, bool is_upgrade, PlayLogInfo log = null)
             {
                 m_Phase = phase;
                 m_EnergyPlayer = player;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Evradex;
 
 namespace Battle
 {
@@ -263,17 +262,6 @@ namespace Battle
         }
         public partial class EvolutionFlow
         {
-            public enum EVOLUTION
-            {
-                NONE,       // 何もしない
-                SWIPE_WAIT,
-                ROTATION,
-                ANIM_START, // 演出開始
-                WAIT,       // 自分以外の人は待機
-                COMPLETE_WAIT,
-                COMPLETE,
-            }
-
             const float EVOL_SWIPE_ROT = 180f;
             EVOLUTION m_State;
             EVOLUTION m_NextState;

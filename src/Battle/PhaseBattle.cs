@@ -622,13 +622,13 @@ namespace Battle {
 				// attacker and target power go in swapped slots.
 				if (m_StateInfo.IsPlayPlayer())
 				{
-					Field.Instance.m_BattleAreaFramePower[0].SetNumber(m_AttackCardInfo.Power, false);
-					Field.Instance.m_BattleAreaFramePower[1].SetNumber(m_TargetCardInfo.Power, false);
+					Field.Instance.m_BattleAreaFramePower[0].SetNumber(m_AttackCardInfo.Power);
+					Field.Instance.m_BattleAreaFramePower[1].SetNumber(m_TargetCardInfo.Power);
 				}
 				else
 				{
-					Field.Instance.m_BattleAreaFramePower[1].SetNumber(m_AttackCardInfo.Power, false);
-					Field.Instance.m_BattleAreaFramePower[0].SetNumber(m_TargetCardInfo.Power, false);
+					Field.Instance.m_BattleAreaFramePower[1].SetNumber(m_AttackCardInfo.Power);
+					Field.Instance.m_BattleAreaFramePower[0].SetNumber(m_TargetCardInfo.Power);
 				}
 
 				Field.Instance.BattleAreaFrameAlpha(0.0f);
@@ -661,7 +661,7 @@ namespace Battle {
 			case STATE.COUNTER_ATTACK_SKILL:
 				// Any result other than WAIT ends the counter flow. Both branches below go to
 				// ATTACK_SKILL_START, where a lost attacker or target is handled.
-				if (m_CounterSkillFlow.Update(next) != DefaultCounterBase.COUNTER_RESULT.WAIT)
+				if (m_CounterSkillFlow.Update(next) != CounterSkillFlow.FINISH_STATE.NONE)
 				{
 					// Cleared once the counter flow finishes, before this phase continues.
 					PhaseBase.m_IsOutsideFlow = false;
@@ -689,7 +689,7 @@ namespace Battle {
 				break;
 
 			case STATE.BLOCKER_SKILL:
-				if (m_BlockerSkillFlow.Update(next) != DefaultCounterBase.COUNTER_RESULT.WAIT)
+				if (m_BlockerSkillFlow.Update(next) != BlockerSkillFlow.FINISH_STATE.NONE)
 				{
 					PhaseBase.m_IsOutsideFlow = false;
 					// Combo skip bypasses blocker card selection completely.

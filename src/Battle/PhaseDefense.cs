@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Save;
 
 namespace Battle
 {
@@ -309,15 +308,15 @@ namespace Battle
 							break;
 						case PlayLogInfo.TYPE.ACTIVATED_SKILL:
 							{
-								if( play_log.Param[ (int)ACTIVATED_SKILL_PARAM.POSITION ] == (int)CardInfo.POSITION.HERO )
+								if( play_log.Param[ (int)SkillBase.SKILL_PARAM.POSITION ] == (int)CardInfo.POSITION.HERO )
 								{
-									m_SkillFlow.Start( m_TargetPlayer.HeroCard.Card, play_log.Param[ (int)SkillFlow.SKILL_PARAM.SKILL_INDEX ], m_TargetPlayer, play_log );
+									m_SkillFlow.Start( m_TargetPlayer.HeroCard.Card, play_log.Param[ (int)SkillBase.SKILL_PARAM.SKILL_INDEX ], m_TargetPlayer, play_log );
 								}
-								else if( play_log.Param[ (int)ACTIVATED_SKILL_PARAM.POSITION ] == (int)CardInfo.POSITION.CHARACTER )
+								else if( play_log.Param[ (int)SkillBase.SKILL_PARAM.POSITION ] == (int)CardInfo.POSITION.CHARACTER )
 								{
 									// 特定のチャラのスキル
-									int index = play_log.Param[ (int)ACTIVATED_SKILL_PARAM.INDEX ];
-									m_SkillFlow.Start( m_TargetPlayer.CharacterCard[index].Card, play_log.Param[ (int)SkillFlow.SKILL_PARAM.SKILL_INDEX ], m_TargetPlayer, play_log );
+									int index = play_log.Param[ (int)SkillBase.SKILL_PARAM.INDEX ];
+									m_SkillFlow.Start( m_TargetPlayer.CharacterCard[index].Card, play_log.Param[ (int)SkillBase.SKILL_PARAM.SKILL_INDEX ], m_TargetPlayer, play_log );
 								}
 
 								m_State = STATE.DEFENSE_SKILL_WAIT;

@@ -169,7 +169,7 @@ namespace Battle
             switch (m_State)
             {
                 case STATE.CONNECT_END:
-                    if (Setting.Instance.m_BattleType == Setting.BATTLE_TYPE.NONE)
+                    if (Setting.Instance.m_BattleType == GameDefine.BATTLE_TYPE.NONE)
                     {
                         m_State = STATE.ANIM_START;
                     }

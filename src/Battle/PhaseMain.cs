@@ -1,4 +1,3 @@
-using DesignCommonData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -547,7 +546,7 @@ namespace Battle
 														// the card while it follows the finger.
 														Field.Instance.m_TargetAnim.transform.position = new Vector3(card.transform.position.x, card.transform.position.y, card.transform.position.z - 10);
 														Field.Instance.m_TargetAnim.transform.rotation = card.transform.rotation;
-														Field.Instance.m_TargetAnim.LoopPlay(0, 39);
+														Field.Instance.m_TargetAnim.LoopPlay(0, 39, 0);
 													}
 													break;
 											}
@@ -587,13 +586,13 @@ namespace Battle
 										case CardInfo.POSITION.CHARACTER:
 											if (Field.Instance.m_TargetAnim.GetFrame() < 39.0f)
 											{
-												Field.Instance.m_TargetAnim.LoopPlay(40, 79);
+												Field.Instance.m_TargetAnim.LoopPlay(40, 79, 40);
 											}
 											break;
 										default:
 											if (Field.Instance.m_TargetAnim.GetFrame() > 40.0f)
 											{
-												Field.Instance.m_TargetAnim.LoopPlay(0, 39);
+												Field.Instance.m_TargetAnim.LoopPlay(0, 39, 0);
 											}
 											break;
 									}
@@ -956,7 +955,7 @@ namespace Battle
 				case STATE.SKILL_COUNTER_PLACE_SKILL:
 					// Nothing continues until the opponent's appear counters finish. Then any
 					// placement skills they triggered run before the replay goes on.
-					if (m_CounterSkillFlow.Update(next) != CounterSkillFlow.FLOW.COMPLETE)
+					if (m_CounterSkillFlow.Update(next) == CounterSkillFlow.FINISH_STATE.NONE)
 					{
 						break;
 					}
@@ -995,7 +994,7 @@ namespace Battle
 					break;
 
 				case STATE.COUNTER_PLACE_SKILL:
-					if (m_CounterSkillFlow.Update(next) == CounterSkillFlow.FLOW.COMPLETE)
+					if (m_CounterSkillFlow.Update(next) != CounterSkillFlow.FINISH_STATE.NONE)
 					{
 						m_State = STATE.PLACE_SKILL;
 						break;

@@ -136,8 +136,8 @@ namespace Battle
                     {
                         // CONTROL appears to mark a card as driven by this phase's own tweens. It
                         // is cleared in START once the heroes reach their field position.
-                        this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, true, false);
-                        this.m_EnemyPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, true, false);
+                        this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, true);
+                        this.m_EnemyPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, true);
                         this.m_PlayHeroCard = this.m_PlayPlayer.HeroCard.Card;
                         this.m_EnemyHeroCard = this.m_EnemyPlayer.HeroCard.Card;
                         this.m_PlayHeroCard.m_CardStatus.SetRenderEnable(false);
@@ -150,8 +150,8 @@ namespace Battle
                         this.m_PlayHeroCard.SetRotateTween(new Vector3(0f, 0f, 0f), 0.5f, 0.2f, false, null);
                         this.m_EnemyHeroCard.SetMoveTween(new Vector3(100f, 10f, -490f), 0.5f, 0.2f, false, null);
                         this.m_EnemyHeroCard.SetRotateTween(new Vector3(0f, 0f, 0f), 0.5f, 0.2f, false, null);
-                        DSM.Play("SE", "15_cardmove", 1f, 1f, false);
-                        this.SetTelopText(string.Empty, false, string.Empty, string.Empty, PhaseTelopWindow.BUTTON_POS.NONE);
+                        DSM.Play("SE", "15_cardmove");
+                        this.SetTelopText(string.Empty);
                         this.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID, false);
                         // Both counters are set to 1 and then to 0. The end result is that both
                         // life displays start at zero before the life deal counts them up.
@@ -183,15 +183,15 @@ namespace Battle
                         float num = 0.8f;
                         this.m_PlayHeroCard.SetMoveTweenLocal(this.m_PlayHeroCard.GetPositionPos(this.m_PlayHeroCard.Info), num, 0f, true, delegate
                         {
-                            this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, false, false);
-                            this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.MOVE, true, false);
+                            this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, false);
+                            this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.MOVE, true);
                         });
                         this.m_PlayHeroCard.SetRotateTween(this.m_PlayHeroCard.GetPositionRotate(this.m_PlayHeroCard.Info), num, 0f, false, null);
                         this.m_PlayHeroCard.SetScaleTween(this.m_PlayHeroCard.GetPositionScale(this.m_PlayHeroCard.Info), num, 0f, null);
                         this.m_EnemyHeroCard.SetMoveTweenLocal(this.m_EnemyHeroCard.GetPositionPos(this.m_EnemyHeroCard.Info), num, 0f, true, delegate
                         {
-                            this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.CONTROL, false, false);
-                            this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.MOVE, true, false);
+                            this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.CONTROL, false);
+                            this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.MOVE, true);
                         });
                         this.m_EnemyHeroCard.SetRotateTween(this.m_EnemyHeroCard.GetPositionRotate(this.m_EnemyHeroCard.Info), num, 0f, false, null);
                         this.m_EnemyHeroCard.SetScaleTween(this.m_EnemyHeroCard.GetPositionScale(this.m_EnemyHeroCard.Info), num, 0f, null);
@@ -287,7 +287,7 @@ namespace Battle
                         // END later gives the second player 60 seconds.
                         SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_CurrentPlayerType, 30f);
                         SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_TargetPlayerType, 30f);
-                        DSM.Play("SE", "17_cardshuffle2", 1f, 1f, false);
+                        DSM.Play("SE", "17_cardshuffle2");
                         this.m_CurrentPlayer.Deck.Shuffle();
                         this.m_TargetPlayer.Deck.Shuffle();
                         // SetDeckIndex records each deck's first card. DECK_WAIT watches only that
@@ -333,8 +333,8 @@ namespace Battle
                             {
                                 this.m_FieldUI.SetLifeNumber(param, Defines.PLAYER.ENEMY_1, false);
                             });
-                        this.m_FieldUI.SetEnergyNumber(this.m_PlayPlayer.EnergyCard, this.m_PlayPlayer.HeroCard.PlayerType, -1, true);
-                        this.m_FieldUI.SetEnergyNumber(this.m_EnemyPlayer.EnergyCard, this.m_EnemyPlayer.HeroCard.PlayerType, -1, true);
+                        this.m_FieldUI.SetEnergyNumber(this.m_PlayPlayer.EnergyCard, this.m_PlayPlayer.HeroCard.PlayerType);
+                        this.m_FieldUI.SetEnergyNumber(this.m_EnemyPlayer.EnergyCard, this.m_EnemyPlayer.HeroCard.PlayerType);
                         // Only the Beginner3 tutorial goes on to the normal draw and mulligan.
                         // Every other scripted tutorial waits for its prepared cards to settle and
                         // then ends the phase.
@@ -382,7 +382,7 @@ namespace Battle
                             this.m_PlayPlayer.HandCard[i].PosIndex = i;
                             this.m_PlayPlayer.HandCard[i].PosNum = this.m_PlayPlayer.HandCard.Count;
                             this.m_PlayPlayer.HandCard[i].IsUpdateParam = true;
-                            this.m_PlayPlayer.HandCard[i].SetState(CardInfo.STATE.CONTROL, true, false);
+                            this.m_PlayPlayer.HandCard[i].SetState(CardInfo.STATE.CONTROL, true);
                             this.m_PlayPlayer.HandCard[i].Card.SetLayer(LayerMask.NameToLayer("BattleTop"));
                             // There are only six layout slots and select frames, so this check
                             // guards m_SelectFrame[i] against an index overflow.
@@ -411,7 +411,7 @@ namespace Battle
                         this.m_FieldUI.SetLeaderCheckButtonCallBack(delegate (GameObject btn_obj, UnityEngine.EventSystems.PointerEventData event_data)
                             {
                                 Field.Instance.m_CanvasCardDetail.SetCardID(this.m_EnemyPlayer.HeroCard.SysID.ToString());
-                                Field.Instance.m_CanvasCardDetail.Open(-1, null, null);
+                                Field.Instance.m_CanvasCardDetail.Open();
                                 PhaseBase.m_CommonState = PhaseBase.COMMON_STATE.DETAIL_VIEW;
                             });
                         string text = StringTable.Instance.GetText("Phase_Charge_00");
@@ -429,7 +429,7 @@ namespace Battle
                             this.m_EnemyPlayer.HandCard[j].PosNum = this.m_EnemyPlayer.HandCard.Count;
                             // The enemy hand gets only MOVE. It is not given CONTROL or the
                             // showcase layout that the player's hand receives.
-                            this.m_EnemyPlayer.HandCard[j].SetState(CardInfo.STATE.MOVE, true, false);
+                            this.m_EnemyPlayer.HandCard[j].SetState(CardInfo.STATE.MOVE, true);
                         }
                         this.m_State = PhasePrepare.STATE.DRAW_WAIT;
                         // An AI-controlled local player skips touch selection and waits for its
@@ -467,7 +467,7 @@ namespace Battle
                                         // Cards marked TU_NON_SELECT by a tutorial are excluded.
                                         if (cardInfo.PlayerID == this.m_PlayPlayer.Info.ID && cardInfo.Position == CardInfo.POSITION.HAND && !cardInfo.IsState(CardInfo.STATE.TU_NON_SELECT))
                                         {
-                                            DSM.Play("SE", "13_decide", 1f, 1f, false);
+                                            DSM.Play("SE", "13_decide");
                                             cardInfo.SetState(CardInfo.STATE.SELECT, !cardInfo.IsState(CardInfo.STATE.SELECT));
                                             for (int k = 0; k < this.m_PlayPlayer.HandCard.Count; k++)
                                             {
@@ -489,14 +489,14 @@ namespace Battle
                         bool flag = SingletonMonoBehaviour<ChessClock>.Instance.IsTimeOut(this.m_PlayHeroCard.Info.PlayerType);
                         if (next || flag)
                         {
-                            this.SetActiveChoice(false, null);
+                            this.SetActiveChoice(false);
                             // On timeout, every pending selection is dropped and the frames are
                             // detached, so the whole hand is kept.
                             if (flag)
                             {
                                 for (int l = 0; l < this.m_PlayPlayer.HandCard.Count; l++)
                                 {
-                                    this.m_PlayPlayer.HandCard[l].SetState(CardInfo.STATE.SELECT, false, false);
+                                    this.m_PlayPlayer.HandCard[l].SetState(CardInfo.STATE.SELECT, false);
                                 }
                                 for (int m = 0; m < Field.Instance.m_SelectFrame.Length; m++)
                                 {
@@ -551,7 +551,7 @@ namespace Battle
                                     this.m_PlayPlayer.HandCard[n].SetState(CardInfo.STATE.SELECT, log.IsFlag(n), false);
                                 }
                             }
-                            this.SetActiveChoice(false, null);
+                            this.SetActiveChoice(false);
                             this.m_FieldUI.SetLeaderCheckButtonActive(false);
                             this.m_FieldUI.SetLeaderCheckButtonEnable(false);
                             this.m_FieldUI.SetConfirmWindowActive(false, delegate
@@ -615,7 +615,7 @@ namespace Battle
                         // the deck and draws replacements.
                         this.RedrawMove(this.m_PlayPlayer);
                         this.RedrawMove(this.m_EnemyPlayer);
-                        DSM.Play("SE", "15_cardmove", 1f, 1f, false);
+                        DSM.Play("SE", "15_cardmove");
                         this.m_State = PhasePrepare.STATE.MOVE_WAIT;
                         this.m_NextState = PhasePrepare.STATE.REDRAW;
                         break;
@@ -625,7 +625,7 @@ namespace Battle
                         // Replacements are drawn for the first player, then for the second.
                         this.Redraw(this.m_CurrentPlayer);
                         this.Redraw(this.m_TargetPlayer);
-                        DSM.Play("SE", "15_cardmove", 1f, 1f, false);
+                        DSM.Play("SE", "15_cardmove");
                         this.m_State = PhasePrepare.STATE.MOVE_WAIT;
                         this.m_NextState = PhasePrepare.STATE.LIFE_DRAW;
                         break;
@@ -645,7 +645,7 @@ namespace Battle
                             // Cards are staggered by 0.1s. With 8 cards, the last one starts at
                             // 0.7s and finishes its scale at 0.7 + 0.2 + 0.2 = 1.1s.
                             float num3 = (float)k * 0.1f;
-                            this.m_PlayPlayer.LifeCard[k].SetState(CardInfo.STATE.CONTROL, true, false);
+                            this.m_PlayPlayer.LifeCard[k].SetState(CardInfo.STATE.CONTROL, true);
                             // The index is passed through setOnCompleteParam rather than captured
                             // by the lambda. A C# for-loop variable is shared across iterations,
                             // so a captured k would already hold its final value when the callback
@@ -659,8 +659,8 @@ namespace Battle
                                 {
                                     // Once shrunk, the card is hidden and released from CONTROL.
                                     // The life area shows only the counter.
-                                    this.m_PlayPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.HIDE, true, false);
-                                    this.m_PlayPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.CONTROL, false, false);
+                                    this.m_PlayPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.HIDE, true);
+                                    this.m_PlayPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.CONTROL, false);
                                     this.m_PlayPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("Default"));
                                 });
                         }
@@ -671,8 +671,8 @@ namespace Battle
                         {
                             card[l].PosIndex = l;
                             card[l].PosNum = card.Count;
-                            card[l].SetState(CardInfo.STATE.MOVE, true, false);
-                            card[l].SetState(CardInfo.STATE.CONTROL, false, false);
+                            card[l].SetState(CardInfo.STATE.MOVE, true);
+                            card[l].SetState(CardInfo.STATE.CONTROL, false);
                         }
                         // The deck counter tween lasts 0.2s per life card. For example, 8 cards
                         // take 1.6s.
@@ -688,7 +688,7 @@ namespace Battle
                             this.m_EnemyPlayer.LifeCard[m].PosIndex = m;
                             this.m_EnemyPlayer.LifeCard[m].PosNum = this.m_EnemyPlayer.LifeCard.Count;
                             float num4 = (float)m * 0.1f;
-                            this.m_EnemyPlayer.LifeCard[m].SetState(CardInfo.STATE.CONTROL, true, false);
+                            this.m_EnemyPlayer.LifeCard[m].SetState(CardInfo.STATE.CONTROL, true);
                             LeanTween.value(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, 0f, 1f, 0.1f).setDelay(num4).setOnCompleteParam(m).setOnComplete(delegate (object index)
                                 {
                                     this.m_EnemyPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("BattleTop"));
@@ -696,8 +696,8 @@ namespace Battle
                             LeanTween.move(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(lifePos2.x, lifePos2.y, 0f), 0.3f).setDelay(num4).setEase(LeanTweenType.easeOutQuad);
                             LeanTween.scale(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(0f, 0f, 0f), 0.2f).setDelay(0.2f + num4).setEase(LeanTweenType.easeOutQuad).setOnCompleteParam(m).setOnComplete(delegate (object index)
                                 {
-                                    this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.HIDE, true, false);
-                                    this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.CONTROL, false, false);
+                                    this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.HIDE, true);
+                                    this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.CONTROL, false);
                                     this.m_EnemyPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("Default"));
                                 });
                         }
@@ -706,8 +706,8 @@ namespace Battle
                         {
                             card2[n].PosIndex = n;
                             card2[n].PosNum = card2.Count;
-                            card2[n].SetState(CardInfo.STATE.MOVE, true, false);
-                            card2[n].SetState(CardInfo.STATE.CONTROL, false, false);
+                            card2[n].SetState(CardInfo.STATE.MOVE, true);
+                            card2[n].SetState(CardInfo.STATE.CONTROL, false);
                         }
                         lTDescr = LeanTween.value(this.m_Root, (float)restNum7, (float)this.m_EnemyPlayer.Deck.GetRestNum(false), 0.2f * (float)this.m_StartLifeNum);
                         lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
@@ -716,7 +716,7 @@ namespace Battle
                         // both life displays. Its completion is the only path from LIFE_ANIM to
                         // END, because LIFE_ANIM has no case.
                         LeanTween.value(this.m_Root, 0f, (float)this.m_StartLifeNum, (float)this.m_StartLifeNum * 0.14f).setOnUpdate(new System.Action<float>(this.LifeUpParamUpdate)).setOnComplete(new System.Action(this.LifeParamComplete));
-                        DSM.Play("SE", "17_cardshuffle2", 1f, 1f, false);
+                        DSM.Play("SE", "17_cardshuffle2");
                         this.m_State = PhasePrepare.STATE.LIFE_ANIM;
                         break;
                     }
@@ -759,7 +759,7 @@ namespace Battle
                             }
                             else
                             {
-                                this.m_PlayPlayer.HandCard[n].SetState(CardInfo.STATE.CONTROL, false, false);
+                                this.m_PlayPlayer.HandCard[n].SetState(CardInfo.STATE.CONTROL, false);
                             }
                         }
                         if (!flag2)
@@ -774,7 +774,7 @@ namespace Battle
                             this.m_State = this.m_NextState;
                             // The local player's mulligan clock starts only once the hand is fully
                             // shown.
-                            SingletonMonoBehaviour<ChessClock>.Instance.CountStart(this.m_PlayHeroCard.Info.PlayerType, true);
+                            SingletonMonoBehaviour<ChessClock>.Instance.CountStart(this.m_PlayHeroCard.Info.PlayerType);
                             this.m_FieldUI.SetLeaderCheckButtonEnable(true);
                         }
                         break;
@@ -868,7 +868,7 @@ namespace Battle
             int num = 0;
             for (int i = 0; i < player.HandCard.Count; i++)
             {
-                player.HandCard[i].SetState(CardInfo.STATE.CONTROL, false, false);
+                player.HandCard[i].SetState(CardInfo.STATE.CONTROL, false);
                 player.HandCard[i].Card.SetLayer(LayerMask.NameToLayer("Default"));
                 if (player.HandCard[i].IsState(CardInfo.STATE.SELECT))
                 {
@@ -879,7 +879,7 @@ namespace Battle
                 {
                     player.HandCard[i].PosIndex = num++;
                 }
-                player.HandCard[i].SetState(CardInfo.STATE.MOVE, true, false);
+                player.HandCard[i].SetState(CardInfo.STATE.MOVE, true);
             }
         }
 
@@ -896,7 +896,7 @@ namespace Battle
                 {
                     if (player.HandCard[i] != null)
                     {
-                        player.HandCard[i].SetState(CardInfo.STATE.SELECT, false, false);
+                        player.HandCard[i].SetState(CardInfo.STATE.SELECT, false);
                     }
                     player.HandCard[i] = null;
                     // The scan finds the next kept card at or after i and moves it into slot i.
@@ -932,13 +932,13 @@ namespace Battle
                 {
                     player.HandCard[l].PosIndex = l;
                     player.HandCard[l].PosNum = player.HandCard.Count;
-                    player.HandCard[l].SetState(CardInfo.STATE.MOVE, true, false);
+                    player.HandCard[l].SetState(CardInfo.STATE.MOVE, true);
                 }
             }
             // Every SELECT mark is cleared so no card carries the mulligan choice into play.
             for (int m = 0; m < player.HandCard.Count; m++)
             {
-                player.HandCard[m].SetState(CardInfo.STATE.SELECT, false, false);
+                player.HandCard[m].SetState(CardInfo.STATE.SELECT, false);
             }
         }
 
@@ -972,7 +972,7 @@ namespace Battle
                 // 0.2s and index 39 waits 0.005s, so the pile animates from the far end toward the
                 // top.
                 card[i].Card.SetDelay(0.2f - 0.2f / (float)card.Count * (float)i);
-                card[i].SetState(CardInfo.STATE.MOVE, true, false);
+                card[i].SetState(CardInfo.STATE.MOVE, true);
             }
         }
 

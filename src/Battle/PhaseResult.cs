@@ -1101,7 +1101,7 @@ namespace Battle
 			// The turn passes to the target player with a fresh 60-second clock.
 			SingletonMonoBehaviour<ChessClock>.Instance.SetTime(m_TargetPlayerType, 60.0f);
 			// Predicted life at or below zero ends the game whatever next phase was set.
-			return m_TargetLife <= 0 ? StateInfo.PHASE.FINISH : m_NextPhase;
+			return m_TargetLife <= 0 ? StateInfo.PHASE.JUDGE : m_NextPhase;
 		}
 
 		// クラスのクリア 

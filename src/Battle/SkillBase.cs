@@ -1,10 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SkillPramEditor;
 
 namespace Battle
 {
-    public class SkillBase
+    public partial class SkillBase
     {
         public class ExecutedInfo
         {
@@ -15,7 +14,7 @@ namespace Battle
         public string                      ID          = null;
         public    int                      Index       = 0;
         public string                      TextLabel   = null;
-        public    int                      ExtraTime   = 0;
+        public  float                      ExtraTime   = 0;
 
         public      Card                 Card        = null;
         public  CardInfo                 Info        = null;
@@ -39,7 +38,14 @@ namespace Battle
             INDEX         = 1,
             SKILL_INDEX   = 2,
             ADD_START     = 3,
+            // A skill's own entries start here.
+            ADD0          = ADD_START,
+            END           = ADD_START,
         }
+
+        // The first Param index of an activated (main) and of an automatic skill's own entries.
+        public const int ACTIVATED_MAIN_END = (int)SKILL_PARAM.ADD_START;
+        public const int AUTOMATIC_END      = (int)SKILL_PARAM.ADD_START;
 
         // 各スキルの実装先でスキル選択バリエーションをコンストラクタで入れる
         public delegate SkillBase CreateFunc();
@@ -215,7 +221,7 @@ namespace Battle
             return false;
         }
 
-        public bool SetReady(bool enable)
+        public bool SetReady(bool enable = false)
         {
             IsReady = enable;
             // Changing readiness marks the card for a display refresh.
@@ -227,7 +233,7 @@ namespace Battle
         {
         }
 
-        public           virtual List<ThinkingRoutineBase.EvaluationData> GetEvaluationDataList(Player ai_player, Player target_player, bool is_last)
+        public           virtual List<ThinkingRoutineBase.EvaluationData> GetEvaluationDataList(Player ai_player, Player target_player, bool is_last = false)
         {
             return null;
         }

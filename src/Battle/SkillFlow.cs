@@ -297,7 +297,7 @@ namespace Battle
             this.SkillStartBase(SKILL_TYPE.COOPERATION, card, player, log);
         }
 
-        public void ExtraStart(Card card, Player player, PlayLogInfo log)
+        public void ExtraStart(Card card, Player player, PlayLogInfo log = null)
         {
             this.SkillStartBase(SKILL_TYPE.EXTRA, card, player, log);
         }

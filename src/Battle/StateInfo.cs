@@ -45,7 +45,9 @@ namespace Battle
 			RESULT,
 			END,
 			JUDGE,
-			NUM
+			NUM,
+			// The battle's result effects are the RESULT phase.
+			EFFECT = RESULT,
 		}
 
 

@@ -11,6 +11,7 @@ namespace Battle
 		/// The number in a name is not its value: numbers skip (no BEGINNER1_04), so BEGINNER1_05
 		/// is 3. NUM is 48.
 		/// </summary>
+		NONE = -1,		// 画像なし
 		BEGINNER1_01,
 		BEGINNER1_02,
 		BEGINNER1_03,

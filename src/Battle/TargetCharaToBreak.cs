@@ -55,7 +55,7 @@ namespace Battle
 			int select_max_num, 
 			bool enable_skip, 
 			bool is_battle_change, 
-			int select_total_cost, 
+			int select_total_cost = -1, 
 			CardInfo.POSITION dest_position = CardInfo.POSITION.ENERGY
 			)
 		{

@@ -55,7 +55,7 @@ namespace Battle
 		/// When is_play is false the picks are not read from touch. They come from
 		/// m_SelectCharaIndex, which the caller must fill first, using -1 for an empty slot.
 		/// </summary>
-		public void StartFlow(bool is_play, int select_max_num, bool enable_skip, bool is_battle_change, bool is_select_replace = false)
+		public void StartFlow(bool is_play, int select_max_num, bool enable_skip, bool is_battle_change = false, bool is_select_replace = false)
 		{
 			this.m_IsPlay = is_play;
 			this.m_IsBattleChange = is_battle_change;

@@ -119,12 +119,10 @@ namespace Battle
 					SingletonMonoBehaviour<ChessClock>.Instance.CountStart(current_info.PlayerType);
 				}
 
-				TouchScreen.TouchInfo touch_info = TouchScreen.Instance.GetTouchInfo();
+				TouchScreen.TouchInfo touch_info = TouchScreen.Instance.GetTouchInfo(0);
 				switch (touch_info.state) {
 				case TouchScreen.TouchState.Began:
 				case TouchScreen.TouchState.Moved:
-				case TouchScreen.TouchState.Stationary:
-				case TouchScreen.TouchState.Canceled:
 					break;
 				case TouchScreen.TouchState.Ended:
 					Card card = GetTouchCard(touch_info.pos);

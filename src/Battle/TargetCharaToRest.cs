@@ -45,7 +45,7 @@ namespace Battle
 		/// Resets the count and selection but not m_SelectCharaIndex, so a preset run must fill
 		/// that array before the first UpdateFlow.
 		/// </summary>
-		public void StartFlow(bool is_play, bool enable_skip, int select_max_num = 1) {
+		public void StartFlow(bool is_play, bool enable_skip = false, int select_max_num = 1) {
 			m_IsPlay = is_play;
 			m_EnableSkip = enable_skip;
 			m_RestCnt = 0;
@@ -132,12 +132,10 @@ namespace Battle
 					SingletonMonoBehaviour<ChessClock>.Instance.CountStart(current_info.PlayerType);
 				}
 
-				TouchScreen.TouchInfo touch_info = TouchScreen.Instance.GetTouchInfo();
+				TouchScreen.TouchInfo touch_info = TouchScreen.Instance.GetTouchInfo(0);
 				switch (touch_info.state) {
 				case TouchScreen.TouchState.Began:
 				case TouchScreen.TouchState.Moved:
-				case TouchScreen.TouchState.Stationary:
-				case TouchScreen.TouchState.Canceled:
 					break;
 				case TouchScreen.TouchState.Ended:
 					Card card = GetTouchCard(touch_info.pos);

@@ -17,6 +17,9 @@ namespace Battle
             NONE = -1
         }
 
+        // コスト1あたりのスコア(パワー換算)
+        protected const int COST_SCORE = 1000;
+
         public enum LIFE_SITUATION
         {
             VERY_SUPERIORITY,
@@ -1063,7 +1066,7 @@ namespace Battle
               && ( TargetCardInfo.IsOwnCounterSkill( DefaultCounterBase.COUNTER_TYPE.ATTACK ) == true ) )
             {
                 log.LogType = PlayLogInfo.TYPE.COUNTER_EXEC;
-                log.Param[2] = (int)COUNTER_SUB_TYPE.ATTACK;
+                log.Param[(int)PhaseBase.CounterSkillFlow.LOG_SKILL_EXEC.EXEC] = 1;	// 発動する
                 log.Param[0] = (int)TargetCardInfo.Position;
                 log.Param[1] = TargetCardInfo.PosIndex;
 
@@ -1173,7 +1176,7 @@ namespace Battle
             if ( ( TargetCardInfo != null ) && ( skill_flow.IsExecuteBlockerSkill( TargetCardInfo.Card, m_AIPlayer ) != null ) )
             {
                 log.LogType = PlayLogInfo.TYPE.BLOCKER_EXEC;
-                log.Param[2] = (int)COUNTER_SUB_TYPE.ATTACK;
+                log.Param[(int)PhaseBase.CounterSkillFlow.LOG_SKILL_EXEC.EXEC] = 1;	// 発動する
                 log.Param[0] = (int)TargetCardInfo.Position;
                 log.Param[1] = TargetCardInfo.PosIndex;
                 return true;

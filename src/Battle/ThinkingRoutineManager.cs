@@ -43,10 +43,17 @@ namespace Battle
 		public void AddThinkingRoutine(Player ai_player, Player target_player, bool is_tutorial)
 		{
 			ThinkingRoutineBase thinking = null;
+
+			// ミッションバトルはミッションデータの評価で考える
+			if(Setting.Instance.m_MissionID != string.Empty && !is_tutorial){
+				thinking = this.gameObject.AddComponent<ThinkingRoutineMission>();
+				thinking.BaseInit(m_StateInfo, ai_player, target_player);
+				this.m_ThinkingRoutineList.Add(thinking);
+				return;
+			}
 			
-			// The routine is chosen from the global tutorial settings, not from the arguments.
-			// is_tutorial is not read in this method. Stages with no case fall back to the generic
-			// ThinkingRoutineTutorial.
+			// Otherwise the routine is chosen from the global tutorial settings, not from the
+			// arguments. Stages with no case fall back to the generic ThinkingRoutineTutorial.
 			switch(Setting.Instance.m_TutorialStage){
 				case TutorialApplication.TutorialStage.Beginner1:
 					thinking = this.gameObject.AddComponent<ThinkingRoutineTutorial_Beginner1>();

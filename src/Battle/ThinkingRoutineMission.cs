@@ -134,13 +134,13 @@ namespace Battle
 		/// </summary>
 		protected override IEnumerator PrepareLog( PlayLogInfo log ) {
 			log.LogType = PlayLogInfo.TYPE.MULLIGAN;
-            bool[] type_flag = new bool[ (int)ThinkingRoutineBase.MULLIGAN_TYPE.MAX ];
+            bool[] type_flag = new bool[ (int)REDRAW_TYPE.NUM ];
             for ( int i = 0; i < m_AIPlayer.HandCard.Count; ++i )
             {
                 AICardScoreData score_data = Field.Instance.m_MissionData.GetAICardScore( m_AIPlayer.HandCard[ i ].SysID );
                 // Keeps one card of each redraw type. Duplicates, and cards of type NONE, are
                 // flagged for redraw.
-                if( type_flag[ (int)score_data.redraw_type ] || (int)score_data.redraw_type == (int)MULLIGAN_TYPE.NONE ) {
+                if( type_flag[ (int)score_data.redraw_type ] || (int)score_data.redraw_type == (int)REDRAW_TYPE.NONE ) {
                     log.SetFlag( i, true );
                 } else {
                     type_flag[ (int)score_data.redraw_type ] = true;
@@ -521,7 +521,7 @@ namespace Battle
 					break;
 
 				case ACT_TYPE.R_ACTIVE_SKILL_USE:
-					log.Param[ 0 ] = (int)CardInfo.POSITION.PLAYER;
+					log.Param[ 0 ] = (int)CardInfo.POSITION.HERO;
 					log.Param[ 2 ] = m_RoutineDataList[ act_routine_index ].skill_index;
 					log.LogType = PlayLogInfo.TYPE.ACTIVATED_SKILL;
 					break;
@@ -656,7 +656,7 @@ namespace Battle
 				if( act_routine_index >= 0 ) {
 					switch( m_RoutineDataList[ act_routine_index ].type ) {
 					case ACT_TYPE.R_ATTACK:
-						log.Param[ 0 ] = (int)CardInfo.POSITION.PLAYER;
+						log.Param[ 0 ] = (int)CardInfo.POSITION.HERO;
 						log.Param[ 1 ] = 0;
 						log.Param[ 2 ] = (int)CardInfo.POSITION.HERO;
 						log.Param[ 3 ] = 0;
@@ -721,7 +721,7 @@ namespace Battle
 							for( int i = 0; i < e_list.Count; ++i ) {
 								if( GetEvaluation( e_list[ i ] ) - base_score > 0.0f ) {
 									log.LogType = PlayLogInfo.TYPE.ACTIVATED_SKILL;
-									log.Param[ 0 ] = (int)CardInfo.POSITION.PLAYER;
+									log.Param[ 0 ] = (int)CardInfo.POSITION.HERO;
 									log.Param[ 2 ] = pre_act_skill.Index;
 									break;
 								}
@@ -815,7 +815,7 @@ namespace Battle
 						for( int i = 0; i < list.Count; ++i ) {
 							if( GetEvaluation( list[ i ] ) - base_score > 0.0f ) {
 								log.LogType = PlayLogInfo.TYPE.ACTIVATED_SKILL;
-								log.Param[ 0 ] = (int)CardInfo.POSITION.PLAYER;
+								log.Param[ 0 ] = (int)CardInfo.POSITION.HERO;
 								log.Param[ 2 ] = pre_act_skill.Index;
 								break;
 							}

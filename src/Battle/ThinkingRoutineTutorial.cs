@@ -1,4 +1,3 @@
-using DefaultParamaterList;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -116,7 +115,7 @@ namespace Battle
             if (log.LogType == PlayLogInfo.TYPE.MAIN_SELECT)
             {
                 m_AIPlayer.HandCard[select_index].SetState(CardInfo.STATE.SELECT, true);
-                log.Param[0] = (int)PlayerInfo.FIELD.HAND;    // [0]==入り口
+                log.Param[0] = (int)CardInfo.POSITION.HAND;    // [0]==入り口
                 log.Param[1] = select_index;                    // [1]==入り口のインデックス
                 for (int i = 0; i < select_cost_index.Count; i++)
                 {
@@ -159,9 +158,9 @@ namespace Battle
 
                             select_cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, upgrade_skill.CostList, true);
 
-                            log.Param[0] = (int)PlayerInfo.FIELD.HAND;
+                            log.Param[0] = (int)CardInfo.POSITION.HAND;
                             log.Param[1] = i;
-                            log.Param[2] = (int)PlayerInfo.FIELD.BATTLE;
+                            log.Param[2] = (int)CardInfo.POSITION.CHARACTER;
                             log.Param[3] = j;
                             for (int k = 0; k < select_cost_index.Count; k++)
                             {
@@ -231,9 +230,9 @@ namespace Battle
                     }
                     else if (m_TargetPlayer.HeroCard.IsAbleAttackTarget(m_AIPlayer, m_TargetPlayer, m_AIPlayer.CharacterCard[i]) && (m_AIPlayer.CharacterCard[i].Power + combo_power) >= m_TargetPlayer.HeroCard.Power)
                     {
-                        log.Param[0] = (int)PlayerInfo.FIELD.BATTLE;    // [0]==入り口
+                        log.Param[0] = (int)CardInfo.POSITION.CHARACTER;    // [0]==入り口
                         log.Param[1] = i;                               // [1]==入り口のインデックス
-                        log.Param[2] = (int)PlayerInfo.FIELD.HERO;      // [2]==攻撃対象
+                        log.Param[2] = (int)CardInfo.POSITION.HERO;      // [2]==攻撃対象
                         log.Param[3] = 0;                               // [3]==攻撃対象のインデックス
                         break;
                     }
@@ -245,9 +244,9 @@ namespace Battle
                             {
                                 if (m_AIPlayer.CharacterCard[i].Power >= m_TargetPlayer.CharacterCard[j].Power)
                                 {
-                                    log.Param[0] = (int)PlayerInfo.FIELD.BATTLE;    // [0]==入り口
+                                    log.Param[0] = (int)CardInfo.POSITION.CHARACTER;    // [0]==入り口
                                     log.Param[1] = i;                               // [1]==入り口のインデックス
-                                    log.Param[2] = (int)PlayerInfo.FIELD.BATTLE;    // [2]==攻撃対象
+                                    log.Param[2] = (int)CardInfo.POSITION.CHARACTER;    // [2]==攻撃対象
                                     log.Param[3] = j;                               // [3]==攻撃対象のインデックス
                                     break;
                                 }
@@ -271,9 +270,9 @@ namespace Battle
                         {
                             if (m_AIPlayer.HeroCard.Power >= m_TargetPlayer.CharacterCard[j].Power)
                             {
-                                log.Param[0] = (int)PlayerInfo.FIELD.HERO;      // [0]==入り口
+                                log.Param[0] = (int)CardInfo.POSITION.HERO;      // [0]==入り口
                                 log.Param[1] = 0;                               // [1]==入り口のインデックス
-                                log.Param[2] = (int)PlayerInfo.FIELD.BATTLE;    // [2]==攻撃対象
+                                log.Param[2] = (int)CardInfo.POSITION.CHARACTER;    // [2]==攻撃対象
                                 log.Param[3] = j;                               // [3]==攻撃対象のインデックス
                                 break;
                             }
@@ -285,9 +284,9 @@ namespace Battle
                     {
                         if (m_TargetPlayer.HeroCard.IsAbleAttackTarget(m_AIPlayer, m_TargetPlayer, m_AIPlayer.HeroCard) && (m_AIPlayer.HeroCard.Power + combo_power) >= m_TargetPlayer.HeroCard.Power)
                         {
-                            log.Param[0] = (int)PlayerInfo.FIELD.HERO;      // [0]==入り口
+                            log.Param[0] = (int)CardInfo.POSITION.HERO;      // [0]==入り口
                             log.Param[1] = 0;                               // [1]==入り口のインデックス
-                            log.Param[2] = (int)PlayerInfo.FIELD.HERO;      // [2]==攻撃対象
+                            log.Param[2] = (int)CardInfo.POSITION.HERO;      // [2]==攻撃対象
                             log.Param[3] = 0;                               // [3]==攻撃対象のインデックス
                         }
                     }
@@ -331,7 +330,7 @@ namespace Battle
                     {
                         if (m_AIPlayer.HandCard[i].ComboCost <= 0)
                         {
-                            log.Param[0] = (int)PlayerInfo.FIELD.HAND;     // [0]==入り口
+                            log.Param[0] = (int)CardInfo.POSITION.HAND;     // [0]==入り口
                             log.Param[1] = i;                               // [1]==入り口のインデックス
                             break;
                         }
@@ -391,7 +390,7 @@ namespace Battle
                         {
                             if (m_AIPlayer.HandCard[i].ComboCost <= 0 && !m_AIPlayer.HandCard[i].IsState(CardInfo.STATE.PRESSURE))
                             {
-                                log.Param[0] = (int)PlayerInfo.FIELD.HAND;     // [0]==入り口
+                                log.Param[0] = (int)CardInfo.POSITION.HAND;     // [0]==入り口
                                 log.Param[1] = i;                               // [1]==入り口のインデックス
                                 break;
                             }
@@ -423,7 +422,7 @@ namespace Battle
                                 {
                                     select_cost = m_AIPlayer.CharacterCard[i].ComboCost;
                                     select_power = m_AIPlayer.CharacterCard[i].ComboPower;
-                                    log.Param[0] = (int)PlayerInfo.FIELD.BATTLE;     // [0]==入り口
+                                    log.Param[0] = (int)CardInfo.POSITION.CHARACTER;     // [0]==入り口
                                     log.Param[1] = i;                               // [1]==入り口のインデックス
                                 }
                             }
@@ -433,7 +432,7 @@ namespace Battle
                     // The hand is searched both when nothing was found and when a battle character
                     // was chosen. A hand card that passes the same power test replaces the battle
                     // choice.
-                    if (log.Param[0] != (int)PlayerInfo.FIELD.HAND)
+                    if (log.Param[0] != (int)CardInfo.POSITION.HAND)
                     {
                         for (int i = 0; i < m_AIPlayer.HandCard.Count; i++)
                         {
@@ -453,7 +452,7 @@ namespace Battle
                                 {
                                     select_cost = m_AIPlayer.HandCard[i].ComboCost;
                                     select_power = m_AIPlayer.HandCard[i].ComboPower;
-                                    log.Param[0] = (int)PlayerInfo.FIELD.HAND;      // [0]==入り口
+                                    log.Param[0] = (int)CardInfo.POSITION.HAND;      // [0]==入り口
                                     log.Param[1] = i;                               // [1]==入り口のインデックス
                                 }
                             }
@@ -463,7 +462,7 @@ namespace Battle
                     // Cost flags are written only when a hand or battle card was chosen. A free
                     // hand card picked by the first search still receives flags if
                     // select_cost_index was never filled, which is then empty.
-                    if (log.Param[0] == (int)PlayerInfo.FIELD.HAND || log.Param[0] == (int)PlayerInfo.FIELD.BATTLE)
+                    if (log.Param[0] == (int)CardInfo.POSITION.HAND || log.Param[0] == (int)CardInfo.POSITION.CHARACTER)
                     {
                         for (int i = 0; i < select_cost_index.Count; i++)
                         {
@@ -504,7 +503,7 @@ namespace Battle
                     if (select_cost_index.Count > 0 || m_AIPlayer.HandCard[i].Cost <= 0)
                     {
                         log.Param[2] = 1;
-                        log.Param[0] = (int)PlayerInfo.FIELD.HAND;
+                        log.Param[0] = (int)CardInfo.POSITION.HAND;
                         log.Param[1] = i;
                         is_use = true;
                         break;

@@ -989,7 +989,7 @@ namespace Battle
 			ownCardInfoList.Add(m_AIPlayer.HeroCard);
 
 			// リソースからプレイ可能な効果カードをリストにする.
-			List<CardInfo> skillCardInfoList = GetCardListByExecutableSkillType(ownCardInfoList, skill_flow, SKILL_TYPE.COUNTER);
+			List<CardInfo> skillCardInfoList = GetCardListByExecutableSkillType(ownCardInfoList, skill_flow, new SKILL_TYPE[]{ SKILL_TYPE.COUNTER });
 
 			// 場に出たときだけじゃないと除外.
 			skillCardInfoList.RemoveAll((info) =>
@@ -1052,7 +1052,7 @@ namespace Battle
 				//---------------
 				// 発動する.
 				log.LogType = PlayLogInfo.TYPE.COUNTER_EXEC;
-				log.Param[(int)PlayLogInfo.PARAM.EFFECT_TIMING] = (int)SkillPower.TIMING.COUNTER;
+				log.Param[(int)PlayLogInfo.PARAM.EFFECT_TIMING] = (int)DefaultCounterBase.COUNTER_TYPE.APPEAR;
 				log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)mainSelectCardInfo.Position;
 				log.Param[(int)PlayLogInfo.PARAM.INDEX] = mainSelectCardInfo.PosIndex;
 

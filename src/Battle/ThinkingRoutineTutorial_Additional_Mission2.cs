@@ -1844,7 +1844,7 @@ namespace Battle
             // The dialog opens once, at mulligan sub-state 5; the step is static, so Init resets
             // it for each new battle.
             if (pREPARE_STEP == ThinkingRoutineTutorial_Additional_Mission2.PREPARE_STEP.TUTORIAL_1 &&
-                phase == StateInfo.PHASE.MULLIGAN && phase_state == 5)
+                phase == StateInfo.PHASE.PREPARE && phase_state == 5)
             {
                 // Advancing the step before opening keeps the dialog from being shown twice.
                 ThinkingRoutineTutorial_Additional_Mission2.s_MainStep++;

@@ -377,7 +377,7 @@ namespace Battle
             case (int)PREPARE_STEP.TUTORIAL_1:	// チュートリアル1
                 // Fires once, at the first round end; the step advances before opening so the
                 // dialog does not reopen on later round ends.
-                if (phase == Battle.StateInfo.PHASE.UNSETED && phase_state == (int)Battle.StateInfo.UNSETED_STATE.ROUND_END)
+                if (phase == Battle.StateInfo.PHASE.END && phase_state == (int)PhaseEnd.STATE.END)
                 {
                     ++s_MainStep;
 

@@ -156,7 +156,7 @@ namespace Battle
 		{
 			// Only the defending side picks a counter. On offense, this routine still yields once
 			// and then leaves m_State unchanged.
-			if(m_AIPlayer.HeroCard.PlayerType == PartyCardInfo.PLAYER_TYPE.OFFENSE)
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 			{
 				// 攻撃側なら飛ばす
 				yield return null;
@@ -187,7 +187,7 @@ namespace Battle
 				log.LogType = PlayLogInfo.TYPE.ACTIVATED_SKILL;
 				log.Param[0] = (int)CardInfo.POSITION.CHARACTER;
 				log.Param[1] = chara_index;
-				log.Param[2] = (int)CardSkillInfo.TYPE.COUNTER_ATTACK;
+				log.Param[2] = (int)DefaultCounterBase.COUNTER_TYPE.ATTACK;
 			}
 			else
 			{
@@ -262,7 +262,7 @@ namespace Battle
 			// The same routine serves both sides: OFFENSE gets the player's layout (5 life, 5
 			// energy, 1 battle card), the other side gets the opponent's layout (4, 4, 1) with its
 			// battle card and hero already rested.
-			if(m_AIPlayer.HeroCard.PlayerType == PartyCardInfo.PLAYER_TYPE.OFFENSE )
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY )
 			{
 				// ライフとエネルギーを初期化
 				List<CardInfo> move_list = m_AIPlayer.Deck.GetCard(CardInfo.POSITION.DECK);
@@ -444,7 +444,7 @@ namespace Battle
 		public override bool SetUpCommonTutorialStep(StateInfo.PHASE phase,int phase_state)
 		{
 			// ライフとエネルギーとバトルは触れない
-			if(m_AIPlayer.HeroCard.PlayerType == PartyCardInfo.PLAYER_TYPE.OFFENSE
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY
 				&& phase != StateInfo.PHASE.MAIN)
 			{
 				ClearCardControlAll();

@@ -267,7 +267,7 @@ namespace Battle
 			int i = 0;
 
 			// プレイヤーID：１と２はプレイヤーID：０から見たらアイコンが反転してる
-			if(m_AIPlayer.HeroCard.PlayerType == CardInfo.PLAYER_TYPE.HERO) {
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY) {
 				// The hero side starts evolved, rested and moved, which matches a field that is
 				// already mid-game.
 				m_AIPlayer.SetEvert(CardInfo.STATE.EVOLUTION, true);
@@ -362,7 +362,7 @@ namespace Battle
 			}
 
 			// プレイヤーのみ
-			if(m_AIPlayer.HeroCard.PlayerType == CardInfo.PLAYER_TYPE.HERO) {
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY) {
 				UpdateTutorialStep_Player(phase, phase_state);
 				return true;
 			}

@@ -355,7 +355,7 @@ namespace Battle
 			{
 				// Player steps are driven only when this AI side's hero is of type HERO. Otherwise
 				// nothing is updated and false is returned.
-				if( m_AIPlayer.HeroCard.PlayerType == PLAYER_TYPE.HERO )
+				if( m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY )
 				{
 					UpdateTutorialStep_Player( phase, phase_state, init_step, init_phase );
 					return true;
@@ -382,7 +382,7 @@ namespace Battle
 							// The MULLIGAN phase_state values 5, 12 and 22 decide when dialogs 1,
 							// 2 and 3 appear. Between dialogs, the player and enemy mulligan steps
 							// must finish before the next check can match.
-							if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 5 )
+							if( phase == StateInfo.PHASE.PREPARE && phase_state == 5 )
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open( Setting.Instance.m_TutorialStage, 1, true );
@@ -391,7 +391,7 @@ namespace Battle
 						}
 						case PREPARE_STEP.TUTORIAL_2:		//!< チュートリアル２（相手のセービング）
 						{
-							if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 12 )
+							if( phase == StateInfo.PHASE.PREPARE && phase_state == 12 )
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open( Setting.Instance.m_TutorialStage, 2, true );
@@ -400,7 +400,7 @@ namespace Battle
 						}
 						case PREPARE_STEP.TUTORIAL_3:		//!< チュートリアル３（味方のビッグウェーブ）
 						{
-							if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 22 )
+							if( phase == StateInfo.PHASE.PREPARE && phase_state == 22 )
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open( Setting.Instance.m_TutorialStage, 3, true );
@@ -420,7 +420,7 @@ namespace Battle
 							// This shares its phase and state test with PREPARE_STEP.TUTORIAL_3.
 							// Because s_MainTurn selects the outer case, only the check for the
 							// current turn is ever tested.
-							if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 22 )
+							if( phase == StateInfo.PHASE.PREPARE && phase_state == 22 )
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open( Setting.Instance.m_TutorialStage, 4, true );
@@ -754,7 +754,7 @@ namespace Battle
 				// 味方のマリガン
 				case PREPARE_STEP.MULLIGAN_PLAYER:
 				{
-					if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 6 )
+					if( phase == StateInfo.PHASE.PREPARE && phase_state == 6 )
 					{
 						// マリガン対象の３枚だけ操作できるように
 						List<CardInfo> except_list = new List<CardInfo>();
@@ -773,7 +773,7 @@ namespace Battle
 
 					// This is re-evaluated every call in state 6. Deselecting any of the three
 					// cards turns the button back to INVALID.
-					if( phase == StateInfo.PHASE.MULLIGAN && phase_state == 6 )
+					if( phase == StateInfo.PHASE.PREPARE && phase_state == 6 )
 					{
 						// ３枚とも選択状態になったら右下ボタンを有効化
 						if( m_AIPlayer.HandCard.Find( info => info.SysID == "130" ).IsState( CardInfo.STATE.SELECT )

@@ -181,7 +181,7 @@ namespace Battle
 			// The human side gets 2 hand, 2 life, 2 energy and 1 character card taken in deck
 			// order; the computer side gets 2 life and 3 characters. Deck must hold at least 7 and
 			// 5 cards respectively or indexing throws.
-			if (m_AIPlayer.HeroCard.PlayerType == ESelectType.Human)
+			if (m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 			{
 				m_AIPlayer.SetEvert(CardInfo.STATE.EVOLUTION, true);
 				m_AIPlayer.HeroCard.SetState(CardInfo.STATE.MOVE, true);
@@ -269,7 +269,7 @@ namespace Battle
 
 			// Only the human-side instance advances the player script; the enemy instance returns
 			// false and is driven through TutorialLog instead.
-			if (m_AIPlayer.HeroCard.PlayerType == ESelectType.Human)
+			if (m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 			{
 				UpdateTutorialStep_Player(phase, phase_state, init_step, init_phase);
 				return true;
@@ -289,14 +289,14 @@ namespace Battle
 					switch ((PREPARE_STEP)s_MainStep)
 					{
 						case PREPARE_STEP.TUTORIAL_1:
-							if (phase == StateInfo.PHASE.BEFORE_EVOLUTION && phase_state == 22)
+							if (phase == StateInfo.PHASE.PREPARE && phase_state == 22)
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open(Setting.Instance.m_TutorialStage, 1, true);
 							}
 							break;
 						case PREPARE_STEP.TUTORIAL_2:
-							if (phase == StateInfo.PHASE.BEFORE_EVOLUTION && phase_state == 22)
+							if (phase == StateInfo.PHASE.PREPARE && phase_state == 22)
 							{
 								s_MainStep++;
 								return Field.Instance.m_TutorialDialog.Open(Setting.Instance.m_TutorialStage, 2, true);

@@ -285,7 +285,7 @@ namespace Battle
 
             // The learner's side and the scripted enemy get different fixed openings. Both start
             // with the hero already evolved and in the MOVE state.
-            if(m_AIPlayer.HeroCard.PlayerType == CardInfo.PLAYER_TYPE.MY)
+            if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
             {
                 // 進化済み状態にする
                 m_AIPlayer.SetEvert(CardInfo.STATE.EVOLUTION, true);
@@ -396,7 +396,7 @@ namespace Battle
 			m_MainPrevPhaseState = phase_state;
 
 			// プレイヤーかどうか
-			if(m_AIPlayer.HeroCard.PlayerType == CardInfo.PLAYER_TYPE.MY)
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 			{
 				// チュートリアルステップ更新
 				UpdateTutorialStep_Player(phase, phase_state, init_step, init_phase);
@@ -421,7 +421,7 @@ namespace Battle
 				{
 				case PREPARE_STEP.TUTORIAL_1:
 					// 自分のメインフェイズ開始時
-					if(phase == StateInfo.PHASE.MAIN && phase_state == StateInfo.MAIN_START)
+					if(phase == StateInfo.PHASE.MAIN && phase_state == (int)PhaseMain.STATE.SELECT)
 					{
 						// The step advances before the dialog opens, so the next call at the same
 						// phase does not open the same dialog again.
@@ -434,7 +434,7 @@ namespace Battle
 
 				case PREPARE_STEP.TUTORIAL_2:
 					// 自分のメインフェイズ開始時
-					if(phase == StateInfo.PHASE.MAIN && phase_state == StateInfo.MAIN_START)
+					if(phase == StateInfo.PHASE.MAIN && phase_state == (int)PhaseMain.STATE.SELECT)
 					{
 						s_MainStep++;
 
@@ -450,7 +450,7 @@ namespace Battle
 				{
 				case TURN1_STEP.TUTORIAL_3:
 					// 自分のバトルフェイズアタック宣言
-					if(phase == StateInfo.PHASE.BATTLE && phase_state == StateInfo.BATTLE_ATTACK)
+					if(phase == StateInfo.PHASE.BATTLE && phase_state == (int)PhaseBattle.STATE.SELECT)
 					{
 						s_MainStep++;
 
@@ -461,7 +461,7 @@ namespace Battle
 
 				case TURN1_STEP.TUTORIAL_4:
 					// 自分のバトルフェイズアタック宣言
-					if(phase == StateInfo.PHASE.BATTLE && phase_state == StateInfo.BATTLE_ATTACK)
+					if(phase == StateInfo.PHASE.BATTLE && phase_state == (int)PhaseBattle.STATE.SELECT)
 					{
 						s_MainStep++;
 
@@ -472,7 +472,7 @@ namespace Battle
 
 				case TURN1_STEP.TUTORIAL_5:
 					// 自分のバトルフェイズアタック宣言
-					if(phase == StateInfo.PHASE.BATTLE && phase_state == StateInfo.BATTLE_ATTACK)
+					if(phase == StateInfo.PHASE.BATTLE && phase_state == (int)PhaseBattle.STATE.SELECT)
 					{
 						s_MainStep++;
 
@@ -483,7 +483,7 @@ namespace Battle
 
 				case TURN1_STEP.TUTORIAL_6:
 					// 自分のバトルフェイズアタック宣言
-					if(phase == StateInfo.PHASE.BATTLE && phase_state == StateInfo.BATTLE_ATTACK)
+					if(phase == StateInfo.PHASE.BATTLE && phase_state == (int)PhaseBattle.STATE.SELECT)
 					{
 						s_MainStep++;
 
@@ -562,7 +562,7 @@ namespace Battle
 			// the next scripted attack.
 			case TURN1_STEP.DEFENSE_1:
 				// ディフェンスフェイズ終了
-				if(phase == StateInfo.PHASE.DEFENSE && phase_state == StateInfo.DEFENSE_FINISH)
+				if(phase == StateInfo.PHASE.DEFENSE && phase_state == (int)PhaseDefense.STATE.FINISH)
 				{
 					// カード操作の制限を解除
 					ClearCardControlAll();
@@ -573,7 +573,7 @@ namespace Battle
 
 			case TURN1_STEP.DEFENSE_2:
 				// ディフェンスフェイズ終了
-				if(phase == StateInfo.PHASE.DEFENSE && phase_state == StateInfo.DEFENSE_FINISH)
+				if(phase == StateInfo.PHASE.DEFENSE && phase_state == (int)PhaseDefense.STATE.FINISH)
 				{
 					// カード操作の制限を解除
 					ClearCardControlAll();
@@ -584,7 +584,7 @@ namespace Battle
 
 			case TURN1_STEP.DEFENSE_3:
 				// ディフェンスフェイズ終了
-				if(phase == StateInfo.PHASE.DEFENSE && phase_state == StateInfo.DEFENSE_FINISH)
+				if(phase == StateInfo.PHASE.DEFENSE && phase_state == (int)PhaseDefense.STATE.FINISH)
 				{
 					// カード操作の制限を解除
 					ClearCardControlAll();
@@ -595,7 +595,7 @@ namespace Battle
 
 			case TURN1_STEP.DEFENSE_4:
 				// ディフェンスフェイズ終了
-				if(phase == StateInfo.PHASE.DEFENSE && phase_state == StateInfo.DEFENSE_FINISH)
+				if(phase == StateInfo.PHASE.DEFENSE && phase_state == (int)PhaseDefense.STATE.FINISH)
 				{
 					// カード操作の制限を解除
 					ClearCardControlAll();
@@ -606,7 +606,7 @@ namespace Battle
 
 			case TURN1_STEP.DEFENSE_5:
 				// ディフェンスフェイズ終了
-				if(phase == StateInfo.PHASE.DEFENSE && phase_state == StateInfo.DEFENSE_FINISH)
+				if(phase == StateInfo.PHASE.DEFENSE && phase_state == (int)PhaseDefense.STATE.FINISH)
 				{
 					// カード操作の制限を解除
 					ClearCardControlAll();
@@ -671,7 +671,7 @@ namespace Battle
 			// another bullet. The step moves on only when no bullet is chosen, or when the battle
 			// has left the bullet state (the else branch).
 			case TURN1_STEP.BULLET_1:
-				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == StateInfo.BATTLE_BULLET)
+				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == (int)PhaseBattle.STATE.BULLET)
 				{
 					// If the attack no longer points at the learner's hero, no bullet is added.
 					if(m_AIPlayer.TargetCard != m_TargetPlayer.HeroCard)
@@ -746,7 +746,7 @@ namespace Battle
 				break;
 
 			case TURN1_STEP.BULLET_2:
-				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == StateInfo.BATTLE_BULLET)
+				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == (int)PhaseBattle.STATE.BULLET)
 				{
 					// バレットなし決定
 					log.LogType = PlayLogInfo.TYPE.BATTLE_BULLET;
@@ -778,7 +778,7 @@ namespace Battle
 				}
 				break;
 			case TURN1_STEP.BULLET_3:
-				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == StateInfo.BATTLE_BULLET)
+				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == (int)PhaseBattle.STATE.BULLET)
 				{
 					if(m_AIPlayer.TargetCard != m_TargetPlayer.HeroCard)
 					{
@@ -851,7 +851,7 @@ namespace Battle
 				break;
 
 			case TURN1_STEP.BULLET_4:
-				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == StateInfo.BATTLE_BULLET)
+				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == (int)PhaseBattle.STATE.BULLET)
 				{
 					// Card "14" is played as a bullet once. When it is already among the bullet
 					// cards, the script passes, so it is not repeated on the next call.
@@ -934,7 +934,7 @@ namespace Battle
 				break;
 
 			case TURN1_STEP.BULLET_5:
-				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == StateInfo.BATTLE_BULLET)
+				if(m_Phase == StateInfo.PHASE.BATTLE && m_PhaseState == (int)PhaseBattle.STATE.BULLET)
 				{
 					if(m_AIPlayer.TargetCard != m_TargetPlayer.HeroCard)
 					{
@@ -1022,7 +1022,7 @@ namespace Battle
 
 			// Payable when energy cards were found, or when the card has no cost at all. An empty
 			// list on its own means the cost cannot be paid.
-			return (pay_cost_heto_card_id.Count > 0 || card_info.CostColor.TotalCost == ((int)CardInfo.COST_INDEX.COST_NIL));
+			return (pay_cost_heto_card_id.Count > 0 || card_info.CostColor.TotalCost == 0);
 		}
 
 		/// <summary>
@@ -1044,7 +1044,7 @@ namespace Battle
 			}
 			
 			// Same rule as above, but checked against the combo cost.
-			return (pay_cost_heto_card_id.Count > 0 || card_info.ComboCost == (int)CardInfo.COST_INDEX.COST_NIL);
+			return (pay_cost_heto_card_id.Count > 0 || card_info.ComboCost == 0);
 		}
 		
 		/// <summary>

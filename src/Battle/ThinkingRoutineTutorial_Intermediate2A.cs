@@ -228,7 +228,7 @@ public class ThinkingRoutineTutorial_Intermediate2A : ThinkingRoutineBase
 			// Deals from the front of the deck in a set order: hand, life, energy, then battle.
 			// The deck must hold at least 9 cards for PLAYER_1 (3+1+3+2) and 10 for the other side
 			// (3+3+4), or the indexing fails.
-			if(m_AIPlayer.HeroCard.PlayerType == Data.PLAYER_TYPE.PLAYER_1)
+			if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 			{
 				// 手札
 				for(int i = 0; i < PLAYER_HAND_NUM; ++i)
@@ -329,7 +329,7 @@ public class ThinkingRoutineTutorial_Intermediate2A : ThinkingRoutineBase
 		m_MainPrevPhaseState = phase_state;
 		
 		// プレイヤーの思考ルーチン
-		if(m_AIPlayer.HeroCard.PlayerType == Data.PLAYER_TYPE.PLAYER_1)
+		if(m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY)
 		{
 			UpdateTutorialStep_Player(phase, phase_state, init_step, init_phase);
 			return true;
@@ -349,7 +349,7 @@ public class ThinkingRoutineTutorial_Intermediate2A : ThinkingRoutineBase
 			{
 			case PREPARE_STEP.TUTORIAL_1:
 				if(phase       == StateInfo.PHASE.CHARGE &&
-				   phase_state == (int)RuleManager.CHARGE_SEQUENCE.PREPARE_BEFORE)
+				   phase_state == (int)PhaseCharge.STATE.ALL_ACTIVE)
 				{
 					// The step moves on before the dialog opens, so the dialog is shown only once
 					// even if this phase is reported again.
@@ -438,7 +438,7 @@ public class ThinkingRoutineTutorial_Intermediate2A : ThinkingRoutineBase
 		// [チュートリアル1]弾丸(自分)
 		case TURN1_STEP.BULLET_1:
 			if(phase == StateInfo.PHASE.BATTLE &&
-			   phase_state == (int)RuleManager.BATTLE_SEQUENCE.OPEN_AFTER)
+			   phase_state == (int)PhaseBattle.STATE.SELECT_END)
 			{
 				ClearCardControlAll();
 				s_MainStep++;
@@ -462,7 +462,7 @@ public class ThinkingRoutineTutorial_Intermediate2A : ThinkingRoutineBase
 		// [チュートリアル2]弾丸(自分)
 		case TURN1_STEP.BULLET_2:
 			if(phase == StateInfo.PHASE.BATTLE &&
-			   phase_state == (int)RuleManager.BATTLE_SEQUENCE.OPEN_AFTER)
+			   phase_state == (int)PhaseBattle.STATE.SELECT_END)
 			{
 				ClearCardControlAll();
 				s_MainStep++;

@@ -176,7 +176,7 @@ namespace Battle
             // Both sides deal from the top of the deck in a fixed order (hand, life, energy,
             // battle area), so each deck's card order decides which card lands where. The deck
             // needs at least 10 cards for the player and 9 for the enemy.
-            if( m_AIPlayer.HeroCard.PlayerType == Player.TYPE.PLAYER )
+            if( m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY )
             {
                 // エボルブは済んでいる
                 m_AIPlayer.SetEvert( CardInfo.STATE.EVOLUTION , true );
@@ -295,7 +295,7 @@ namespace Battle
 
             // Only the player side runs the scripted step checks. The enemy side advances through
             // logs in TutorialLog.
-            if( m_AIPlayer.HeroCard.PlayerType == Player.TYPE.PLAYER )
+            if( m_AIPlayer.HeroCard.PlayerType == Defines.PLAYER.PLAY )
             {
                 UpdateTutorialStep_Player( phase , phase_state , is_init_step , is_init_phase );
                 return true;

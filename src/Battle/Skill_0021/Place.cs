@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Battle.Command;
 
 namespace Battle.Skill_0021
 {
@@ -74,7 +73,7 @@ namespace Battle.Skill_0021
 				for(int i = ExecutedList.Count - 1; i >= 0; --i)
 				{
 					// Only power-up entries are undone here; any other state value is left alone.
-					if(ExecutedList[i].State != (int)PARAM_INDEX.POWER_UP){ continue; }
+					if(ExecutedList[i].State != (int)EXE_STATE.RUN){ continue; }
 					bool is_miss = false;
 					//フェーズ終了
 					if(state_info.Phase == StateInfo.PHASE.END){ is_miss = true; }
@@ -434,7 +433,7 @@ namespace Battle.Skill_0021
 						m_TargetCard.SetLayer(LayerMask.NameToLayer("Default"));
 						var add_info = new SkillBase.ExecutedInfo();
 						add_info.CardInfo = m_TargetCard.Info;
-						add_info.State = (int)PARAM_INDEX.POWER_UP;
+						add_info.State = (int)EXE_STATE.RUN;
 						// Recorded so IsExecute can undo the boost later, and so IsPowerUpTarget
 						// reports this card.
 						ExecutedList.Add(add_info);
@@ -486,7 +485,7 @@ namespace Battle.Skill_0021
 		//パワーアップ対象かどうか
 		public override bool IsPowerUpTarget(CardInfo info)
 		{
-			return IsExecutedListTarget(info, (int)PARAM_INDEX.POWER_UP);
+			return IsExecutedListTarget(info, (int)EXE_STATE.RUN);
 		}
 
 		//スキル実行用引数

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battle.Command;
 
 namespace Battle.Skill_0027
 {

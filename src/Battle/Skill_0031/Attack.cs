@@ -27,7 +27,7 @@ public class Attack : DefaultAttack
 	{
 		// The first check of an attack sets m_IsAttackDone whether or not the conditions pass, so
 		// colour and energy are judged once per attack.
-		if( m_DefState == STATE.NONE && m_IsAttackDone == false ){
+		if( m_DefState == DEF_STATE.NONE && m_IsAttackDone == false ){
 			if( IsExecuteAttackSkill( state_info, current_player ) == false ){
 				return false;
 			}
@@ -43,7 +43,7 @@ public class Attack : DefaultAttack
 			m_IsExecute = true;
 			return true;
 		}
-		else if( m_DefState == STATE.NONE && m_IsExecute == true ){
+		else if( m_DefState == DEF_STATE.NONE && m_IsExecute == true ){
 			// アタック確定後、退場した場合は実行フラグをクリアっ！
 			if( IsEffectExitPos( Info ) ){
 				Stop();
@@ -58,7 +58,7 @@ public class Attack : DefaultAttack
 		}
 		// Both flags clear only when a new battle phase begins with no defence state pending,
 		// which re-arms the check for the next attack.
-		if( m_DefState == STATE.NONE ){
+		if( m_DefState == DEF_STATE.NONE ){
 			m_IsAttackDone = false;
 			m_IsExecute = false;
 			return false;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Battle;
-using Battle.Menu;
-using Battle.Thread;
 
 // Leisure Wear (5)
 // Cost (3)

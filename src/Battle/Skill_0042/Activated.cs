@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Battle;
-using Battle.Thread;
 
 // Leisure Wear (10)
 // Cost (5)

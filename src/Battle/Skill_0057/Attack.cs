@@ -33,7 +33,7 @@ namespace Battle.Skill_0057
 
     public override bool IsExecute( StateInfo state_info, Player current_player, Player target_player )
     {
-      if( m_DefState == STATE.NONE && (m_IsAttackDone == false) )
+      if( m_DefState == DEF_STATE.NONE && (m_IsAttackDone == false) )
       {
         if( IsExecuteAttackSkill( state_info, current_player ) == false )
         {
@@ -55,7 +55,7 @@ namespace Battle.Skill_0057
       }
       
       // Once triggered, stays active until the card leaves its effect position, which stops it.
-      if( m_DefState == STATE.NONE && m_IsExecute )
+      if( m_DefState == DEF_STATE.NONE && m_IsExecute )
       {
         if( IsEffectExitPos( this.Info ) )
         {
@@ -74,7 +74,7 @@ namespace Battle.Skill_0057
       
       // With the defense state idle after the battle ends, the flags are cleared so the next
       // attack checks again.
-      if( m_DefState == STATE.NONE )
+      if( m_DefState == DEF_STATE.NONE )
       {
         m_IsAttackDone = false;
         m_IsExecute    = false;

@@ -34,7 +34,7 @@ namespace Battle.Skill_0058
 
     public override bool IsExecute( StateInfo state_info, Player current_player, Player target_player )
     {
-      if( m_DefState == STATE.NONE && (m_IsAttackDone == false) )
+      if( m_DefState == DEF_STATE.NONE && (m_IsAttackDone == false) )
       {
         if( IsExecuteAttackSkill( state_info, current_player ) == false )
         {
@@ -60,7 +60,7 @@ namespace Battle.Skill_0058
       
       // Same flow as the other attack-triggered power skills: stays active while the card remains
       // in position.
-      if( m_DefState == STATE.NONE && m_IsExecute )
+      if( m_DefState == DEF_STATE.NONE && m_IsExecute )
       {
         if( IsEffectExitPos( this.Info ) )
         {
@@ -78,7 +78,7 @@ namespace Battle.Skill_0058
       }
       
       // Clears the per-attack flags after the battle, once the defense state is idle.
-      if( m_DefState == STATE.NONE )
+      if( m_DefState == DEF_STATE.NONE )
       {
         m_IsAttackDone = false;
         m_IsExecute    = false;

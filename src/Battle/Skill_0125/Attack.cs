@@ -1,4 +1,3 @@
-using Battle.Character;
 
 namespace Battle.Skill_0125 {
 	/// <summary>

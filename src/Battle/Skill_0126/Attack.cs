@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battle.CharacterAIP;
 using Battle.Skill_0028;
 
 namespace Battle.Skill_0126 {

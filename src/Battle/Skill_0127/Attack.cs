@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Battle.CharacterAIP;
 
 namespace Battle.Skill_0127 {
 	/// <summary>

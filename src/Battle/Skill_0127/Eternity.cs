@@ -1,6 +1,4 @@
 using UnityEngine;
-using Battle.CharacterAIP;
-using Battle.Character;
 
 namespace Battle.Skill_0127
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battle.Character;
 
 namespace Battle.Skill_0128 {
 	/// <summary>

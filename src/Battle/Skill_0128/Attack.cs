@@ -1,4 +1,3 @@
-using Battle.CharacterAIP;
 
 namespace Battle.Skill_0128 {
 	/// <summary>

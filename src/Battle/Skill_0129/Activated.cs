@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Battle.Character;
 
 namespace Battle.Skill_0129 {
 	/// <summary>

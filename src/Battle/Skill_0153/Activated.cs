@@ -1,6 +1,5 @@
 using Battle;
 using UnityEngine;
-using Utility;
 
 namespace Battle.Skill_0153
 {

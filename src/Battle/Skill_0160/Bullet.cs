@@ -204,7 +204,7 @@ namespace Battle.Skill_0160
 
 					// is_active decides whether this side picks the cards itself or follows the
 					// indices loaded above.
-					m_DropEnergyPayToBattle.StartFlow(is_active, current_player, target_player, logging: true);
+					m_DropEnergyPayToBattle.StartFlow(is_active, current_player, target_player, is_confirm: true);
 					m_State = STATE.DROP_TO_BATTLE;
 				}
 				break;

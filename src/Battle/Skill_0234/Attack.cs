@@ -46,7 +46,7 @@ namespace Battle.Skill_0234
         /// <returns>実行出来るならtrue.</returns>
         public override bool IsExecute(StateInfo state_info, Player current_player, Player target_player)
         {
-            if (m_DefState == STATE.NONE && !m_IsAttackDone)
+            if (m_DefState == DEF_STATE.NONE && !m_IsAttackDone)
             {
                 if (!IsExecuteAttackSkill(state_info, current_player))
                 {
@@ -71,7 +71,7 @@ namespace Battle.Skill_0234
 
                 return true;
             }
-            else if (m_DefState == STATE.NONE && m_IsExecute)
+            else if (m_DefState == DEF_STATE.NONE && m_IsExecute)
             {
                 // 自身が場から離れた場合は何もせず終了
                 if (IsEffectExitPos(Info))
@@ -88,7 +88,7 @@ namespace Battle.Skill_0234
             {
                 return false;
             }
-            else if (m_DefState == STATE.NONE)
+            else if (m_DefState == DEF_STATE.NONE)
             {
                 m_IsAttackDone = false;
                 m_IsExecute = false;

@@ -25,7 +25,7 @@ namespace Battle.Skill_0244
 		
 		public override bool IsExecute( StateInfo state_info, Player current_player, Player target_player )
 		{
-			if( m_DefState == STATE.NONE && m_IsAttackDone == false ) {
+			if( m_DefState == DEF_STATE.NONE && m_IsAttackDone == false ) {
 				
 				if( IsExecuteAttackSkill( state_info, current_player ) == false ) {
 					return false;
@@ -49,7 +49,7 @@ namespace Battle.Skill_0244
 				
 				return true;
 				
-			} else if( m_DefState == STATE.NONE && m_IsExecute == true ) {
+			} else if( m_DefState == DEF_STATE.NONE && m_IsExecute == true ) {
 				
 				//効果が有効な間
 				if( IsEffectExitPos( Info ) == true ) {
@@ -65,7 +65,7 @@ namespace Battle.Skill_0244
 					return false;
 				}
 
-				if( m_DefState == STATE.NONE ) {
+				if( m_DefState == DEF_STATE.NONE ) {
 					m_IsAttackDone = false;
 					m_IsExecute = false;
 					return false;

@@ -144,7 +144,7 @@ namespace Battle.Skill_0289
             // Removes exactly the power added in UP, using the same m_UpParam and m_UpFlag.
             if ((m_UpParam > 0) && m_UpFlag)
             {
-                CommonFieldPowerDown(aip, m_UpParam, false);
+                CommonFieldPowerDown(aip, m_UpParam, null, false);
             }
             m_DefState = DEF_STATE.NONE;
         }

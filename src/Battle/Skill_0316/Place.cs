@@ -1,8 +1,6 @@
 using LitJson;
 
 
-using Enum = GlobalDefine.Enum;
-using CommonLogic.Option;
 
 namespace Battle.Skill_0316
 {

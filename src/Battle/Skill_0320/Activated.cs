@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Battle.Skill;
 
 namespace Battle.Skill_0320
 {

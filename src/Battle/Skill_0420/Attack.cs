@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battle.Effect;
 
 namespace Battle.Skill_0420
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Torvorio.Battle;
 namespace Battle.Skill_0430
 {
 	/*

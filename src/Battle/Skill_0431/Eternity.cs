@@ -1,5 +1,4 @@
 using UnityEngine;
-using Torvorio.Battle;
 namespace Battle.Skill_0431
 {
 	/*

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Battle;
-using BattleSkillDefine;
 
 namespace Battle.Skill_0451 {
 	// 自動：能力

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Battle;
-using BattleSkillDefine;
 
 namespace Battle.Skill_0453 {
 	// 攻撃：効果

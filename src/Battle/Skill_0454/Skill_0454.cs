@@ -1,6 +1,5 @@
 using UnityEngine;
 using Battle;
-using BattleSkillDefine;
 
 namespace Battle.Skill_0454 {
 	// 攻撃：効果

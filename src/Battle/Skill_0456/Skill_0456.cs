@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Evaluate;
 
 namespace Battle.Skill_0456
 {

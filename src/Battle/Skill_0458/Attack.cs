@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Evaluate;
 
 namespace Battle.Skill_0458
 {
@@ -29,7 +28,7 @@ namespace Battle.Skill_0458
         // スキル実行分岐
         public override bool IsExecute(StateInfo state_info, Player current_player, Player target_player)
         {
-            if (m_DefState == STATE.NONE && !m_IsAttackDone)
+            if (m_DefState == DEF_STATE.NONE && !m_IsAttackDone)
             {
                 if (!IsExecuteAttackSkill(state_info, current_player))
                 {
@@ -54,7 +53,7 @@ namespace Battle.Skill_0458
                 m_IsExecute = true;
                 return true;
             }
-            else if (m_DefState == STATE.NONE && m_IsExecute)
+            else if (m_DefState == DEF_STATE.NONE && m_IsExecute)
             {
                 if (IsEffectExitPos(this.Info))
                 {
@@ -74,7 +73,7 @@ namespace Battle.Skill_0458
 
             // Reached outside the battle, or once the effect has left its position. It clears the
             // per-attack flags so the next attack is checked again.
-            if (m_DefState == STATE.NONE)
+            if (m_DefState == DEF_STATE.NONE)
             {
                 m_IsAttackDone = false;
                 m_IsExecute = false;

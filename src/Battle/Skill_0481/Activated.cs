@@ -247,7 +247,7 @@ namespace Battle.Skill_0481
                             // picked.
                             for (int i = 0; i < current_player.DropCard.Count; i++)
                             {
-                                Card work       = current_player.DropCard[i];
+                                CardInfo work   = current_player.DropCard[i];
                                 bool non_skill  = IsNonSkill(work);
                                 if (non_skill)
                                 {

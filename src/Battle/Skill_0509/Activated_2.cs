@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Battle;
-using Master.DBTable;
 
 namespace Battle.Skill_0509
 {

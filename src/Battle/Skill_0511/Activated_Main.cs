@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Melbeto;
 
 namespace Battle.Skill_0511
 {

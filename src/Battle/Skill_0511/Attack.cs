@@ -1,5 +1,4 @@
 using UnityEngine;
-using Melbeto;
 
 namespace Battle.Skill_0511
 {

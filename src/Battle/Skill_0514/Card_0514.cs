@@ -319,7 +319,7 @@ namespace Battle.Skill_0514
         // スキル実行検査
         public override bool IsExecute(StateInfo state_info, Player current_player, Player target_player)
         {
-            if (m_DefState == STATE.NONE && !m_IsAttackDone)
+            if (m_DefState == DEF_STATE.NONE && !m_IsAttackDone)
             {
                 // スキルの自然条件
                 if (!IsExecuteAttackSkill(state_info, current_player))
@@ -343,7 +343,7 @@ namespace Battle.Skill_0514
 
                 return false;
             }
-            else if (m_DefState == STATE.NONE && m_IsExecute)
+            else if (m_DefState == DEF_STATE.NONE && m_IsExecute)
             {
                 // エフェクト終了検査
                 if (IsEffectExitPos(Info))
@@ -361,7 +361,7 @@ namespace Battle.Skill_0514
                 if (IsCurrentBattlePhase(state_info, current_player, null) ||
                     IsEffectExitPos(Info))
                 {
-                    if (m_DefState == STATE.NONE)
+                    if (m_DefState == DEF_STATE.NONE)
                     {
                         // 初期化
                         m_IsAttackDone = false;

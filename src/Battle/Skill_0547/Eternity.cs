@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Common;
 using UnityEngine;
 
 namespace Battle.Skill_0547

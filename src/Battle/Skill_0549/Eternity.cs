@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Common;
 using UnityEngine;
 
 namespace Battle.Skill_0549
@@ -55,7 +54,7 @@ namespace Battle.Skill_0549
         new public static SkillBase Create()
         {
             Attack skill = new Attack();
-            skill.SetParam(avoidType: 0, powerUpParam: POWER_UP_PARAM, powerUpTargetType: TARGET_TYPE.NONE, drawNum: 0, drawType: DRAW_TYPE.HAND);
+            skill.SetParam(0, POWER_UP_PARAM, TARGET_TYPE.NONE, 0, DRAW_TYPE.HAND);
             return skill;
         }
     }

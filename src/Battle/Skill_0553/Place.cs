@@ -1,4 +1,3 @@
-using Common;
 using UnityEngine;
 
 namespace Battle.Skill_0553

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Common;
 using UnityEngine;
 
 namespace Battle.Skill_0558
@@ -24,7 +23,7 @@ namespace Battle.Skill_0558
         new public static SkillBase Create()
         {
             Attack skill = new Attack();
-            skill.SetParam(avoidType: 0, powerUpParam: 0, powerUpTargetType: TARGET_TYPE.NONE, drawNum: 0, drawType: DRAW_TYPE.HAND);
+            skill.SetParam(0, 0, TARGET_TYPE.NONE, 0, DRAW_TYPE.HAND);
             return skill;
         }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using zenratix.Libs;
 using Battle;
 
 namespace Battle.Skill_0563{

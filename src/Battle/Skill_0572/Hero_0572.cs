@@ -1,4 +1,3 @@
-using SkillDescription;
 using System;
 using System.Linq;
 

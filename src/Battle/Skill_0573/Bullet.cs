@@ -1,6 +1,5 @@
 using System.Runtime.Remoting;
 using UnityEngine;
-using SkillDescription;
 
 namespace Battle.Skill_0573	// 得点減済
 {

@@ -1,6 +1,5 @@
 using Battle;
 using UnityEngine;
-using SkillDescription;
 
 namespace Battle.Skill_0576	//得点減済み
 {

@@ -53,7 +53,7 @@ namespace Battle.Skill_0601
 
 		public override void PlaySkillEffect()
 		{
-			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, gameObject, Card.GetCardEffectRot(), 0.0f );
+			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, Card.GetCardEffectRot(), 0.0f );
 		}
 
 

@@ -66,7 +66,7 @@ namespace Battle.Skill_0601
 
 			// The leader colour is read from the player cached in Start, so this check depends on
 			// Start having run first.
-			if ( m_CurrentPlayer.HeroCard.Color != CARD_COLOR.RED )
+			if ( m_CurrentPlayer.HeroCard.Color != GameDefine.CARD_COLOR_RED )
 			{
 				return false;
 			}
@@ -83,7 +83,7 @@ namespace Battle.Skill_0601
 
 		public override void PlaySkillEffect()
 		{
-			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, gameObject, Card.GetCardEffectRot(), 0.0f );
+			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, Card.GetCardEffectRot(), 0.0f );
 		}
 
 
@@ -102,7 +102,7 @@ namespace Battle.Skill_0601
 				m_State = STATE.PLACE;
 
 				//赤の能力だったら
-				if ( current_player.HeroCard.Color == CARD_COLOR.RED )
+				if ( current_player.HeroCard.Color == GameDefine.CARD_COLOR_RED )
 				{
 					m_ExecTurn = state_info.Turn;
 					m_State = STATE.PLACE_EXEC;

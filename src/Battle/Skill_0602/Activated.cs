@@ -70,7 +70,7 @@ namespace Battle.Skill_0602
 
 		public override void PlaySkillEffect()
 		{
-			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, gameObject, Card.GetCardEffectRot(), 0.0f );
+			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, Card.GetCardEffectRot(), 0.0f );
 		}
 
 
@@ -207,7 +207,7 @@ namespace Battle.Skill_0602
 					}
 
 					//色が赤の時に効果を使用
-					if ( current_player.HeroCard.Color == CARD_COLOR.RED )
+					if ( current_player.HeroCard.Color == GameDefine.CARD_COLOR_RED )
 					{
 						//カードを指定する
 						m_DeckToBattle.TypeClear();

@@ -100,7 +100,7 @@ namespace Battle.Skill_0603
 				}
 
 				//赤単色か
-				if ( current_player.HeroCard.Color != CARD_COLOR.RED )
+				if ( current_player.HeroCard.Color != GameDefine.CARD_COLOR_RED )
 				{
 					return false;
 				}
@@ -121,7 +121,7 @@ namespace Battle.Skill_0603
 
 		public override void PlaySkillEffect()
 		{
-			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.0f );
+			EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_EXEC, Card.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.0f );
 		}
 		
 		public override bool Start( Player current_player, Player target_player, PlayLogInfo log )

@@ -36,7 +36,7 @@ namespace Battle.Skill_0605
 		protected override bool IsSkillTrigger( StateInfo state_info, Player current_player, Player target_player )
 		{
 			//赤単色か
-			if ( current_player.HeroCard.Color != CARD_COLOR.RED )
+			if ( current_player.HeroCard.Color != GameDefine.CARD_COLOR_RED )
 			{
 				return false;
 			}

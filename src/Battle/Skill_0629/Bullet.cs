@@ -1,6 +1,4 @@
 using UnityEngine;
-using Message;
-using Log;
 
 
 namespace Battle.Skill_0629
@@ -47,7 +45,7 @@ namespace Battle.Skill_0629
 				return false;
 			}
 
-			if (m_CurrentPlayer.HeroCard.Color != Master.COLOR_ID.GREEN)
+			if (m_CurrentPlayer.HeroCard.Color != GameDefine.CARD_COLOR_GREEN)
 			{
 				return false;
 			}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Message;
-using Log;
 
 
 namespace Battle.Skill_0630
@@ -51,7 +49,7 @@ namespace Battle.Skill_0630
 				return false;
 			}
 
-			if (m_CurrentPlayer.HeroCard.Color != Master.COLOR_ID.GREEN)
+			if (m_CurrentPlayer.HeroCard.Color != GameDefine.CARD_COLOR_GREEN)
 			{
 				return false;
 			}
@@ -246,7 +244,7 @@ namespace Battle.Skill_0630
 						float delay = i * 0.5f;
 						m_SelectCard[i].SetDelay(delay);
 
-						DSM.PlayDelayed(DSM.TYPE.SE, "69_CardFly", delay, false);
+						DSM.PlayDelayed("SE", "69_CardFly", delay, false);
 
 						target_player.AppendList(target_player.CharacterCard, m_SelectCard[i].Info, null);
 					}

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Message;
-using Log;
 
 
 namespace Battle.Skill_0633
@@ -51,7 +49,7 @@ namespace Battle.Skill_0633
 				return false;
 			}
 
-			if (m_CurrentPlayer.HeroCard.Color != Master.COLOR_ID.GREEN)
+			if (m_CurrentPlayer.HeroCard.Color != GameDefine.CARD_COLOR_GREEN)
 			{
 				return false;
 			}
@@ -75,7 +73,7 @@ namespace Battle.Skill_0633
 
 				m_State = STATE.PLACE;
 
-				if (current_player.HeroCard.Color == Master.COLOR_ID.GREEN)
+				if (current_player.HeroCard.Color == GameDefine.CARD_COLOR_GREEN)
 				{
 					m_State = STATE.PLACE_EXEC;
 

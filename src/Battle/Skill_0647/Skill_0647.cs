@@ -226,7 +226,7 @@ namespace Battle.Skill_0647
       // once without a double decrease.
       if( m_State == STATE.UP_PARAM )
       {
-        BattleFieldPowerDown( StateInfo, m_CurrentPlayer, m_TargetPlayer, POWER_UP_PARAM, null, is_check_status:false );
+        BattleFieldPowerDown( StateInfo, m_CurrentPlayer, m_TargetPlayer, POWER_UP_PARAM, null, is_effect:false );
 
         m_State = STATE.END;
       }

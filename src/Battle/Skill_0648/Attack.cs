@@ -96,7 +96,7 @@ namespace Battle.Skill_0648
 
       // Base draw steps run first; once past them, or while waiting for a log, this class's own
       // states take over.
-      if( m_DefState < DEF_STATE.ATTACK_PHASE
+      if( m_DefState < DEF_STATE.UP
       &&  m_State != STATE.CONNECT_WAITING )
       {
         base.Update( pahse, current_player, target_player );

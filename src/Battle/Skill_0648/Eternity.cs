@@ -91,7 +91,7 @@ namespace Battle.Skill_0648
     {
       // Called from IsExecute and also externally; Stop always subtracts, so the caller must only
       // call it while active.
-      CommonFieldPowerDown( m_CurrentPlayer, POWER_UP_PARAM, is_check_status:false );
+      CommonFieldPowerDown( m_CurrentPlayer, POWER_UP_PARAM, is_effect:false );
 
       m_IsExecute = false;
     }

@@ -144,7 +144,7 @@ namespace Battle.Skill_0650
 
       if( m_IsPowerUp ) 
       {
-        CommonFieldPowerDown( aip, m_UpParam, is_check_status:false );
+        CommonFieldPowerDown( aip, m_UpParam, is_effect:false );
 
         m_IsPowerUp = false;
       }

@@ -155,7 +155,7 @@ namespace Battle.Skill_0651
     {
       for( int i=0; i<m_UpCnt; ++i )
       {
-        BattleFieldPowerDown( StateInfo, m_CurrentPlayer, m_TargetPlayer, POWER_UP_PARAM, Card, is_check_status:false );
+        BattleFieldPowerDown( StateInfo, m_CurrentPlayer, m_TargetPlayer, POWER_UP_PARAM, Card, is_effect:false );
       }
 
       m_UpCnt = 0;

@@ -100,7 +100,7 @@ namespace Battle.Skill_0656
 
             aip = current_player;
 
-            if (m_DefState == DefaultAttack.DEF_STATE.START)
+            if (m_DefState == DefaultAttack.DEF_STATE.NONE)
             {
                 m_DrawParamQueue = new Queue<DefaultAttack.DrawParam>(m_DrawParamList);
                 m_State = STATE.WAIT;

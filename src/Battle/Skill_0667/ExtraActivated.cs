@@ -1,5 +1,3 @@
-using Battle.Effect;
-using GameDefine;
 using UnityEngine;
 
 namespace Battle.Skill_0667

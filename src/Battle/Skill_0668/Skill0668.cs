@@ -1,5 +1,3 @@
-using Battle.Effect;
-using GameDefine;
 using System;
 
 namespace Battle.Skill_0668

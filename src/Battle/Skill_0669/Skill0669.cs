@@ -1,5 +1,3 @@
-using Battle.Effect;
-using GameDefine;
 
 namespace Battle.Skill_0669
 {

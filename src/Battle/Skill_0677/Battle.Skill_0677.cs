@@ -7,7 +7,7 @@ namespace Battle.Skill_0677
     /// Barricade variant that only sets its parameter to 1 and takes all behaviour from the shared
     /// base.
     /// </summary>
-    public class Barricade : Battle.Skill_0033.DefaultBarricade
+    public class Barricade : DefaultBarricade
     {
         public Barricade()
             : base()

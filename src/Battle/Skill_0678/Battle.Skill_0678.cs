@@ -491,7 +491,7 @@ namespace Battle.Skill_0678
         }
     }
 
-    public class Barricade : Battle.Skill_0033.DefaultBarricade
+    public class Barricade : DefaultBarricade
     {
         public Barricade()
             : base()

@@ -5,7 +5,7 @@ using System;
 
 namespace Battle.Skill_0679
 {
-    public class Attack : Battle.Skill_0039.DefaultAttack
+    public class Attack : DefaultAttack
     {
         /// <summary>
         /// The extra power is passed to DefaultAttack through SetParam. For this variant the draw

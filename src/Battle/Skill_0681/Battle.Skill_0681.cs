@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Battle.Skill_0681
 {
-    public class AttackCharge : Battle.Skill_0034.DefaultAttackCharge
+    public class AttackCharge : DefaultAttackCharge
     {
         private const int DRAW_PARAM = 2;
 
@@ -101,7 +101,7 @@ namespace Battle.Skill_0681
                     SkillBase skill = this.Card.Info.SkillList[index];
                     if (skill.GetSkillType() == SKILL_TYPE.ATTACK_CHARGE)
                     {
-                        Battle.Skill_0034.DefaultAttackCharge attack_charge = skill as Battle.Skill_0034.DefaultAttackCharge;
+                        DefaultAttackCharge attack_charge = skill as DefaultAttackCharge;
 
                         int cost = 0;
                         int draw_num = attack_charge.GetDrawCardNum();
@@ -169,7 +169,7 @@ namespace Battle.Skill_0681
                             SkillBase skill = this.Card.Info.SkillList[index];
                             if (skill.GetSkillType() == SKILL_TYPE.ATTACK_CHARGE)
                             {
-                                Battle.Skill_0034.DefaultAttackCharge attack_charge = skill as Battle.Skill_0034.DefaultAttackCharge;
+                                DefaultAttackCharge attack_charge = skill as DefaultAttackCharge;
                                 attack_charge.SetDisable();
                             }
                         }

@@ -1,5 +1,4 @@
 using Battle;
-using SkillInfo;
 using UnityEngine;
 
 namespace Battle.Skill_0682

@@ -1,5 +1,4 @@
 using Battle;
-using SkillInfo;
 using UnityEngine;
 
 namespace Battle.Skill_0682
@@ -29,9 +28,9 @@ namespace Battle.Skill_0682
 			return (SkillBase)entity;
 		}
 
-		public override SkillInfo.SKILL_TYPE GetSkillType()
+		public override SKILL_TYPE GetSkillType()
 		{
-			return SkillInfo.SKILL_TYPE.AUTOMATIC;
+			return SKILL_TYPE.AUTOMATIC;
 		}
 
 		/// <summary>
@@ -173,11 +172,11 @@ namespace Battle.Skill_0682
 			for( int i = 0; i < Card.Info.SkillList.Count; i++ )
 			{
 				SkillBase skill = Card.Info.SkillList[i];
-				if( skill.GetSkillType() == SkillInfo.SKILL_TYPE.ATTACK_CHARGE )
+				if( skill.GetSkillType() == SKILL_TYPE.ATTACK_CHARGE )
 				{
 					// The cast assumes every skill of type ATTACK_CHARGE on this card derives from
 					// DefaultAttackCharge.
-					SkillInfo.DefaultAttackCharge attack_charge = skill as SkillInfo.DefaultAttackCharge;
+					DefaultAttackCharge attack_charge = skill as DefaultAttackCharge;
 					if( attack_charge.IsExecuted() )
 					{
 						return true;

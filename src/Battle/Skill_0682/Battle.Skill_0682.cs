@@ -3,7 +3,7 @@ using LitJson;
 
 namespace Battle.Skill_0682
 {
-    public class Attack : Battle.Skill_0037.DefaultAttack
+    public class Attack : DefaultAttack
     {
         /// <summary>
         /// For this variant the draw count is 1 and the power increase is 3000, both passed to

@@ -1,5 +1,4 @@
 using Battle;
-using SkillInfo;
 
 namespace Battle.Skill_0683
 {

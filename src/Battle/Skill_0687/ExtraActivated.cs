@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Battle;
-using SkillInfo;
 using UnityEngine;
 
 namespace Battle.Skill_0687
@@ -62,9 +61,9 @@ namespace Battle.Skill_0687
 			return (SkillBase)entity;
 		}
 		
-		public override SkillInfo.SKILL_TYPE GetSkillType()
+		public override SKILL_TYPE GetSkillType()
 		{
-			return SkillInfo.SKILL_TYPE.EXTRA;
+			return SKILL_TYPE.EXTRA;
 		}
 		
 		public override void PlaySkillEffect()

@@ -1,5 +1,4 @@
 using Battle;
-using SkillInfo;
 using UnityEngine;
 
 namespace Battle.Skill_0688
@@ -22,9 +21,9 @@ namespace Battle.Skill_0688
 			return (SkillBase)entity;
 		}
 		
-		public override SkillInfo.SKILL_TYPE GetSkillType()
+		public override SKILL_TYPE GetSkillType()
 		{
-			return SkillInfo.SKILL_TYPE.EXTRA;
+			return SKILL_TYPE.EXTRA;
 		}
 		
 		public override void PlaySkillEffect()

@@ -40,6 +40,11 @@ namespace Battle.Skill_0692{
 		STATE m_State = STATE.NONE;
 		int m_ExecTurn = 0;		// 起動した時のターン数
 		
+		// 必須の、カード固有メソッド
+		public static SkillBase Create(){
+			return new Activated();
+		}
+
 		//===============================================================
 		
 		//------------------------------------

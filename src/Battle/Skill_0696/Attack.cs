@@ -76,7 +76,7 @@ namespace Battle.Skill_0696
 		/// </summary>
 		public override bool Start( Player current_player, Player target_player, PlayLogInfo log )
 		{
-			if( m_DefState == DEF_STATE.IN )
+			if( m_DefState == DEF_STATE.NONE )
 			{
 				// The active player resolves the discard locally; the other side waits for that
 				// player's skill log before doing the same.

@@ -630,7 +630,7 @@ namespace Battle.Skill_0697
 						
 						if( ( chara_num > 0 ) && ( current_player.IsBroryControll == false ) )
 						{
-							bool play_player = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
+							play_player = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 							Field.Instance.m_FieldUI.FadeIn();
 							// Replaying sides pass the logged index; the choosing side sets it
 							// during the flow.

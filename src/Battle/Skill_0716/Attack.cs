@@ -1,6 +1,5 @@
 using UnityEngine;
 using Battle;
-using Protocol_BattleParam;
 
 namespace Battle.Skill_0716
 {

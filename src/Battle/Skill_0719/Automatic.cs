@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Battle;
-using Protocol_BattleParam;
 
 namespace Battle.Skill_0719
 {

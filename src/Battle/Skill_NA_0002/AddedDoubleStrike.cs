@@ -17,7 +17,7 @@ public class AddedDoubleStrike : DefaultAttack
         public static SkillBase Create()
         {
             AddedDoubleStrike instance = new AddedDoubleStrike();
-            instance.SetParam(0,0,TARGET_TYPE.LEADER,END_TYPE.NONE,DRAW_TYPE.HAND);
+            instance.SetParam(0,0,TARGET_TYPE.LEADER,0,DRAW_TYPE.HAND);
             return instance;
         }
         //------------------------------------------------------------------
@@ -32,7 +32,7 @@ public class AddedDoubleStrike : DefaultAttack
                 );
                 
             //ストライク加算効果　加算.
-            CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+            CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         	// Stop must take off exactly the amount added here, or the card's strike count drifts.
         	Info.Strike ++;
             Info.IsUpdateParam = true;
@@ -43,7 +43,7 @@ public class AddedDoubleStrike : DefaultAttack
         public override void Stop ()
         {
             //ストライク加算効果　減算.
-            CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+            CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         	Info.Strike --;
             Info.IsUpdateParam = true;
             

@@ -23,7 +23,7 @@ public class TripleStrike : DefaultAttack
     public static SkillBase Create()
     {
         TripleStrike instance = new TripleStrike();
-        instance.SetParam(0,0,TARGET_TYPE.LEADER,END_TYPE.NONE,DRAW_TYPE.HAND);
+        instance.SetParam(0,0,TARGET_TYPE.LEADER,0,DRAW_TYPE.HAND);
         return instance;
     }
     //------------------------------------------------------------------
@@ -38,7 +38,7 @@ public class TripleStrike : DefaultAttack
             );
 
         //ストライク加算効果　加算.
-        CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+        CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         // Add and remove must both use STRIKE_UP_PARAM so the strike count returns to its base.
         Info.Strike += STRIKE_UP_PARAM;
         Info.IsUpdateParam = true;
@@ -49,7 +49,7 @@ public class TripleStrike : DefaultAttack
     public override void Stop ()
     {
         //ストライク加算効果　減算.
-        CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+        CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         Info.Strike -= STRIKE_UP_PARAM;
         Info.IsUpdateParam = true;
 

@@ -315,7 +315,7 @@ public class Automatic : SkillBase
             }
             
             //強化削除.
-            BattleFieldPowerDown ( m_StateInfo , m_CurrentPlayer , m_TargetPlayer , POWER_UP_PARAM ,info.Card ,checkSkillLife:false);
+            BattleFieldPowerDown ( m_StateInfo , m_CurrentPlayer , m_TargetPlayer , POWER_UP_PARAM ,info.Card ,is_effect:false);
             
             exe_info.State = (int)EXE_STATE.END;
         }

@@ -23,7 +23,7 @@ public class DoubleStrike : DefaultAttack
         public static SkillBase Create()
         {
             DoubleStrike instance = new DoubleStrike();
-            instance.SetParam(0,0,TARGET_TYPE.LEADER,END_TYPE.NONE,DRAW_TYPE.HAND);
+            instance.SetParam(0,0,TARGET_TYPE.LEADER,0,DRAW_TYPE.HAND);
             return instance;
         }
         //------------------------------------------------------------------
@@ -38,7 +38,7 @@ public class DoubleStrike : DefaultAttack
                 );
                 
             //ストライク加算効果　加算.
-            CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+            CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         	// Paired with the decrement in Stop; changing one without the other leaves the strike
         	// count wrong.
         	Info.Strike ++;
@@ -50,7 +50,7 @@ public class DoubleStrike : DefaultAttack
         public override void Stop ()
         {
             //ストライク加算効果　減算.
-            CheckUpdateStrikeParam( skill_param , STRIKE_UP_PARAM );
+            CheckUpdateStrikeParam( aip , STRIKE_UP_PARAM );
         	Info.Strike --;
             Info.IsUpdateParam = true;
             

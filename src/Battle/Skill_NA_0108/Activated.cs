@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Trainer;
 
 namespace Battle.Skill_NA_0108
 {

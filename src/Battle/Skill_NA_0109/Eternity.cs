@@ -1,4 +1,3 @@
-using Trainer;
 
 namespace Battle.Skill_NA_0109
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Trainer;
 
 namespace Battle.Skill_NA_0110
 {

@@ -1,4 +1,3 @@
-using Trainer;
 
 namespace Battle.Skill_NA_0110
 {
@@ -38,7 +37,7 @@ namespace Battle.Skill_NA_0110
 				Card.GetCardEffectRot());
 			
 			// CheckUpdateStrikeParam is called before Strike changes, both here and in Stop.
-			CheckUpdateStrikeParam(m_AttackInfoPausePhase, STRIKE_UP_PARAM);
+			CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
 			Info.Strike += STRIKE_UP_PARAM;
 			Info.IsUpdateParam = true;
 		}
@@ -46,7 +45,7 @@ namespace Battle.Skill_NA_0110
 		// 途中停止
 		public override void Stop()
 		{
-			CheckUpdateStrikeParam(m_AttackInfoPausePhase, STRIKE_UP_PARAM);
+			CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
 			Info.Strike -= STRIKE_UP_PARAM;
 			Info.IsUpdateParam = true;
 			base.Stop();

@@ -39,7 +39,7 @@ namespace Battle.Skill_NA_0111
 
 			// Runs before the change, so the strike display compares against the value before the
 			// increment.
-			CheckUpdateStrikeParam(Control.IsPlayer, STRIKE_UP_PARAM);
+			CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
 
 			//============================
 			// 値変
@@ -53,7 +53,7 @@ namespace Battle.Skill_NA_0111
 		/*! @brief	スキルの停止 */
 		public override void Stop()
 		{
-			CheckUpdateStrikeParam(Control.IsPlayer, STRIKE_UP_PARAM);
+			CheckUpdateStrikeParam(aip, STRIKE_UP_PARAM);
 
 			//============================
 			// 値変

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Conditions;
 using UnityEngine;
 
 namespace Battle.Skill_NA_0142

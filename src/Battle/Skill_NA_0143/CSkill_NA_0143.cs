@@ -1,4 +1,3 @@
-using Conditions;
 using UnityEngine;
 
 namespace Battle.Skill_NA_0143

@@ -221,7 +221,7 @@ namespace Battle.Skill_NA_0152
 
 				if( enable_num > 0 ) 
 				{
-					SelectCardList select_card_list = Field.Instance.m_SelectCardListFlow;
+					PhaseBase.SelectCardListFlow select_card_list = Field.Instance.m_SelectCardListFlow;
 
 					Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText( "Battle_Confirm_Select_Target" ) );
 					Field.Instance.m_FieldUI.SetConfirmWindowActive( true );

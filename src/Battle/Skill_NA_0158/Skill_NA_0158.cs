@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Battle;
-using SkillExecuter;
-using Particle;
 
 namespace Battle.Skill_NA_0158
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Battle;
-using SkillExecuter;
-using Particle;
 
 namespace Battle.Skill_NA_0159
 {

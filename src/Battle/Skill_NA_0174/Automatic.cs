@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 namespace Battle.Skill_NA_0174 {
-    using DefaultPlace = Battle.Skill_DefaultPlace.DefaultPlace;
+    using DefaultPlace = Battle.DefaultPlace;
     // ウィス
     public class Automatic : DefaultPlace
     {

@@ -84,7 +84,7 @@ namespace Battle.Skill_NA_0174
 
             // Only fires in the pre-calculation wait, after the attack is declared and before it
             // is resolved.
-            if (state_info.GetPhaseState() != PhaseBase.PHASE_STATE.PRE_CALC_WAIT) {
+            if (state_info.GetPhaseState() != (int)PhaseBattle.STATE.ATTACK_SKILL_START) {
                 return false;
             }
 

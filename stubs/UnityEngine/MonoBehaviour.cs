@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: MonoBehaviour, whose messages and coroutines the stand-in's frame loop (StandInLoop) drives.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken;
+		internal bool started;
+		internal bool onEnableCalled;
+
+		public bool useGUILayout { get; set; } = true;
+
+		internal override void ResetClone()
+		{
+			base.ResetClone();
+			awoken = false;
+			started = false;
+			onEnableCalled = false;
+		}
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return StandInLoop.StartCoroutine(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			return StartCoroutine(methodName, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var routine = StandInLoop.Call(this, methodName, value, true) as IEnumerator;
+			if (routine == null)
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			return StandInLoop.StartCoroutine(this, routine, methodName);
+		}
+
+		[Obsolete]
+		public Coroutine StartCoroutine_Auto(IEnumerator routine)
+		{
+			return StartCoroutine(routine);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			StandInLoop.StopCoroutines(this, c => c.Root == routine);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			StandInLoop.StopCoroutines(this, c => c == routine);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			StandInLoop.StopCoroutines(this, c => c.MethodName == methodName);
+		}
+
+		public void StopAllCoroutines()
+		{
+			StandInLoop.StopCoroutines(this, c => true);
+		}
+
+		public void Invoke(string methodName, float time)
+		{
+			StandInLoop.AddInvoke(this, methodName, time, -1f);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			StandInLoop.AddInvoke(this, methodName, time, repeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			StandInLoop.CancelInvokes(this, null);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			StandInLoop.CancelInvokes(this, methodName);
+		}
+
+		public bool IsInvoking()
+		{
+			return StandInLoop.IsInvoking(this, null);
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			return StandInLoop.IsInvoking(this, methodName);
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+}

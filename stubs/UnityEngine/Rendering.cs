@@ -1,0 +1,282 @@
+// Stand-in for the Unity engine: cameras, canvases and renderers; nothing is drawn, the members keep their values.
+using System;
+
+namespace UnityEngine
+{
+	public enum RenderMode
+	{
+		ScreenSpaceOverlay,
+		ScreenSpaceCamera,
+		WorldSpace
+	}
+
+	public enum CameraClearFlags
+	{
+		Skybox = 1,
+		SolidColor = 2,
+		Depth = 3,
+		Nothing = 4
+	}
+
+	public sealed class Camera : Behaviour
+	{
+		public static Camera main
+		{
+			get
+			{
+				foreach (Object o in StandInLoop.FindAll(typeof(Camera), false))
+					if (((Camera)o).CompareTag("MainCamera")) return (Camera)o;
+				return null;
+			}
+		}
+
+		public float orthographicSize { get; set; } = 5f;
+		public bool orthographic { get; set; }
+		public float fieldOfView { get; set; } = 60f;
+		public float nearClipPlane { get; set; } = 0.3f;
+		public float farClipPlane { get; set; } = 1000f;
+		public float depth { get; set; }
+		public int cullingMask { get; set; } = -1;
+		public Color backgroundColor { get; set; }
+		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public int pixelWidth => (int)(Screen.width * rect.width);
+		public int pixelHeight => (int)(Screen.height * rect.height);
+
+		float? aspectOverride;
+
+		public float aspect
+		{
+			get { return aspectOverride ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); }
+			set { aspectOverride = value; }
+		}
+
+		public void ResetAspect()
+		{
+			aspectOverride = null;
+		}
+
+		// Half the view's extent at a distance along the view: fixed for an orthographic camera, growing for a perspective one.
+		Vector2 HalfExtent(float distance)
+		{
+			float half = orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			return new Vector2(half * aspect, half);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 position)
+		{
+			Vector2 half = HalfExtent(position.z);
+			var local = new Vector3((position.x * 2f - 1f) * half.x, (position.y * 2f - 1f) * half.y, position.z);
+			return transform.position + transform.rotation * local;
+		}
+
+		public Vector3 WorldToViewportPoint(Vector3 position)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			Vector2 half = HalfExtent(local.z);
+			float x = half.x == 0f ? 0.5f : (local.x / half.x + 1f) * 0.5f;
+			float y = half.y == 0f ? 0.5f : (local.y / half.y + 1f) * 0.5f;
+			return new Vector3(x, y, local.z);
+		}
+
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			return ViewportToWorldPoint(new Vector3((position.x - Screen.width * rect.x) / pixelWidth, (position.y - Screen.height * rect.y) / pixelHeight, position.z));
+		}
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 v = WorldToViewportPoint(position);
+			return new Vector3(v.x * pixelWidth + Screen.width * rect.x, v.y * pixelHeight + Screen.height * rect.y, v.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+			Vector3 far = ScreenToWorldPoint(new Vector3(position.x, position.y, farClipPlane));
+			return new Ray(near, far - near);
+		}
+
+		public bool hdr { get; set; }
+		public bool useOcclusionCulling { get; set; } = true;
+	}
+
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; }
+		public Camera worldCamera { get; set; }
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingLayerID { get; set; }
+		public bool overrideSorting { get; set; }
+		public float planeDistance { get; set; } = 100f;
+		public bool pixelPerfect { get; set; }
+		public float scaleFactor { get; set; } = 1f;
+
+		public Canvas rootCanvas
+		{
+			get
+			{
+				Canvas root = this;
+				for (Transform t = transform.parent; (object)t != null; t = t.parent)
+				{
+					Canvas c = t.GetComponent<Canvas>();
+					if ((object)c != null) root = c;
+				}
+				return root;
+			}
+		}
+
+		public static void ForceUpdateCanvases()
+		{
+		}
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
+	}
+
+	public sealed class CanvasRenderer : Component
+	{
+		Color color = Color.white;
+		float alpha = 1f;
+
+		public void SetColor(Color color) => this.color = color;
+		public Color GetColor() => color;
+		public void SetAlpha(float alpha) => this.alpha = alpha;
+		public float GetAlpha() => alpha;
+		public bool cull { get; set; }
+
+		public void Clear()
+		{
+		}
+	}
+
+	public class Renderer : Component
+	{
+		Material[] materials = new Material[0];
+
+		public bool enabled { get; set; } = true;
+		public bool isVisible => enabled && gameObject.activeInHierarchy;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingLayerID { get; set; }
+
+		public Material material
+		{
+			get { return materials.Length > 0 ? materials[0] : null; }
+			set { materials = new[] { value }; }
+		}
+
+		public Material sharedMaterial
+		{
+			get { return material; }
+			set { material = value; }
+		}
+
+		public Material[] sharedMaterials
+		{
+			get { return materials; }
+			set { materials = value; }
+		}
+
+		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+	}
+
+	public sealed class MeshRenderer : Renderer
+	{
+	}
+
+	public sealed class MeshFilter : Component
+	{
+		public Mesh mesh { get; set; }
+		public Mesh sharedMesh { get; set; }
+	}
+
+	public sealed class Mesh : Object
+	{
+		public Vector3[] vertices { get; set; } = new Vector3[0];
+		public Vector2[] uv { get; set; } = new Vector2[0];
+		public Color[] colors { get; set; } = new Color[0];
+		public int[] triangles { get; set; } = new int[0];
+		public Vector2[] uv2 { get; set; } = new Vector2[0];
+		public Vector4[] tangents { get; set; } = new Vector4[0];
+		public Bounds bounds { get; set; }
+		public int vertexCount => vertices.Length;
+
+		public void MarkDynamic()
+		{
+		}
+
+		public void Clear()
+		{
+			vertices = new Vector3[0];
+			uv = new Vector2[0];
+			uv2 = new Vector2[0];
+			tangents = new Vector4[0];
+			colors = new Color[0];
+			triangles = new int[0];
+		}
+
+		public void RecalculateBounds()
+		{
+			if (vertices.Length == 0)
+			{
+				bounds = new Bounds();
+				return;
+			}
+			Vector3 min = vertices[0], max = vertices[0];
+			foreach (Vector3 v in vertices)
+			{
+				min = Vector3.Min(min, v);
+				max = Vector3.Max(max, v);
+			}
+			bounds = new Bounds((min + max) * 0.5f, max - min);
+		}
+	}
+
+	public sealed class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+		public bool flipX { get; set; }
+		public bool flipY { get; set; }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1136;
+		public static int height { get; private set; } = 640;
+		public static float dpi => 326f;
+		public static bool fullScreen { get; set; }
+		public static int sleepTimeout { get; set; }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public enum ScreenOrientation
+	{
+		Unknown,
+		Portrait,
+		PortraitUpsideDown,
+		LandscapeLeft,
+		LandscapeRight,
+		AutoRotation
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+}

@@ -1,0 +1,230 @@
+using System.Collections.Generic;
+using Battle;
+using UnityEngine;
+using Xunit;
+
+public class BattleEngineTests
+{
+	// デッキのカード: コスト・色・パワーはマスタを通さずに持たせる
+	static CardInfo MakeCard(int uid, Defines.PLAYER type, int player_id, string color, int power)
+	{
+		CardInfo card = new CardInfo();
+		card.UID = uid;
+		card.SysID = uid.ToString();
+		card.Type = "2";
+		card.Color = color;
+		card.Position = CardInfo.POSITION.DECK;
+		card.PlayerType = type;
+		card.PlayerID = player_id;
+		card.AddUpPower(power);
+		return card;
+	}
+
+	static Deck MakeDeck(Defines.PLAYER type, int player_id, int first_uid)
+	{
+		CardInfo[] hero = new CardInfo[Defines.HERO_CARD_NUM];
+		for (int i = 0; i < hero.Length; ++i)
+		{
+			hero[i] = MakeCard(first_uid, type, player_id, "1", 5000);
+			hero[i].Type = "1";
+			hero[i].Position = CardInfo.POSITION.HERO;
+		}
+		List<CardInfo> cards = new List<CardInfo>();
+		for (int i = 0; i < Defines.DECK_NUM; ++i)
+		{
+			cards.Add(MakeCard(first_uid + 1 + i, type, player_id, "1", 1000 * (i + 1)));
+		}
+		return new Deck(ref hero, ref cards);
+	}
+
+	static Player MakePlayer(int id, bool is_ai)
+	{
+		Defines.PLAYER type = is_ai ? Defines.PLAYER.ENEMY_1 : Defines.PLAYER.PLAY;
+		return new Player(new PlayerInfo(id, "P" + id, 0, is_ai), MakeDeck(type, id, id * 100), new AreaInfo());
+	}
+
+	static CardInfo AddEnergy(Player player, string color, bool rest = false)
+	{
+		CardInfo card = MakeCard(900 + player.EnergyCard.Count, player.IsType(), player.Info.ID, color, 0);
+		card.SetState(CardInfo.STATE.REST, rest);
+		player.AppendList(player.EnergyCard, card);
+		return card;
+	}
+
+	[Fact]
+	public void TwoPlayersDrawAndPlaceACardWhosePowerIsCounted()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		// The scene holds the camera control; BattleScene.Awake makes the play log and the field
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		Assert.NotNull(field);
+
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
+		// 同じIDは二度登録しない
+		field.AddPlayer(new PlayerInfo(1, "again", 0, false), MakeDeck(Defines.PLAYER.PLAY, 1, 300));
+		Assert.Equal(2, field.GetPlayer().Count);
+
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		Assert.Equal(Defines.PLAYER.PLAY, me.IsType());
+		Assert.True(me.IsOperationPlayer());
+		Assert.True(cpu.IsAI());
+
+		// 初手の6枚を引く
+		Assert.Equal(Defines.FIRST_DRWA_NUM, me.Deck.Draw(me.HandCard, Defines.FIRST_DRWA_NUM));
+		Assert.Equal(Defines.FIRST_DRWA_NUM, cpu.Deck.Draw(cpu.HandCard, Defines.FIRST_DRWA_NUM));
+		Assert.Equal(Defines.DECK_NUM - Defines.FIRST_DRWA_NUM, me.Deck.GetRestNum(true));
+		Assert.All(me.HandCard, card => Assert.Equal(CardInfo.POSITION.HAND, card.Position));
+
+		// 手札の3枚目(パワー3000)をバトルエリアへ
+		CardInfo placed = me.HandCard[2];
+		placed.Position = CardInfo.POSITION.CHARACTER;
+		int before = me.AppendList(me.CharacterCard, me.HandCard, CardInfo.POSITION.CHARACTER);
+		int hand = me.TrimList(me.HandCard, CardInfo.POSITION.HAND);
+
+		Assert.Equal(0, before);
+		Assert.Equal(Defines.FIRST_DRWA_NUM - 1, hand);
+		Assert.Same(placed, me.FindCard(CardInfo.POSITION.CHARACTER, 0));
+		Assert.Equal(1, me.GetCharacterCardCount());
+		Assert.Equal(2, me.HandCard[2].PosIndex);
+		Assert.Equal(3000, me.CharacterCard[0].Power);
+		Assert.Empty(cpu.CharacterCard);
+	}
+
+	[Fact]
+	public void CostIsPayableOnlyWithEnoughSelectableEnergyOfTheColours()
+	{
+		Player player = MakePlayer(1, false);
+		// コスト3、うち赤2
+		CardInfo card = MakeCard(1, Defines.PLAYER.PLAY, 1, "1", 0);
+		card.Cost = 3;
+		card.CostColor.Set("0", 3);
+		card.CostColor.Set("1", 2);
+		card.ComboCost = 3;
+
+		AddEnergy(player, "2");
+		AddEnergy(player, "1");
+		Assert.False(player.IsOKPayCost(card));
+
+		// 休息中のエネルギーは払えない
+		CardInfo rested = AddEnergy(player, "1", true);
+		Assert.False(player.IsOKPayCost(card));
+		Assert.Equal(2, player.GetSelectableEnergyCount());
+		Assert.False(player.IsOKPayComboCost(card));
+
+		// 多色は赤の代わりになる
+		AddEnergy(player, "5");
+		Assert.True(player.IsOKPayCost(card));
+		Assert.True(player.IsOKPayComboCost(card));
+		Assert.Equal(new List<int> { 1, 3, 0 }, player.GetPayCostCardList(player.EnergyCard, card));
+
+		rested.SetState(CardInfo.STATE.REST, false);
+		Assert.Equal(new List<int> { 1, 2, 0 }, player.GetPayCostCardList(player.EnergyCard, card));
+
+		// スキルのコストは"0"が色の上乗せ
+		CardInfo.CostInfo skill_cost = new CardInfo.CostInfo();
+		skill_cost.Set("4", 1);
+		Assert.Empty(player.GetPayCostCardList(player.EnergyCard, skill_cost, true));
+		skill_cost.Set("4", 0);
+		skill_cost.Set("1", 1);
+		skill_cost.Set("0", 3);
+		Assert.Equal(4, player.GetPayCostCardList(player.EnergyCard, skill_cost, true).Count);
+	}
+
+	[Fact]
+	public void OnlyRestingCharactersAndDefendersMayBeAttacked()
+	{
+		Player attacker = MakePlayer(1, false);
+		Player defender = MakePlayer(2, true);
+		CardInfo attack_card = MakeCard(1, Defines.PLAYER.PLAY, 1, "1", 3000);
+		attacker.AppendList(attacker.CharacterCard, attack_card);
+		CardInfo target = MakeCard(2, Defines.PLAYER.ENEMY_1, 2, "1", 2000);
+		defender.AppendList(defender.CharacterCard, target);
+
+		// 起きているキャラは攻撃できない
+		Assert.False(target.IsAbleAttackTarget(attacker, defender, attack_card));
+		target.SetState(CardInfo.STATE.REST, true);
+		Assert.True(target.IsAbleAttackTarget(attacker, defender, attack_card));
+		Assert.True(defender.HeroCard.IsAbleAttackTarget(attacker, defender, attack_card));
+
+		// 防衛キャラがいるときはそれだけ
+		defender.IsDeffensePlace = true;
+		Assert.False(defender.HeroCard.IsAbleAttackTarget(attacker, defender, attack_card));
+		target.SetState(CardInfo.STATE.DEFFENCE, true);
+		Assert.True(target.IsAbleAttackTarget(attacker, defender, attack_card));
+
+		// キャラの攻撃が無効
+		attacker.IsCharacterAttackInvalid = true;
+		Assert.False(target.IsAbleAttackTarget(attacker, defender, attack_card));
+		attacker.IsCharacterAttackInvalid = false;
+
+		// 休息したカードは攻撃できない
+		attack_card.SetState(CardInfo.STATE.REST, true);
+		Assert.False(target.IsAbleAttackTarget(attacker, defender, attack_card));
+	}
+
+	[Fact]
+	public void ABrokenCardLeavesItsZoneForTheDropZone()
+	{
+		Player player = MakePlayer(1, false);
+		player.Deck.Draw(player.HandCard, 3);
+		for (int i = 0; i < 3; ++i)
+		{
+			player.AppendList(player.CharacterCard, player.HandCard[i]);
+		}
+		player.TrimList(player.HandCard, CardInfo.POSITION.HAND);
+		CardInfo broken = player.CharacterCard[1];
+		broken.SetState(CardInfo.STATE.REST, true);
+
+		player.ToMoveCardBreak(broken);
+
+		Assert.Empty(player.HandCard);
+		Assert.Equal(2, player.CharacterCard.Count);
+		Assert.DoesNotContain(broken, player.CharacterCard);
+		Assert.Equal(new[] { 0, 1 }, player.CharacterCard.ConvertAll(card => card.PosIndex));
+		Assert.Same(broken, Assert.Single(player.DropCard));
+		Assert.Equal(CardInfo.POSITION.DROP, broken.Position);
+		Assert.False(broken.IsState(CardInfo.STATE.REST));
+		Assert.True(broken.IsState(CardInfo.STATE.MOVE));
+
+		// 払ったエネルギーをドロップへ
+		CardInfo paid = AddEnergy(player, "1");
+		AddEnergy(player, "2");
+		paid.Position = CardInfo.POSITION.DROP;
+		Assert.Equal(1, player.AppendList(player.DropCard, player.EnergyCard, CardInfo.POSITION.DROP));
+		Assert.Equal(1, player.TrimList(player.EnergyCard, CardInfo.POSITION.ENERGY));
+		Assert.Equal(2, player.DropCard.Count);
+		Assert.Equal(0, player.EnergyCard[0].PosIndex);
+	}
+
+	[Fact]
+	public void PlayLogHandsOnOnlyTheOtherSidesEntries()
+	{
+		PlayLog.CreateInstance();
+		Player me = MakePlayer(1, false);
+		PlayLog.Instance.SetPlayPlayer(me);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		PlayLogInfo mine = new PlayLogInfo(state);
+		mine.LogType = PlayLogInfo.TYPE.MAIN_END;
+		PlayLogInfo cpu = new PlayLogInfo(state);
+		cpu.LogType = PlayLogInfo.TYPE.MAIN_SELECT;
+		cpu.LogStateInfo.PlayPlayerID = 2;
+		cpu.SetFlag(3);
+
+		PlayLog.Instance.AddLog(mine);
+		PlayLog.Instance.AddLog(cpu);
+
+		Assert.True(PlayLog.Instance.IsPlayPlayerLog(mine));
+		Assert.Equal(1, state.PlayPlayerID);
+		PlayLogInfo got = PlayLog.Instance.GetLog();
+		Assert.Same(cpu, got);
+		Assert.True(got.IsFlag(3));
+		Assert.Null(PlayLog.Instance.GetLog());
+		Assert.Equal(2, PlayLog.Instance.GetLogList().Count);
+	}
+}

@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using Battle;
+using UnityEngine;
+using Xunit;
+
+public class SkillTests
+{
+	static CardInfo MakeCard(int uid, string sys_id, Defines.PLAYER type, int player_id, CardInfo.POSITION position)
+	{
+		CardInfo card = new CardInfo();
+		card.UID = uid;
+		card.SysID = sys_id;
+		card.Type = "2";
+		card.Color = "1";
+		card.Position = position;
+		card.PlayerType = type;
+		card.PlayerID = player_id;
+		return card;
+	}
+
+	static Deck MakeDeck(Defines.PLAYER type, int player_id, int first_uid, int card_num)
+	{
+		CardInfo[] hero = new CardInfo[] { MakeCard(first_uid, "0", type, player_id, CardInfo.POSITION.HERO) };
+		hero[0].Type = "1";
+		List<CardInfo> cards = new List<CardInfo>();
+		for (int i = 0; i < card_num; ++i)
+		{
+			cards.Add(MakeCard(first_uid + 1 + i, "0", type, player_id, CardInfo.POSITION.DECK));
+		}
+		return new Deck(ref hero, ref cards);
+	}
+
+	// カード"6"のスキルはSkillListから作られ、アタック時のドローで山札最後の1枚を引くと山札切れになる
+	[Fact]
+	public void RegisteredDrawSkillOfACardDrawsItsLastDeckCardAndDecksOut()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		// 山札の枚数表示(UIのプレハブが持つもの)
+		field.m_DeckNumber[0] = new GameObject("DeckNumber").AddComponent<MenuText>();
+
+		ParameterM_card.Set(new[] { new M_card { id = "6", skill_id = "6", card_type_id = "2" } });
+		ParameterM_skill.Set(new[] { new M_skill { id = "6", detail_text_id = "skill_6", time_1 = 1.5f, time_2 = 2.5f } });
+		CardInfo card = MakeCard(50, "6", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillList.CreateSkillList(ref card);
+
+		Assert.Equal(2, card.SkillList.Count);
+		SkillBase skill = card.SkillList[0];
+		Assert.IsType<Battle.Skill_NA_0006.Automatic>(skill);
+		Assert.IsType<Battle.Skill_NA_0006.AutomaticCounterBlocker>(card.SkillList[1]);
+		Assert.Equal("skill_6_1", skill.TextLabel);
+		Assert.Equal("skill_6_2", card.SkillList[1].TextLabel);
+		Assert.Same(card, skill.Info);
+
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		me.AppendList(me.CharacterCard, card);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.True(skill.IsRunning(me, cpu));
+		Assert.Empty(me.HandCard);
+
+		// 1回目の更新で引き、手札の移動を待つ
+		Assert.False(skill.Update(phase, me, cpu));
+		CardInfo drawn = Assert.Single(me.HandCard);
+		Assert.Equal(CardInfo.POSITION.HAND, drawn.Position);
+		Assert.Equal(101, drawn.UID);
+		Assert.True(drawn.IsState(CardInfo.STATE.MOVE));
+		Assert.Equal(0, me.Deck.GetRestNum(true));
+		Assert.Empty(cpu.HandCard);
+		Assert.Equal(3, cpu.Deck.GetRestNum(true));
+
+		Assert.Equal(PhaseBase.COMMON_STATE.DECKOUT, phase.GetCommonState());
+		Assert.Equal(2, state.WinPlayerID);
+		Assert.False(field.m_DeckNumber[0].gameObject.activeSelf);
+
+		// 移動中の間は効果に進まない
+		Assert.False(skill.Update(phase, me, cpu));
+		Assert.Single(me.HandCard);
+	}
+}

@@ -1,0 +1,116 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The game's UI classes running on the stand-in's UI, event and frame-loop parts.
+public class UnityUiTests
+{
+	static RectTransform NewRect(string name, Transform parent, Vector2 size)
+	{
+		var go = new GameObject(name, typeof(RectTransform));
+		var rect = (RectTransform)go.transform;
+		if (parent != null) rect.SetParent(parent, false);
+		rect.sizeDelta = size;
+		return rect;
+	}
+
+	static PointerEventData Pointer(Vector2 position)
+	{
+		return new PointerEventData(EventSystem.current) { position = position };
+	}
+
+	// A list item's ThrowEventRoot hands its drag to the list above it, which scrolls; past the end it only gives a little and springs back.
+	[Fact]
+	public void DragOnAListItemScrollsTheListAndItSpringsBackPastTheEnd()
+	{
+		StandInLoop.Reset();
+		RectTransform view = NewRect("View", null, new Vector2(100f, 100f));
+		var scroll = view.gameObject.AddComponent<ScrollRect>();
+		RectTransform content = NewRect("Content", view, new Vector2(100f, 400f));
+		scroll.content = content;
+		scroll.horizontal = false;
+		RectTransform item = NewRect("Item", content, new Vector2(100f, 50f));
+		item.gameObject.AddComponent<ThrowEventRoot>();
+		StandInLoop.Frame();
+
+		ExecuteEvents.Execute(item.gameObject, Pointer(Vector2.zero), ExecuteEvents.beginDragHandler);
+		ExecuteEvents.Execute(item.gameObject, Pointer(new Vector2(30f, 50f)), ExecuteEvents.dragHandler);
+		Assert.Equal(new Vector2(0f, 50f), content.anchoredPosition);
+
+		// The content's top may sit 150 above the view's; a pull of 400 leaves it past the end by less than the pull.
+		ExecuteEvents.Execute(item.gameObject, Pointer(new Vector2(0f, 400f)), ExecuteEvents.dragHandler);
+		float pulled = content.anchoredPosition.y;
+		Assert.InRange(pulled, 150.5f, 399f);
+		ExecuteEvents.Execute(item.gameObject, Pointer(new Vector2(0f, 400f)), ExecuteEvents.endDragHandler);
+		StandInLoop.Frames(120);
+		Assert.Equal(150f, content.anchoredPosition.y, 1);
+		Assert.Equal(0f, scroll.verticalNormalizedPosition, 2);
+	}
+
+	// A ThrowEventRoot switched off keeps its events to itself.
+	[Fact]
+	public void ThrowEventRootSwitchedOffDoesNotScrollTheList()
+	{
+		StandInLoop.Reset();
+		RectTransform view = NewRect("View", null, new Vector2(100f, 100f));
+		var scroll = view.gameObject.AddComponent<ScrollRect>();
+		RectTransform content = NewRect("Content", view, new Vector2(100f, 400f));
+		scroll.content = content;
+		RectTransform item = NewRect("Item", content, new Vector2(100f, 50f));
+		item.gameObject.AddComponent<ThrowEventRoot>().SetThrowEventRootEnable(false);
+
+		ExecuteEvents.Execute(item.gameObject, Pointer(Vector2.zero), ExecuteEvents.beginDragHandler);
+		ExecuteEvents.Execute(item.gameObject, Pointer(new Vector2(0f, 50f)), ExecuteEvents.dragHandler);
+		Assert.Equal(Vector2.zero, content.anchoredPosition);
+	}
+
+	// Pressing a control selects it, and the game's event system reports the selected object's tag.
+	[Fact]
+	public void PressedControlIsTheSelectionThatCustomEventSystemChecksByTag()
+	{
+		StandInLoop.Reset();
+		var system = new GameObject("EventSystem").AddComponent<CustomEventSystem>();
+		Assert.Same(system, CustomEventSystem.Instance);
+		RectTransform button = NewRect("Button", null, new Vector2(100f, 40f));
+		button.gameObject.tag = GameDefine.TAG.NONE.ToString();
+		var control = button.gameObject.AddComponent<Button>();
+		Assert.False(system.IsSelectObjectTag(GameDefine.TAG.NONE));
+
+		control.interactable = false;
+		ExecuteEvents.Execute(button.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerDownHandler);
+		Assert.False(system.IsSelectObjectTag(GameDefine.TAG.NONE));
+
+		control.interactable = true;
+		ExecuteEvents.Execute(button.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerDownHandler);
+		Assert.True(system.IsSelectObjectTag(GameDefine.TAG.NONE));
+	}
+
+	// A click on an EventButton calls its proc and, when flagged, also reaches the handler above it; a button that is not interactable ignores it.
+	[Fact]
+	public void ClickOnEventButtonCallsItsProcAndForwardsWhenFlagged()
+	{
+		StandInLoop.Reset();
+		RectTransform panel = NewRect("Panel", null, new Vector2(300f, 300f));
+		int panelClicks = 0;
+		panel.gameObject.AddComponent<Button>().onClick.AddListener(() => panelClicks++);
+		RectTransform rect = NewRect("Button", panel, new Vector2(100f, 40f));
+		var button = rect.gameObject.AddComponent<EventButton>();
+		GameObject clicked = null;
+		button.SetPointerClickProc((go, data) => clicked = go);
+
+		ExecuteEvents.Execute(rect.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerClickHandler);
+		Assert.Same(rect.gameObject, clicked);
+		Assert.Equal(0, panelClicks);
+
+		button.SetThrowEventFlag(typeof(IPointerClickHandler), true);
+		ExecuteEvents.Execute(rect.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerClickHandler);
+		Assert.Equal(1, panelClicks);
+
+		clicked = null;
+		button.interactable = false;
+		ExecuteEvents.Execute(rect.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerClickHandler);
+		Assert.Null(clicked);
+		Assert.Equal(1, panelClicks);
+	}
+}
