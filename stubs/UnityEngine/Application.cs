@@ -39,7 +39,6 @@ namespace UnityEngine
 
 		static LogCallback registeredCallback;
 
-		[Obsolete]
 		public static void RegisterLogCallback(LogCallback handler)
 		{
 			if (registeredCallback != null) logMessageReceived -= registeredCallback;

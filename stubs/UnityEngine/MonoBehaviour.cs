@@ -41,12 +41,6 @@ namespace UnityEngine
 			return StandInLoop.StartCoroutine(this, routine, methodName);
 		}
 
-		[Obsolete]
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
-		}
-
 		public void StopCoroutine(IEnumerator routine)
 		{
 			StandInLoop.StopCoroutines(this, c => c.Root == routine);

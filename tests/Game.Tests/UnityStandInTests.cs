@@ -19,4 +19,19 @@ public class UnityStandInTests
 		Assert.Equal(new[] { "StartUpScene" }, loaded);
 		Assert.True(root == null);
 	}
+
+	[Fact]
+	public void MatchingScreenDelayedCallWaitsItsSecondsOnTheFrameLoop()
+	{
+		StandInLoop.Reset();
+		var matching = new GameObject("MenuStateBattleMatching").AddComponent<MenuStateBattleMatching>();
+		float calledAt = -1f;
+		matching.SetDelayTimeFunc(0.5f, () => calledAt = Time.time);
+
+		StandInLoop.Frames(20);
+		Assert.Equal(-1f, calledAt);
+
+		StandInLoop.Frames(20);
+		Assert.InRange(calledAt, 0.5f, 0.55f);
+	}
 }
