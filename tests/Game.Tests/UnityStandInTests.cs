@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
+// The Unity stand-in keeps its objects and frame loop in static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The Unity stand-in's frame loop, seen through the game's own first scene.
 public class UnityStandInTests
 {
