@@ -51,6 +51,7 @@ public class BattleSceneTests
 	public void CpuRoutineChargesFromTheFieldTheEngineDealt()
 	{
 		StandInLoop.Reset();
+		Setting.Instance.Clear();	// a free CPU battle, not a tutorial or mission that an earlier test set up
 		new GameObject("Camera").AddComponent<CCameraControl>();
 		GameObject scene_obj = new GameObject("BattleScene");
 		scene_obj.SetActive(false);
