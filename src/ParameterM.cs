@@ -17,14 +17,6 @@ public class ParameterBase<T>
 		return rows;
 	}
 
-	/// <summary>
-	/// Puts rows in place of the table's, as a master download hands them on.
-	/// </summary>
-	public static void Set( T[] value )
-	{
-		rows = value;
-	}
-
 	static void Load()
 	{
 		TextAsset text = Resources.Load( RESOURCE_FOLDER + typeof(T).Name ) as TextAsset;

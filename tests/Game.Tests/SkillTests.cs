@@ -1,10 +1,18 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Battle;
 using UnityEngine;
 using Xunit;
 
 public class SkillTests
 {
+	// The build holds no master table, and ParameterBase reads its rows only from one, so the rows
+	// are put in its table field.
+	static void SetMaster<T>(T[] rows)
+	{
+		typeof(ParameterBase<T>).GetField("rows", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rows);
+	}
+
 	static CardInfo MakeCard(int uid, string sys_id, Defines.PLAYER type, int player_id, CardInfo.POSITION position)
 	{
 		CardInfo card = new CardInfo();
@@ -42,8 +50,8 @@ public class SkillTests
 		// 山札の枚数表示(UIのプレハブが持つもの)
 		field.m_DeckNumber[0] = new GameObject("DeckNumber").AddComponent<MenuText>();
 
-		ParameterM_card.Set(new[] { new M_card { id = "6", skill_id = "6", card_type_id = "2" } });
-		ParameterM_skill.Set(new[] { new M_skill { id = "6", detail_text_id = "skill_6", time_1 = 1.5f, time_2 = 2.5f } });
+		SetMaster(new[] { new M_card { id = "6", skill_id = "6", card_type_id = "2" } });
+		SetMaster(new[] { new M_skill { id = "6", detail_text_id = "skill_6", time_1 = 1.5f, time_2 = 2.5f } });
 		CardInfo card = MakeCard(50, "6", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
 		SkillList.CreateSkillList(ref card);
 
