@@ -2,8 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Dialog after a battle that cleared a daily mission: shows the money the mission's rewards
-/// (M_mission_reward rows of that mission) give. OK closes it, runs the close proc and destroys it.
+/// Dialog after a battle that cleared a daily mission: shows the money of the mission's first
+/// M_mission_reward row, the one Defines.WinPlayerSet pays. OK closes it, runs the close proc
+/// and destroys it.
 /// </summary>
 public class DailyBonusGetDialog : MonoBehaviour
 {
@@ -24,15 +25,14 @@ public class DailyBonusGetDialog : MonoBehaviour
 
 	private int GetRewardMoney()
 	{
-		int money = 0;
 		foreach( M_mission_reward reward in ParameterM_mission_reward.Get() )
 		{
 			if( reward.mission_id == m_MissionId )
 			{
-				money += reward.money;
+				return reward.money;
 			}
 		}
-		return money;
+		return 0;
 	}
 
 	public void Open( System.Action on_open, System.Action on_close )

@@ -102,7 +102,7 @@ public class MenuStateOptionGameSetting : MenuStateBase {
 		if (GetPhase() != (int)PHASE.UPDATE) {
 			return;
 		}
-		ReqChangeState(MenuSceneMain.MenuState.OptionTop);
+		ReqChangeState(m_ParentScene.GetPrevState());
 		StateOut();
 	}
 

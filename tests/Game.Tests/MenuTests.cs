@@ -102,4 +102,21 @@ public class MenuTests
 		Assert.NotNull(DontDestroyManager.Instance.GetComponent<DSM>());
 		Assert.NotNull(Object.FindObjectOfType<MenuSceneMain>());
 	}
+
+	[Fact]
+	public void GameSettingSeVolumeSetsDsmSoundCategoryVolumes()
+	{
+		StandInLoop.Reset();
+		// DSM reads its categories from Sound/SoundWork.json as it starts.
+		var dsm = new GameObject("DSM").AddComponent<DSM>();
+		var screen = new GameObject("MenuStateOptionGameSetting").AddComponent<MenuStateOptionGameSetting>();
+
+		// What the SE slider calls when it is moved.
+		screen.SetSeVolume(0.25f);
+
+		var ids = (Dictionary<string, int>)typeof(DSM).GetField("m_category_id", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dsm);
+		var volumes = (List<float>)typeof(DSM).GetField("m_category_vol", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dsm);
+		Assert.Equal(0.25f, volumes[ids["SE"]]);
+		Assert.Equal(1f, volumes[ids["BGM"]]);
+	}
 }
