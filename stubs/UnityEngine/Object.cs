@@ -6,20 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
-	}
-
 	public class Object
 	{
 		static int nextInstanceId;
@@ -32,13 +18,6 @@ namespace UnityEngine
 		{
 			get { return this is Component c && (object)c.gameObject != null ? c.gameObject.name : objectName; }
 			set { if (this is Component c && (object)c.gameObject != null) c.gameObject.name = value; else objectName = value; }
-		}
-
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return instanceId;
 		}
 
 		public override string ToString()
@@ -91,26 +70,6 @@ namespace UnityEngine
 			StandInLoop.ScheduleDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			DestroyNow(obj);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyNow(obj);
-		}
-
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj, 0f);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
-		}
-
 		internal static void DestroyNow(Object obj)
 		{
 			if (IsNull(obj)) return;
@@ -132,34 +91,14 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return Instantiate(original, parent, false);
-		}
-
 		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
 		{
 			return (T)CloneObject(original, parent, instantiateInWorldSpace, null, null);
 		}
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)CloneObject(original, null, true, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)CloneObject(original, parent, true, position, rotation);
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return CloneObject(original, null, true, null, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return CloneObject(original, null, true, position, rotation);
 		}
 
 		static Object CloneObject(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
