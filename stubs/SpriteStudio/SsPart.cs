@@ -1,5 +1,5 @@
 // Stand-in for the SpriteStudio player: SsPart, one part of a playing SsSprite — the transform that
-// follows the part's position, its material (shared, replaced or made its own) and its UVs.
+// follows the part's position and its material (shared, replaced or made its own); no mesh, so no UVs.
 using UnityEngine;
 
 public class SsPart
@@ -12,8 +12,6 @@ public class SsPart
 	Material m_Material;
 	bool m_IsIndividual;
 	bool m_IsForceShow = true;
-	// The picture's corners in texture coordinates (0-1): top left, top right, bottom left, bottom right.
-	Vector2[] m_UVs = new Vector2[4];
 
 	public SsPart(SsSprite sprite, SsPartRes res, Material material)
 	{
@@ -51,15 +49,9 @@ public class SsPart
 		m_IsIndividual = false;
 	}
 
-	// The picture is the rectangle (x, y, w, h) in pixels of a texture texW x texH, y from the top.
+	// The picture would be the rectangle (x, y, w, h) in pixels of a texture texW x texH; nothing is drawn.
 	public void SetUVs(float x, float y, float w, float h, float texW, float texH)
 	{
-		float left = x / texW, right = (x + w) / texW;
-		float top = 1f - y / texH, bottom = 1f - (y + h) / texH;
-		m_UVs[0] = new Vector2(left, top);
-		m_UVs[1] = new Vector2(right, top);
-		m_UVs[2] = new Vector2(left, bottom);
-		m_UVs[3] = new Vector2(right, bottom);
 	}
 
 	public void ForceShow(bool show)

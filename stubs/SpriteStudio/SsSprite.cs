@@ -35,7 +35,6 @@ public class SsSprite : MonoBehaviour
 
 	public SsAnimation Animation
 	{
-		get { return _animation; }
 		set {
 			_animation = value;
 			BuildParts();

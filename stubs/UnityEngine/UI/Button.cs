@@ -17,7 +17,6 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick
 		{
 			get { return m_OnClick; }
-			set { m_OnClick = value; }
 		}
 
 		// A copy made by Instantiate starts without the original's runtime listeners, as in Unity.

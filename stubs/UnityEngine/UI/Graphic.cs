@@ -8,17 +8,13 @@ namespace UnityEngine.UI
 		Prelayout,
 		Layout,
 		PostLayout,
-		PreRender,
-		LatePreRender,
-		MaxUpdateValue
+		PreRender
 	}
 
 	[DisallowMultipleComponent]
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
-		static readonly Material defaultGraphicMaterial = new Material(Shader.Find("UI/Default"));
-
 		[SerializeField] protected Material m_Material;
 		[SerializeField] Color m_Color = Color.white;
 
@@ -30,23 +26,12 @@ namespace UnityEngine.UI
 
 		public virtual Material material
 		{
-			get { return (object)m_Material != null ? m_Material : defaultGraphicMaterial; }
 			set { m_Material = value; }
-		}
-
-		public virtual Texture mainTexture
-		{
-			get { return material.mainTexture; }
 		}
 
 		public RectTransform rectTransform
 		{
 			get { return transform as RectTransform; }
-		}
-
-		public Canvas canvas
-		{
-			get { return GetComponentInParent<Canvas>(); }
 		}
 
 		// No mesh is built: nothing is drawn.
@@ -55,20 +40,10 @@ namespace UnityEngine.UI
 			vh.Clear();
 		}
 
-		// True when every raycast filter on this object and its parents up to the canvas lets the point through.
+		// No raycaster casts here (no input device): the raycast filters are not asked, only whether the graphic is active.
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera)
 		{
-			if (!isActiveAndEnabled) return false;
-			for (Transform t = transform; (object)t != null; t = t.parent)
-			{
-				foreach (Component c in t.GetComponents<Component>())
-				{
-					if (c is Behaviour b && !b.isActiveAndEnabled) continue;
-					if (c is ICanvasRaycastFilter filter && !filter.IsRaycastLocationValid(sp, eventCamera)) return false;
-				}
-				if ((object)t.GetComponent<Canvas>() != null) break;
-			}
-			return true;
+			return isActiveAndEnabled;
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Image, a UI graphic that shows a sprite; it keeps its sprite and settings, nothing is drawn.
+// Stand-in for the Unity engine: Image, a UI graphic that shows a sprite; it keeps its sprite, nothing is drawn.
 namespace UnityEngine.UI
 {
 	public class Image : MaskableGraphic, ILayoutElement
@@ -6,13 +6,10 @@ namespace UnityEngine.UI
 		public enum Type
 		{
 			Simple,
-			Sliced,
-			Tiled,
-			Filled
+			Sliced
 		}
 
 		[SerializeField] Sprite m_Sprite;
-		[SerializeField] Type m_Type = Type.Simple;
 
 		public Sprite sprite
 		{
@@ -20,19 +17,14 @@ namespace UnityEngine.UI
 			set { m_Sprite = value; }
 		}
 
+		// Nothing is drawn: the type is not kept.
 		public Type type
 		{
-			get { return m_Type; }
-			set { m_Type = value; }
+			set { }
 		}
 
 		// The alpha below which a raycast passes through; kept only, since no pixel is read.
 		public float alphaHitTestMinimumThreshold { get; set; }
-
-		public override Texture mainTexture
-		{
-			get { return (object)m_Sprite == null ? base.mainTexture : m_Sprite.texture; }
-		}
 
 		// The sprite's pixel size (what a ContentSizeFitter sizes the image to).
 		public virtual float preferredWidth

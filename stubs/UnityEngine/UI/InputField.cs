@@ -26,16 +26,10 @@ namespace UnityEngine.UI
 		public Graphic placeholder
 		{
 			get { return m_Placeholder; }
-			set
-			{
-				m_Placeholder = value;
-				UpdateLabel();
-			}
 		}
 
 		public int characterLimit
 		{
-			get { return m_CharacterLimit; }
 			set
 			{
 				m_CharacterLimit = Math.Max(0, value);
@@ -46,7 +40,6 @@ namespace UnityEngine.UI
 		public SubmitEvent onEndEdit
 		{
 			get { return m_OnEndEdit; }
-			set { m_OnEndEdit = value; }
 		}
 
 		// The text is kept cut to characterLimit (0: no limit).

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 		public FitMode horizontalFit
 		{
 			get { return m_HorizontalFit; }
-			set { m_HorizontalFit = value; }
 		}
 
 		public FitMode verticalFit
@@ -85,7 +84,6 @@ namespace UnityEngine.UI
 
 		public float spacing
 		{
-			get { return m_Spacing; }
 			set { m_Spacing = value; }
 		}
 	}

@@ -36,10 +36,7 @@ namespace UnityEngine.UI
 	{
 		public enum Transition
 		{
-			None,
-			ColorTint,
-			SpriteSwap,
-			Animation
+			None
 		}
 
 		protected enum SelectionState
@@ -50,19 +47,17 @@ namespace UnityEngine.UI
 			Disabled
 		}
 
-		[SerializeField] Transition m_Transition = Transition.ColorTint;
 		[SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] bool m_Interactable = true;
-		[SerializeField] Graphic m_TargetGraphic;
 
 		bool isPointerInside;
 		bool isPointerDown;
 		bool hasSelection;
 
+		// Nothing is drawn: the transition and the target graphic are not kept.
 		public Transition transition
 		{
-			get { return m_Transition; }
-			set { m_Transition = value; }
+			set { }
 		}
 
 		public ColorBlock colors
@@ -73,8 +68,7 @@ namespace UnityEngine.UI
 
 		public Graphic targetGraphic
 		{
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
+			set { }
 		}
 
 		public bool interactable
@@ -122,12 +116,6 @@ namespace UnityEngine.UI
 			isPointerDown = false;
 			isPointerInside = false;
 			hasSelection = false;
-		}
-
-		protected override void Awake()
-		{
-			base.Awake();
-			if ((object)m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>();
 		}
 
 		protected override void OnDisable()

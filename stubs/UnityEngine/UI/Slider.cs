@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Slider and Scrollbar, which keep a clamped value and raise onValueChanged when it changes.
+// Stand-in for the Unity engine: Slider, which keeps a clamped value and raises onValueChanged when it changes, and Scrollbar, which keeps nothing.
 using System;
 using UnityEngine.Events;
 
@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 		// Kept within minValue..maxValue; a change raises onValueChanged.
 		public virtual float value
 		{
-			get { return m_Value; }
 			set
 			{
 				float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
@@ -38,53 +37,18 @@ namespace UnityEngine.UI
 		public SliderEvent onValueChanged
 		{
 			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
 		}
 	}
 
 	public class Scrollbar : Selectable
 	{
-		[Serializable]
-		public class ScrollEvent : UnityEvent<float>
-		{
-		}
-
-		[SerializeField] float m_Value;
-		[SerializeField] float m_Size = 0.2f;
-		[SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-		internal override void ResetClone()
-		{
-			base.ResetClone();
-			m_OnValueChanged = new ScrollEvent();
-		}
-
-		// Kept within 0..1; a change raises onValueChanged.
+		// No scroll view reads it back: a value set is not kept.
 		public float value
 		{
-			get { return m_Value; }
-			set
-			{
-				float v = Mathf.Clamp01(value);
-				if (m_Value == v) return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(v);
-			}
+			set { }
 		}
 
-		public float size
-		{
-			get { return m_Size; }
-			set { m_Size = Mathf.Clamp01(value); }
-		}
-
-		public ScrollEvent onValueChanged
-		{
-			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
-		}
-
-		// Nothing is laid out or drawn: a rebuild leaves the value as it stands.
+		// Nothing is laid out or drawn: a rebuild changes nothing.
 		public virtual void Rebuild(CanvasUpdate executing)
 		{
 		}

@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
 		[SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
-		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
 		[SerializeField] float m_LineSpacing = 1f;
 
 		public virtual string text
@@ -34,10 +33,10 @@ namespace UnityEngine.UI
 			set { m_FontStyle = value; }
 		}
 
+		// Nothing is drawn: the alignment is not kept.
 		public TextAnchor alignment
 		{
-			get { return m_Alignment; }
-			set { m_Alignment = value; }
+			set { }
 		}
 
 		public float lineSpacing
