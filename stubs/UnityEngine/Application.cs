@@ -3,32 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform
-	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16
-	}
-
-	public enum NetworkReachability
-	{
-		NotReachable,
-		ReachableViaCarrierDataNetwork,
-		ReachableViaLocalAreaNetwork
-	}
-
 	public enum SystemLanguage
 	{
-		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-		Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-		Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-		Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-		Hungarian = 18
+		English,
+		French,
+		Italian
 	}
 
 	public static class Application
@@ -51,39 +30,24 @@ namespace UnityEngine
 			logMessageReceived?.Invoke(message, "", type);
 		}
 
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
-		public static string version => "1.0";
-		public static string unityVersion => "stand-in";
-		public static string productName => "Game";
 		public static string persistentDataPath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity-standin");
-		public static string temporaryCachePath => System.IO.Path.GetTempPath();
 		public static string dataPath => AppContext.BaseDirectory;
 		public static string streamingAssetsPath => System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+		// The machine's UI language, among those the game's string tables read; any other reads as English.
+		public static SystemLanguage systemLanguage => System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName switch
+		{
+			"fr" => SystemLanguage.French,
+			"it" => SystemLanguage.Italian,
+			_ => SystemLanguage.English
+		};
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static string loadedLevelName => StandInLoop.LoadedScene;
-		public static int loadedLevel => StandInLoop.LoadedSceneIndex;
 
 		public static void LoadLevel(string name)
 		{
 			StandInLoop.RequestSceneLoad(name);
-		}
-
-		public static AsyncOperation LoadLevelAsync(string name)
-		{
-			StandInLoop.RequestSceneLoad(name);
-			return new AsyncOperation { isDone = true };
-		}
-
-		public static void Quit()
-		{
-			Debug.Log("Application.Quit");
 		}
 
 		public static void OpenURL(string url)

@@ -45,9 +45,7 @@ namespace UnityEngine
 		public float panStereo { get; set; }
 		public int priority { get; set; } = 128;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
 
 		// A clip plays for its length (a placeholder clip has none); a looping clip plays until stopped.
 		public bool isPlaying
@@ -58,12 +56,6 @@ namespace UnityEngine
 				float length = (object)clip == null ? 0f : clip.length;
 				return loop || Time.time - startedAt < length;
 			}
-		}
-
-		public float time
-		{
-			get { return playing ? Time.time - startedAt : 0f; }
-			set { startedAt = Time.time - value; }
 		}
 
 		public void Play()
@@ -79,14 +71,6 @@ namespace UnityEngine
 			startedAt = Time.time + delay;
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
-
 		public void Stop()
 		{
 			playing = false;
@@ -96,11 +80,6 @@ namespace UnityEngine
 		public void Pause()
 		{
 			paused = true;
-		}
-
-		public void UnPause()
-		{
-			paused = false;
 		}
 	}
 
@@ -157,11 +136,5 @@ namespace UnityEngine
 		public float delay { get; set; } = 40f;
 		public float rate { get; set; } = 0.8f;
 		public float depth { get; set; } = 0.03f;
-	}
-
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 }

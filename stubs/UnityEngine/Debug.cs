@@ -6,7 +6,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
 		Log,
 		Exception
@@ -14,8 +13,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
-
 		static void Write(LogType type, object message, Object context)
 		{
 			string prefix = type == LogType.Log ? "" : type + ": ";
@@ -29,43 +26,10 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
 		public static void LogError(object message) => Write(LogType.Error, message, null);
 		public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception, null);
 		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
 
-		public static void Assert(bool condition)
-		{
-			if (!condition) Write(LogType.Assert, "Assertion failed", null);
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition) Write(LogType.Assert, message, null);
-		}
-
 		public static void Break()
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
 		{
 		}
 

@@ -31,23 +31,16 @@ namespace UnityEngine
 		public bool wordWrap { get; set; }
 		public bool richText { get; set; } = true;
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
-		public GUIStyleState hover { get; set; } = new GUIStyleState();
-		public GUIStyleState active { get; set; } = new GUIStyleState();
-		public GUIStyleState focused { get; set; } = new GUIStyleState();
-		public float fixedWidth { get; set; }
-		public float fixedHeight { get; set; }
 	}
 
 	public sealed class GUISkin : ScriptableObject
 	{
-		public Font font { get; set; }
 		public GUIStyle label { get; set; } = new GUIStyle();
 		public GUIStyle button { get; set; } = new GUIStyle();
 		public GUIStyle textField { get; set; } = new GUIStyle();
 		public GUIStyle textArea { get; set; } = new GUIStyle();
 		public GUIStyle box { get; set; } = new GUIStyle();
 		public GUIStyle toggle { get; set; } = new GUIStyle();
-		public GUIStyle window { get; set; } = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption
@@ -57,21 +50,12 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static GUISkin skin { get; set; } = new GUISkin();
-		public static Color color { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static int depth { get; set; }
-		public static bool enabled { get; set; } = true;
 
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
 		public static bool Button(Rect position, string text) => false;
 		public static bool Button(Rect position, string text, GUIStyle style) => false;
 		public static bool RepeatButton(Rect position, string text) => false;
-		public static bool RepeatButton(Rect position, string text, GUIStyle style) => false;
-		public static void Box(Rect position, string text) { }
-		public static string TextField(Rect position, string text) => text;
-		public static string TextArea(Rect position, string text) => text;
-		public static void DrawTexture(Rect position, Texture image) { }
 	}
 
 	public static class GUILayout
@@ -79,13 +63,8 @@ namespace UnityEngine
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) => false;
-		public static string TextField(string text, params GUILayoutOption[] options) => text;
 		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) => text;
 		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) => text;
-		public static GUILayoutOption Width(float width) => new GUILayoutOption();
-		public static GUILayoutOption Height(float height) => new GUILayoutOption();
 	}
 
 	public static class Gizmos

@@ -10,8 +10,6 @@ namespace UnityEngine
 		internal bool started;
 		internal bool onEnableCalled;
 
-		public bool useGUILayout { get; set; } = true;
-
 		internal override void ResetClone()
 		{
 			base.ResetClone();
@@ -22,7 +20,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return StandInLoop.StartCoroutine(this, routine, null);
+			return StandInLoop.StartCoroutine(this, routine);
 		}
 
 		public Coroutine StartCoroutine(string methodName)
@@ -38,22 +36,12 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return StandInLoop.StartCoroutine(this, routine, methodName);
+			return StandInLoop.StartCoroutine(this, routine);
 		}
 
 		public void StopCoroutine(IEnumerator routine)
 		{
 			StandInLoop.StopCoroutines(this, c => c.Root == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			StandInLoop.StopCoroutines(this, c => c == routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			StandInLoop.StopCoroutines(this, c => c.MethodName == methodName);
 		}
 
 		public void StopAllCoroutines()
@@ -63,37 +51,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			StandInLoop.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			StandInLoop.AddInvoke(this, methodName, time, repeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			StandInLoop.CancelInvokes(this, null);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			StandInLoop.CancelInvokes(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return StandInLoop.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return StandInLoop.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
+			StandInLoop.AddInvoke(this, methodName, time);
 		}
 	}
 }

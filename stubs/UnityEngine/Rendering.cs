@@ -6,14 +6,12 @@ namespace UnityEngine
 	public enum RenderMode
 	{
 		ScreenSpaceOverlay,
-		ScreenSpaceCamera,
-		WorldSpace
+		ScreenSpaceCamera
 	}
 
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2,
 		Depth = 3,
 		Nothing = 4
 	}
@@ -43,17 +41,13 @@ namespace UnityEngine
 		public int pixelWidth => (int)(Screen.width * rect.width);
 		public int pixelHeight => (int)(Screen.height * rect.height);
 
-		float? aspectOverride;
-
 		public float aspect
 		{
-			get { return aspectOverride ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); }
-			set { aspectOverride = value; }
+			get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; }
 		}
 
 		public void ResetAspect()
 		{
-			aspectOverride = null;
 		}
 
 		// Half the view's extent at a distance along the view: fixed for an orthographic camera, growing for a perspective one.
@@ -84,12 +78,6 @@ namespace UnityEngine
 			return ViewportToWorldPoint(new Vector3((position.x - Screen.width * rect.x) / pixelWidth, (position.y - Screen.height * rect.y) / pixelHeight, position.z));
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			return new Vector3(v.x * pixelWidth + Screen.width * rect.x, v.y * pixelHeight + Screen.height * rect.y, v.z);
-		}
-
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
@@ -107,29 +95,9 @@ namespace UnityEngine
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public bool overrideSorting { get; set; }
 		public float planeDistance { get; set; } = 100f;
-		public bool pixelPerfect { get; set; }
 		public float scaleFactor { get; set; } = 1f;
-
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (Transform t = transform.parent; (object)t != null; t = t.parent)
-				{
-					Canvas c = t.GetComponent<Canvas>();
-					if ((object)c != null) root = c;
-				}
-				return root;
-			}
-		}
-
-		public static void ForceUpdateCanvases()
-		{
-		}
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -142,18 +110,7 @@ namespace UnityEngine
 
 	public sealed class CanvasRenderer : Component
 	{
-		Color color = Color.white;
-		float alpha = 1f;
-
-		public void SetColor(Color color) => this.color = color;
-		public Color GetColor() => color;
-		public void SetAlpha(float alpha) => this.alpha = alpha;
-		public float GetAlpha() => alpha;
-		public bool cull { get; set; }
-
-		public void Clear()
-		{
-		}
+		public void SetAlpha(float alpha) { }
 	}
 
 	public class Renderer : Component
@@ -161,10 +118,8 @@ namespace UnityEngine
 		Material[] materials = new Material[0];
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 
 		public Material material
 		{
@@ -177,14 +132,6 @@ namespace UnityEngine
 			get { return material; }
 			set { material = value; }
 		}
-
-		public Material[] sharedMaterials
-		{
-			get { return materials; }
-			set { materials = value; }
-		}
-
-		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
 	public sealed class MeshRenderer : Renderer
@@ -206,20 +153,9 @@ namespace UnityEngine
 		public Vector2[] uv2 { get; set; } = new Vector2[0];
 		public Vector4[] tangents { get; set; } = new Vector4[0];
 		public Bounds bounds { get; set; }
-		public int vertexCount => vertices.Length;
 
 		public void MarkDynamic()
 		{
-		}
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			uv = new Vector2[0];
-			uv2 = new Vector2[0];
-			tangents = new Vector4[0];
-			colors = new Color[0];
-			triangles = new int[0];
 		}
 
 		public void RecalculateBounds()
@@ -243,40 +179,17 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1136;
 		public static int height { get; private set; } = 640;
-		public static float dpi => 326f;
-		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
-		}
-	}
-
-	public enum ScreenOrientation
-	{
-		Unknown,
-		Portrait,
-		PortraitUpsideDown,
-		LandscapeLeft,
-		LandscapeRight,
-		AutoRotation
 	}
 
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 }

@@ -2,7 +2,6 @@
 // under src/Resources (copied beside the build); art asked for by type comes back as a blank placeholder; anything
 // else (prefabs, missing text tables) comes back null as for a missing asset.
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -59,24 +58,9 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return new Object[0];
-		}
-
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			return new Object[0];
-		}
-
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
 			return new T[0];
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return new ResourceRequest(null);
 		}
 
 		public static ResourceRequest LoadAsync(string path, Type type)
@@ -119,58 +103,19 @@ namespace UnityEngine
 		}
 
 		public Object asset { get; }
-
-		public Object[] allAssets => (object)asset == null ? new Object[0] : new[] { asset };
-	}
-
-	public class AssetBundleCreateRequest : AsyncOperation
-	{
-		public AssetBundle assetBundle { get; internal set; }
 	}
 
 	// A bundle answers like Resources: art by type is a blank placeholder, anything else is missing.
 	public sealed class AssetBundle : Object
 	{
-		public Object mainAsset => null;
-
-		public Object LoadAsset(string name)
-		{
-			return null;
-		}
-
 		public Object LoadAsset(string name, Type type)
 		{
 			return Resources.Placeholder(name, type);
 		}
 
-		public T LoadAsset<T>(string name) where T : Object
-		{
-			return (T)Resources.Placeholder(name, typeof(T));
-		}
-
 		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{
 			return new AssetBundleRequest(Resources.Placeholder(name, type));
-		}
-
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
-		{
-			return new AssetBundleRequest(Resources.Placeholder(name, typeof(T)));
-		}
-
-		public bool Contains(string name)
-		{
-			return false;
-		}
-
-		public string[] GetAllAssetNames()
-		{
-			return new string[0];
-		}
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			destroyed = true;
 		}
 	}
 
@@ -180,38 +125,26 @@ namespace UnityEngine
 		{
 			return true;
 		}
-
-		public static bool ready => true;
 	}
 
-	// An HTTP GET (or POST with a form) that a coroutine can wait for.
+	// An HTTP GET that a coroutine can wait for.
 	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
 		byte[] data = new byte[0];
 
-		public WWW(string url) : this(url, (byte[])null)
-		{
-		}
-
-		public WWW(string url, WWWForm form) : this(url, form == null ? null : form.data)
-		{
-		}
-
-		public WWW(string url, byte[] postData)
+		public WWW(string url)
 		{
 			this.url = url;
-			task = Fetch(url, postData);
+			task = Fetch(url);
 		}
 
-		async Task Fetch(string url, byte[] postData)
+		async Task Fetch(string url)
 		{
 			try
 			{
-				HttpResponseMessage response = postData == null
-					? await client.GetAsync(url).ConfigureAwait(false)
-					: await client.PostAsync(url, new ByteArrayContent(postData)).ConfigureAwait(false);
+				HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false);
 				data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 				if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
@@ -224,38 +157,11 @@ namespace UnityEngine
 		public string url { get; }
 		public string error { get; private set; }
 		public bool isDone => task.IsCompleted;
-		public float progress => isDone ? 1f : 0f;
-		public byte[] bytes => data;
 		public string text => System.Text.Encoding.UTF8.GetString(data);
 		public override bool keepWaiting => !isDone;
 
 		public void Dispose()
 		{
-		}
-	}
-
-	public sealed class WWWForm
-	{
-		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-
-		public void AddField(string fieldName, string value)
-		{
-			fields.Add(new KeyValuePair<string, string>(fieldName, value));
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
-		public byte[] data
-		{
-			get
-			{
-				var parts = new List<string>();
-				foreach (var f in fields) parts.Add(Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? ""));
-				return System.Text.Encoding.UTF8.GetBytes(string.Join("&", parts));
-			}
 		}
 	}
 }

@@ -16,21 +16,18 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static string pendingScene;
-		static float fixedAccumulator;
 
 		class PendingInvoke
 		{
 			public MonoBehaviour Owner;
 			public string Method;
 			public float Due;
-			public float Repeat;
 		}
 
 		// Called with the scene's name when the game loads a scene, after the objects not kept are dropped.
 		public static Action<string> SceneLoader;
 
 		internal static string LoadedScene = "";
-		internal static int LoadedSceneIndex;
 
 		public static void Frames(int n)
 		{
@@ -40,23 +37,16 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance();
-			fixedAccumulator += Time.deltaTime;
-			while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
-			{
-				fixedAccumulator -= Time.fixedDeltaTime;
-				foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate", null, false);
-			}
 			foreach (MonoBehaviour mb in Behaviours())
 			{
 				if (mb.started || !mb.isActiveAndEnabled) continue;
 				mb.started = true;
-				if (Call(mb, "Start", null, false) is IEnumerator routine) StartCoroutine(mb, routine, null);
+				if (Call(mb, "Start", null, false) is IEnumerator routine) StartCoroutine(mb, routine);
 			}
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update", null, false);
 			RunInvokes();
-			StepCoroutines(false);
+			StepCoroutines();
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate", null, false);
-			StepCoroutines(true);
 			RunDestroys();
 			if (pendingScene != null)
 			{
@@ -79,10 +69,8 @@ namespace UnityEngine
 			invokes.Clear();
 			destroyQueue.Clear();
 			pendingScene = null;
-			fixedAccumulator = 0f;
 			SceneLoader = null;
 			LoadedScene = "";
-			LoadedSceneIndex = 0;
 			Time.ResetClock();
 			PlayerPrefs.DeleteAll();
 		}
@@ -228,7 +216,7 @@ namespace UnityEngine
 			if (mb.destroyed) return;
 			DisableBehaviour(mb);
 			StopCoroutines(mb, co => true);
-			CancelInvokes(mb, null);
+			CancelInvokes(mb);
 			if (mb.awoken) Call(mb, "OnDestroy", null, false);
 		}
 
@@ -254,7 +242,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!owner.gameObject.activeInHierarchy || owner.destroyed)
@@ -262,7 +250,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine(owner, routine, methodName);
+			var co = new Coroutine(owner, routine);
 			coroutines.Add(co);
 			Step(co);
 			return co;
@@ -278,10 +266,8 @@ namespace UnityEngine
 			}
 		}
 
-		static bool Ready(Coroutine co, bool endOfFrame)
+		static bool Ready(Coroutine co)
 		{
-			if (co.Waiting is WaitForEndOfFrame) return endOfFrame;
-			if (endOfFrame) return false;
 			if (co.LastStepFrame == Time.frameCount) return false;
 			if (co.Waiting is WaitForSeconds) return Time.time >= co.ResumeAt;
 			if (co.Waiting is Coroutine inner) return inner.Done;
@@ -289,12 +275,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		static void StepCoroutines(bool endOfFrame)
+		static void StepCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
 				if (co.Done) continue;
-				if (!Ready(co, endOfFrame)) continue;
+				if (!Ready(co)) continue;
 				Step(co);
 			}
 		}
@@ -343,19 +329,14 @@ namespace UnityEngine
 			coroutines.Remove(co);
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
 		{
-			invokes.Add(new PendingInvoke { Owner = owner, Method = method, Due = Time.time + delay, Repeat = repeat });
+			invokes.Add(new PendingInvoke { Owner = owner, Method = method, Due = Time.time + delay });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
-			invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invokes.Exists(i => i.Owner == (object)owner && (method == null || i.Method == method));
+			invokes.RemoveAll(i => i.Owner == (object)owner);
 		}
 
 		static void RunInvokes()
@@ -368,8 +349,7 @@ namespace UnityEngine
 					invokes.Remove(i);
 					continue;
 				}
-				if (i.Repeat > 0f) i.Due += i.Repeat;
-				else invokes.Remove(i);
+				invokes.Remove(i);
 				Call(i.Owner, i.Method, null, true);
 			}
 		}
@@ -395,7 +375,6 @@ namespace UnityEngine
 				}
 			}
 			LoadedScene = scene;
-			Time.SceneLoaded();
 			if (SceneLoader != null)
 			{
 				try
@@ -407,7 +386,6 @@ namespace UnityEngine
 					Debug.LogException(e);
 				}
 			}
-			foreach (MonoBehaviour mb in Behaviours()) if (mb.isActiveAndEnabled) SendTo(mb, "OnLevelWasLoaded", LoadedSceneIndex);
 		}
 	}
 }

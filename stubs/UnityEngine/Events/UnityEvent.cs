@@ -41,11 +41,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke()
 		{
 			foreach (Delegate d in Calls()) ((UnityAction)d)();
@@ -77,11 +72,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0, T1> call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0, T1> call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke(T0 arg0, T1 arg1)

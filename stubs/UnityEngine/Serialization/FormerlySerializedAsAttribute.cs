@@ -1,16 +1,9 @@
-// Stand-in for the Unity engine: the namespace UnityEngine.Serialization, which src/ imports; the attribute only records the old field name.
+// Stand-in for the Unity engine: the namespace UnityEngine.Serialization, which src/ imports; nothing in it is used.
 using System;
 
 namespace UnityEngine.Serialization
 {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		public FormerlySerializedAsAttribute(string oldName)
-		{
-			this.oldName = oldName;
-		}
-
-		public string oldName { get; }
 	}
 }
