@@ -61,11 +61,6 @@ namespace UnityEngine
 		{
 			return owner.GetComponentsInChildren<T>(includeInactive);
 		}
-
-		public T GetComponentInParent<T>()
-		{
-			return owner.GetComponentInParent<T>();
-		}
 	}
 
 	public class Behaviour : Component

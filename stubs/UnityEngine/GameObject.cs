@@ -102,7 +102,7 @@ namespace UnityEngine
 		{
 			if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
 					if (t != null && t != componentType && (object)GetComponent(t) == null) AddComponent(t);
 			if (typeof(Transform).IsAssignableFrom(componentType))
 			{
@@ -196,22 +196,6 @@ namespace UnityEngine
 				Collect(child.gameObject, type, includeInactive, firstOnly, result);
 				if (firstOnly && result.Count > 0) return;
 			}
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = transformComponent; (object)t != null; t = t.parent)
-			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if ((object)c != null) return c;
-			}
-			return null;
 		}
 
 		public void SendMessage(string methodName)

@@ -97,7 +97,6 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 		public bool overrideSorting { get; set; }
 		public float planeDistance { get; set; } = 100f;
-		public float scaleFactor { get; set; } = 1f;
 	}
 
 	public sealed class CanvasGroup : Behaviour

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; } = Step;
-		public static float unscaledDeltaTime { get; private set; } = Step;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float realtimeSinceStartup => unscaledTime;
@@ -16,7 +15,6 @@ namespace UnityEngine
 		internal static void Advance()
 		{
 			frameCount++;
-			unscaledDeltaTime = Step;
 			deltaTime = Step * timeScale;
 			unscaledTime += Step;
 			time += deltaTime;
@@ -29,7 +27,6 @@ namespace UnityEngine
 			frameCount = 0;
 			timeScale = 1f;
 			deltaTime = Step;
-			unscaledDeltaTime = Step;
 		}
 	}
 }

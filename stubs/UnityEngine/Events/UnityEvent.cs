@@ -55,11 +55,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in Calls()) ((UnityAction<T0>)d)(arg0);
