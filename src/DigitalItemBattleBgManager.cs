@@ -10,7 +10,7 @@ internal class DigitalItemBattleBgManager : ParamSaveLoad
 	static readonly string FILE_NAME = "DigitalItemBattleBgData";
 
 	/// <summary>バトル背景データのリスト.</summary>
-	static List<T_digital_item_data> data;
+	static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
 	/// <summary>
 	/// バトル背景データのリストを返す.

@@ -12,6 +12,16 @@ public static class GameData
 		DeckManager.Load();
 		MissionDataManager.Load();
 		DigitalItemBattleBgManager.Load();
+		DigitalItemBattleEffectManager.Load();
+		DigitalItemCardSleeveManager.Load();
+		DigitalItemDeckSlotManager.Load();
+		DigitalItemMatchingMessageManager.Load();
+		DigitalItemMenuCharManager.Load();
 		FriendNameManager.Load();
+		// The draw tables are built from the card master; Init appends, so each starts afresh.
+		NormalGachaRaffle.DeleteInstance();
+		NormalGachaRaffle.Instance.Init();
+		StartGachaRaffle.DeleteInstance();
+		StartGachaRaffle.Instance.Init();
 	}
 }

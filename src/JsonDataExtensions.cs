@@ -59,10 +59,11 @@ public static class JsonDataExtensions
 	}
 
 	/// <summary>
-	/// Parses text as JSON; text that is not JSON, empty text included, gives null.
+	/// Parses text as JSON; text that is not JSON, null or empty text included, gives null.
 	/// </summary>
 	public static JsonData ToObject( this string json )
 	{
+		if( string.IsNullOrEmpty( json ) ) return null;
 		try
 		{
 			JsonData data = LitJson.JsonMapper.ToObject( json );

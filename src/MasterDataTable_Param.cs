@@ -8,7 +8,7 @@ using System.Linq;
 class DigitalItemBattleEffectManager : ParamSaveLoad
 {
     static readonly string FILE_NAME = "DigitalItemBattleEffectData";
-    static List<T_digital_item_data> data;
+    static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
     static public List<T_digital_item_data> Get()
     {
@@ -152,8 +152,7 @@ class DigitalItemBattleEffectManager : ParamSaveLoad
     }
 
     /// <summary>
-    /// On failure, data keeps its previous value, which may still be null if nothing was loaded or
-    /// parsed yet. In that case the other methods that read data.Count will throw.
+    /// On failure, data keeps its previous value, an empty list if nothing was loaded or parsed yet.
     /// </summary>
     static public bool Load()
     {
@@ -197,7 +196,7 @@ class DigitalItemBattleEffectManager : ParamSaveLoad
 class DigitalItemCardSleeveManager : ParamSaveLoad
 {
     static readonly string FILE_NAME = "DigitalItemCardSleeveData";
-    static List<T_digital_item_data> data;
+    static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
     static public List<T_digital_item_data> Get()
     {
@@ -389,7 +388,7 @@ class DigitalItemCardSleeveManager : ParamSaveLoad
 class DigitalItemDeckSlotManager : ParamSaveLoad
 {
     static readonly string FILE_NAME = "DigitalItemDeckSlotData";
-    static List<T_digital_item_data> data;
+    static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
     static public List<T_digital_item_data> Get()
     {
@@ -398,8 +397,6 @@ class DigitalItemDeckSlotManager : ParamSaveLoad
 
     static public List<T_digital_item_data> GetClone()
     {
-        // Only this manager's clone tolerates data being null. The other managers' GetClone throws
-        // before Load or ParseJson has run.
         if (data == null)
         {
             return null;
@@ -585,7 +582,7 @@ class DigitalItemDeckSlotManager : ParamSaveLoad
 class DigitalItemMatchingMessageManager : ParamSaveLoad
 {
     static readonly string FILE_NAME = "DigitalItemMatchingMessageData";
-    static List<T_digital_item_data> data;
+    static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
     static public List<T_digital_item_data> Get()
     {
@@ -755,7 +752,7 @@ class DigitalItemMatchingMessageManager : ParamSaveLoad
 class DigitalItemMenuCharManager : ParamSaveLoad
 {
     static readonly string FILE_NAME = "DigitalItemMenuCharData";
-    static List<T_digital_item_data> data;
+    static List<T_digital_item_data> data = new List<T_digital_item_data>();
 
     static public List<T_digital_item_data> Get()
     {

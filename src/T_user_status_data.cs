@@ -13,8 +13,8 @@ public class T_user_status_data
 	public string menu_char_id = string.Empty;
 	public string matching_message_id = string.Empty;
 	public string battle_bg_id = string.Empty;
-	public string battle_effect_id = string.Empty;
-	public string card_sleeve_id = string.Empty;
+	public string battle_effect_id = "-1";
+	public string card_sleeve_id = "-1";
 	public string battle_rank_id = string.Empty;
 	public string best_battle_rank_id_so_far = string.Empty;
 	public int last_month_rank;

@@ -82,7 +82,7 @@ internal class UserCardDataManager: ParamSaveLoad
 	/// Load, Save, AllSave and ParseJson all replace or refill this list, so a reference taken from
 	/// Get() can change underneath the caller.
 	/// </summary>
-	private static List<T_card_binder_data>			data							= null;
+	private static List<T_card_binder_data>			data							= new List<T_card_binder_data>();
 	
 	
 	/// <summary>
@@ -103,8 +103,7 @@ internal class UserCardDataManager: ParamSaveLoad
 	
 	
 	/// <summary>
-	/// Shallow copy: the list is new but the card objects are shared. Requires data to be set
-	/// first, because the List constructor throws on null.
+	/// Shallow copy: the list is new but the card objects are shared.
 	/// </summary>
 	public static List<T_card_binder_data>			GetClone()
 	{

@@ -1,10 +1,79 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // Saves go to the stand-in's Application.persistentDataPath (under /tmp); each test deletes what it wrote.
 public class DataTests
 {
+	// The card master, put in ParameterBase's table field as MenuTests does: one lineup (dragon radar)
+	// leader of each rarity, and card "19", the draw's answer when it hits no entry, off the lineup.
+	static void SetCardMaster()
+	{
+		var rows = new List<M_card> { new M_card { id = "19", rarity_id = "1", card_type_id = "2", is_dragon_radar = "false" } };
+		foreach (string rarity in new[] { "7", "4", "3", "2", "1", "5" })
+		{
+			rows.Add(new M_card { id = "20" + rarity, rarity_id = rarity, card_type_id = "1", is_dragon_radar = "true" });
+		}
+		typeof(ParameterBase<M_card>).GetField("rows", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rows.ToArray());
+	}
+
+	// With no save file, GameData's start leaves an empty card list and builds the draw tables; the
+	// gacha screen's draw then adds a lineup card to the list and saves it.
+	[Fact]
+	public void FirstStartGachaDrawAddsALineupCardAndSavesIt()
+	{
+		StandInLoop.Reset();
+		UserCardDataManager.DataDelete();
+		SetCardMaster();
+		try
+		{
+			GameData.Init();
+
+			// As MenuStateGachaPaySelect draws.
+			M_card card = NormalGachaRaffle.Instance.Raffle();
+			T_card_binder_data binder = new T_card_binder_data();
+			binder.user_has_card_id = UserCardDataManager.GetUserHasCardId();
+			binder.card_id = card.id;
+			UserCardDataManager.Get().Add(binder);
+			Assert.True(UserCardDataManager.Save());
+
+			Assert.True(UserCardDataManager.Load());
+			Assert.Equal(card.id, Assert.Single(UserCardDataManager.Get()).card_id);
+			Assert.Equal("true", card.is_dragon_radar);
+			// The start draw takes the lineup's ★3 leader.
+			Assert.Equal("203", StartGachaRaffle.Instance.Raffle().id);
+		}
+		finally
+		{
+			UserCardDataManager.DataDelete();
+		}
+	}
+
+	// A sleeve bought on the prize screen is saved; after a restart GameData's start reads it back.
+	[Fact]
+	public void BoughtDigitalItemIsOwnedAgainAfterTheManagersLoadAfresh()
+	{
+		StandInLoop.Reset();
+		DigitalItemCardSleeveManager.DataDelete();
+		try
+		{
+			// As MenuStatePrizeDigitalItemPurchase buys.
+			DigitalItemCardSleeveManager.SetBuy("7");
+			Assert.True(DigitalItemCardSleeveManager.Save());
+
+			// A restart: the list as a new process has it, before anything is loaded.
+			typeof(DigitalItemCardSleeveManager).GetField("data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<T_digital_item_data>());
+			GameData.Init();
+
+			Assert.True(DigitalItemCardSleeveManager.IsOwned("7"));
+		}
+		finally
+		{
+			DigitalItemCardSleeveManager.DataDelete();
+		}
+	}
+
 	// A deck parsed from a reply is saved, found again under its name and read back by Load,
 	// not kept from memory: the tutorial decks put in between are replaced by the saved ones.
 	[Fact]
