@@ -55,7 +55,6 @@ namespace Battle
 			ATTACK_SELECT_INDEX		= 1,
 			TARGET_SELECT_POSITION	= 2,
 			TARGET_SELECT_INDEX		= 3,
-			EFFECT_TIMING			= 4,
 		}
 
 		/// <summary>

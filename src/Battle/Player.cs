@@ -86,9 +86,13 @@ namespace Battle
 			return HeroCard.PlayerType;
 		}
 
+		// The flag goes on the deck's base hero, which the hero card reads, and on the hero in play;
+		// the hero in play then becomes the form the card shows.
 		public void SetEvert( CardInfo.STATE state, bool enable )
 		{
+			Deck.GetHero()[0].SetState( state, enable );
 			HeroCard.SetState( state, enable );
+			HeroCard = HeroCard.Card.GetCardInfo();
 		}
 
 		//--------------------------------------------

@@ -1052,7 +1052,7 @@ namespace Battle
 				//---------------
 				// 発動する.
 				log.LogType = PlayLogInfo.TYPE.COUNTER_EXEC;
-				log.Param[(int)PlayLogInfo.PARAM.EFFECT_TIMING] = (int)DefaultCounterBase.COUNTER_TYPE.APPEAR;
+				log.Param[(int)PhaseBase.CounterSkillFlow.LOG_SKILL_EXEC.EXEC] = 1;	// 発動する
 				log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)mainSelectCardInfo.Position;
 				log.Param[(int)PlayLogInfo.PARAM.INDEX] = mainSelectCardInfo.PosIndex;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Battle;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,7 @@ public class BattleEngineTests
 		CardInfo card = new CardInfo();
 		card.UID = uid;
 		card.SysID = uid.ToString();
+		card.ImageID = card.SysID;
 		card.Type = "2";
 		card.Color = color;
 		card.Position = CardInfo.POSITION.DECK;
@@ -93,6 +95,117 @@ public class BattleEngineTests
 		Assert.Equal(2, me.HandCard[2].PosIndex);
 		Assert.Equal(3000, me.CharacterCard[0].Power);
 		Assert.Empty(cpu.CharacterCard);
+	}
+
+	// プレハブのカード: 表と裏の面、パワー・スキル・選択の板
+	static T MakeView<T>() where T : Card
+	{
+		GameObject obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		T card = obj.AddComponent<T>();
+		card.m_Front = new GameObject("Front");
+		card.m_Back = new GameObject("Back");
+		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
+		{
+			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, new GameObject(plate));
+		}
+		GameObject power = new GameObject("PowerText");
+		power.AddComponent<TextMesh>();
+		power.AddComponent<MeshRenderer>();
+		power.AddComponent<MenuText>();
+		power.transform.SetParent(((GameObject)typeof(Card).GetField("m_PowerPlate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).transform, false);
+		obj.SetActive(true);
+		return card;
+	}
+
+	// 進化した姿で始まるチュートリアルのように: ヒーローは進化した姿になり、カードがその姿のMOVEを外す
+	[Fact]
+	public void AnEvolvedHeroIsTheEvolvedFormThatItsCardMoves()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("MainCamera").AddComponent<Camera>();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		Player cpu = field.GetPlayer(2);
+		CardInfo[] hero = cpu.Deck.GetHero();
+		HeroCard card = MakeView<HeroCard>();
+		card.SetHeroCard(hero);
+
+		cpu.SetEvert(CardInfo.STATE.EVOLUTION, true);
+		cpu.HeroCard.SetState(CardInfo.STATE.MOVE, true);
+		Assert.Same(hero[1], cpu.HeroCard);
+		Assert.True(card.IsEvolution());
+		// 進化の演出はカードの姿のCONTROLを外す
+		Assert.Same(cpu.HeroCard, card.Info);
+
+		StandInLoop.Frames(60);
+		Assert.False(cpu.HeroCard.IsState(CardInfo.STATE.MOVE));
+	}
+
+	// 返答したカウンターのカードを見せる
+	class CounterFlow : PhaseBase.CounterSkillFlow
+	{
+		public STATE State { get { return m_State; } }
+		public CardInfo Selected { get { return m_SelectCardInfo; } }
+	}
+
+	// ミッション1のCPUは、相手が場に出した"50"にカード"123"のカウンターを使い、カウンターの流れはそれを使うと読む
+	[Fact]
+	public void TheMission1CpusCounterOnPlacementIsTakenAsUsed()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		Setting.Instance.m_IsTutorial = true;
+		Setting.Instance.m_TutorialStage = TutorialApplication.TutorialStage.Additional_Mission1;
+		new GameObject("MainCamera").AddComponent<Camera>();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(1, "player", 0, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		PlayLog.Instance.SetPlayPlayer(me);
+		CardInfo[] hero = cpu.Deck.GetHero();
+		hero[0].FeatureID = "フリーザ軍";
+		MakeView<HeroCard>().SetHeroCard(hero);
+
+		CardInfo placed = MakeCard(150, Defines.PLAYER.PLAY, 1, "1", 1000);
+		placed.SysID = "50";
+		me.AppendList(me.CharacterCard, placed);
+		CardInfo counter = MakeCard(250, Defines.PLAYER.ENEMY_1, 2, "1", 0);
+		counter.SysID = "123";
+		counter.Position = CardInfo.POSITION.HAND;
+		counter.SkillList.Add(Battle.Skill_NA_0123.CounterPlace.Create());
+		counter.SkillList[0].Info = counter;
+		cpu.AppendList(cpu.HandCard, counter);
+		Card view = MakeView<Card>();
+		view.SetCard(counter, null);
+		field.m_CardList.Add(view);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		SkillFlow skill_flow = new SkillFlow();
+		skill_flow.CheckSkill(state, me, cpu);
+		field.m_ThinkingRoutineManager = new GameObject("AI").AddComponent<ThinkingRoutineManager>();
+		field.m_ThinkingRoutineManager.Init(state);
+		field.m_ThinkingRoutineManager.AddThinkingRoutine(cpu, me, true);
+
+		CounterFlow flow = new CounterFlow();
+		flow.Start(new PhaseMain(), skill_flow, state, DefaultCounterBase.COUNTER_TYPE.APPEAR, me, cpu);
+		// チェックしてCPUのログを待ち、使うなら支払いへ(使わないなら終了へ)
+		for (int i = 0; i < 300 && flow.State <= PhaseBase.CounterSkillFlow.STATE.LOG_WAIT; i++)
+		{
+			flow.Update(false);
+			StandInLoop.Frame();
+		}
+		Assert.Equal(PhaseBase.CounterSkillFlow.STATE.PAY_COST, flow.State);
+		Assert.Same(counter, flow.Selected);
 	}
 
 	[Fact]

@@ -95,4 +95,16 @@ public class SkillTests
 		Assert.False(skill.Update(phase, me, cpu));
 		Assert.Single(me.HandCard);
 	}
+
+	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない
+	[Fact]
+	public void ADeckCardWithoutAnNaSkillGetsNoSkills()
+	{
+		StandInLoop.Reset();
+		SetMaster(new[] { new M_card { id = "26", skill_id = "26", card_type_id = "2" } });
+		SetMaster(new[] { new M_skill { id = "26", detail_text_id = "skill_26" } });
+		CardInfo card = MakeCard(51, "26", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.DECK);
+		SkillList.CreateSkillList(ref card);
+		Assert.Empty(card.SkillList);
+	}
 }
