@@ -107,15 +107,16 @@ public class BattleEngineTests
 		card.m_Back = new GameObject("Back");
 		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
 		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
-		{
-			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, new GameObject(plate));
-		}
 		GameObject power = new GameObject("PowerText");
 		power.AddComponent<TextMesh>();
 		power.AddComponent<MeshRenderer>();
 		power.AddComponent<MenuText>();
-		power.transform.SetParent(((GameObject)typeof(Card).GetField("m_PowerPlate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card)).transform, false);
+		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
+		{
+			GameObject plate_obj = new GameObject(plate);
+			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, plate_obj);
+			if (plate == "m_PowerPlate") power.transform.SetParent(plate_obj.transform, false);
+		}
 		obj.SetActive(true);
 		return card;
 	}

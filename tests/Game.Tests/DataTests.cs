@@ -6,7 +6,7 @@ using Xunit;
 // Saves go to the stand-in's Application.persistentDataPath (under /tmp); each test deletes what it wrote.
 public class DataTests
 {
-	// The card master, put in ParameterBase's table field as MenuTests does: one lineup (dragon radar)
+	// The card master, put in ParameterBase's table field as the other tests do: one lineup (dragon radar)
 	// leader of each rarity, and card "19", the draw's answer when it hits no entry, off the lineup.
 	static void SetCardMaster()
 	{
@@ -15,7 +15,7 @@ public class DataTests
 		{
 			rows.Add(new M_card { id = "20" + rarity, rarity_id = rarity, card_type_id = "1", is_dragon_radar = "true" });
 		}
-		typeof(ParameterBase<M_card>).GetField("rows", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rows.ToArray());
+		SkillTests.SetMaster(rows.ToArray());
 	}
 
 	// With no save file, GameData's start leaves an empty card list and builds the draw tables; the

@@ -15,7 +15,7 @@ public class MenuTests
 		{
 			rows.Add(new M_card { id = id.ToString(), name_text_id = "card_name_" + id, card_type_id = "2", power = 1000 + id, cooperation = "False", upgrade = "False" });
 		}
-		typeof(ParameterBase<M_card>).GetField("rows", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rows.ToArray());
+		SkillTests.SetMaster(rows.ToArray());
 	}
 
 	static Dictionary<string, int> CountIds(List<Battle.CardInfo> deck)

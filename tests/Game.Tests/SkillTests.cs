@@ -8,7 +8,7 @@ public class SkillTests
 {
 	// The build holds no master table, and ParameterBase reads its rows only from one, so the rows
 	// are put in its table field.
-	static void SetMaster<T>(T[] rows)
+	internal static void SetMaster<T>(T[] rows)
 	{
 		typeof(ParameterBase<T>).GetField("rows", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, rows);
 	}
