@@ -72,7 +72,7 @@ public class AssetBundleResourceCache : SingletonMonoBehaviour<AssetBundleResour
         cacheNameList[name] = cache;
         name = StringTable.Instance.GetBuiltInFilePath(name);
 		var resource = Resources.Load (name) as T;
-        CacheData cacheData = cacheNameList[name];
+        CacheData cacheData = cache;
         if (resource != null)
         {
 			cacheData.data = resource as Object;
@@ -85,6 +85,7 @@ public class AssetBundleResourceCache : SingletonMonoBehaviour<AssetBundleResour
         }
         else
         {
+            cacheData.isError = true;
             foreach (var item in cacheData.callbackList)
             {
                 item(null);
