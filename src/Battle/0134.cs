@@ -230,6 +230,8 @@ namespace Battle
 				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_DECK_INDEX_1] = -1;
 				// 対象枚数 
 				List<CardInfo> deck = new List<CardInfo>(current_player.Deck.GetCard(CardInfo.POSITION.DECK));
+				// 上から7枚のみ対象
+				deck = deck.GetRange(0, Mathf.Min(7, deck.Count));
 				// Checks a fixed priority order of SysIDs and takes the first one that matches.
 				int index = deck.FindIndex((CardInfo x) => {return(x.SysID == "147");});	// フリーザ
 				index = (-1) != index ? index : deck.FindIndex((CardInfo x) => {return(x.SysID == "140");});	// クウラ親子
@@ -504,6 +506,11 @@ namespace Battle
 							if(0 < m_SelectNum)
 							{
 								m_SelectCard = Field.Instance.m_SelectCardListFlow.GetSelectCard(0);	// 1枚前提
+								PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = m_SelectCard.Info.PosIndex;
+							}
+							else
+							{
+								PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = -1;
 							}
 							m_State = STATE.ENERGY_MOVE;
 						});
