@@ -171,6 +171,8 @@ namespace Battle
                 if (m_State == STATE.NONE )
                 {
                     this.PlayLogInfo = log;
+                    m_CurrentPlayer = current_player;
+                    m_TargetPlayer = target_player;
                     bool is_random = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
                     // When this side is only replaying a log, the discarded card comes from the
                     // recorded index instead of a player choice.
