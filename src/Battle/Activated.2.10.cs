@@ -115,11 +115,11 @@ namespace Battle
                     // ブロリーのIDが存在するか
                     bool is_find = false;
 
-                    // Activation needs a fielded card whose CharaID equals TARGET_CHARA_ID
-                    // exactly, while IsSelectableCard only checks that the ID contains it.
+                    // Activation needs a fielded card that IsSelectableCard accepts, i.e. whose
+                    // CharaID contains TARGET_CHARA_ID.
                     for (int i = 0; i < current_player.CharacterCard.Count; i++)
                     {
-                        if (current_player.CharacterCard[i].CharaID == TARGET_CHARA_ID)
+                        if (IsSelectableCard(current_player.CharacterCard[i]))
                         {
                             is_find = true;
                             break;  // 一つでも見つかればOK
