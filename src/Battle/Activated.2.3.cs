@@ -199,6 +199,7 @@ public class Activated : SkillBase
                     {
                         PlayLog.Instance.AddLog( PlayLogInfo );
                     }
+                    m_State = STATE.EXEC;
                 }
                 else
                 {
