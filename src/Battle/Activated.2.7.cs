@@ -213,9 +213,9 @@ namespace Battle
 					}
 					break;
 				case STATE.UP_PARAM:
-					// This waits while IsFadeActive is true, unlike the EXEC states in the other
-					// skills, which wait for it to become false.
-					if (Field.Instance.m_FieldUI.IsFadeActive ()) {
+					// This waits until IsFadeActive becomes false, like the EXEC states in the
+					// other skills.
+					if (!Field.Instance.m_FieldUI.IsFadeActive ()) {
 						for (int i = 0; i < target_player.CharacterCard.Count; i++) {
 							target_player.CharacterCard [i].Card.SetLayer (LayerMask.NameToLayer ("Default"));
 						}
