@@ -330,8 +330,9 @@ namespace Battle
                 }
 
                 List<CardInfo> opponent = new List<CardInfo>(target_player.CharacterCard);
-                // Sorts by descending power. The FIELD and BARRIER filter used in IsExecute is not
-                // applied here.
+                opponent.RemoveAll(info => info.IsState(CardInfo.STATE.FIELD) || info.IsState(CardInfo.STATE.BARRIER));
+                // Sorts by descending power. The FIELD and BARRIER filter used in IsExecute is
+                // applied above.
                 opponent.Sort((x, y) => -x.Power.CompareTo(y.Power));
                 if (opponent.Count > 0)
                 {
