@@ -244,9 +244,9 @@ namespace Battle
 
                         if (ChessClock.Instance.IsStop())
                         {
-                            // The clock runs for the target player's side while the choice is
+                            // The clock runs for the skill owner's side while the choice is
                             // awaited.
-                            ChessClock.Instance.CountStart(target_player.HeroCard.PlayerType);
+                            ChessClock.Instance.CountStart(current_player.HeroCard.PlayerType);
                         }
 
                         {
