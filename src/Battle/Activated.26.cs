@@ -117,9 +117,16 @@ namespace Battle
             public override bool Start(Player current_player, Player target_player, PlayLogInfo log)
             {
                 m_CurrentPlayer = current_player;
-                // Both sides go through CONNECT_WAITING, so even the turn player's choice arrives
-                // as a log.
-                m_State = STATE.CONNECT_WAITING;
+                // The turn player chooses directly; the other side waits in CONNECT_WAITING for
+                // the choice to arrive as a log.
+                if (IsActiveTurnPlayer(StateInfo, current_player))
+                {
+                    m_State = STATE.IN;
+                }
+                else
+                {
+                    m_State = STATE.CONNECT_WAITING;
+                }
                 return true;
             }
 
@@ -215,6 +222,15 @@ namespace Battle
                     case STATE.DECK_TO_BATTLE:
                         if (m_DeckToBattle.UpdateFlow(pahse, this.StateInfo, Info))
                         {
+                            if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
+                            {
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_DECK_NUM] = m_DeckToBattle.m_SelectNum;
+                                for (int i = 0; i < m_DeckToBattle.m_SelectNum; ++i)
+                                {
+                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_DECK_INDEX_1 + i] = m_DeckToBattle.m_SelectIndex[i];
+                                }
+                                PlayLog.Instance.AddLog(this.PlayLogInfo);
+                            }
                             // Shuffling is its own step, done after the card has reached the
                             // field.
                             m_State = STATE.DECK_SHUFFLE;
