@@ -90,7 +90,8 @@ namespace Battle
                     if( IsCurrentTurn(state_info, current_player) == false )                  return SetReady(false);
                     if( this.Info.Position != CardInfo.POSITION.CHARACTER )                   return SetReady(false);
                     // With cards in hand, each named character must be present; an empty hand
-                    // skips this check and still passes, and Start then reads the hand.
+                    // does not pass, since Start then reads the hand.
+                    if( current_player.HandCard.Count == 0 )                                  return SetReady(false);
                     if( current_player.HandCard.Count > 0 ){
                             for( int i = 0 ; i < m_SelectCharaName.Count ; i++ ){
                                 if( IsExistListCharName(current_player.HandCard, m_SelectCharaName[i]) == false ) return SetReady(false);
