@@ -375,6 +375,7 @@ namespace Battle
                         }
 
                         {
+                            int baseCharaNum = current_player.CharacterCard.Count;
                             for (int i = 0; i < m_SelectNum; ++i)
                             {
                                 m_SelectCard[i].Info.AddActionLog(Info, CardInfo.ACT_TYPE.PLACE_BATTLE);
@@ -383,8 +384,8 @@ namespace Battle
                                 m_SelectCard[i].Info.Position = CardInfo.POSITION.CHARACTER;
                                 // Appended after the current characters; example: 2 on field, 2
                                 // chosen gives indices 2 and 3 and PosNum 4.
-                                m_SelectCard[i].Info.PosIndex = current_player.CharacterCard.Count + i;
-                                m_SelectCard[i].Info.PosNum = current_player.CharacterCard.Count + m_SelectNum;
+                                m_SelectCard[i].Info.PosIndex = baseCharaNum + i;
+                                m_SelectCard[i].Info.PosNum = baseCharaNum + m_SelectNum;
                                 // Staggers arrivals by half a second per card.
                                 float wait = i * 0.5f;
                                 m_SelectCard[i].SetDelay(wait);
