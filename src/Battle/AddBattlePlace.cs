@@ -117,6 +117,7 @@ namespace Battle
 				//バトルドロップの選択UIを終了
 				Field.Instance.m_FieldUI.SetConfirmWindowActive( false );
 
+				int base_count = current_player.CharacterCard.Count;
 				for( int i=0; i<m_SelectCard.Count; ++i ) {
 					//魔法系特殊復帰判定
 					if( IsSkillReset( m_SelectCard[i].Info.Position ) ) {
@@ -131,8 +132,8 @@ namespace Battle
 					m_SelectCard[i].Info.SetState( CardInfo.STATE.REST, m_IsRest );
 					//この配置のすぐあとにセットして貰うためここでは置換行動はセットしない
 					m_SelectCard[i].Info.Position = CardInfo.POSITION.CHARACTER;
-					m_SelectCard[i].Info.PosIndex = current_player.CharacterCard.Count + i;
-					m_SelectCard[i].Info.PosNum = current_player.CharacterCard.Count + m_SelectNum;
+					m_SelectCard[i].Info.PosIndex = base_count + i;
+					m_SelectCard[i].Info.PosNum = base_count + m_SelectNum;
 
 					//ディレイ
 					float delay = i*0.5f;
