@@ -212,8 +212,12 @@ namespace Battle
                     // Each pass cancels the previous tween on the same object, so only the last
                     // subtraction animates. Example: total 10 with powers 3 and 2 shows 8 to 5,
                     // and the stored total ends at 5.
-                    for (int i=0; i< m_SelectNum; i++)
+                    for (int i=0; (i < m_SelectNum) && (i < m_SelectCard.Count); i++)
                     {
+                        if (m_SelectCard[i] == null)
+                        {
+                            continue;
+                        }
                         int power = m_SelectCard[i].Info.Power;
                         LeanTween.cancel(Info.Card.gameObject);
                         LeanTween.value(Info.Card.gameObject, current_player.AttackTotalPower, (current_player.AttackTotalPower - power), 0.4f).setOnUpdate(Field.Instance.PowerParamUpdate).setOnUpdateParam((int)current_player.HeroCard.PlayerType);
@@ -223,8 +227,12 @@ namespace Battle
             }
             else
             {
-                for (int i=0; i< m_SelectNum; i++)
+                for (int i=0; (i < m_SelectNum) && (i < m_SelectCard.Count); i++)
                 {
+                    if (m_SelectCard[i] == null)
+                    {
+                        continue;
+                    }
                     int power = m_SelectCard[i].Info.Power;
                     LeanTween.cancel(Info.Card.gameObject);
                     LeanTween.value(Info.Card.gameObject, target_player.TargetTotalPower, (target_player.TargetTotalPower - power), 0.4f).setOnUpdate(Field.Instance.PowerParamUpdate).setOnUpdateParam((int)current_player.HeroCard.PlayerType);
