@@ -295,7 +295,8 @@ namespace Battle
             //---------------------------------------------------------------------
             public override void Stop()
             {
-                // Does not clear m_isExist, so a partner found earlier can still count after Stop.
+                // Clears the remembered partner so the next IsExecute records a new one.
+                m_isExist = false;
                 m_Field_UID = -1;
                 m_State = STATE.NONE;
             }
