@@ -272,8 +272,8 @@ namespace Battle {
           }
         }
         // 防壁状態でキャラフィールドにいたら
-        if (info.IsState(CardInfo.STATE.BARRIER) && info.Position == CardInfo.POSITION.CHARACTER) {
-          // m_BarricadePlate is used here with no null check, unlike the other uses of it.
+        if (m_BarricadePlate != null && info.IsState(CardInfo.STATE.BARRIER) && info.Position == CardInfo.POSITION.CHARACTER) {
+          // m_BarricadePlate is checked for null here, like the other uses of it.
           m_BarricadePlate.SetActive(true);
                   
           Quaternion q = m_BarricadePlate.transform.localRotation;
@@ -714,7 +714,7 @@ namespace Battle {
           // IS_TRANS is set only when MoveComplete is used, since a custom callback would not
           // clear it.
           info.SetState(CardInfo.STATE.IS_TRANS, true);
-          lt.setOnComplete(MoveComplete);
+          lt.setOnComplete(MoveComplete).setOnCompleteParam(m_MyTrans.parent != null ? m_MyTrans.parent.InverseTransformPoint(target) : target);
         }
       }
     }
@@ -734,7 +734,7 @@ namespace Battle {
         }
         else {
           info.SetState(CardInfo.STATE.IS_TRANS, true);
-          lt.setOnComplete(MoveComplete);
+          lt.setOnComplete(MoveComplete).setOnCompleteParam(target);
         }
       }
     }
@@ -754,7 +754,7 @@ namespace Battle {
         }
         else {
           info.SetState(CardInfo.STATE.IS_ROTATE, true);
-          lt.setOnComplete(RotateComplete);
+          lt.setOnComplete(RotateComplete).setOnCompleteParam(rotate);
         }
       }
     }
@@ -1114,9 +1114,9 @@ namespace Battle {
     // ポジションから回転の計算
     public virtual Vector3 GetPositionRotate(CardInfo info)
     {
-      // With no target position given, trans is zero, and the hand tilt is worked out from the
-      // origin, not from the card's place on the arc.
-      return GetPositionRotate(info, Vector3.zero);
+      // With no target position given, the target is worked out from the card info, so the hand
+      // tilt follows the card's place on the arc.
+      return GetPositionRotate(info, GetPositionPos(info));
     }
     public virtual Vector3 GetPositionRotate(CardInfo info, Vector3 trans)
     {
@@ -1444,10 +1444,9 @@ namespace Battle {
         // Both middle control points are equal, so the hand lies on a single arc whose peak is at
         // x 112.5 for the player and x -90 for the enemy.
         LTBezierPath path = new LTBezierPath( new Vector3[] {point0, point1, point2, point3} );
-        // The parameter runs from 0 at the first card to 1 at the last. When num is 1 this divides
-        // by zero; with float math the result is NaN, or infinite for a nonzero index, not an
-        // exception.
-        ret_vec = path.point(index / (num - 1));
+        // The parameter runs from 0 at the first card to 1 at the last. A single card sits at the
+        // middle of the arc.
+        ret_vec = path.point(num > 1 ? index / (num - 1) : 0.5f);
       }
       return ret_vec;
     }
