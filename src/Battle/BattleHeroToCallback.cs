@@ -144,7 +144,7 @@ namespace Battle
 					{
 						Field.Instance.m_FieldUI.SetConfirmWindowActive( false );
 						Field.Instance.m_FieldUI.FadeOut( null, 0.0f );
-						m_State = STATE.END;
+						m_State = STATE.SELECT_FINISH;
 					}
 					break;
 
@@ -209,7 +209,7 @@ namespace Battle
 						{
 							Field.Instance.m_FieldUI.SetConfirmWindowActive( false );
 							Field.Instance.m_FieldUI.FadeOut( null, 0.0f );
-							m_State = STATE.END;
+							m_State = STATE.SELECT_FINISH;
 						}
 					}
 			
