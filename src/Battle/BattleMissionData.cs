@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
@@ -95,9 +96,13 @@ namespace Battle
             Clear();
 			string filePath = StringTable.Instance.GetBuiltInFilePath( "mission/" + filename );
 			m_XmlFile = Resources.Load<TextAsset>( filePath );
+			if( m_XmlFile == null )
+			{
+				IsLoadError = true;
+			}
 			
-			// Resources.Load is synchronous, so a missing file stays null and nothing here sets
-			// IsLoadError. This loop then never ends, and IsLoadFinish stays false.
+			// Resources.Load is synchronous, so a missing file stays null and sets IsLoadError
+			// above, which ends this loop at once.
 			while( IsLoadError == false && m_XmlFile == null )
 			{
 				yield return null;
@@ -244,24 +249,28 @@ namespace Battle
 
 			for( int i = 0; i < nodeList.Count; i++ )
 			{
+				if( nodeList[i].NodeType != XmlNodeType.Element )
+				{
+					continue;
+				}
 				CommonScoreData data = new CommonScoreData();
-				// int.Parse and float.Parse use the current culture, so decimal separators in the
-				// file depend on the device locale.
+				// The score values below are parsed with the invariant culture, so the file uses a
+				// point as decimal separator whatever the device locale.
 				data.life = int.Parse( nodeList[i].Attributes["param"].Value );
 				
 				foreach( XmlNode node in nodeList[i].ChildNodes )
 				{
 					switch( node.Name )
 					{
-					case "life_score": data.life_score = float.Parse( node.InnerText ); break;
-					case "energy_num_score": data.energy_num_score = float.Parse( node.InnerText ); break;
-					case "hand_num_score": data.hand_num_score = float.Parse( node.InnerText ); break;
-					case "battle_num_score": data.battle_num_score = float.Parse( node.InnerText ); break;
-					case "battle_power_score": data.battle_power_score = float.Parse( node.InnerText ); break;
-					case "bullet_power_score": data.bullet_power_score = float.Parse( node.InnerText ); break;
-					case "break_score": data.break_score = float.Parse( node.InnerText ); break;
-					case "defense_target_life": data.defense_target_life = int.Parse( node.InnerText ); break;
-					case "defense_target_strike": data.defense_target_strike = int.Parse( node.InnerText ); break;
+					case "life_score": data.life_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "energy_num_score": data.energy_num_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "hand_num_score": data.hand_num_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "battle_num_score": data.battle_num_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "battle_power_score": data.battle_power_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "bullet_power_score": data.bullet_power_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "break_score": data.break_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "defense_target_life": data.defense_target_life = int.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+					case "defense_target_strike": data.defense_target_strike = int.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
 					default: break;
 					}
 				}
@@ -277,6 +286,10 @@ namespace Battle
 			XmlNodeList nodeList = xdoc.GetElementsByTagName( "GuardTypeData" )[0].ChildNodes;
 			for( int i = 0; i < nodeList.Count; i++ )
 			{
+				if( nodeList[i].NodeType != XmlNodeType.Element )
+				{
+					continue;
+				}
 				GuardTypeData data = new GuardTypeData();
 				data.guard_type = int.Parse( nodeList[i].Attributes["param"].Value );
 				foreach( XmlNode node in nodeList[i].ChildNodes )
@@ -301,6 +314,10 @@ namespace Battle
 		{
 			for( int i = 0; i < nodeList.Count; i++ )
 			{
+                if( nodeList[i].NodeType != XmlNodeType.Element )
+                {
+                    continue;
+                }
                 AICardScoreData data = new AICardScoreData();
                 data.sys_id = nodeList[i].Attributes[ "id" ].Value;
 
@@ -319,11 +336,11 @@ namespace Battle
                             default  : data.redraw_type = REDRAW_TYPE.NONE; break;
                         }
                         break;
-                    case "main_evaluation_score0": data.main_evaluation_score[0] = float.Parse( node.InnerText ); break;
-                    case "main_evaluation_score1": data.main_evaluation_score[1] = float.Parse( node.InnerText ); break;
-                    case "battle_reference_score": data.battle_reference_score = float.Parse( node.InnerText ); break;
-                    case "energy_score": data.energy_score = float.Parse( node.InnerText ); break;
-                    case "bullet_score": data.bullet_score = float.Parse( node.InnerText ); break;
+                    case "main_evaluation_score0": data.main_evaluation_score[0] = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+                    case "main_evaluation_score1": data.main_evaluation_score[1] = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+                    case "battle_reference_score": data.battle_reference_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+                    case "energy_score": data.energy_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
+                    case "bullet_score": data.bullet_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
                     case "view_id": data.view_id = int.Parse( node.InnerText ); break;
 					default: break;
 					}
@@ -339,6 +356,10 @@ namespace Battle
 		{
 			for( int i = 0; i < nodeList.Count; i++ )
 			{
+                if( nodeList[i].NodeType != XmlNodeType.Element )
+                {
+                    continue;
+                }
                 PlayerCardScoreData data = new PlayerCardScoreData();
                 data.sys_id = nodeList[i].Attributes[ "id" ].Value;
 
@@ -347,7 +368,7 @@ namespace Battle
                     switch( node.Name )
                     {
                     case "num": data.num = int.Parse( node.InnerText ); break;
-                    case "reference_score": data.reference_score = float.Parse( node.InnerText ); break;
+                    case "reference_score": data.reference_score = float.Parse( node.InnerText, CultureInfo.InvariantCulture ); break;
                     default: break;
                     }
                 }
