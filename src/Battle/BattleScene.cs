@@ -1650,9 +1650,10 @@ namespace Battle
 				bool is_load_error = false;
 				
 				string filePath = StringTable.Instance.GetBuiltInFilePath("image/cutin/Cutin_" + image_id + "_R");
-				// Resources.Load is synchronous, so a missing sprite stays null. The wait loop
-				// then never ends and the battle never leaves CUTIN_WAIT.
+				// Resources.Load is synchronous, so a missing sprite stays null. That sets the
+				// error flag so the wait loop ends at once.
 				m_Field.m_CooperationCutInSprite[(int)player_type,0] = Resources.Load<Sprite>(filePath);
+				is_load_error = m_Field.m_CooperationCutInSprite[(int)player_type,0] == null;
 				while(m_Field.m_CooperationCutInSprite[(int)player_type,0] == null && is_load_error == false)
 				{
 					yield return null;
@@ -1661,6 +1662,7 @@ namespace Battle
 				is_load_error = false;
 				filePath = StringTable.Instance.GetBuiltInFilePath("image/cutin/Cutin_" + image_id + "_L");
 				m_Field.m_CooperationCutInSprite[(int)player_type,1] = Resources.Load<Sprite>(filePath);
+				is_load_error = m_Field.m_CooperationCutInSprite[(int)player_type,1] == null;
 				while(m_Field.m_CooperationCutInSprite[(int)player_type,1] == null && is_load_error == false)
 				{
 					yield return null;
@@ -1670,7 +1672,8 @@ namespace Battle
 				if(image_id == "BT5-042B"){
 					filePath = StringTable.Instance.GetBuiltInFilePath("image/cutin/Cutin_" + image_id + "_C");
 					m_Field.m_CooperationCutInSprite[(int)player_type,2] = Resources.Load<Sprite>(filePath);
-					while(m_Field.m_CooperationCutInSprite[(int)player_type,2] == null)
+					is_load_error = m_Field.m_CooperationCutInSprite[(int)player_type,2] == null;
+					while(m_Field.m_CooperationCutInSprite[(int)player_type,2] == null && is_load_error == false)
 					{
 						yield return null;
 					}
