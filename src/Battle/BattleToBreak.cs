@@ -118,6 +118,7 @@ namespace Battle
 
 				// 対象のキャラクターを配置位置を取得する
 				m_DIMTrueCardUID.Clear();
+				m_DIMTrueCharaUID.Clear();
 				// The cards that are dim before selection are snapshotted here, so cancelling a
 				// pick restores only what this flow dimmed.
 				for( int i = 0; i < current_player.CharacterCard.Count; ++i )
