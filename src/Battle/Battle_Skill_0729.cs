@@ -138,6 +138,7 @@ namespace Battle
 						play_log.LogStateInfo.PlayPlayerID	= current_player.Info.ID;
 						play_log.LogType					= PlayLogInfo.TYPE.SKILL;
 						play_log.Param[(int)SKILL_PARAM_0729.SELECT_NUM] = 0;
+						PlayLog.Instance.AddLog(play_log);
 					}
 
 					// チェスクロック動作開始
