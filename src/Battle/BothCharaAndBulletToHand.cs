@@ -530,16 +530,23 @@ namespace Battle
     //-----------------------------------------------
     private void OutCompleteFunc(Player current_player, Player target_player)
     {
-      m_SelectNum = Field.Instance.m_SelectCardListFlow.GetSelectNum();
+      int list_select_num = Field.Instance.m_SelectCardListFlow.GetSelectNum();
       for (int i = 0; i < current_player.HandCard.Count; i++)
       {
         current_player.HandCard[i].SetState(CardInfo.STATE.LIST_DIM, false);
         current_player.HandCard[i].IsUpdateParam = true;
       }
 
-      if (m_SelectNum > 0)
+      if (list_select_num > 0)
       {
         DialogClose();
+
+        for (int i = 0; i < m_SelectNum; i++)
+        {
+          SetSelectFrame(false, m_SelectCard[i], 0);
+          m_SelectCard[i] = null;
+        }
+        m_SelectNum = list_select_num;
 
         for (int i = 0; i < m_SelectNum; i++)
         {
