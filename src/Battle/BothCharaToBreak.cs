@@ -224,7 +224,7 @@ namespace Battle
                                     // the pick.
                                     SelectCardCancel(index, select_cardA.Info, m_CardList);
                                 }
-                                else if (m_SelectNum < m_SelectMaxNum)
+                                else if (m_SelectNum < m_SelectMaxNum && (m_TotalCost == -1 || m_TotalCost - m_SelectCost >= select_cardA.Info.Cost))
                                 {
                                     AddSelectCard(select_cardA.Info, m_CardList);
                                 }
@@ -273,8 +273,8 @@ namespace Battle
                                 }
                             }
 
-                            // The owner is taken from the first pick only, and the energy append
-                            // and character trim later run on that player alone.
+                            // The owner is taken from the first pick only; the energy append and
+                            // character trim later run on each card's own player.
                             m_BreakPlayer = (m_SelectCard[0].Info.PlayerID == current_player.Info.ID ? current_player : target_player);
                             m_State = STATE.BREAK_DECIDE;
                         }
@@ -377,8 +377,9 @@ namespace Battle
                             // and only then is it counted as done.
                             LeanTween.scale(select_card.gameObject, new Vector3(0, 0, 0), 0.2f).setDelay(move_delay + 0.3f + delay).setEase(LeanTweenType.easeOutSine).setOnComplete(() =>
                             {
-                                m_BreakPlayer.AppendList(m_BreakPlayer.EnergyCard, select_card.Info);
-                                m_BreakPlayer.TrimList(m_BreakPlayer.CharacterCard, CardInfo.POSITION.CHARACTER);
+                                Player break_player = (select_card.Info.PlayerID == current_player.Info.ID) ? current_player : target_player;
+                                break_player.AppendList(break_player.EnergyCard, select_card.Info);
+                                break_player.TrimList(break_player.CharacterCard, CardInfo.POSITION.CHARACTER);
 
                                 //制御状態を戻す
                                 select_card.Info.SetState(CardInfo.STATE.CONTROL, false);
@@ -386,7 +387,7 @@ namespace Battle
                                 select_card.Info.SetState(CardInfo.STATE.REST, false);
                                 select_card.SetLayer(LayerMask.NameToLayer("Default"));
 
-                                Field.Instance.m_FieldUI.SetEnergyNumber(m_BreakPlayer.EnergyCard, select_card.Info.PlayerType);
+                                Field.Instance.m_FieldUI.SetEnergyNumber(break_player.EnergyCard, select_card.Info.PlayerType);
                                 m_BreakCnt++;
                             });
                         }
