@@ -219,8 +219,8 @@ namespace Battle
                                 }
                             }
 
-                            // The owner comes from the first pick only; the hand append and
-                            // character trim run on that player alone.
+                            // The owner of the first pick; the hand append and character trim
+                            // run on both players.
                             m_SelectedPlayer = (m_SelectCard[0].Info.PlayerID == current_player.Info.ID ? current_player : target_player);
                             m_State = STATE.HAND_DECIDE;
                         }
@@ -264,10 +264,11 @@ namespace Battle
                         //制御状態を戻す
                         m_SelectCard[i].Info.SetState(CardInfo.STATE.CONTROL, false);
                         m_SelectCard[i].Info.Position = CardInfo.POSITION.HAND;
-                        // Gives each pick a hand slot after the current hand. With 3 cards in hand
+                        // Gives each pick a hand slot after its owner's current hand. With 3 cards in hand
                         // and 2 picks, they get slots 3 and 4 and both record a hand of 5.
-                        m_SelectCard[i].Info.PosIndex = m_SelectedPlayer.HandCard.Count + i;
-                        m_SelectCard[i].Info.PosNum = m_SelectedPlayer.HandCard.Count + m_SelectNum;
+                        Player hand_owner = (m_SelectCard[i].Info.PlayerID == current_player.Info.ID ? current_player : target_player);
+                        m_SelectCard[i].Info.PosIndex = hand_owner.HandCard.Count + i;
+                        m_SelectCard[i].Info.PosNum = hand_owner.HandCard.Count + m_SelectNum;
                         m_SelectCard[i].Info.SetState(CardInfo.STATE.SELECT, false);
                         m_SelectCard[i].Info.SetState(CardInfo.STATE.REST, false);
                         //一枚ずつ移動させて、カード並び替えの処理と干渉しないように
@@ -275,17 +276,20 @@ namespace Battle
                     }
 
                     //一枚ずつ移動させて、カード並び替えの処理と干渉しないように
-                    m_SelectedPlayer.AppendList(m_SelectedPlayer.HandCard, m_SelectedPlayer.CharacterCard, CardInfo.POSITION.HAND);
-                    m_SelectedPlayer.TrimList(m_SelectedPlayer.CharacterCard, CardInfo.POSITION.CHARACTER);
-                    int count = 0;
-                    for (int i = 0; i < m_SelectedPlayer.HandCard.Count; i++)
+                    foreach (Player player in new Player[] { current_player, target_player })
                     {
-                        if (m_SelectedPlayer.HandCard[i].Position == CardInfo.POSITION.HAND)
+                        player.AppendList(player.HandCard, player.CharacterCard, CardInfo.POSITION.HAND);
+                        player.TrimList(player.CharacterCard, CardInfo.POSITION.CHARACTER);
+                        int count = 0;
+                        for (int i = 0; i < player.HandCard.Count; i++)
                         {
-                            m_SelectedPlayer.HandCard[i].PosIndex = count++;
-                            m_SelectedPlayer.HandCard[i].PosNum = m_SelectedPlayer.HandCard.Count;
-                            //一枚ずつ移動させて、カード並び替えの処理と干渉しないように
-                            m_SelectedPlayer.HandCard[i].SetState(CardInfo.STATE.MOVE, true);
+                            if (player.HandCard[i].Position == CardInfo.POSITION.HAND)
+                            {
+                                player.HandCard[i].PosIndex = count++;
+                                player.HandCard[i].PosNum = player.HandCard.Count;
+                                //一枚ずつ移動させて、カード並び替えの処理と干渉しないように
+                                player.HandCard[i].SetState(CardInfo.STATE.MOVE, true);
+                            }
                         }
                     }
                     m_State = STATE.HAND_MOVE;
