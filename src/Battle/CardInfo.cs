@@ -385,7 +385,7 @@ namespace Battle {
 
 					// カードが疲労していたり制圧状態か
 					//------------------------------
-					if( IsState( STATE.REST ) ) return false;
+					if( IsState( STATE.REST ) || IsState( STATE.PRESSURE ) ) return false;
 
 					// コンボコストが足りているか
 					//------------------------------
@@ -499,7 +499,7 @@ namespace Battle {
 			//--------------------------------------------
 			if( attack_card.IsState( STATE.NON_ATTACK_POWER_UPPER ) &&
 				Position != POSITION.HERO &&
-				Power >= NonAttackPowerBorder ) return false;
+				Power >= attack_card.NonAttackPowerBorder ) return false;
 
 			// フィールド状態だったら
 			//--------------------------------------------
