@@ -478,6 +478,7 @@ namespace Battle
 				CommonFieldPowerDown( aip , m_UpParam , null , false );			// 共通の場フィールドパワーＤＯＷＮ
 			}
 
+			m_UpFlag = false;
 			m_DefState = DEF_STATE.NONE;
 		}
 
