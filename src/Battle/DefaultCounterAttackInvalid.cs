@@ -32,6 +32,7 @@ namespace Battle {
 				return true;
 			}
 			Stop();
+			m_State = STATE.NONE;
 			return false;
 		}
 
@@ -42,6 +43,7 @@ namespace Battle {
 					// The counter itself only raises the attack-invalid request on the opposing
 					// player; the effect happens elsewhere.
 					AttackInvalid(target_player);
+					m_State = STATE.NONE;
 					ret = true;
 					break;
 			}
