@@ -27,7 +27,7 @@ namespace Battle {
 
 		/// <summary>スキル開始</summary>
 		public override bool Start( Player current_player, Player target_player, PlayLogInfo log ) {
-			// The state is set once and never cleared here, so a second Start only runs Stop.
+			// A Start while still running only runs Stop.
 			if( m_State == STATE.NONE ) {
 				m_State = STATE.EXEC;
 				PlayLogInfo = log;
@@ -45,6 +45,7 @@ namespace Battle {
 			switch( m_State) {
 				case STATE.EXEC:
 					// Done on the first update; the effect is left to the caller.
+					m_State = STATE.NONE;
 					ret = true;
 					break;
 			}
@@ -53,6 +54,7 @@ namespace Battle {
 
 		/// <summary>戦闘シーンスキルのリセット処理</summary>
 		public override void Reset() {
+			m_State = STATE.NONE;
 			Stop();
 		}
 	}
