@@ -244,7 +244,7 @@ namespace Battle
 		/// </summary>
 		public void CheckTargetCard()
 		{
-			// Every card on the owning side is set, to true or to false, so cards whose cost rose
+			// Every non-hero card on the owning side is set, to true or to false, so cards whose cost rose
 			// above the level lose their mark. This step needs m_CurrentPlayer and m_TargetPlayer
 			// from Start.
 			bool player_flag = IsTargetFlagOn( TARGET_FLAG.PLAYER );
@@ -252,6 +252,12 @@ namespace Battle
 
 			for( int n = 0; n < Field.Instance.m_CardList.Count; n++ )
 			{
+				if( Field.Instance.m_CardList[ n ].Info.Position == CardInfo.POSITION.HERO )
+				{
+					// 主人公には面を付与しない
+					continue;
+				}
+
 				// プレイヤーフラグが立っているなら
 				if( player_flag == true )
 				{
