@@ -222,6 +222,7 @@ namespace Battle
 					if( m_UpgradeEffectFlow.Update() )
 					{
 						complete = true;		// 終了が来たらTRUE
+						m_State = STATE.NONE;
 					}
 					break;
 				}
