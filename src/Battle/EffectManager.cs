@@ -237,7 +237,7 @@ namespace Battle
                         m_EffectList[i].delayTime = 0;  // 処理を終えたのでディレイ時間を リセットしておく
                     }
                 }
-                else if (m_EffectList[i].particle_system.isStopped)  // ディレイがない場合は普通に再生終了を待つ
+                else if (m_EffectList[i].particle_system == null || m_EffectList[i].particle_system.isStopped)  // ディレイがない場合は普通に再生終了を待つ
                 {
                     // 終了したエフェクトの削除
                     GameObject.Destroy(m_EffectList[i].effect_obj);
