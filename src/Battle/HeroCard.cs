@@ -93,8 +93,8 @@ namespace Battle
         }
 
         /// <summary>
-        /// Aura and sound play only for the local player's card; disabling dereferences the effect
-        /// without a null check.
+        /// Aura and sound play only for the local player's card; disabling stops the effect only
+        /// if one was stored.
         /// </summary>
         public override void SetEvolutionPossible( bool enable )
         {
@@ -105,7 +105,7 @@ namespace Battle
                     DSM.Play( "SE", "53_KakuseiStr" );
                     m_EvolutionEffect = EffectManager.Instance.PlayLoop( EffectManager.EFFECT.AURA_EVOLUTION_BEFORE, gameObject );
                 }
-                else
+                else if( m_EvolutionEffect != null )
                 {
                     m_EvolutionEffect.Stop();
                 }
