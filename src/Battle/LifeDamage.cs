@@ -113,6 +113,7 @@ namespace Battle
 								target_player.LifeCard.RemoveAt(i);
 							}
 						}
+						Field.Instance.m_FieldUI.SetEnergyNumber(target_player.EnergyCard, target_player.HeroCard.PlayerType);
 						pahse.CheckLifeLess(target_player, current_player);
 
 						m_State = STATE.END;
