@@ -170,7 +170,7 @@ namespace Battle
 						Field.Instance.m_FieldUI.SetConfirmButtonActive( true );
 						// The red button declines the skill: it builds the no-use log and finishes
 						// as CANCEL. The blue button goes on to card selection.
-						Field.Instance.m_FieldUI.SetConfirmButtonRedCallBack( () => { LogSkillNoUse(); SetFinish( false ); } );
+						Field.Instance.m_FieldUI.SetConfirmButtonRedCallBack( () => { PlayLog.Instance.AddLog( LogSkillNoUse() ); SetFinish( false ); } );
 						Field.Instance.m_FieldUI.SetConfirmButtonBlueCallBack( () => { SetState( STATE.SELECT_CARD ); } );
 					}
 					break;
