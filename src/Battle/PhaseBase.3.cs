@@ -478,6 +478,7 @@ public partial class PhaseBase {
             m_IgnoreCharaID.Clear();
             m_IgnoreFeatureID.Clear();
             m_IgnoreColor.Clear();
+            m_NoExcludeID.Clear();
             m_RetScrollUpdate = false;
         }
 
