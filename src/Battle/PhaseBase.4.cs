@@ -139,16 +139,19 @@ namespace Battle
 			/// </returns>
 			public List<CardInfo> GetNotSelectCard(){
 				List<CardInfo> not_select_info = new List<CardInfo>();
-				// A card is added once for each selected UID it differs from, so with more than
-				// one selected card the list can hold the same card more than once, and can hold
-				// selected cards too.
-				for (int i = 0 ; i < m_HeadDrawNum ; ++i){
-					int uid = m_SelectUID[i];
-					for (int i2 = 0 ; i2 < m_CardNum ; ++i2){
-						CardInfo info = m_CardList[i2];
-						if (info.UID != uid){
-							not_select_info.Add(info);
+				// A card is added once when it differs from every selected UID.
+				for (int i2 = 0 ; i2 < m_CardNum ; ++i2){
+					CardInfo info = m_CardList[i2];
+					bool is_select = false;
+					for (int i = 0 ; i < m_HeadDrawNum ; ++i){
+						int uid = m_SelectUID[i];
+						if (info.UID == uid){
+							is_select = true;
+							break;
 						}
+					}
+					if (!is_select){
+						not_select_info.Add(info);
 					}
 				}
 				return not_select_info;
@@ -836,7 +839,7 @@ namespace Battle
 				// one A counted gives A=1 and B=1 before the loop.
 				int[] RestMaxCharaNum = new int[m_TargetCharaID.Count];
 				for ( int sp_cnt = 0 ; sp_cnt < m_TargetCharaID.Count ; sp_cnt++ ){
-					RestMaxCharaNum[sp_cnt] = GetNumCardInTargetChara( info, m_TargetCharaID[sp_cnt] );
+					RestMaxCharaNum[sp_cnt] = m_TargetCharaNum[m_TargetCharaID[sp_cnt]] - m_SelectCharaNum[m_TargetCharaID[sp_cnt]];
 				}
 
 				// A selected card whose CharaID is a key of m_SelectCharaNum is already counted
@@ -853,7 +856,7 @@ namespace Battle
 							continue;
 						}
 						if ( CardTable.IsContainChar( SelectCard.Info.CharaID, m_TargetCharaID[replaceCnt], null ) 
-						    && (m_TargetCharaNum[m_TargetCharaID[replaceCnt]] - RestMaxCharaNum[replaceCnt]) > 0 ){
+						    && RestMaxCharaNum[replaceCnt] > 0 ){
 							RestMaxCharaNum[replaceCnt]--;
 							isSelectReplece = true;
 							break;
@@ -864,10 +867,10 @@ namespace Battle
 					}
 				}
 
-				// The card is dimmed only when no target character has room left; any positive
+				// The card is dimmed only when no target character it fits has room left; any positive
 				// remainder keeps it selectable.
 				for ( int offsetCount = 0 ; offsetCount < RestMaxCharaNum.Length ; offsetCount++ ){
-					if ( RestMaxCharaNum[offsetCount] > 0 ){
+					if ( RestMaxCharaNum[offsetCount] > 0 && CardTable.IsContainChar( info.CharaID, m_TargetCharaID[offsetCount], null ) ){
 						return false;
 					}
 				}
