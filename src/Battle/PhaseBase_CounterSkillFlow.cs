@@ -214,7 +214,7 @@ namespace Battle
                             // selection.
                             Field.Instance.m_FieldUI.SetConfirmButtonRedCallBack(delegate ()
                             {
-                                LogSkillNoUse();
+                                PlayLog.Instance.AddLog(LogSkillNoUse());
                                 SetFinish(false);
                             });
                             Field.Instance.m_FieldUI.SetConfirmButtonBlueCallBack(delegate ()
