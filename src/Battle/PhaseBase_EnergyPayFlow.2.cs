@@ -146,7 +146,7 @@ namespace Battle
                                         break;
                                 }
                             }
-                            else if (m_EnergyPayState == ENERGY_PAY.SELECT)
+                            else if (!cancel)
                             {
                                 // エネルギー決定ボタンが押された
                                 m_Phase.SetActiveChoice(false);    // 選択カードを外す      
