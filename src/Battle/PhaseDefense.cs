@@ -1001,6 +1001,15 @@ namespace Battle
 					}
 				}
 				break;
+			case STATE.WAIT:
+				{
+					// 移動が終わるまで待ってからスキル確認へ
+					if( !IsCardMove( m_TargetPlayer.CharacterCard ) && !IsCardMove( m_TargetPlayer.HandCard ) )
+					{
+						m_State = STATE.DEFENSE_SKILL;
+					}
+				}
+				break;
 			case STATE.EXTRA_ENERGY_DROP:
 				{
 					EnergyPayFlow.ENERGY_PAY state = m_EnergyPayFlow.Update( next );
