@@ -257,6 +257,8 @@ namespace Battle
 			{
 				// Returning to NONE lets IsExecute accept a new play of the card.
 				m_State = STATE.NONE;
+				m_SelectNum = 0;
+				m_SelectCard = null;
 			}
 			/// <summary>リセット</summary>
 			public override void Reset()
