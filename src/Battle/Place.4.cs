@@ -125,6 +125,8 @@ namespace Battle
 					m_MoveEnd.Clear();
 					m_SelectCard.Clear();
 					m_DropIndex.Clear();
+					m_SelectNum		= 0;
+					m_DropCnt		= 0;
 					m_LevelBorder	= m_TARGET_LEVEL_BORDER;
 					return true;
 				}
@@ -373,6 +375,7 @@ namespace Battle
 						PlayLog.Instance.AddLog( PlayLogInfo );
 					}
 
+					int		l_base_count	= current_player.CharacterCard.Count;
 					for( int i=0; i<m_SelectNum; i++ )
 					{
 						m_SelectCard[ i ].Info.AddActionLog( Info, CardInfo.ACT_TYPE.PLACE_BATTLE );	
@@ -384,8 +387,8 @@ namespace Battle
 						// New cards are appended after the existing field cards. Their positions
 						// are computed from the count before any append, which is why PosIndex
 						// adds i.
-						m_SelectCard[ i ].Info.PosIndex			= current_player.CharacterCard.Count + i;
-						m_SelectCard[ i ].Info.PosNum			= current_player.CharacterCard.Count + m_SelectNum;
+						m_SelectCard[ i ].Info.PosIndex			= l_base_count + i;
+						m_SelectCard[ i ].Info.PosNum			= l_base_count + m_SelectNum;
 						m_SelectCard[ i ].Info.SkillReset();
 
 						{	// キャラ配置エフェクト
