@@ -390,6 +390,7 @@ namespace Battle
                         }
 
                         // 移動始めます.
+                        int chara_count = current_player.CharacterCard.Count;
                         for (int i = 0; i < m_SelectNum; ++i)
                         {
 
@@ -398,8 +399,8 @@ namespace Battle
                             m_SelectCard[i].Info.SetState(CardInfo.STATE.CONTROL, false);
                             m_SelectCard[i].Info.SetState(CardInfo.STATE.MOVE, true);
                             m_SelectCard[i].Info.Position = CardInfo.POSITION.CHARACTER;
-                            m_SelectCard[i].Info.PosIndex = current_player.CharacterCard.Count + i;
-                            m_SelectCard[i].Info.PosNum = current_player.CharacterCard.Count + m_SelectNum;
+                            m_SelectCard[i].Info.PosIndex = chara_count + i;
+                            m_SelectCard[i].Info.PosNum = chara_count + m_SelectNum;
 
                             // ばらばら出していく.
                             float delay = ((float)i * 0.5f);
