@@ -165,6 +165,7 @@ namespace Battle
 						play_log.LogType					= PlayLogInfo.TYPE.SKILL;
 						play_log.Param[(int)SKILL_PARAM_0727.SELECT_NUM]	= 0;
 						play_log.Param[(int)SKILL_PARAM_0727.SELECT_DROP_NUM]	= 0;
+						PlayLog.Instance.AddLog(play_log);
 					}
 
 					// チェスクロック動作開始
