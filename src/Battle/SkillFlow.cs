@@ -816,6 +816,7 @@ namespace Battle
                                 if (m_IsTimeStop)
                                 {
                                     SingletonMonoBehaviour<ChessClock>.Instance.StopTime();
+                                    m_IsTimeStop = false;
                                 }
                                 else if (m_ExeSkillType == SKILL_TYPE.ETERNITY || m_ExeSkillType == SKILL_TYPE.QUICK_PLACE)
                                 {
