@@ -462,9 +462,9 @@ namespace Battle {
                     // Only the first three skills of a card get an extra time from the skill row;
                     // a fourth or fifth creator (as for IDs 160, 162, 163, 165, 172 to 174) keeps
                     // whatever ExtraTime its Create sets. info2 stays null when no row in
-                    // ParameterM_skill matches the card's skill_id, so the first iteration would
-                    // then throw on info2.time_1.
-                    switch (i) {
+                    // ParameterM_skill matches the card's skill_id, and then every skill keeps
+                    // the ExtraTime its Create sets.
+                    switch (info2 == null ? -1 : i) {
                         case 0:
                             tmp.ExtraTime = info2.time_1;
                             break;
