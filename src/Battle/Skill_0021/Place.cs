@@ -309,6 +309,7 @@ namespace Battle.Skill_0021
 							if(IsTargetCard(current_player.HandCard[i]) == true)
 							{
 								new_log.Param[(int)SKILL_PARAM_0021.SELECT_HAND_INDEX] = current_player.HandCard[i].PosIndex;
+								new_log.Param[(int)SKILL_PARAM_0021.SELECT_CONFIRM] = (int)SELECT_TYPE.YES;
 								break;
 							}
 						}
