@@ -300,6 +300,7 @@ public class Activated : SkillBase
 					PlayLog.Instance.AddLog( PlayLogInfo );
 				}
 				// 場に出す
+				int chara_count = current_player.CharacterCard.Count;
 				for( int i = 0; i < m_SelectNum; i ++ ){
 					m_SelectCard[ i ].Info.AddActionLog( Info, CardInfo.ACT_TYPE.PLACE_BATTLE );
 					m_SelectCard[ i ].Info.SetState( CardInfo.STATE.CONTROL, false );
@@ -307,8 +308,8 @@ public class Activated : SkillBase
 					m_SelectCard[ i ].Info.Position		= CardInfo.POSITION.CHARACTER;
 					// New cards are placed after the existing characters. For example, with two on
 					// field and two picked, PosIndex is 2 and 3 and PosNum is 4.
-					m_SelectCard[ i ].Info.PosIndex		= current_player.CharacterCard.Count + i;
-					m_SelectCard[ i ].Info.PosNum		= current_player.CharacterCard.Count + m_SelectNum;
+					m_SelectCard[ i ].Info.PosIndex		= chara_count + i;
+					m_SelectCard[ i ].Info.PosNum		= chara_count + m_SelectNum;
 					// Each card's move is staggered by 0.5 seconds so the cards arrive one after
 					// another.
 					float delay = i * 0.5f;
