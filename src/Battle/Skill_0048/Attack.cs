@@ -265,6 +265,7 @@ namespace Battle.Skill_0048
 
                 case STATE.DECK_MOVE:
                     // 対象カードオーバーレイ開始
+                    int bullet_base = current_player.BulletCard.Count;
                     for (int i = 0; i < m_SelectNum; i++)
                     {
 					    m_SelectCard[i].Info.SetState(CardInfo.STATE.CONTROL, false);
@@ -272,8 +273,8 @@ namespace Battle.Skill_0048
                         m_SelectCard[i].Info.Position = CardInfo.POSITION.BULLET;
                         // Picks are appended after the existing bullets. With 3 bullets and 2
                         // picks, the indexes are 3 and 4 and PosNum is 5.
-                        m_SelectCard[i].Info.PosIndex = current_player.BulletCard.Count + i;
-                        m_SelectCard[i].Info.PosNum = current_player.BulletCard.Count + m_SelectNum;
+                        m_SelectCard[i].Info.PosIndex = bullet_base + i;
+                        m_SelectCard[i].Info.PosNum = bullet_base + m_SelectNum;
                         // Moves are staggered by 0.5 s per card: 0, 0.5 and 1.0 s for three picks.
                         float delay = 0.5f * i;
                         m_SelectCard[i].SetDelay(delay);
