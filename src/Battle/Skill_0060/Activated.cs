@@ -56,6 +56,7 @@ namespace Battle.Skill_0060
 		private StateInfo	m_StateInfo;
 		private int			m_SelectNum		= 0;
 		private int			m_MoveIndex		= 0;
+		private bool		m_ZeroPickLogged	= false;
 
 		private LifeToDrop	m_LifeToDrop	= new LifeToDrop();
 		
@@ -156,6 +157,7 @@ namespace Battle.Skill_0060
 				this.PlayLogInfo = log;
 
 				m_MoveIndex		= 0;
+				m_ZeroPickLogged	= false;
 
 				// The selection is logged at once with zero picks when only one life card remains,
 				// and the SELECT_IN step does not run for this case later.
@@ -169,6 +171,7 @@ namespace Battle.Skill_0060
 
 						//ログ保存
 						PlayLog.Instance.AddLog( this.PlayLogInfo );
+						m_ZeroPickLogged	= true;
 					}
 				}
 
@@ -201,7 +204,7 @@ namespace Battle.Skill_0060
 					{
 						// The playing side opens the deck UI; the receiving side rebuilds the
 						// selection from the logged deck indices.
-						m_State = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ? STATE.SELECT_IN : STATE.CONNECT_WAITING;
+						m_State = ( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) && !m_ZeroPickLogged ) ? STATE.SELECT_IN : STATE.CONNECT_WAITING;
 					}
 					break;
 
