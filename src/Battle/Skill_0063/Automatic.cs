@@ -106,9 +106,9 @@ namespace Battle.Skill_0063
 							if(!isFind_)
 							{
 								ExecutedInfo addInfo = new ExecutedInfo();
-								// Characters already on the field are stored as END, not UP_PARAM,
-								// so they get no boost on the turn of placement.
-								addInfo.State = (int)EXE_STATE.END;		// 次の処理で倒されるかもしれないしすでにあるかもしれないから一回確認
+								// Characters already on the field are stored as UP_PARAM, so they
+								// are boosted on the next check.
+								addInfo.State = (int)EXE_STATE.UP_PARAM;		// 次の処理で倒されるかもしれないしすでにあるかもしれないから一回確認
 								addInfo.CardInfo = current_player.CharacterCard[i];
 								ExecutedList.Add(addInfo);
 							}
