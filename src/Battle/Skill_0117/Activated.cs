@@ -228,6 +228,11 @@ namespace Battle.Skill_0117
 						}
 						else
 						{
+							if(PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ))
+							{
+								PlayLogInfo.Param[(int)SKILL_PARAM_0117.SELECT_HAND_INDEX]	= m_HandToDrop.m_SelectHandIndex;
+								PlayLog.Instance.AddLog( PlayLogInfo );
+							}
 							m_State	= STATE.EXEC;
 						}
 					}
@@ -339,16 +344,17 @@ namespace Battle.Skill_0117
 					{
 						PlayLog.Instance.AddLog( PlayLogInfo );
 					}
+					int base_count = current_player.CharacterCard.Count;
 					for( int i = 0; i < m_SelectNum; i++ )
 					{
 						m_SelectCard[i].Info.AddActionLog( Info, CardInfo.ACT_TYPE.PLACE_BATTLE );
 						m_SelectCard[i].Info.SetState( CardInfo.STATE.CONTROL, false );
 						m_SelectCard[i].Info.SetState( CardInfo.STATE.MOVE, true );
 						m_SelectCard[i].Info.Position					= CardInfo.POSITION.CHARACTER;
-						m_SelectCard[i].Info.PosIndex					= current_player.CharacterCard.Count + i;
+						m_SelectCard[i].Info.PosIndex					= base_count + i;
 						// PosNum is the final field size, e.g. 3 on field plus 2 picks gives 5 for
 						// both cards.
-						m_SelectCard[i].Info.PosNum						= current_player.CharacterCard.Count + m_SelectNum;
+						m_SelectCard[i].Info.PosNum						= base_count + m_SelectNum;
 
 						float delay = ((float)i) * 0.5f;
 
