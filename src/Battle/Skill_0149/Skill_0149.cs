@@ -206,7 +206,7 @@ namespace Battle.Skill_0149
 								PlayLogInfo.Param[(int)SKILL_PARAM_0149.SELECT_CHARACTER_INDEX] = -1;
 		                        PlayLog.Instance.AddLog( PlayLogInfo );
 		                    }
-                        	m_State = STATE.END;
+                        	m_State = STATE.FADEOUT;
 						}
 					}
                     break;
