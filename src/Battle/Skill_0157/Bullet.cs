@@ -205,6 +205,7 @@ namespace Battle.Skill_0157
                             info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
                             info.LogType = PlayLogInfo.TYPE.SKILL;
                             info.Param[(int)SKILL_PARAM_0157.SELECT_BULLET_NUM] = 0;
+                            PlayLog.Instance.AddLog(info);
                         }
 
 
