@@ -196,6 +196,7 @@ namespace Battle.Skill_0158
                             info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
                             info.LogType = PlayLogInfo.TYPE.SKILL;
                             info.Param[(int)SKILL_PARAM_0158.SELECT_DROP_NUM] = 0;
+                            PlayLog.Instance.AddLog(info);
                         }
 
 
