@@ -264,7 +264,7 @@ namespace Battle.Skill_0160
 					if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 					{
 						bool is_select = m_DropEnergyPayToBattle.m_IsSelectConfirm;
-						PlayLogInfo.Param[(int)SKILL_PARAM_0634.SELECT_CONFIRM] = is_select ? (int)SELECT_TYPE.YES : (int)SELECT_TYPE.YES;
+						PlayLogInfo.Param[(int)SKILL_PARAM_0634.SELECT_CONFIRM] = is_select ? (int)SELECT_TYPE.YES : (int)SELECT_TYPE.NO;
 
 						if (is_select)
 						{
