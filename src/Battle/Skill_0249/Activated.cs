@@ -36,6 +36,7 @@ namespace Battle.Skill_0249
 		int							m_SelectNum;
 		int							m_MoveIndex;
 		int							m_SelectCnt;
+		bool						m_IsLogSent;
 		/// <summary>
 		/// Fixed at SELECT_NUM (3) slots; selection counts above 3 are capped where they are
 		/// filled.
@@ -116,12 +117,13 @@ namespace Battle.Skill_0249
 				PlayLogInfo = log;
 				
 				m_MoveIndex = 0;
+				m_IsLogSent = false;
 
 				SetReady( false );
 				
 				if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) == true ) {
 					// With one life card, the log is sent right away with no selections, before
-					// the life drop; SELECT_IN still runs afterwards.
+					// the life drop; the skill then ends after the drop without SELECT_IN.
 					if( current_player.LifeCard.Count == 1 ) {
 						PlayLogInfo.Param[ (int)SKILL_PARAM_0249.SELECT_NUM ]			= 0;
 						PlayLogInfo.Param[ (int)SKILL_PARAM_0249.SELECT_CHARACTER_INDEX_1 ]	= -1;
@@ -129,6 +131,7 @@ namespace Battle.Skill_0249
 						PlayLogInfo.Param[ (int)SKILL_PARAM_0249.SELECT_CHARACTER_INDEX_3 ]	= -1;
 						
 						PlayLog.Instance.AddLog( PlayLogInfo );
+						m_IsLogSent = true;
 					}
 				}
 				
@@ -160,7 +163,7 @@ namespace Battle.Skill_0249
 						// The acting client picks cards in the UI, and the remote client reads the
 						// choice from the log.
 						if( is_play_player_log == true ) {
-							m_State = STATE.SELECT_IN;
+							m_State = m_IsLogSent ? STATE.END : STATE.SELECT_IN;
 							
 						} else {
 							m_State = STATE.CONNECT_WAITING;
