@@ -95,16 +95,19 @@ namespace Battle.Skill_0253
 				
 				
 				if( Info.Position != CardInfo.POSITION.CHARACTER ) {
+					m_State	= STATE.NONE;
 					return false;
 				}
 				
 				if( IsTargetCharCard( current_player.HeroCard, TARGET_CARD_CHARAID ) == false ) {
+					m_State	= STATE.NONE;
 					return false;
 				}
 				
 				// Needs at least 3 energy cards, and the hero's CharaID must contain the target
 				// name.
 				if( current_player.EnergyCard.Count < ENERGY_BORDER_NUM ) {
+					m_State	= STATE.NONE;
 					return false;
 				}
 				
