@@ -436,9 +436,9 @@ namespace Battle.Skill_0295
 		//! スキル取り消し
 		public override void Reset()
 		{
-			// The power boost is removed only if Reset arrives during EXEC; in other states the
-			// state is only cleared.
-			if(m_State == STATE.EXEC) {
+			// The power boost is removed if Reset arrives after the power-up step has run; in
+			// other states the state is only cleared.
+			if(m_State > STATE.UP) {
 				Stop();
 			}
 
