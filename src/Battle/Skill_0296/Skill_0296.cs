@@ -103,7 +103,7 @@ namespace Battle.Skill_0296
 			{
 				if( IsEnableSkill( current_player, target_player ) == false )
 				{
-					SetReady( false );
+					return ( SetReady( false ) );
 				}
 
 				// Once the skill is idle it is offered only in the main phase of its owner's turn,
