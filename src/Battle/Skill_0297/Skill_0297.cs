@@ -145,9 +145,9 @@ namespace Battle.Skill_0297
 				Stop();
 			}
 
-			// Reset ends with m_IsExecute true, so Start will not apply the boost again until
-			// IsExecute sees a standing character and clears the flag.
-			m_IsExecute		= true;
+			// Reset ends with m_IsExecute false, so Start can apply the boost again once
+			// IsExecute sees all characters resting.
+			m_IsExecute		= false;
 		}
 	}	
 }
