@@ -71,6 +71,7 @@ namespace Battle.Skill_0418
                 m_IsClear = ExecutedList.Count > 0 && IsEndTurn(this.StateInfo);
                 return m_IsClear;
             }
+            m_IsClear = false;
 
             // Turn end re-arms the skill, so a matching character registered after this point can
             // be boosted again.
