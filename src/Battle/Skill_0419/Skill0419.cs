@@ -112,9 +112,10 @@ namespace Battle.Skill_0419
                     break;
 
                 case STATE.ONE_MORE_DRAW:
-                    // Takes the top deck card after the normal draw. This assumes the deck still
-                    // holds at least one card, since cs[0] is read without a check.
+                    // Takes the top deck card after the normal draw. With an empty deck the skill
+                    // ends here without revealing a card.
                     List<CardInfo> cs = current_player.Deck.GetCard(CardInfo.POSITION.DECK);
+                    if (cs.Count == 0) { ret = true; break; }
                     m_DrawCard = cs[0];
                     m_DrawCard.SetState(CardInfo.STATE.CONTROL, true);
                     m_DrawCard.Card.SetMoveTween(new Vector3(0.0f, 0.0f, -300.0f), 0.5f);
