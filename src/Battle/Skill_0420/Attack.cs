@@ -102,6 +102,7 @@ namespace Battle.Skill_0420
             m_TargetPlayer = target_player;
             if (m_State == STATE.NONE)
             {
+                m_PowerDownParam = 0;
                 m_State = STATE.DRAW;
                 return true;
             }
@@ -161,14 +162,14 @@ namespace Battle.Skill_0420
                     break;
                 case STATE.CONNECT_WAITING:
 
-                    // The log built here is never added to PlayLog, so outside PvP the wait still
-                    // depends on a log from PlayLog.Instance.
+                    // Outside PvP a log that targets the hero is added here for the wait below.
                     if (!Setting.Instance.m_IsPvp)
                     {
                         PlayLogInfo log = new PlayLogInfo(this.StateInfo.Clone());
                         log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
                         log.LogType = PlayLogInfo.TYPE.SKILL;
                         log.Param[(int)SKILL_PARAM_0420.SELECT_POSITION] = (int)CardInfo.POSITION.HERO;
+                        PlayLog.Instance.AddLog(log);
                     }
                     if (ChessClock.Instance.IsStop())
                     {
