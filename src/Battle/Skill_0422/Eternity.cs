@@ -79,6 +79,7 @@ namespace Battle.Skill_0422
                 return m_IsClear;
             }
 
+            m_IsClear = false;
             bool result = false;
 
             // New matching cards are added as UP_PARAM here, inside IsExecute itself.
