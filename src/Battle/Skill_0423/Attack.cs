@@ -241,12 +241,13 @@ namespace Battle.Skill_0423
 
 		public override void Stop()
 		{
-			// Reverses the raise from STATE.UP using the same condition, so power is only lowered
-			// when it was raised.
-			if (m_UpParam > 0 && m_UpFlag)
+			// Reverses the raise from STATE.UP only once that state has run, so power is only
+			// lowered when it was raised.
+			if (m_UpParam > 0 && m_UpFlag && m_State == STATE.UP_WAITING)
 			{
 				CommonFieldPowerDown(m_CurrentPlayer, m_UpParam);
 			}
+			m_UpFlag = false;
 			m_State = STATE.NONE;
 		}
 
