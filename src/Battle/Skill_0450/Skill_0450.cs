@@ -402,10 +402,16 @@ namespace Battle.Skill_0450 {
 			if (m_State == STATE.NONE) {
 				// 無効化されているかで実行判定
 				if (!IsEnableSkill(current_player, target_player)) {
+					if (IsReady) {
+						Card.SetEvolutionPossible(false);
+					}
 					return SetReady(false);
 				}
 				// ライフが規定枚数以下
 				if (current_player.LifeCard.Count > m_LifeBorder) {
+					if (IsReady) {
+						Card.SetEvolutionPossible(false);
+					}
 					return SetReady(false);
 				}
 				// 攻撃中は進化不可
