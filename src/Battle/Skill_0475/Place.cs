@@ -30,6 +30,7 @@ namespace Battle.Skill_0475 {
     Card[] m_SelectCard = new Card[SELECT_NUM];
     private int m_SelectNum = 0;
     private int m_MoveIndex = 0;
+    private bool m_IsAiLogSent = false;
     public Place() {
     }
     public static SkillBase Create() {
@@ -76,6 +77,7 @@ namespace Battle.Skill_0475 {
       this.m_CurrentPlayer = current_player;
       if(this.m_State == STATE.PLACE_EXEC) {
         this.m_MoveIndex = 0;
+        this.m_IsAiLogSent = false;
         // Only the playing client opens the selection UI; the other side waits for the play log
         // carrying the chosen deck indices.
         this.m_State = (this.m_StateInfo.PlayPlayerID == current_player.Info.ID) ? STATE.SELECT_IN : STATE.CONNECT_WAITING;
@@ -142,7 +144,8 @@ namespace Battle.Skill_0475 {
         break;
       case STATE.CONNECT_WAITING:
         // 対戦時でAIが実行する場合はログを送る
-        if(!Setting.Instance.m_IsPvp) {
+        if(!Setting.Instance.m_IsPvp && !this.m_IsAiLogSent) {
+          this.m_IsAiLogSent = true;
           var send_log = new PlayLogInfo(this.m_StateInfo.Clone());
           send_log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
           send_log.LogType = PlayLogInfo.TYPE.SKILL;
