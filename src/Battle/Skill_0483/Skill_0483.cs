@@ -274,6 +274,7 @@ namespace Battle.Skill_0483
 			if(m_IsClear)
 			{
 				ExecutedList.Clear();
+				m_IsClear = false;
 				return false;
 			}
 
