@@ -45,6 +45,7 @@ namespace Battle.Skill_0520
 		private STATE m_State;
 		private Player m_CurrentPlayer;
 		private int m_ExecTUrn = 0;
+		private bool m_IsAILogAdded = false;
 		//==============================
 		TargetCharaToRest m_TargetCharaToRest = new TargetCharaToRest();
 		//==============================
@@ -142,6 +143,7 @@ namespace Battle.Skill_0520
 							}
 							else
 							{
+								m_IsAILogAdded = false;
 								m_State = STATE.CHARA_REST_WAITING;
 							}
 						}
@@ -156,8 +158,9 @@ namespace Battle.Skill_0520
 					// Outside PvP the computer's choice is written into the log here and then read
 					// back below, so it goes through the same replay path as a remote opponent's
 					// choice.
-					if (!Setting.Instance.m_IsPvp)
+					if (!Setting.Instance.m_IsPvp && !m_IsAILogAdded)
 					{
+						m_IsAILogAdded = true;
 						PlayLogInfo ai_log = new PlayLogInfo(StateInfo.Clone());
 						ai_log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						ai_log.LogType = PlayLogInfo.TYPE.SKILL;
