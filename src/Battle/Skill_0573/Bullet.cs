@@ -249,11 +249,12 @@ namespace Battle.Skill_0573	// 得点減済
 				{
 					if( !Setting.Instance.m_IsPvp )
 					{
-						// This log is built but never queued, unlike the other waiting states.
+						// Outside PvP, a NO confirm log is queued so the wait resolves locally.
 						PlayLogInfo				log		= new PlayLogInfo( StateInfo.Clone() );
 						log.LogStateInfo.PlayPlayerID	= current_player.Info.ID;
 						log.LogType						= PlayLogInfo.TYPE.SKILL;
 						log.Param[(int)SKILL_PARAM_0573.SELECT_CONFIRM]	= (int)SELECT_TYPE.NO;
+						PlayLog.Instance.AddLog( log );
 					}
 					if( SingletonMonoBehaviour<ChessClock>.Instance.IsStop() )
 					{
