@@ -152,7 +152,7 @@ namespace Battle.Skill_0589
 				break;
 			case STATE.CONNECT_WAITING:
 				{
-					// Outside PvP a zero-pick log is built here, but it is never added to PlayLog.
+					// Outside PvP a zero-pick log is built here and added to PlayLog.
 					if( Setting.Instance.m_IsPvp == false )
 					{
 						PlayLogInfo play_log = new PlayLogInfo(StateInfo.Clone());
@@ -160,6 +160,7 @@ namespace Battle.Skill_0589
 						play_log.LogType = PlayLogInfo.TYPE.SKILL;
 						
 						play_log.Param[(int)SKILL_PARAM_0589.SELECT_ENERGY_NUM] = 0;
+						PlayLog.Instance.AddLog( play_log );
 					}
 					
 					//止まっていたら動かす
