@@ -181,7 +181,7 @@ namespace Battle.Skill_0597
                                 PlayLog.Instance.AddLog( this.PlayLogInfo );
                             }
 
-                            m_State = STATE.END;
+                            m_State = STATE.FADEOUT;
                         }
                     }
                     break;
