@@ -203,6 +203,10 @@ namespace Battle.Skill_0598
                                 // ライフ数・選択対象で条件を満たさなかったことをログに格納
                                 PlayLog.Instance.AddLog( this.PlayLogInfo );
                             }
+                            for( int i = 0 ; i < target_player.CharacterCard.Count ; i++ ){
+                                // 選択できるようにキャラのDIMを戻す
+                                target_player.CharacterCard[i].SetState( CardInfo.STATE.DIM, false );
+                            }
                             m_State = STATE.END;
                         }
                     }
