@@ -234,9 +234,9 @@ namespace Battle.Skill_0600
                         }
                         else {
                             if( PlayLog.Instance.IsPlayPlayerLog( this.PlayLogInfo ) == true ){
-                                // This -1 goes into the first-target slot, not the extra-target
+                                // This -1 goes into the extra-target slot, not the first-target
                                 // slot.
-                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0600.SELECT_CHARACTER_INDEX ] = -1;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0600.SELECT_ONE_MORE_CHARA_INDEX ] = -1;
                                 // ライフ数・選択対象で条件を満たさなかったことをログに格納
                                 PlayLog.Instance.AddLog( this.PlayLogInfo );
                             }
