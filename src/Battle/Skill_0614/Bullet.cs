@@ -190,6 +190,7 @@ namespace Battle.Skill_0614
 								dummy_info.LogType				= PlayLogInfo.TYPE.SKILL;
 								dummy_info.Param[ ( int )SKILL_PARAM_0614.SELECT_CHARACTER_INDEX ]			= -1;
 								dummy_info.Param[ ( int )SKILL_PARAM_0614.SELECT_HAND_INDEX ]			= -1;
+					PlayLog.Instance.AddLog( dummy_info );
 				}
 				if( ChessClock.Instance.IsStop() )
 				{
