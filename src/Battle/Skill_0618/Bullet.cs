@@ -197,6 +197,7 @@ namespace Battle.Skill_0618
 							info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 							info.LogType = PlayLogInfo.TYPE.SKILL;
 							info.Param[ (int)SKILL_PARAM_0618.SELECT_DROP_NUM ] = 0;
+							PlayLog.Instance.AddLog( info );
 						}
 
 						//	チェスクロック停止状態なら動かす
