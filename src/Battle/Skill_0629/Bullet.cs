@@ -206,6 +206,8 @@ namespace Battle.Skill_0629
 						log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						log.LogType = PlayLogInfo.TYPE.SKILL;
 						log.Param[(int)SKILL_PARAM_0629.SELECT_CHARACTER_NUM] = 0;
+						log.Param[(int)SKILL_PARAM_0629.SELECT_CHARACTER_INDEX] = -1;
+						PlayLog.Instance.AddLog(log);
 					}
 
 					if (ChessClock.Instance.IsStop())
