@@ -168,6 +168,7 @@ namespace Battle.Skill_0630
 						log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						log.LogType = PlayLogInfo.TYPE.SKILL;
 						log.Param[(int)SKILL_PARAM_0630.SELECT_BULLET_NUM] = 0;
+						PlayLog.Instance.AddLog(log);
 					}
 
 					if (ChessClock.Instance.IsStop())
