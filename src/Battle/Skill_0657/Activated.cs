@@ -206,6 +206,7 @@ namespace Battle.Skill_0657
                             {
                                 
                                 PlayLog.Instance.AddLog(this.PlayLogInfo);
+                                m_State = STATE.EXEC;
                                 break;
                             }
                         }
