@@ -236,20 +236,20 @@ namespace Battle.Skill_0666
             switch (m_State)
             {
                 case STATE.FADE:
-                    // Counts the hero and the character cards whose CharaID contains
-                    // TARGET_CHARA_ID. With zero matches the skill goes straight to EXEC and
+                    // Counts the hero and the character cards that are not in REST and whose
+                    // CharaID contains TARGET_CHARA_ID. With zero matches the skill goes straight to EXEC and
                     // nothing happens.
                     int target_count = 0;
 
                     // フェードイン
-                    if (CardTable.IsContainChar(current_player.HeroCard.CharaID, TARGET_CHARA_ID))
+                    if (!current_player.HeroCard.IsState(CardInfo.STATE.REST) && CardTable.IsContainChar(current_player.HeroCard.CharaID, TARGET_CHARA_ID))
                     {
                         target_count++;
                     }
 
                     for (int i = 0; i < current_player.CharacterCard.Count; i++)
                     {
-                        if (CardTable.IsContainChar(current_player.CharacterCard[i].CharaID, TARGET_CHARA_ID))
+                        if (!current_player.CharacterCard[i].IsState(CardInfo.STATE.REST) && CardTable.IsContainChar(current_player.CharacterCard[i].CharaID, TARGET_CHARA_ID))
                         {
                             target_count++;
                         }
@@ -553,6 +553,7 @@ namespace Battle.Skill_0666
                         var log = new PlayLogInfo(this.StateInfo.Clone());
                         log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
                         log.LogType = PlayLogInfo.TYPE.SKILL;
+                        PlayLog.Instance.AddLog(log);
                     }
 
                     // 通信対戦中は時間を進めておく
