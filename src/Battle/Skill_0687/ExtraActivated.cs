@@ -232,6 +232,7 @@ namespace Battle.Skill_0687
 							else
 							{
 								m_TargetArea = TARGET_AREA.DECK;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0687.SELECT_AREA] = (int)m_TargetArea;
 								m_State = STATE.SEARCH_IN;
 							}
 						}
