@@ -270,6 +270,7 @@ namespace Battle.Skill_0689
 							else
 							{
 								m_TargetArea = TARGET_AREA.DECK;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0689.SELECT_AREA] = (int)m_TargetArea;
 								m_State = STATE.SEARCH_IN;
 							}
 
