@@ -156,9 +156,10 @@ namespace Battle.Skill_0699
 						PlayLogInfo pl_info = new PlayLogInfo( StateInfo.Clone() );
 						pl_info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						pl_info.LogType = PlayLogInfo.TYPE.SKILL;
-						// Outside PvP this local entry is built, and the waiting loop below keeps
-						// polling until a log arrives.
+						// Outside PvP this local entry is built and added, so the waiting loop
+						// below picks it up.
 						pl_info.Param[ ( int )SKILL_PARAM_0699.SELECT_INDEX ] = 0;
+						PlayLog.Instance.AddLog( pl_info );
 					}
 
 					// カウント開始
