@@ -305,10 +305,11 @@ public class Activated : Battle.SkillBase
                     m_BattleHeroToCallback.Clear();
                     if( operation_player == true )
                     {
-                        // A fresh log is made for target selection, separate from the one that
-                        // recorded the discard.
+                        // A fresh log is made for target selection; it carries over the discarded
+                        // hand index.
                         PlayLogInfo = new PlayLogInfo(StateInfo);
                         PlayLogInfo.LogType = PlayLogInfo.TYPE.SKILL;
+                        PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_HAND_INDEX] = m_HandToDrop.m_SelectHandIndex;
                     }
                     else
                     {
