@@ -156,9 +156,9 @@ namespace Battle.Skill_NA_0050
 						next_log.LogType = PlayLogInfo.TYPE.SKILL;
 
 						next_log.Param[(int)SKILL_PARAM_NA_0050.SELECT_NUM] = 0;
-						// These values go into a log that is never added, so the non-PvP wait here
-						// depends on some other log arriving.
+						// These values go into the log that the non-PvP wait below reads.
 						next_log.Param[(int)SKILL_PARAM_NA_0050.SELECT_INDEX_1+0] = -1;
+						PlayLog.Instance.AddLog( next_log );
 					}
 					
 					if( ChessClock.Instance.IsStop() )
