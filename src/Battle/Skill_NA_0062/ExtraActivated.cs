@@ -183,6 +183,8 @@ namespace Battle.Skill_NA_0062
 						}
 					}
 
+					PlayLogInfo.Param[(int)SKILL_PARAM_NA_0062.EXEC_ADD_SKILL] = is_attacked ? 0 : 1;
+
 					if( !is_attacked )
 					{
 						EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_UPPDER_FIELD, current_player.HeroCard.Card.gameObject, current_player.HeroCard.Card.GetCardEffectRot() );
@@ -230,8 +232,8 @@ namespace Battle.Skill_NA_0062
 						{
 							PlayLogInfo = add_log;
 
-							// The turn player never writes slot 3 in this class, so the waiting
-							// side's branch depends on whatever value the received log carries.
+							// The turn player writes slot 3 in PARAM_UP, so the waiting side
+							// follows the same branch as the received log records.
 							int drop_move_confirm = PlayLogInfo.Param[(int)SKILL_PARAM_NA_0062.EXEC_ADD_SKILL];
 
 							m_State = ( drop_move_confirm > 0 ) ? STATE.PARAM_UP : STATE.DECK_DRAW_IN;
