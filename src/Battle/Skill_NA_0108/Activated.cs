@@ -318,13 +318,14 @@ namespace Battle.Skill_NA_0108
 				// Picked cards go to the end of the bullet area in pick order, 0.5 s apart. For
 				// example, with 3 bullets already there and 2 picked, PosIndex is 3 and 4, PosNum
 				// is 5, and the delays are 0 and 0.5 s.
+				int bullet_base = current_player.BulletCard.Count;
 				for(int i = 0; i < m_SelectCardList.Count; ++ i){
 					Card card = m_SelectCardList[i];
 					float delay = i * 0.5f;	
 					card.Info.SetState(CardInfo.STATE.CONTROL, false);
 					card.Info.Position = CardInfo.POSITION.BULLET;
-					card.Info.PosIndex = current_player.BulletCard.Count + i;
-					card.Info.PosNum = current_player.BulletCard.Count +
+					card.Info.PosIndex = bullet_base + i;
+					card.Info.PosNum = bullet_base +
 						m_SelectCardList.Count;
 					card.Info.SetState(CardInfo.STATE.MOVE, true);
 					card.SetDelay(delay);
