@@ -352,6 +352,10 @@ namespace Battle.Skill_NA_0146
             {
                 return false;
             }
+            if (targetCard.IsState(CardInfo.STATE.FIELD))
+            {
+                return false;
+            }
 
             return true;
         }
