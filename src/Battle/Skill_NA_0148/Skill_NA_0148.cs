@@ -485,7 +485,8 @@ namespace Battle.Skill_NA_0148
                         }
                         else
                         {
-                            m_State = STATE.END;
+                            m_SelectNum = 0;
+                            m_State = STATE.ENERGY_MOVE;
                         }
                     }
                     break;
@@ -568,6 +569,7 @@ namespace Battle.Skill_NA_0148
                     Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
                     if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
                     {
+                        PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_INDEX_1] = (m_SelectNum > 0) ? m_SelectCard.Info.PosIndex : -1;
                         PlayLog.Instance.AddLog(PlayLogInfo);
                     }
                     if (m_SelectNum > 0)
