@@ -263,9 +263,11 @@ namespace Battle.Skill_NA_0152
 					Field.Instance.m_SelectCardListFlow.Out( () =>
 					{
 						m_SelectNum = Field.Instance.m_SelectCardListFlow.GetSelectNum();
+						PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = -1;
 						if( m_SelectNum > 0 )
 						{
 							m_SelectCard = Field.Instance.m_SelectCardListFlow.GetSelectCard(0);
+							PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = m_SelectCard.Info.PosIndex;
 						}
 
 						m_State = STATE.ENERGY_MOVE;
