@@ -215,6 +215,7 @@ namespace Battle.Skill_NA_0157
                     }
                     break;
                 case STATE.POWER_DOWN:
+                    m_CurrentPlayer = current_player;
                     // The returned reduction is stored because it can differ from
                     // POWER_DOWN_PARAM, and PowerReset must add back exactly this amount.
                     m_PowerDownParam = CommonFieldPowerDownTarget(StateInfo, current_player, target_player, POWER_DOWN_PARAM, m_TargetCard);
