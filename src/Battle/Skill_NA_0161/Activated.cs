@@ -151,6 +151,7 @@ namespace Battle.Skill_NA_0161
 			if (this.m_State == Activated.STATE.NONE)
 			{
 				base.PlayLogInfo = log;
+				this.m_CurrentPlayer = current_player;
 				// The operating player drives the flow locally; the other side waits for the
 				// choice to arrive through the play log.
 				if (base.IsOperationPlayer(base.StateInfo, current_player))
