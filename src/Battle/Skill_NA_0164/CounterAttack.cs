@@ -289,6 +289,8 @@ namespace Battle.Skill_NA_0164
 						// The skill card's own collider is turned off so touches reach the target
 						// cards; END turns it back on.
 						Info.Card.transform.GetComponent<BoxCollider>().enabled = false;
+						PlayLogInfo = new PlayLogInfo(StateInfo);
+						PlayLogInfo.LogType = PlayLogInfo.TYPE.SKILL;
 						m_State = STATE.SELECT_POWERUP;
 					}
 					else
@@ -433,6 +435,8 @@ namespace Battle.Skill_NA_0164
 
 					if (Field.Instance.m_IsNextClick)
 					{
+						PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_INDEX] = (m_TargetCard == null || m_TargetCard.Info.UID == current_player.HeroCard.UID) ? -1 : m_TargetCard.Info.PosIndex;
+						PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX] = -1;
 						SetSelectFrame(false, m_TargetCard, 0);
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
 						Field.Instance.m_FieldUI.FadeOut(null, 0);
@@ -452,6 +456,7 @@ namespace Battle.Skill_NA_0164
 					//相手のキャラカードが無し
 					if (target_player.CharacterCard.Count <= 0)
 					{
+						PlayLog.Instance.AddLog(PlayLogInfo);
 						m_State = STATE.END;
 					}
 					//相手のキャラカードがある
@@ -512,6 +517,8 @@ namespace Battle.Skill_NA_0164
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
                         Field.Instance.m_FieldUI.FadeOut(null, 0);
 						PlayerCardSetLayer(target_player, "Default", true);
+						PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX] = (m_TargetEnemyCard != null) ? m_TargetEnemyCard.Info.PosIndex : -1;
+						PlayLog.Instance.AddLog(PlayLogInfo);
 
 						m_PowerDownParam = CommonFieldPowerDownTarget(StateInfo, current_player, target_player, POWER_DOWN_PARAM, m_TargetEnemyCard);
 						m_CheckPower.StartFlow(m_TargetEnemyCard, current_player, target_player);
