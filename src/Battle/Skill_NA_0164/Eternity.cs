@@ -49,6 +49,7 @@ namespace Battle.Skill_NA_0164
 				return false;
 			}
 
+			Info.SkillList[0].m_IsLifeCost = false;
 			return false;
 		}
 		#endregion
