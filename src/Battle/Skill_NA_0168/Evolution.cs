@@ -204,8 +204,8 @@ namespace Battle.Skill_NA_0168
 					}
 					if( !wait ) {
 						// Only the logging player picks an energy. Otherwise the choice already
-						// came in the received log, and the flow goes straight to evolution.
-						m_State = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ? STATE.ENERGY_SELECT : STATE.EVOLUTION;
+						// came in the received log, and the flow goes straight to standing it.
+						m_State = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ? STATE.ENERGY_SELECT : STATE.ENERGY_MOVE;
 					}
 				}
 				break;
@@ -241,6 +241,7 @@ namespace Battle.Skill_NA_0168
 						m_State = STATE.ENERGY_SELECT_WAIT;
 					} else {
 						// 選択できるエナジーがなかったら次へ
+						PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = -1;
 						m_State = STATE.EVOLUTION;
 					}
 				}
@@ -261,8 +262,10 @@ namespace Battle.Skill_NA_0168
 					Field.Instance.m_SelectCardListFlow.Out(
 						() => {
 							m_SelectNum = Field.Instance.m_SelectCardListFlow.GetSelectNum();
+							PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = -1;
 							if( m_SelectNum > 0 ) {
 								m_SelectCard = Field.Instance.m_SelectCardListFlow.GetSelectCard( 0 );
+								PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = m_SelectCard.Info.PosIndex;
 							}
 							m_State = STATE.ENERGY_MOVE;
 						}
@@ -376,11 +379,12 @@ namespace Battle.Skill_NA_0168
 								m_SelectNum = 1;
 								m_SelectCard = current_player.EnergyCard[num].Card;
 							} else {
+								m_SelectNum = 0;
 								m_SelectCard = null;
 							}
 							// Even on the receiving side the draw runs next, so both clients draw
 							// in step, and the received log then drives MOVE_WAIT straight to
-							// EVOLUTION.
+							// ENERGY_MOVE.
 							m_State = STATE.DRAW;
 						} else {
 							pahse.CommonPlayLogSetting( log );
@@ -391,6 +395,13 @@ namespace Battle.Skill_NA_0168
 			}
 
 			return is_end;
+		}
+
+		// CPU：スキルのログを記録（エナジーは立てない）
+		public override void AIPlayLog( PlayLogInfo ai_log, Player current_player, Player target_player )
+		{
+			base.AIPlayLog( ai_log, current_player, target_player );
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX_1] = -1;
 		}
 	}
 }
