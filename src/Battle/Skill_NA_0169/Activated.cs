@@ -493,6 +493,8 @@ namespace Battle.Skill_NA_0169
 							else if( this.PlayLogInfo.Param[3] == 1 ) {	// パワーアップは
 								if( this.PlayLogInfo.Param[4] != -1 ) {
 									// 自分の操作じゃない相手の操作によって動いてる.
+									m_Select_Type = USE_SKILL_TYPE.POWERUP;
+									m_CurrentPlayer = current_player;
 									m_IsExecute = true;
 									m_State = STATE.SELECT_SKILL_POWERUP;
 								}
