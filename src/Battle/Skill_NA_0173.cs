@@ -778,7 +778,10 @@ namespace Battle
 
 				// Lifts the lock at once, because a card that dies ends in NONE without reaching
 				// RELEASE. m_IsPressure is left as it is.
-				ExecPressure(false);
+				if (m_CurrentPlayer != null)
+				{
+					ExecPressure(false);
+				}
             }
 
 			/// <summary>
