@@ -70,8 +70,8 @@ namespace Battle.Skill_NA_0174
         // 実行中判定
         public override bool IsRunning(Player current_player, Player target_player)
         {
-            // Any state besides NONE counts as running, END included, because this class never
-            // resets m_State.
+            // Any state besides NONE counts as running, END included, until the END step sets
+            // m_State back to NONE.
             if (m_State != STATE.NONE)
             {
                 return true;
@@ -225,6 +225,7 @@ namespace Battle.Skill_NA_0174
                 //-----------------------------------------------
                 case STATE.END:
                     {
+                        m_State = STATE.NONE;
                         result = true;
                     }
                     break;
