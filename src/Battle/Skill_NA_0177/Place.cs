@@ -143,6 +143,13 @@ namespace Battle.Skill_NA_0177 {
 						int select_num	= PlayLogInfo.Param[ (int)SKILL_PARAM_SUB.SELECT_DECK_NUM ];
 						m_DeckToHand.m_SelectNum	= select_num;
 
+						// The previewed cards that were not selected are the ones to drop.
+						m_DropCardList	= current_player.Deck.GetCard( CardInfo.POSITION.DECK ).GetRange( 0, m_DeckDrawNum );
+						if( select_num > 0 ) {
+							int select_index	= PlayLogInfo.Param[ (int)SKILL_PARAM_SUB.SELECT_DECK_INDEX ];
+							m_DropCardList.RemoveAll( ( CardInfo card ) => { return ( card.PosIndex == select_index ); } );
+						}
+
 						// Only one index is replayed, which matches DECK_SELECT_NUM being 1.
 						m_DeckToHand.AddSelectIndex( PlayLogInfo.Param[ (int)SKILL_PARAM_SUB.SELECT_DECK_INDEX ] );
 
