@@ -115,6 +115,11 @@ namespace Battle
 							target_player.CharacterCard[i].SetState(CardInfo.STATE.PRESSURE, false);
 							target_player.CharacterCard[i].IsUpdateParam = true;
 						}
+						if ((this.m_TotalCost != -1) && (this.m_TotalCost < target_player.CharacterCard[i].Cost))
+						{
+							target_player.CharacterCard[i].SetState(CardInfo.STATE.DIM, true);
+							target_player.CharacterCard[i].IsUpdateParam = true;
+						}
 					}
 
 					this.m_State = this.m_IsPlay ? STATE.SELECT_BREAK : STATE.SELECT_BREAK_WAITING;
