@@ -140,7 +140,7 @@ namespace Battle
 					} else {
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
 						Field.Instance.m_FieldUI.FadeOut();
-						m_State = STATE.END;
+						m_State = STATE.SELECT_FINISH;
 					}
 					break;
 
@@ -211,7 +211,7 @@ namespace Battle
 								m_SelectCharaIndex[i] = -1;
 							}
 
-							m_State = STATE.END;
+							m_State = STATE.SELECT_FINISH;
 						}
 					}
 					break;
