@@ -145,6 +145,7 @@ namespace Battle
 					else
 					{
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
+						this.RestorePressure(target_player.CharacterCard);
 						this.m_State = STATE.END;
 					}
 					break;
@@ -258,6 +259,7 @@ namespace Battle
 							else
 							{
 								Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
+								this.RestorePressure(target_player.CharacterCard);
 
 								for (int i = 0; i < this.m_SelectCharaIndex.Length; i++)
 								{
@@ -421,6 +423,18 @@ namespace Battle
 		public int GetSelectNum()
 		{
 			return m_SelectNum;
+		}
+		private void RestorePressure(List<CardInfo> card_list)
+		{
+			for (int i = 0; i < card_list.Count; i++)
+			{
+				if (m_PressuredUID.Contains(card_list[i].UID))
+				{
+					card_list[i].SetState(CardInfo.STATE.PRESSURE, true);
+					card_list[i].IsUpdateParam = true;
+				}
+			}
+			m_PressuredUID.Clear();
 		}
 		private int IsExistCard(CardInfo info)
 		{
