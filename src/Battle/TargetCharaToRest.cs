@@ -122,7 +122,7 @@ namespace Battle
 				} else {
 					Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
 					Field.Instance.m_FieldUI.FadeOut();
-					m_State = STATE.END;
+					m_State = STATE.REST_MOVE;
 				}
 
 				break;
@@ -190,7 +190,7 @@ namespace Battle
 						for (int i = 0; i < m_SelectMaxNum; i++) {
 							m_SelectCharaIndex[i] = -1;
 						}
-						m_State = STATE.END;
+						m_State = STATE.REST_MOVE;
 					}
 				}
 
