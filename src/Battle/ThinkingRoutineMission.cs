@@ -1166,14 +1166,14 @@ namespace Battle
 						if( m_AIPlayer.HandCard[ i ].Cost != 0 || m_AIPlayer.HandCard[ i ].IsUse() ) {
 							continue;
 						}
-						// This returns right after placing the smallest card, so the loop that
-						// places the largest card below is not reached.
+						// This stops right after placing the smallest card, and the loop below
+						// then places the largest card.
 						if( m_AIPlayer.HandCard[ i ].Power == low_power ) {
 							if( attack_plan != null ) {
 								m_AIPlayer.HandCard[ i ].SetState( CardInfo.STATE.USE_BULLET, true );
 								attack_plan.AddBullet( CardInfo.POSITION.HAND, m_AIPlayer.HandCard[ i ] );
 							}
-							return true;
+							break;
 						}
 					}
 					// 大きい値を充てる
