@@ -414,12 +414,13 @@ namespace Battle
                                     continue;
                                 }
 
-                                // select_cost_index is overwritten even when this candidate is
-                                // rejected. The flags written later therefore come from the last
-                                // candidate tried, not always from the selected one.
-                                select_cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, m_AIPlayer.CharacterCard[i], true);
-                                if (m_AIPlayer.CharacterCard[i].ComboCost <= 0 || select_cost_index.Count > 0)
+                                // select_cost_index is replaced only when this candidate is
+                                // accepted, so the flags written later come from the selected
+                                // card.
+                                List<int> cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, m_AIPlayer.CharacterCard[i], true);
+                                if (m_AIPlayer.CharacterCard[i].ComboCost <= 0 || cost_index.Count > 0)
                                 {
+                                    select_cost_index = cost_index;
                                     select_cost = m_AIPlayer.CharacterCard[i].ComboCost;
                                     select_power = m_AIPlayer.CharacterCard[i].ComboPower;
                                     log.Param[0] = (int)CardInfo.POSITION.CHARACTER;     // [0]==入り口
@@ -447,9 +448,10 @@ namespace Battle
                                     continue;
                                 }
 
-                                select_cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, m_AIPlayer.HandCard[i], true);
-                                if (m_AIPlayer.HandCard[i].ComboCost <= 0 || select_cost_index.Count > 0)
+                                List<int> cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, m_AIPlayer.HandCard[i], true);
+                                if (m_AIPlayer.HandCard[i].ComboCost <= 0 || cost_index.Count > 0)
                                 {
+                                    select_cost_index = cost_index;
                                     select_cost = m_AIPlayer.HandCard[i].ComboCost;
                                     select_power = m_AIPlayer.HandCard[i].ComboPower;
                                     log.Param[0] = (int)CardInfo.POSITION.HAND;      // [0]==入り口
