@@ -265,7 +265,7 @@ namespace Battle
 
             // Power the defender needs to exceed the attacker by one. Example: target 10000,
             // attacker 15000 gives 5001.
-            int         exp_power   = tgt_power - atk_power + 1;
+            int         exp_power   = atk_power - tgt_power + 1;
 
             int         combo_power = GetAssumedComboPower(m_AIPlayer, atk_card, tgt_card);
 
