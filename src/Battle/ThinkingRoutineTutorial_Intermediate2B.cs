@@ -523,9 +523,9 @@ namespace Battle
                 if( phase == StateInfo.PHASE.BATTLE && phase_state == 16 )
                 {	// バトルエリアのカードをアタックを確認
                     ClearCardControlAll();
-                    // Any further attack loops back to BULLET_N, so the lesson repeats attacks
+                    // Any further attack loops back to BLOCKER_N, so the lesson repeats attacks
                     // until the player ends the turn.
-                    s_MainStep      = (int)TURN1_STEP.BULLET_N;	// アタックを飛ばしてステップを戻す
+                    s_MainStep      = (int)TURN1_STEP.BLOCKER_N;	// アタックを飛ばしてステップを戻す
                 }
                 else if( phase == StateInfo.PHASE.END )
                 {	// 違うアタッカーでアタックしてターンエンドした
