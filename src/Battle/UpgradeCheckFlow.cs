@@ -116,6 +116,8 @@ namespace Battle
 				m_FinishState = FINISH_STATE.NON_EXEC;
 
 				// スキルを探す
+				m_UpgradeSkill = null;
+				m_UpgradeCost = default( CardInfo.CostInfo );
 				for( int i = 0; i < m_SelectCardInfo.SkillList.Count; i++ )
 				{
 					if( m_SelectCardInfo.SkillList[i].GetSkillType() == SKILL_TYPE.UPGRADE )
