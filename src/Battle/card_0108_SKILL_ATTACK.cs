@@ -92,6 +92,7 @@ namespace Battle
 			{
 				m_StateInfo = state_info;
 				m_IsPlayEffect = false;
+				m_IsClear = false;
 
 				if (!IsEnableSkill(current_player, target_player))
 				{
