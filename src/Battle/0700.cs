@@ -176,6 +176,7 @@ namespace Battle
                             working_log.LogType = PlayLogInfo.TYPE.SKILL;
 
                             working_log.Param[(int)SKILL_PARAM_0700.SELECT_NUM]  = 0;
+                            PlayLog.Instance.AddLog(working_log);
                         }
 
                         //時間が止まってれば動くように

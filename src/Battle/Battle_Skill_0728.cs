@@ -246,6 +246,7 @@ namespace Battle
 						play_log.LogStateInfo.PlayPlayerID	= current_player.Info.ID;
 						play_log.LogType					= PlayLogInfo.TYPE.SKILL;
 						play_log.Param[(int)SKILL_PARAM_0728.SEELCT_POSITION]	= 4;
+						PlayLog.Instance.AddLog(play_log);
 					}
 
 					// チェスクロック動作開始
