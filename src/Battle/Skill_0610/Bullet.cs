@@ -250,6 +250,7 @@ namespace Battle.Skill_0610
 								dummy_info.LogStateInfo.PlayPlayerID		= current_player.Info.ID;
 								dummy_info.LogType				= PlayLogInfo.TYPE.SKILL;
 								dummy_info.Param[ ( int )SKILL_PARAM_0610.SELECT_CONFIRM ]			= ( int )SELECT_TYPE.NO;
+					PlayLog.Instance.AddLog( dummy_info );
 				}
 				//--------------------------------------
 

@@ -207,6 +207,7 @@ namespace Battle.Skill_0615
 							info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 							info.LogType = PlayLogInfo.TYPE.SKILL;
 							info.Param[ (int)SKILL_PARAM_0615.SELECT_CHARACTER_INDEX ] = -1;
+							PlayLog.Instance.AddLog( info );
 						}
 
 						//	チェスクロック停止状態なら動かす

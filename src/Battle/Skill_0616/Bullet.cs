@@ -208,6 +208,7 @@ namespace Battle.Skill_0616
 							info.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 							info.LogType = PlayLogInfo.TYPE.SKILL;
 							info.Param[ (int)SKILL_PARAM_0616.SELECT_CHARACTER_INDEX ] = -1;
+							PlayLog.Instance.AddLog( info );
 						}
 
 						//	チェスクロック停止状態なら動かす
