@@ -69,6 +69,7 @@ namespace Battle
             {
                 m_StateInfo = state_info;
                 m_IsPlayEffect = false;
+                m_IsClear = false;
 
                 // Applies only when the player's leader has the matching feature.
                 if (!CardTable.IsFeatureFuriza(current_player.HeroCard.FeatureID))

@@ -81,6 +81,7 @@ namespace Battle
 				m_StateInfo = state_info;
 
 				m_IsPlayEffect = false;
+				m_IsClear = false;
 				// Once this card leaves the character area, every boost must be undone, so run
 				// only if something was recorded; Start then clears the list.
 				if ( this.Info.Position != CardInfo.POSITION.CHARACTER )
