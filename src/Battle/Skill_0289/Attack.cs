@@ -146,6 +146,7 @@ namespace Battle.Skill_0289
             {
                 CommonFieldPowerDown(aip, m_UpParam, null, false);
             }
+            m_UpFlag = false;
             m_DefState = DEF_STATE.NONE;
         }
 

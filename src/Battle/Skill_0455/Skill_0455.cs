@@ -370,6 +370,7 @@ namespace Battle.Skill_0455
             {
                 CommonFieldPowerDown(m_CurrentPlayer, m_UpParam, null, false);
             }
+            m_UpFlag = false;
             m_State = STATE.NONE;
         }
 
