@@ -126,12 +126,20 @@ namespace Battle
 				//	スキル無効か
 				if( IsEnableSkill( current_player, target_player ) == false )
 				{
+					if( IsReady )
+					{
+						Card.SetEvolutionPossible( false );
+					}
 					return SetReady( false );
 				}
 
 				//	ライフ枚数条件を満たさないので発動不可
 				if( current_player.LifeCard.Count > m_LifeBorder )
 				{
+					if( IsReady )
+					{
+						Card.SetEvolutionPossible( false );
+					}
 					return SetReady( false );
 				}
 
