@@ -292,12 +292,13 @@ public class ExtraActivated : SkillBase
 
 			case STATE.CONNECT_WAITING:
 				{
-					// This log is built and then dropped; nothing here uses it.
+					// Outside PvP a stand-in log is added here for the wait below.
 					if( !Setting.Instance.m_IsPvp )
 					{
 						PlayLogInfo info_log = new PlayLogInfo( StateInfo.Clone() );
 						info_log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						info_log.LogType = PlayLogInfo.TYPE.SKILL;
+						PlayLog.Instance.AddLog( info_log );
 					}
 
 					// The opponent's clock runs while this side waits, and stops once a log
