@@ -209,6 +209,42 @@ public class BattleEngineTests
 		Assert.Same(counter, flow.Selected);
 	}
 
+	// カード"129"のアップグレードは演出が終わると待機に戻り、同じカードでもう一度アップグレードできる
+	[Fact]
+	public void AnUpgradeSkillCanStartAgainAfterItsEffect()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("MainCamera").AddComponent<Camera>();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field.Instance.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		// アップグレードのオーラのプレハブ(シーンが持つもの)
+		EffectManager effects = new GameObject("EffectManager").AddComponent<EffectManager>();
+		GameObject aura = new GameObject("Aura_Upgrade");
+		aura.AddComponent<ParticleSystem>();
+		typeof(EffectManager).GetField("Aura_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(effects, aura);
+		Player me = MakePlayer(1, false);
+		Player cpu = MakePlayer(2, true);
+		CardInfo target = MakeCard(1, Defines.PLAYER.PLAY, 1, "1", 3000);
+		me.AppendList(me.CharacterCard, target);
+		CardInfo upgrade = MakeCard(2, Defines.PLAYER.PLAY, 1, "1", 6000);
+		me.AppendList(me.HandCard, upgrade);
+		DefaultUpgrade skill = (DefaultUpgrade)Battle.Skill_NA_0129.Upgrade.Create();
+		skill.Info = upgrade;
+		upgrade.SkillList.Add(skill);
+		MakeView<Card>().SetCard(upgrade, null);
+		MakeView<Card>().SetCard(target, null);
+		skill.TargetCard = target.Card;
+
+		Assert.True(skill.Start(me, cpu, null));
+		// カードの移動が終わると演出も終わる
+		for (int i = 0; i < 10 && !skill.Update(null, me, cpu); i++) upgrade.SetState(CardInfo.STATE.MOVE, false);
+		Assert.Same(upgrade, me.CharacterCard[0]);
+		Assert.False(skill.IsRunning(me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+	}
+
 	[Fact]
 	public void CostIsPayableOnlyWithEnoughSelectableEnergyOfTheColours()
 	{
@@ -279,6 +315,64 @@ public class BattleEngineTests
 		// 休息したカードは攻撃できない
 		attack_card.SetState(CardInfo.STATE.REST, true);
 		Assert.False(target.IsAbleAttackTarget(attacker, defender, attack_card));
+	}
+
+	// カード"27"の永続スキル: パワーの境界(15000)は攻撃するカードのもので、それより弱いキャラは攻撃できる
+	[Fact]
+	public void TheNonAttackPowerBorderIsTheAttackersOwn()
+	{
+		Player attacker = MakePlayer(1, false);
+		Player defender = MakePlayer(2, true);
+		CardInfo attack_card = MakeCard(1, Defines.PLAYER.PLAY, 1, "1", 3000);
+		attacker.AppendList(attacker.CharacterCard, attack_card);
+		SkillBase skill = Battle.Skill_NA_0027.Eternity.Create();
+		skill.Info = attack_card;
+		Assert.True(skill.Update(null, attacker, defender));
+
+		CardInfo weak = MakeCard(2, Defines.PLAYER.ENEMY_1, 2, "1", 5000);
+		CardInfo strong = MakeCard(3, Defines.PLAYER.ENEMY_1, 2, "1", 15000);
+		foreach (CardInfo target in new[] { weak, strong })
+		{
+			target.NonAttackPowerBorder = -1;	// スキルのないカードの値
+			target.SetState(CardInfo.STATE.REST, true);
+			defender.AppendList(defender.CharacterCard, target);
+		}
+		Assert.True(weak.IsAbleAttackTarget(attacker, defender, attack_card));
+		Assert.False(strong.IsAbleAttackTarget(attacker, defender, attack_card));
+	}
+
+	// 制圧されたキャラはバレットにできない(CPUのバレット選び)
+	[Fact]
+	public void APressuredCharacterIsNoBullet()
+	{
+		Player cpu = MakePlayer(2, true);
+		CardInfo card = MakeCard(1, Defines.PLAYER.ENEMY_1, 2, "1", 5000);
+		cpu.AppendList(cpu.CharacterCard, card);
+		Assert.True(card.IsPossibleBullet(cpu, null, null));
+
+		card.SetState(CardInfo.STATE.PRESSURE, true);
+		Assert.False(card.IsPossibleBullet(cpu, null, null));
+	}
+
+	// ミッションのCPUは、手札のバレット1枚では足りず2枚で足りるとき、小さい方と大きい方の2枚とも使う
+	[Fact]
+	public void TheMissionCpuPlansBothBulletsThatTogetherAreEnough()
+	{
+		StandInLoop.Reset();
+		Player cpu = MakePlayer(2, true);
+		CardInfo low = MakeCard(1, Defines.PLAYER.ENEMY_1, 2, "1", 5000);
+		CardInfo high = MakeCard(2, Defines.PLAYER.ENEMY_1, 2, "1", 10000);
+		cpu.AppendList(cpu.HandCard, low);
+		cpu.AppendList(cpu.HandCard, high);
+		ThinkingRoutineMission routine = new GameObject("AI").AddComponent<ThinkingRoutineMission>();
+		typeof(ThinkingRoutineBase).GetField("m_AIPlayer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(routine, cpu);
+		// メインのアタック計画と同じく、計画を渡して足りないパワー12000を埋める
+		object plan = System.Activator.CreateInstance(typeof(ThinkingRoutineMission).GetNestedType("AttackPlan", BindingFlags.NonPublic));
+		MethodInfo use_bullet = typeof(ThinkingRoutineMission).GetMethod("IsUseBulletBreak", BindingFlags.NonPublic | BindingFlags.Instance);
+
+		Assert.True((bool)use_bullet.Invoke(routine, new object[] { 12000, plan, 0 }));
+		Assert.True(low.IsState(CardInfo.STATE.USE_BULLET));
+		Assert.True(high.IsState(CardInfo.STATE.USE_BULLET));
 	}
 
 	[Fact]

@@ -107,4 +107,19 @@ public class SkillTests
 		SkillList.CreateSkillList(ref card);
 		Assert.Empty(card.SkillList);
 	}
+
+	// M_skillに行がないカードでも、スキルの作成は途中で止まらず、全部のスキルが付く
+	[Fact]
+	public void ACardWithoutASkillRowStillGetsItsSkills()
+	{
+		StandInLoop.Reset();
+		SetMaster(new[] { new M_card { id = "6", skill_id = "6", card_type_id = "2" } });
+		SetMaster(new M_skill[0]);
+		CardInfo card = MakeCard(52, "6", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.DECK);
+		SkillList.CreateSkillList(ref card);
+
+		Assert.Equal(2, card.SkillList.Count);
+		Assert.Equal("_1", card.SkillList[0].TextLabel);
+		Assert.Equal("_2", card.SkillList[1].TextLabel);
+	}
 }
