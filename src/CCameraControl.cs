@@ -208,6 +208,14 @@ public class CCameraControl : MonoBehaviour {
     }
 
     /// <summary>
+    /// 更新
+    /// </summary>
+    void Update()
+    {
+        UpdateCameraShake();
+    }
+
+    /// <summary>
     /// カメラリストを初期化
     /// </summary>
     public void SearchCamera()
