@@ -137,7 +137,7 @@ public class CPositionConvert
     /// <returns></returns>
     public static Vector2 PosScreenToWorld(float x, float y)
     {		
-    	Vector2 pos = Vector2.zero;
+    	Vector2 pos = new Vector2(x, y);
 
         float virtualW = SCREEN_W;
         float virtualH = SCREEN_H;
