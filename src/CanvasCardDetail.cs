@@ -278,7 +278,7 @@ public class CanvasCardDetail : MonoBehaviour
             });
 
             //裏をセット
-            string linked_card_id = (card.after_card_id != "0") ? card.after_card_id : card.before_card_id;
+            string linked_card_id = (card.before_card_id != "0") ? card.before_card_id : card.after_card_id;
             if (linked_card_id != "0")
             {
                 //リンクカードあり。
@@ -902,7 +902,7 @@ public class CanvasCardDetail : MonoBehaviour
                             color_green--;
                         }
                         energy_circle_color += "●";
-                        if (color_oden_tag != string.Empty)
+                        if ((color_oden_tag != string.Empty) || (color_oden_tag_green != string.Empty))
                         {
                             energy_circle_color += "</color>";
                         }
