@@ -98,9 +98,10 @@ public class CanvasCardDialog : MonoBehaviour
         card.id,
         (sprite) =>
         {
-          // The load can finish after this dialog or its card has been destroyed, so the result is
-          // applied only while both objects still exist.
-          if(m_CanvasCard && m_CanvasCard.m_CardImage)
+          // The load can finish after this dialog or its card has been destroyed, or after another
+          // card was set, so the result is applied only while both objects still exist and the card
+          // is still the current one.
+          if(m_CanvasCard && m_CanvasCard.m_CardImage && m_CardID == card.id)
           {
             m_CanvasCard.m_CardImage.sprite = sprite;
           }
