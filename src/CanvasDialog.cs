@@ -122,7 +122,7 @@ public class CanvasDialog : MonoBehaviour
 					active_button_idx.Add (1);
 					// Existing buttons are reused when Init is called again, and only the missing
 					// ones are added.
-					if (m_ButtonList != null) {
+					if (m_ButtonList != null && m_ButtonList.Count > 0) {
 						if (m_ButtonList.Count > 1) {
 							m_ButtonList [0].SetText (StringTable.Instance.GetText ("word_yes"), true);
 							m_ButtonList [0].m_Rect.localPosition = btn_pos - vector;
@@ -314,8 +314,8 @@ public class CanvasDialog : MonoBehaviour
 		float num = rectTransform.sizeDelta.y + 30f + HEIGHT_DIALOG_FOOT;
 		// The dialog only grows, never shrinks below its size-table height.
 		if (num > sizeDelta.y) {
-			// Assumes at least one button was added; with no button list this throws.
-			for (int i = 0; i < m_ButtonList.Count; i++) {
+			// With no button list there are no buttons to move.
+			for (int i = 0; m_ButtonList != null && i < m_ButtonList.Count; i++) {
 				// Buttons are moved down to 58 above the new bottom edge, measured from the
 				// centre: for a height of 450 that puts them at -225 + 58 = -167.
 				m_ButtonList [i].m_Rect.anchoredPosition = new Vector2 (m_ButtonList [i].m_Rect.anchoredPosition.x, -(num * 0.5f) + BTN_OFS_DIALOG_STRETCH_BOTTOM);
