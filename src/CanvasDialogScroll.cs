@@ -413,11 +413,12 @@ public class CanvasDialogScroll : MonoBehaviour
 	public int AddText( string text, Vector3 pos )
 	{
 		// プレハブのrootをセットし、座標を設定して
-		m_DialogTextPrefab.transform.SetParent( m_BgDispTrans, false );
-		m_DialogTextPrefab.transform.localPosition = pos;
+		GameObject text_obj = GameObject.Instantiate( m_DialogTextPrefab );
+		text_obj.transform.SetParent( m_BgDispTrans, false );
+		text_obj.transform.localPosition = pos;
 
 		// テキストをセットする
-		HyphenationJpn hypnation = m_DialogTextPrefab.GetComponent<HyphenationJpn>();
+		HyphenationJpn hypnation = text_obj.GetComponent<HyphenationJpn>();
 		hypnation.SetText( text );
 
 		// テキスト配列にこのインスタンスを追加
