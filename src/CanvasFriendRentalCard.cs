@@ -49,7 +49,7 @@ public class CanvasFriendRentalCard : MonoBehaviour {
 		M_card[] cards = new M_card[m_CanvasCard.Length];
 		m_CardID = new string[m_CanvasCard.Length];
 
-		for (int i = 0; i < card_ids.Length; i++) {
+		for (int i = 0; i < card_ids.Length && i < cards.Length; i++) {
 			cards[i] = CardTable.Get(card_ids[i]);
 		}
 
@@ -75,7 +75,7 @@ public class CanvasFriendRentalCard : MonoBehaviour {
 				m_CanvasCard[i].m_CardInfo.m_Card = cards[i];
 				// This check never finds anything to unload, because the sprite was just set to
 				// m_CardLoadingSprite above.
-				if (m_CanvasCard[i].m_CardImage.sprite != null) {
+				if (m_CanvasCard[i].m_CardImage.sprite != null && m_CanvasCard[i].m_CardImage.sprite != m_CardLoadingSprite) {
 					Resources.UnloadAsset(m_CanvasCard[i].m_CardImage.sprite.texture);
 					Resources.UnloadAsset(m_CanvasCard[i].m_CardImage.sprite);
 				}
