@@ -46,9 +46,9 @@ internal class CanvasManager
             Debug.LogWarning("Canvas not Found");
             return;
         }
-        // Every registered canvas is destroyed, but only once at least one canvas is found. If
+        // The registry is rebuilt from the scene, but only once at least one canvas is found. If
         // none are found, the registry is left as it is.
-        DeleteCanvasAll();
+        m_CanvasList.Clear();
         foreach (Canvas canvas in canvas_list)
         {
             SetCanvas(canvas);
