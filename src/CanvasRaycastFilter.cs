@@ -102,9 +102,18 @@ internal class CanvasRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
         public override bool Filter(Vector2 sp, Camera eventCamera)
         {
             Rect filterRect = GetRect();
-            // Compares in world space, so eventCamera must not be null; a Screen Space Overlay
-            // canvas passes null and this throws.
-            Vector2 vPos = eventCamera.ScreenToWorldPoint(sp);
+            // Compares in world space, projecting onto the plane of m_RectTrans when it is set; a
+            // Screen Space Overlay canvas passes a null camera, where screen space is world space.
+            Vector2 vPos = sp;
+            Vector3 wPos;
+            if (m_RectTrans != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(m_RectTrans, sp, eventCamera, out wPos))
+            {
+                vPos = wPos;
+            }
+            else if (eventCamera != null)
+            {
+                vPos = eventCamera.ScreenToWorldPoint(sp);
+            }
             return filterRect.Contains(vPos);
         }
 

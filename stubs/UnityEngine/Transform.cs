@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Transform and RectTransform, a real parent/child hierarchy with local and world values.
+// Stand-in for the Unity engine: Transform and RectTransform, a real parent/child hierarchy with local and world values; RectTransformUtility.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -392,6 +392,28 @@ namespace UnityEngine
 		{
 			GetLocalCorners(fourCornersArray);
 			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+		}
+	}
+
+	public static class RectTransformUtility
+	{
+		// The screen point's ray (along z from the screen itself when there is no camera, as for an overlay canvas) meets the rect's plane.
+		public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+		{
+			worldPoint = Vector3.zero;
+			Vector3 origin = new Vector3(screenPoint.x, screenPoint.y, -100f), dir = Vector3.forward;
+			if (cam != null)
+			{
+				origin = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, cam.nearClipPlane));
+				dir = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, cam.farClipPlane)) - origin;
+			}
+			Vector3 normal = rect.rotation * Vector3.back;
+			float d = Vector3.Dot(normal, dir);
+			if (d == 0f) return false;
+			float t = Vector3.Dot(normal, rect.position - origin) / d;
+			if (t < 0f) return false;
+			worldPoint = origin + dir * t;
+			return true;
 		}
 	}
 
