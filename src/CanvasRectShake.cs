@@ -66,6 +66,10 @@ internal class CanvasRectShake : MonoBehaviour
             return;
         }
         m_Play = true;
+        if (m_TargetParams == null)
+        {
+            ReplaceTargetsBasePos();
+        }
 
         // The shake offset is rebuilt from the current vector and axis flags on each Play, so
         // setters take effect on the next Play.
