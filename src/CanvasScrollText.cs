@@ -225,9 +225,10 @@ public class CanvasScrollText : MonoBehaviour
 
 	void Awake()
 	{
-		// The default check is set here, but m_GetCenterPosProc stays null until
-		// SetCenterWaitTiming is called.
+		// The default check and its matching position are set here, until SetCenterWaitTiming
+		// is called.
 		m_CheckCenterProc = IsCenterOverText;
+		m_GetCenterPosProc = GetCenterOverPos;
 		m_IsLoopEnable = true;
 	}
 
