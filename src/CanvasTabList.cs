@@ -82,7 +82,7 @@ public class CanvasTabList : MonoBehaviour
 
 		float width = 0.0f;
 		float pos_x = 0.0f;
-		for(int i = 0, count = m_TabList.Count; i < count; i ++)
+		for(int i = 0, count = Mathf.Min(m_TabNum, m_TabList.Count); i < count; i ++)
 		{
 			var tab = m_TabList[i];
 			// The text fitter is applied now so sizeDelta.x holds this frame's text width and not
@@ -103,7 +103,7 @@ public class CanvasTabList : MonoBehaviour
 			width += tab_width;
 		}
 		// N tabs have N-1 gaps. Three 164-wide tabs come to 492 - 20 = 472.
-		width += (m_TabList.Count - 1) * m_TabSplitWidth;
+		width += (Mathf.Min(m_TabNum, m_TabList.Count) - 1) * m_TabSplitWidth;
 		
 		m_ScrollRect.content.sizeDelta = new Vector2( width, m_ScrollRect.content.sizeDelta.y );
 
@@ -113,7 +113,7 @@ public class CanvasTabList : MonoBehaviour
 		m_ScrollRect.horizontal = false;
 
 		width *= 0.5f;
-		for(int i = 0, count = m_TabList.Count; i < count; i ++)
+		for(int i = 0, count = Mathf.Min(m_TabNum, m_TabList.Count); i < count; i ++)
 		{
 			// Shifts every tab left by half the total width so the row is centred on the content's
 			// origin.
