@@ -513,6 +513,7 @@ public class CardSearch : MonoBehaviour
 
 		// The window always starts flattened on Y and grows to full size. This only reads
 		// correctly if the object was hidden before.
+		LeanTween.cancel(m_WindowRect.gameObject);
 		m_WindowRect.localScale = new Vector3(1.0f, 0.0f, 1.0f);
 
         if(!gameObject.activeSelf)
@@ -550,8 +551,7 @@ public class CardSearch : MonoBehaviour
                 m_MainProp.m_FadeImage.gameObject.SetActive(false);
             });
         }
-        // The object is turned off only when the animation ends. Reopening before then starts a
-        // new scale tween while the old one's completion is still pending.
+        // The object is turned off only when the animation ends.
         LeanTween.scale(m_WindowRect.gameObject, new Vector3(1.0f, 0.0f, 1.0f), SCALE_TIME).setEase(LeanTweenType.easeOutExpo).setOnComplete(() =>
         {
             m_WindowRect.localScale = new Vector3(1.0f, 0.0f, 1.0f);
@@ -1335,14 +1335,26 @@ public class CardSearch : MonoBehaviour
         bool _is_active = false;
         if (m_MainInstance == this)
         {
-            // In the main window the button index is the CATEGORY value itself, so this only lines
-            // up while every category from LEVEL up has a button; InitButton adds only categories
-            // whose option lists are non-empty, so a skipped category would shift every later
-            // button onto the wrong label.
-            _is_active = IsActiveSearchCategory(m_MainInstance.m_MainProp.m_CheckConditionDic, (CATEGORY)idx);
-            _category = (CATEGORY)idx;
-            _optionID = ((CATEGORY)idx).ToString();
-            _buttonText = GetSearchCategoryText((CATEGORY)idx);
+            // In the main window the button index counts only the categories InitButton shows,
+            // so it is mapped back to the category at that position.
+            var _main_category = CATEGORY.CONDITION_CLEAR;
+            int _count = 0;
+            foreach (CATEGORY category in System.Enum.GetValues(typeof(CATEGORY)))
+            {
+                if (IsExistSearchCategory(m_MainInstance.m_MainProp.m_SearchItemDic, category))
+                {
+                    if (_count == idx)
+                    {
+                        _main_category = category;
+                        break;
+                    }
+                    ++_count;
+                }
+            }
+            _is_active = IsActiveSearchCategory(m_MainInstance.m_MainProp.m_CheckConditionDic, _main_category);
+            _category = _main_category;
+            _optionID = _main_category.ToString();
+            _buttonText = GetSearchCategoryText(_main_category);
         }
         else
         {
