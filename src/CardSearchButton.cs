@@ -61,6 +61,8 @@ public class CardSearchButton : MonoBehaviour
         // refreshes from the scroll do not rerun the font-shrink loop.
         if (m_Category == category && m_CondtionParameter == parameter &&
             m_Text.text == text) {
+            m_Text.color  = text_color.m_TextColor;
+            m_Shadow.effectColor = text_color.m_ShadowColor;
             return;
         }
         m_Category = category;
