@@ -654,8 +654,8 @@ public class CardSystemInfo
 	}
 
 	/// <summary>
-	/// Time-limited and friend entries share the OTHER bucket, so they are merged together under
-	/// one card id. The flags of the first entry in each bucket are the ones kept.
+	/// Time-limited entries use the OTHER bucket and friend entries the FRIEND bucket, each merged
+	/// under one card id. The flags of the first entry in each bucket are the ones kept.
 	/// </summary>
 	static public List<CardSystemInfo> GetSumEachType(List<CardSystemInfo> card_list)
 	{
@@ -667,7 +667,7 @@ public class CardSystemInfo
 			if (target.m_IsTimeLimited) {
 				type = GET_TYPE.OTHER;
 			} else if ( target.m_IsFriendCard ){
-				type = GET_TYPE.OTHER;
+				type = GET_TYPE.FRIEND;
 			} else if ( target.m_IsScanedCard ){
 				type = GET_TYPE.SCAN;
 			} else {
