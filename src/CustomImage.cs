@@ -18,6 +18,7 @@ public class CustomImage : Image
 	public void SetRenderEnable( bool enable )
 	{
 		m_RenderEnable = enable;
+		SetVerticesDirty();
 	}
 
 	protected override void OnPopulateMesh(VertexHelper vh)

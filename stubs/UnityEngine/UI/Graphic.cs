@@ -34,6 +34,11 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
+		// No mesh is built, so there is nothing to rebuild.
+		public virtual void SetVerticesDirty()
+		{
+		}
+
 		// No mesh is built: nothing is drawn.
 		protected virtual void OnPopulateMesh(VertexHelper vh)
 		{
