@@ -167,7 +167,7 @@ public class CustomScrollRect : ScrollRect,IPointerDownHandler,IPointerUpHandler
         AutoScrollUpdate();
         if (Input.GetMouseButton(0)) {
             Vector2 pos = Vector2.zero;
-            pos = Input.GetTouch(0).position;
+            pos = (Input.touchCount > 0) ? Input.GetTouch(0).position : (Vector2)Input.mousePosition;
             pos = CPositionConvert.ConvertRealToVirtualScreen(pos);
 
             float val = 0;
@@ -179,7 +179,7 @@ public class CustomScrollRect : ScrollRect,IPointerDownHandler,IPointerUpHandler
             if (m_lastPos != float.MinValue) {
                 // Keeps only the latest m_InputCacheNum samples. Each sample is distance per
                 // second in virtual-screen units.
-                while (m_InputDelta.Count >= m_InputCacheNum) { m_InputDelta.Dequeue(); }
+                while (m_InputDelta.Count > 0 && m_InputDelta.Count >= m_InputCacheNum) { m_InputDelta.Dequeue(); }
                 m_InputDelta.Enqueue((val - m_lastPos) / Time.deltaTime);
             }
             m_lastPos = val;
@@ -243,7 +243,7 @@ public class CustomScrollRect : ScrollRect,IPointerDownHandler,IPointerUpHandler
         }
 
         // No step happens when the content is not larger than the view.
-        if(my_size <= 0 || move_range <= 0){ return; }
+        if(my_size <= 0 || move_range <= 0){ m_AutoScroll = AUTO_SCROLL.NONE; return; }
 
         float move_power = my_size;
 
