@@ -138,10 +138,9 @@ class DSM : MonoBehaviour
 
 	void Awake()
 	{
-		// A second instance replaces the singleton reference without initializing anything, and
-		// the first instance's fields are no longer reachable through the static calls.
+		// A second instance removes itself so the singleton keeps the initialized first instance.
 		if( s_instance != null ) {
-			s_instance = this;
+			Destroy( this );
 			return;
 		}
 		DontDestroyOnLoad( base.gameObject );
@@ -578,6 +577,11 @@ class DSM : MonoBehaviour
 				// When the fade finishes, the state returns to WAIT; a fade-out also stops every
 				// source.
 				if( m_now_fadetime >= m_end_fadetime ) {
+					foreach( PlayInfo p in m_playinfo ) {
+						if( !p.is_dirty ) {
+							p.source.volume = p.tmp_volume;
+						}
+					}
 					m_now_fadetime = 0.0f;
 					m_end_fadetime = 0.0f;
 					m_state  = State.WAIT;
@@ -1364,6 +1368,7 @@ class DSM : MonoBehaviour
 
 		player.bank = b;
 		player.bankname = bankname;
+		player.start_time = Time.time;
 		s_call_count++;
 		// Slot index goes in the low 8 bits, the bumped counter above them. Example: slot 3 after
 		// counter 12 gives 3 | (12 << 8) = 3075; this is only unique while there are at most 256
@@ -1462,7 +1467,7 @@ class DSM : MonoBehaviour
 				reverb.enabled = true;
 			} else {
 				AudioReverbFilter reverb = audio.gameObject.GetComponent<AudioReverbFilter>();
-				reverb.enabled = true;
+				reverb.enabled = false;
 			}
 			
 			if( ( f.filter_flag & (int)FilterFlag.CHORUS ) != 0 ) {
