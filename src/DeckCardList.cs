@@ -257,10 +257,11 @@ public class DeckCardList : MonoBehaviour {
 			// カード画像の変更
 			AssetBundleResourceCache.Release( m_DeckLeaderCardEvent.m_CardImage.sprite );
 			m_DeckLeaderCardSpriteLoad = m_DeckLeaderCardEvent.m_CardInfo.m_Card.id;
+			string requestedCardId = m_DeckLeaderCardSpriteLoad;
 			CardSpriteManager.LoadAsyncWithCache( m_DeckLeaderCardEvent.m_CardInfo.m_Card.id, (UnityEngine.Sprite sprite)=>{
 				// Several loads can be in flight; only the sprite for the card id requested last
 				// is shown, and any other is released at once so the cache count stays balanced.
-				if( m_DeckLeaderCardSpriteLoad == m_DeckLeaderCardEvent.m_CardInfo.m_Card.id ){
+				if( m_DeckLeaderCardSpriteLoad == requestedCardId ){
 					m_DeckLeaderCardEvent.m_CardImage.sprite = sprite;
 				}
 				else {
