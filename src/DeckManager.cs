@@ -247,7 +247,7 @@ internal class DeckManager : ParamSaveLoad {
 	// デッキの中身をクリア(１〜8)
 	//================================================================
 	public void ClearDeck(int deck_id) {
-		int deck_id_dec = deck_id - 1;
+		int deck_id_dec = deck_id;
 		if( data.ContainsKey( deck_id_dec ) && data[deck_id_dec] != null ) {
 			data[deck_id_dec].Clear();
 		}
@@ -651,15 +651,17 @@ internal class DeckManager : ParamSaveLoad {
 				card_system.m_IsLendSetting = false;
 				card_system.m_IsFriendCard = true;
 			} else if( user_has_card_id != "-1" ) {//通常カードの場合
-                // This has no not-found check, unlike ParseJson, so whatever Find returns is
-                // passed to the copy constructor.
-                T_card_binder_data card_binder = new T_card_binder_data(
-                    UserCardDataManager.Get().Find(
+                // As in ParseJson, owned cards missing from the user's collection are left out.
+                T_card_binder_data card_binder = UserCardDataManager.Get().Find(
 						(T_card_binder_data find_data) => {
 							return find_data.user_has_card_id == user_has_card_id;
 						}
-					)
 				);
+				if( card_binder == null ){
+					Debug.LogWarning( "Not Found UserHasCard !!!!! user_has_card_id:" + user_has_card_id );
+					continue;
+				}
+				card_binder = new T_card_binder_data(card_binder);
 				card_system.m_UniqueData.Add( new CardSystemInfo.UniqueData( user_has_card_id, "-1") );
 				card_system.m_IsScanedCard = card_binder.is_serial_code != string.Empty;
 				card_system.m_IsLendSetting = card_binder.is_rental;
