@@ -96,7 +96,7 @@ public class DigitalItemScroll : UIBehaviour {
 	/// 表示用デジタルアイテム情報リストを設定する
 	/// </summary>
 	public void SetItemList(List<DigitalItemSystemInfo> item_list) {
-		m_DigitalItemList.Clear();
+		m_DigitalItemList = new List<DigitalItemSystemInfo>();
 		if(item_list==null) {
 			return;
 		}
@@ -149,8 +149,13 @@ public class DigitalItemScroll : UIBehaviour {
 
 	// セットされているアイテムを更新
 	public void SetItemListEquip( string systemId ){
-		// "-1" means no item is equipped, so the current IsSet flags are kept.
-		if( systemId == "-1" ){ return; }
+		// "-1" means no item is equipped, so every IsSet flag is cleared.
+		if( systemId == "-1" ){
+			foreach( DigitalItemSystemInfo info in m_DigitalItemList ){
+				info.IsSet = false;
+			}
+			return;
+		}
 
 		foreach( DigitalItemSystemInfo info in m_DigitalItemList ){
 			info.IsSet = (info.m_ItemSystemID == systemId);
