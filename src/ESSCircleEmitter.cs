@@ -127,7 +127,7 @@ public class ESSCircleEmitter : ESSEmitter
 				Vector3 up_vector2 = Vector3.Cross( up_vector, position ).normalized;
 				
 				// 開き具合
-				Quaternion rot = Quaternion.AngleAxis( node.spread, up_vector2 );
+				Quaternion rot = Quaternion.AngleAxis( my.spread, up_vector2 );
 				up_vector = rot*up_vector;
 
 				// 振る
