@@ -129,7 +129,7 @@ public class ESSLineParticle : ESSParticle {
 		
 		ca_up    = myTrans.InverseTransformDirection( ca_up    );	// ワールド -> ローカル
 		ca_right = myTrans.InverseTransformDirection( ca_right );	// ワールド -> ローカル
-		ca_pos   = myTrans.InverseTransformDirection( ca_pos   );	// ワールド -> ローカル
+		ca_pos   = myTrans.InverseTransformPoint( ca_pos   );	// ワールド -> ローカル
 		
 		int work_idx = 0;
 
