@@ -21,8 +21,9 @@ public class ESSRadialField : ESSField {
     for( ; work != null; work = work.Next ) {
       Vector3 vec = work.position - pos;
       // Force falls off as distance over size_rate raised to attenuation; for example attenuation
-      // 2 at twice the distance gives a quarter of the push. A work exactly at the centre divides
-      // by zero.
+      // 2 at twice the distance gives a quarter of the push. A work exactly at the centre has no
+      // direction and is left unmoved.
+      if( vec.sqrMagnitude == 0.0f ) continue;
       float dist = 1.0f / Mathf.Pow( vec.magnitude / this.ecb.size_rate, node.attenuation );
       vec = vec.normalized * mag * dist * deltatime;
       work.position += vec;
