@@ -482,6 +482,9 @@ public class ESSRoot : ESSNode
 	//--------------------------------------------
 	public RuntimeWork CreateWork()
 	{
+		TotalWorkNum++;
+		if ( TotalWorkNum > MaxTotalWorkNum ) MaxTotalWorkNum = TotalWorkNum;
+
 		// An empty pool falls back to a new object with a warning; that object is pushed back by
 		// FreeWork, so the stack can grow past the measured size.
 		if ( workStack.Count == 0 )
@@ -502,12 +505,16 @@ public class ESSRoot : ESSNode
 	public void FreeWork(RuntimeWork work)
 	{
 		// ターゲットにとってのデストラクタ
+		TotalWorkNum--;
 		workStack.Push(work);
 	}
 
 
 	public Runtime CreateRuntime()
 	{
+		TotalRuntimeNum++;
+		if ( TotalRuntimeNum > MaxTotalRuntimeNum ) MaxTotalRuntimeNum = TotalRuntimeNum;
+
 		if ( runtimeStack.Count == 0 )
 		{
 			Debug.LogWarning("ESS ワークバッファが溢れました。");
@@ -551,6 +558,7 @@ public class ESSRoot : ESSNode
 		}
 	
 		// デストラクタ
+		TotalRuntimeNum--;
 		runtimeStack.Push(runtime);
 	}
 	
