@@ -354,9 +354,9 @@ public class EventButton	: Selectable
 		{
 			return;
 		}
-		// The position comes from the first touch, not from event_data, then is converted so it
-		// shares units with the drag threshold.
-		m_DragStartPos = Input.GetTouch(0).position;
+		// The position comes from the first touch, or from event_data when there is none, then is
+		// converted so it shares units with the drag threshold.
+		m_DragStartPos = Input.touchCount > 0 ? Input.GetTouch(0).position : event_data.position;
 		m_DragStartPos = CPositionConvert.ConvertRealToVirtualScreen( m_DragStartPos );
 	}
 
