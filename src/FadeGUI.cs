@@ -49,6 +49,7 @@ public class FadeGUI : MonoBehaviour
 		else
 		{
 			m_FadeState = FADE_STATE.Out;
+			m_FadeOutEnded = false;
 		}
 
 		m_Timer = 0f;
