@@ -51,7 +51,7 @@ static class FeatureNameDefine
 	public const string WEST_GALAXY_SOLDIERS = "西の銀河戦士";
 	public const string WEST_GALAXY_SOLDIERS_SAIYAJIN = "西の銀河戦士/サイヤ人";
 	public const string FURIZA_JINZOUNINGEN = "フリーザ一族/人造人間";
-	public const string NORTH_GALAXY_SOLDIERS = "南の銀河戦士";
+	public const string NORTH_GALAXY_SOLDIERS = "北の銀河戦士";
 	public const string EAST_GALAXY_SOLDIERS = "東の銀河戦士";
 	public const string ALIEN_KAMI = "異星人/神";
 	public const string SAIYAJIN_KAMI = "サイヤ人/神";
