@@ -253,6 +253,7 @@ public class FriendName : MonoBehaviour
 
         // The window starts flat on Y and scales to full height. The completion callback snaps the
         // scale to exactly one before the state becomes OPEN_DONE.
+        LeanTween.cancel(m_WindowRect.gameObject);
         m_WindowRect.localScale = new Vector3(1f, 0f, 1f); //初期スケール
         if (this.gameObject.activeSelf == false) this.gameObject.SetActive(true);
         //画面遷移
@@ -347,6 +348,8 @@ public class FriendName : MonoBehaviour
         FriendNameManager.Save();
 
         InitButton();
+        m_WindowRect.sizeDelta = new Vector2(0f, m_WindowHeight);
+        m_CloseButton.m_Rect.anchoredPosition = new Vector2(0f, m_CloseButtonPosY);
         m_NumText.rectTransform.anchoredPosition = new Vector2(350f, m_NumTextPosY);
         m_NumText.text = StringTable.Instance.GetFormat("menu_friend_code_input_num", FriendNameManager.data.Count, MAX_NUM);
     }
