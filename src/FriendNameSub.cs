@@ -249,6 +249,10 @@ public class FriendNameSub : MonoBehaviour
 		m_SelectText = text;
 		m_FriendNameText.text = "\"" + text + "\"";
 
+		if (LeanTween.isTweening(m_WindowRect.gameObject))
+		{
+			LeanTween.cancel(m_WindowRect.gameObject);
+		}
 		m_ViewState = VIEW_STATE.OPEN;
 		// The completion callback snaps the scale to exactly one and marks the window fully open.
 		LeanTween.scale(m_WindowRect.gameObject, Vector3.one, SCALE_TIME).setEase(LeanTweenType.easeOutExpo)
