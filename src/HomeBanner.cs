@@ -263,6 +263,9 @@ public class HomeBanner : MonoBehaviour
 	{
 		DSM.Play( "SE", "13_decide" );
 
+		m_JumpState = MenuSceneMain.MenuState.None;
+		m_JumpToFade = false;
+
 		int pair_index = "Unity.call(".Length;
 		// "Unity.call(name)" jumps inside the game: the text between the prefix and the last
 		// character is used as the target.
@@ -271,8 +274,8 @@ public class HomeBanner : MonoBehaviour
 			m_JumpState = JumpToEvent.GetState( URL.Substring( pair_index, URL.Length - ( pair_index + 1 ) ), null, ref m_JumpToFade );
 		}
 
-		// A state left from an earlier in-game jump is not cleared here, so after one jump later
-		// plain links do not open.
+		// A state from an earlier in-game jump is cleared above, so plain links still open after
+		// a jump.
 		if ( m_JumpState == MenuSceneMain.MenuState.None )
 		{
 			Application.OpenURL( URL );
