@@ -93,6 +93,7 @@ public class KidanMulti : KidanLauncher
 		
 		var delay = 0.0f;
 
+		CancelInvoke("fireOne");
 		nextKidanIndex = 0;
 
 		foreach (var item in kidanData)

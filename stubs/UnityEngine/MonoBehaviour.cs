@@ -53,5 +53,10 @@ namespace UnityEngine
 		{
 			StandInLoop.AddInvoke(this, methodName, time);
 		}
+
+		public void CancelInvoke(string methodName)
+		{
+			StandInLoop.CancelInvokes(this, methodName);
+		}
 	}
 }

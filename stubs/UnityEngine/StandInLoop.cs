@@ -334,9 +334,9 @@ namespace UnityEngine
 			invokes.Add(new PendingInvoke { Owner = owner, Method = method, Due = Time.time + delay });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour owner)
+		internal static void CancelInvokes(MonoBehaviour owner, string method = null)
 		{
-			invokes.RemoveAll(i => i.Owner == (object)owner);
+			invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
 		}
 
 		static void RunInvokes()
