@@ -281,7 +281,7 @@ public class KidanPKH : KidanLauncher
 	private void SetMyAlphaOneToZero(float time, float delay)
 	{
 		SetMyAlpha(1f);
-		LeanTween.value(startTrans.gameObject, val =>
+		LeanTween.value(gameObject, val =>
 		{
 			SetMyAlpha(val);
 		}, 1f, 0f, time).setDelay(delay);
@@ -289,7 +289,7 @@ public class KidanPKH : KidanLauncher
 	private void SetMyAlphaZeroToOne(float time, float delay)
 	{
 		SetMyAlpha(0f);
-		LeanTween.value(startTrans.gameObject, val =>
+		LeanTween.value(gameObject, val =>
 		{
 			SetMyAlpha(val);
 		}, 0f, 1f, time).setDelay(delay);
@@ -349,9 +349,9 @@ public class KidanPKH : KidanLauncher
 		m_RollupCenterTrans.localPosition = startTrans.localPosition;
 
 		// ターゲットを巻き込んで回転する
-		var rotateAbsRatio = targetRollupRotationStartSpeed - targetRollupRotationMaxSpeed;
+		var rotateAbsRatio = targetRollupRotationMaxSpeed - targetRollupRotationStartSpeed;
 		// Angle per second blends linearly from targetRollupRotationStartSpeed at proportion 0 to
-		// targetRollupRotationMaxSpeed at 1, since rotateAbsRatio is start minus max. The result
+		// targetRollupRotationMaxSpeed at 1, since rotateAbsRatio is max minus start. The result
 		// is negated, so positive speeds turn the center clockwise around its local up axis.
 		m_RollupCenterTrans.rotation *= Quaternion.AngleAxis(-(targetRollupRotationStartSpeed + rotateAbsRatio * m_RollupRotationProportionValue) * Time.deltaTime, Vector3.up);
 
@@ -491,7 +491,7 @@ public class KidanPKH : KidanLauncher
 	private void SetTargetAlphaOneToZero(float time, float delay)
 	{
 		SetTargetAlpha(1f);
-		LeanTween.value(endTrans.gameObject, val =>
+		LeanTween.value(gameObject, val =>
 		{
 			SetTargetAlpha(val);
 		}, 1f, 0f, time).setDelay(delay);
@@ -499,8 +499,7 @@ public class KidanPKH : KidanLauncher
 	private void SetTargetAlphaZeroToOne(float time, float delay)
 	{
 		SetTargetAlpha(0f);
-		// The tween is owned by startTrans's object, not endTrans's.
-		LeanTween.value(startTrans.gameObject, val =>
+		LeanTween.value(gameObject, val =>
 		{
 			SetTargetAlpha(val);
 		}, 0f, 1f, time).setDelay(delay);
@@ -602,7 +601,8 @@ public class KidanPKH : KidanLauncher
 
 	/// <summary>
 	/// Stops the running effects, cancels the tweens and returns the target to its saved parent and
-	/// pose if it is still attached to the rollup center. The target alpha is not reset here.
+	/// pose if it is still attached to the rollup center. The card fades are owned by this gameObject
+	/// and end with its tweens; both cards return to full opacity.
 	/// </summary>
 	protected void StopAll()
 	{
@@ -617,6 +617,8 @@ public class KidanPKH : KidanLauncher
 		}
 		if (m_MyDefaultRotationInitialized)
 		{
+			SetMyAlpha(1f);
+			SetTargetAlpha(1f);
 			startTrans.rotation = m_MyDefaultRotation;
 			m_MyDefaultRotationInitialized = false;
 		}
