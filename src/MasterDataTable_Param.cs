@@ -173,8 +173,8 @@ class DigitalItemBattleEffectManager : ParamSaveLoad
 
     static public bool Save(ref List<T_digital_item_data> _data)
     {
-        // 8 is the most battle effects this file can hold. More items than that make GetSaveData
-        // index past its list.
+        // 8 is the most battle effects this file can hold. Items beyond that are left out of the
+        // saved file.
         List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(8, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
@@ -939,7 +939,7 @@ public class DigitalItemSave
         }
 
         // データを代入していく
-        for (int i = 0; i < data_list.Count; i++)
+        for (int i = 0; i < Mathf.Min(data_list.Count, max_num); i++)
         {
             temp[i].SetData(data_list[i]);
         }
