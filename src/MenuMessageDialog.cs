@@ -319,6 +319,8 @@ public class MenuMessageDialog : MonoBehaviour
 		}
 
 		// アニメーション設定
+		LeanTween.cancel(m_Root);
+		LeanTween.cancel(m_BG.gameObject);
 		m_Root.transform.localScale = new Vector3(0, 0, 1);
 		// Root scale starts at (0,0,1) and ends at 1. Update treats anything but exactly 1 on x
 		// and y as still animating, so Escape is ignored until this tween finishes.
@@ -397,21 +399,23 @@ public class MenuMessageDialog : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The result callback fires before the close tween starts, while the dialog is still active.
+	/// The result callback fires after the close tween starts, while the dialog is still active.
 	/// CloseHandler deactivates the object after CLOSE_SEC.
 	/// </summary>
 	public void HideWindow(bool isYes = true)
 	{
-		if( m_CallbackProc != null ){
-			m_CallbackProc( isYes );
-		}
-
 		LeanTween.scale(m_Root, new Vector3(0.1f,0.1f), CLOSE_SEC)
 			.setEase(LeanTweenType.easeInCubic)
 			.setOnComplete(CloseHandler);
 		
 		if( m_UseBG ){
 			LeanTween.color(m_BG.gameObject, new Color(0,0,0,0), CLOSE_SEC );
+		}
+		m_UseBG = false;
+		m_PlaySE = false;
+
+		if( m_CallbackProc != null ){
+			m_CallbackProc( isYes );
 		}
 
 	}
