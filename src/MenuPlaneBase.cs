@@ -250,14 +250,15 @@ public class MenuPlaneBase : MonoBehaviour
 						} else if( m_FadeType==FadeType.FadeOut ) {
 							m_FadeAlpha = 0f;
 						}
+						SetVertexAlpha(m_FadeAlpha);
+
+						m_FadeType = FadeType.FadeNone;
 
 						// フェード終了イベント.
 						if( m_FadeFinishEvent!=null ) {
 							m_FadeFinishEvent.Invoke(this);
 						}
 					}
-
-					m_FadeType = FadeType.FadeNone;
 				}
 			}
 		}
