@@ -254,6 +254,9 @@ public class MenuScrollBar : MenuPlaneBase
 			m_Bar.transform.localPosition = new Vector3( pos.x, -(m_DefaultScaleY - m_BarScaleY) / 2, pos.z ); 
 		}
 
+		// タッチ判定の位置を更新.
+		TouchCollisionManager.Instance.SetPosition( m_CollisionName,  m_Bar.transform.localPosition );
+
 		// バーの端を更新.
 		UpdateBarEdge();
 	}
