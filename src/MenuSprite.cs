@@ -499,9 +499,10 @@ public class MenuSprite : MenuPlaneBase
 
 				// Integer halves drop the odd pixel, e.g. a width of 15 moves the centre by 7.
 				col_x += col_w / 2;
-				// Unlike the other overload, the offset is not applied here and the rect is still
-				// made.
+				// As in the other overload, the offset is applied here.
 				col_y += -col_h / 2;
+				col_x += offset.x;
+				col_y += offset.y;
 
 				TouchCollisionManager.Instance.CreateCollisionRect( gameObject, collision_name, new Vector2( col_x, col_y ) ,new Vector2( col_w, col_h ) );
 				m_CollisionInitPos = new Vector2( col_x, col_y );
