@@ -687,6 +687,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
 
         // デッキデータ作成
         m_ActiveDeckTab = 1;
+        UpdateTabView(true);
 
         // カードリスト生成
         {
@@ -792,7 +793,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         }
         else
         {
-            CardSystemInfo.DeepCopyList(out m_DeckCardList, DeckManager.Instance.GetDeck(1));
+            CardSystemInfo.DeepCopyList(out m_DeckCardList, DeckManager.Instance.GetDeck(m_ActiveDeckTab));
         }
 
         // Cards expired at state start are dropped. The time is narrowed to int for this call.
