@@ -419,9 +419,9 @@ public class MenuStateBattleMatching : MenuStateBase
 
 				m_MatchingAnimationWait = m_MatchingAnimationWait - Time.deltaTime;
 				// Advances only after the 1.4 s minimum wait has run out and both portraits have
-				// finished loading. Indexing the dictionary throws until each load callback has
-				// stored its key, so this check must stay behind the wait test.
-				if (m_MatchingAnimationWait < 0.0f && m_SpriteDictionary[char_id] != null && m_SpriteDictionary[enemy_menu_char_id] != null)
+				// finished loading. Each key is checked for presence before it is read, since an
+				// entry exists only after its load callback has stored it.
+				if (m_MatchingAnimationWait < 0.0f && m_SpriteDictionary.ContainsKey(char_id) && m_SpriteDictionary.ContainsKey(enemy_menu_char_id) && m_SpriteDictionary[char_id] != null && m_SpriteDictionary[enemy_menu_char_id] != null)
 				{
 					SetAnimStep(MATHICHING_ANIM_STEP.PLAY_MATHING);
 				}
