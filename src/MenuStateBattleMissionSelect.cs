@@ -148,9 +148,13 @@ public class MenuStateBattleMissionSelect : MenuStateBase
             case PHASE.RESOURCE_LOAD_WAIT:
 
                 // アセットバンドルのロードを待つ
-                if (m_SpriteDic.Count <= 0 || (m_SpriteDic.Values.ToList().Find(_sprite => _sprite != null) != null && m_SpriteDic.Values.ToList().FindAll(_sprite => _sprite != null).Count == m_SpriteDic.Count))
+                if (m_LoadingResourceNum <= 0)
                 {
                     Init();
+                    if (GetPhase() == (int)PHASE.ERROR)
+                    {
+                        break;
+                    }
 
                     if (m_IsFadeIn)
                     {
@@ -302,9 +306,8 @@ public class MenuStateBattleMissionSelect : MenuStateBase
         bool is_invalid_data = false;
         foreach (ViewData data in m_ViewDataDic.Values)
         {
-            // Only a missing key aborts here; a key whose sprite is null passes and a null sprite
-            // is added to the list.
-            if (m_SpriteDic.ContainsKey(data.m_Data.banner_image_id))
+            // A missing key or a key whose sprite is null aborts here.
+            if (m_SpriteDic.ContainsKey(data.m_Data.banner_image_id) && m_SpriteDic[data.m_Data.banner_image_id] != null)
             {
                 banner_image.Add(m_SpriteDic[data.m_Data.banner_image_id]);
             }
