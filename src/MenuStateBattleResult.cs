@@ -362,8 +362,8 @@ public class MenuStateBattleResult : MenuStateBase
 			//使えるなら OK押しを促す
 			//使えないなら通る
 			bool hasPlace = false;
-			// Any id other than -1 counts as a sleeve that was returned. The dialog gets no click
-			// handler here, and the phase moves on to UPDATE in the same frame.
+			// Any id other than -1 counts as a sleeve that was returned. The dialog closes itself on
+			// click, and the phase moves on to UPDATE in the same frame.
 			foreach(int i in m_GetSleeveID)
 			{
 				if (i != -1)
@@ -385,6 +385,15 @@ public class MenuStateBattleResult : MenuStateBase
 				buttonCancel.SetTextFromStringTable("word_return", true);
 
 				DSM.Play("SE", "85_Tenkaichi30Star");
+				canvas_dialog.SetOnClickProc(
+					() =>
+					{
+						canvas_dialog.Close(
+							() =>
+							{
+								Destroy(canvas_dialog.gameObject);
+							});
+					});
 			}
 			SetPhase(PHASE.UPDATE);
 			break;
@@ -815,6 +824,7 @@ public class MenuStateBattleResult : MenuStateBase
 				}
 				StateOut();
 			};
+		endAction();
 
 	}
 
@@ -869,6 +879,7 @@ public class MenuStateBattleResult : MenuStateBase
 
 				
 			};
+		endAction();
 
 	}
 	
