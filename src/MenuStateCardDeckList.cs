@@ -680,11 +680,12 @@ public class MenuStateCardDeckList : MenuStateBase
 		AssetBundleResourceCache.Release(m_DeckLeaderCardEvent.m_CardImage.sprite);
 
 		// 画像を読み込む
-		m_DeckLeaderCardSpriteLoad = m_DeckLeaderCardEvent.m_CardInfo.m_Card.id;
-		CardSpriteManager.LoadAsyncWithCache(m_DeckLeaderCardEvent.m_CardInfo.m_Card.id, sprite => {
+		string t_LoadCardId = m_DeckLeaderCardEvent.m_CardInfo.m_Card.id;
+		m_DeckLeaderCardSpriteLoad = t_LoadCardId;
+		CardSpriteManager.LoadAsyncWithCache(t_LoadCardId, sprite => {
 
 			// デッキリーダー取得中に表示を変更することがあるので、取得の際引いたIDと比較する
-			if (m_DeckLeaderCardSpriteLoad == m_DeckLeaderCardEvent.m_CardInfo.m_Card.id) {
+			if (m_DeckLeaderCardSpriteLoad == t_LoadCardId) {
 				m_DeckLeaderCardEvent.m_CardImage.sprite = sprite;
 			}
 			// 読み込みキャンセル
