@@ -196,8 +196,7 @@ public class MenuStateChallengeList : MenuStateBase
 		case (int)PHASE.CONNECT_GET_FRIEND:
 			if(IsPhaseInit())
 			{
-				m_ParentScene.m_FriendList.Clear();
-				m_ParentScene.m_FriendList = new Dictionary<string, FriendListInfo>();
+				SetPhase(m_ParentScene.m_FriendList.Count > 0 ? PHASE.IN : PHASE.EMPTY);
 			}
 			break;
 		case (int)PHASE.EMPTY:
