@@ -180,7 +180,12 @@ public class MenuStateGachaPaySelect : MenuStateBase
 							}
 							UserCardDataManager.Save();
 
-							UserStatusManager.data.money -= ( m_ExecNum * 300 );
+							T_gasha_data paidGasha = GashaListDataManager.GetFromIdx( m_ParentScene.m_GachaIndex );
+							if( paidGasha.jewel > 0 ){
+								UserStatusManager.data.jewel -= ( m_ExecNum * paidGasha.jewel );
+							}else{
+								UserStatusManager.data.money -= ( m_ExecNum * paidGasha.money );
+							}
 							UserStatusManager.Save();
 							UserStatusView.status_update = true;
 
@@ -238,6 +243,11 @@ public class MenuStateGachaPaySelect : MenuStateBase
 		canvasDialogScript.Open();
 		canvasDialogScript.SetOnClickProc ( () =>
 			{
+				canvasDialogScript.Close(
+					() => {
+						Destroy( canvasDialog );
+						SetPhase( (int)PHASE.UPDATE );
+					} );
 			} );
 	}
 	// ガチャスタートボタンを押した.
