@@ -473,6 +473,9 @@ public class MenuStateInfomation : MenuStateBase
 				// Only a notice marked new is reported to the server. The local flag, the saved
 				// flag and the count are cleared only after success, so a failed request leaves it
 				// new for another try.
+				// Wait in a phase with no per-frame work, so taps and tab presses are ignored
+				// until the request answers.
+				SetPhase( PHASE.FRIEND_DIALOG );
 				new ConnectReceiveNoticePresent( notice.m_Id,
 					delegate(ConnectBase connect, ResponseData response)
 					{
