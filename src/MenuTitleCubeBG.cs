@@ -19,7 +19,7 @@ public class MenuTitleCubeBG : MonoBehaviour
 		var useEffectOption = false;
 
 		var enableBloom = useEffectOption;
-		var path = StringTable.Instance.GetBuiltInFilePath(cameraPrefabName[enableBloom ? 0 : 1]);
+		var path = StringTable.Instance.GetBuiltInFilePath(cameraPrefabName[enableBloom ? 1 : 0]);
 		var cameraPrefab = UnityEngine.Object.Instantiate(Resources.Load(path)) as GameObject;
 		cameraPrefab.transform.SetParent(transform.GetChild(0), true);
 	}
