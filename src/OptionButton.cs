@@ -151,7 +151,7 @@ public class OptionButton : MonoBehaviour {
 		}
 
 		// ボタン位置リセット.
-		m_ButtonRoot.transform.position = new Vector3( 0.0f, 0.0f, 0.0f );
+		m_ButtonRoot.transform.localPosition = new Vector3( 0.0f, m_ButtonRoot.transform.localPosition.y, m_ButtonRoot.transform.localPosition.z );
 
 		int idx = m_LeftIndex;
 		for( int i = 0; i < DRAW_ICON_NUM; ++i ) {
