@@ -142,12 +142,13 @@ class RankerClass : MonoBehaviour {
 				SetStep(STEP.FINISH);
 			} else {
 				if (m_IsUp) {
-					// Fills the last partial row of the current rank before handing over to the
-					// rank animation, e.g. start 0, end 25 shows 5 white stars.
-					SetView(m_NowViewRank, (m_NowViewRank.end_star - m_NowViewRank.start_star) % 10);
+					// Fills the current rank to its full star count before handing over to the
+					// rank animation, e.g. start 0, end 25 shows "20" plus 5 white stars.
+					m_NowViewStar = m_NowViewRank.end_star - m_NowViewRank.start_star;
 				} else {
-					SetView(m_NowViewRank, 0);
+					m_NowViewStar = 0;
 				}
+				SetView(m_NowViewRank, m_NowViewStar);
 				m_NextAnim = NEXT_ANIM.RANK_ANIM;
 				SetStep(STEP.FINISH);
 			}
