@@ -41,6 +41,7 @@ class RentalCardSetting : MonoBehaviour
 	{
 		if (m_CanvasCardEvent.m_CardInfo == null) {
 			// 非表示
+			m_CardSpriteLoad = null;
 			m_CanvasCardEvent.gameObject.SetActive(false);
 		}
 		else {
@@ -60,14 +61,15 @@ class RentalCardSetting : MonoBehaviour
 				// sprite is only assigned later in the callback, so the image keeps the old sprite
 				// until then.
 				AssetBundleResourceCache.Release(m_CanvasCardEvent.m_CardImage.sprite);
-				m_CardSpriteLoad = m_CanvasCardEvent.m_CardInfo.m_Card.id;
-				CardSpriteManager.LoadAsyncWithCache(m_CanvasCardEvent.m_CardInfo.m_Card.id, (sprite) =>
+				string load_id = m_CanvasCardEvent.m_CardInfo.m_Card.id;
+				m_CardSpriteLoad = load_id;
+				CardSpriteManager.LoadAsyncWithCache(load_id, (sprite) =>
 				{
 					// The callback can arrive after SetCardInfo has swapped cards.
 					// m_CardSpriteLoad holds the id requested last, so a reply for an older
 					// request is released rather than shown. Without the release, that cache
 					// reference would be held forever.
-					if (m_CardSpriteLoad == m_CanvasCardEvent.m_CardInfo.m_Card.id) {  // 読み込み直前に非同期キャンセルが行われていない場合のみセットする
+					if (m_CardSpriteLoad == load_id && m_CanvasCardEvent.m_CardInfo != null && m_CanvasCardEvent.m_CardInfo.m_Card.id == load_id) {  // 読み込み直前に非同期キャンセルが行われていない場合のみセットする
 						m_CanvasCardEvent.m_CardImage.sprite = sprite;
 					}
 					else {
