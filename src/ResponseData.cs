@@ -201,7 +201,7 @@ public class ResponseData
     // ステータスコードがResponseData.IsFatalErrorかどうか
     public static bool IsFatalError(string error_code)
     {
-        if (error_code == "ERR_SEVER"
+        if (error_code == "ERR_SERVER"
             || error_code == "LOG_ERROR")
         {
             return true;
