@@ -112,6 +112,12 @@ public class Reward
     {
       back.menu_char_id = content.ToString();
     }
+    // マッチングメッセージ
+    content = json.GetField("matching_message_id");
+    if (content != null)
+    {
+      back.matching_message_id = content.ToString();
+    }
     // カードスリーブ
     content = json.GetField("card_sleeve_id");
     if (content != null)
@@ -443,6 +449,7 @@ public class ScanReward : Reward
     zenny = data.zenny;
     genkidama = data.genkidama;
     card_id = data.card_id;
+    card_quantity = data.card_quantity;
     battle_bg_id = data.battle_bg_id;
     battle_effect_id = data.battle_effect_id;
     menu_char_id = data.menu_char_id;
