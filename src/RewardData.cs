@@ -250,7 +250,7 @@ public abstract class RewardDataBase
     protected void parseJsonReward(JsonData json, string field_name, Action<JsonData, RewardData> reflection_proc = null)
     {
         bool error = false;
-        // Only flags a warning; a null json still throws at GetField below.
+        // Only flags a warning; a null json yields no field below.
         if ((json == null) || (json.GetJsonType() == JsonType.None))
         {
             error = true;
