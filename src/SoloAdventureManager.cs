@@ -105,8 +105,8 @@ internal class SoloAdventureManager
             value = jd.GetField("is_weekness"); 
             if (value != null)
             {
-                // Only the exact text "true" sets the flag; any other text leaves it false.
-                p.is_weekness = value.ToString() == "true";
+                // Only the text "true", in any letter case, sets the flag; any other text leaves it false.
+                p.is_weekness = string.Equals(value.ToString(), "true", StringComparison.OrdinalIgnoreCase);
             }
   
             data.Add(p);
