@@ -410,7 +410,7 @@ public class StringTable : BaseSaveFileManager
     /// </summary>
     public void LoadAssetbundle(System.Action<bool> endCallBack)
     {
-        TextAsset textasset = Resources.Load<TextAsset>("text/jp/strings");
+        TextAsset textasset = Resources.Load<TextAsset>(GetBuiltInDataPath(m_Localize));
         m_StringUpdateTable = LoadTable(textasset.text);
 
         // An empty table reports failure and leaves m_StringTable untouched.
