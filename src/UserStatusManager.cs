@@ -146,7 +146,7 @@ internal class UserStatusManager : ParamSaveLoad
     public static List<bool>		        info = new List<bool>();
     public static List<LoginInfo>		    login = new List<LoginInfo>();
     /// <summary>
-    /// Number of empty entries CreateLogin adds, and the point at which SetLogin starts dropping
+    /// Length CreateLogin fills the list to with empty entries, and the point at which SetLogin starts dropping
     /// the oldest entry.
     /// </summary>
     private static int                      LOGIN_MAX = 30;
@@ -522,12 +522,12 @@ internal class UserStatusManager : ParamSaveLoad
 
 
     /// <summary>
-    /// Appends to the existing list without clearing it, so each call adds another LOGIN_MAX empty
+    /// Keeps the existing entries and appends empty ones until the list holds LOGIN_MAX
     /// entries.
     /// </summary>
     public static void CreateLogin()
     {
-        for ( int i = 0; i < LOGIN_MAX; i++ )
+        for ( int i = login.Count; i < LOGIN_MAX; i++ )
         {
             login.Add( new LoginInfo() );
         }
