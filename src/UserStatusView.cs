@@ -16,9 +16,9 @@ public class UserStatusView : MonoBehaviour
 
 	// 表示
 	public void SetVisible(bool visible) {
-		// The argument is ignored; this always hides the canvas and background.
-		m_Canvas.enabled = false;
-		m_BgRect.gameObject.SetActive(false);
+		// Shows or hides the canvas and background according to the argument.
+		m_Canvas.enabled = visible;
+		m_BgRect.gameObject.SetActive(visible);
 	}
 
 	// 最新データで再表示
