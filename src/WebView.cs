@@ -108,7 +108,7 @@ public class Webview : MonoBehaviour {
 				m_WebviewObject.LoadURL(VERTION_URL);
 				m_WebviewObject.SetVisibility(true);
 
-				if (m_WebviewObject.Progress() < 100)
+				while (m_WebviewObject.Progress() < 100)
 				{
 					m_ElapsedTime += Time.deltaTime;
 					if (m_ElapsedTime > 45) {
