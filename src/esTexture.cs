@@ -86,20 +86,26 @@ public class esTexture
 		// keys are never examined.
 		if( enable_cropping != 0 )
 		{
+			float bestX = 0.01f;
 			for( int i = 2; i < 16; i++ )
 			{
 				// The width counts as 1/i within 0.01. For example 0.25 gives divX 4. The loop
-				// keeps the last i that matches, and a width that matches nothing leaves divX
+				// keeps the i that matches most closely, and a width that matches nothing leaves divX
 				// unchanged.
-				if( Mathf.Abs( cropping_w - ( 1.0f/(float)i ) ) < 0.01f )
+				float diffX = Mathf.Abs( cropping_w - ( 1.0f/(float)i ) );
+				if( diffX < bestX )
 				{
+					bestX = diffX;
 					divX = i;
 				}
 			}
+			float bestY = 0.01f;
 			for( int i = 2; i < 16; i++ )
 			{
-				if( Mathf.Abs( cropping_h - ( 1.0f/(float)i ) ) < 0.01f )
+				float diffY = Mathf.Abs( cropping_h - ( 1.0f/(float)i ) );
+				if( diffY < bestY )
 				{
+					bestY = diffY;
 					divY = i;
 				}
 			}
