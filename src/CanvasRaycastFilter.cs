@@ -177,7 +177,16 @@ internal class CanvasRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
         /// <returns></returns>
         public override bool Filter(Vector2 sp, Camera eventCamera)
         {
-            Vector2 vPos = eventCamera.ScreenToWorldPoint(sp);
+            Vector2 vPos = sp;
+            Vector3 wPos;
+            if (m_RectTrans != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(m_RectTrans, sp, eventCamera, out wPos))
+            {
+                vPos = wPos;
+            }
+            else if (eventCamera != null)
+            {
+                vPos = eventCamera.ScreenToWorldPoint(sp);
+            }
             // Squared distance against the squared radius avoids a square root; a point exactly on
             // the edge is outside.
             return (GetPos() - vPos).sqrMagnitude < Mathf.Pow(m_Radius, 2f);
