@@ -130,4 +130,28 @@ public class MenuPartsTests
 
 		Assert.Equal(new[] { "1", "2" }, cards.Select(card => card.m_Card.id));
 	}
+
+	// A friend lends more cards than the panel has slots: the slots show the first ones.
+	[Fact]
+	public void RentalCardPanelFillsItsSlotsWhenAFriendLendsMoreCards()
+	{
+		StandInLoop.Reset();
+		SkillTests.SetMaster(new[] { new M_card { id = "1", image_id = "1" }, new M_card { id = "2", image_id = "2" }, new M_card { id = "3", image_id = "3" } });
+		// Inactive, as before the prefab's Awake, which wants the prefab's buttons.
+		var obj = new GameObject("CanvasFriendRentalCard");
+		obj.SetActive(false);
+		var panel = obj.AddComponent<CanvasFriendRentalCard>();
+		var slots = new CanvasCard[2];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			slots[i] = new GameObject("Card" + i).AddComponent<CanvasCard>();
+			slots[i].m_CardImage = new GameObject("Image" + i).AddComponent<CustomImage>();
+		}
+		SetSerialized(panel, "m_CanvasCard", slots);
+
+		panel.SetCardID("1,2,3", "friend");
+
+		Assert.Equal(new[] { "1", "2" }, slots.Select(slot => slot.m_CardInfo.m_Card.id));
+		Assert.All(slots, slot => Assert.NotNull(slot.m_CardImage.sprite));
+	}
 }

@@ -102,4 +102,21 @@ public class UnityUiTests
 		Assert.Null(clicked);
 		Assert.Equal(1, panelClicks);
 	}
+
+	// An overlay canvas raycasts with no camera: a rect filter keeps the touches inside its rect and drops the others.
+	[Fact]
+	public void RectFilterOnAnOverlayCanvasKeepsOnlyTouchesInsideItsRect()
+	{
+		StandInLoop.Reset();
+		RectTransform panel = NewRect("Panel", null, new Vector2(200f, 100f));
+		panel.position = new Vector3(300f, 200f, 0f);
+		var rect = new CanvasRaycastFilter.FilterRect();
+		rect.SetRectTransform(panel);
+		rect.SetSize(new Vector2(200f, 100f));
+		var filter = panel.gameObject.AddComponent<CanvasRaycastFilter>();
+		filter.SetFilter(rect);
+
+		Assert.True(filter.IsRaycastLocationValid(new Vector2(300f, 200f), null));
+		Assert.False(filter.IsRaycastLocationValid(new Vector2(450f, 200f), null));
+	}
 }
