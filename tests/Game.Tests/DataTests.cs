@@ -107,6 +107,25 @@ public class DataTests
 		}
 	}
 
+	// As the deck edit screen lists a deck: copies are stacked by type, then expired time-limited
+	// copies are dropped. A friend copy of a card beside a time-limited copy stays its own entry.
+	[Fact]
+	public void StackedDeckKeepsAFriendCopyBesideATimeLimitedCopyInItsPeriod()
+	{
+		M_card card = new M_card { id = "41" };
+		CardSystemInfo friend = new CardSystemInfo { m_Card = card, m_IsFriendCard = true };
+		friend.m_UniqueData.Add(new CardSystemInfo.UniqueData("7", "900"));
+		CardSystemInfo limited = new CardSystemInfo { m_Card = card, m_IsTimeLimited = true };
+		limited.m_UniqueData.Add(new CardSystemInfo.UniqueData("8", 1000, 2000));
+
+		List<CardSystemInfo> list = CardSystemInfo.GetSumEachType(new List<CardSystemInfo> { limited, friend });
+		list = CardSystemInfo.RemoveExpiredCard(list, 1500);
+
+		Assert.Equal(2, CardSystemInfo.CalcSumAll(list));
+		CardSystemInfo stacked = Assert.Single(list, info => info.m_IsFriendCard);
+		Assert.False(stacked.m_IsTimeLimited);
+	}
+
 	// Delete finds the file under the name Save wrote it, so a deleted deck is no longer loadable.
 	[Fact]
 	public void DeletedDeckIsGoneAndLoadFails()
