@@ -45,4 +45,22 @@ public class ThirdPartyTests
 		Assert.True(DSM.Play("SE", "02_menu01") >= 0);
 		Assert.Equal(-1, DSM.Play("SE", "99_unknown"));
 	}
+
+	// The menu scene fades the sound in over half a second; once the fade is over, a sound
+	// started before it is back at its bank volume.
+	[Fact]
+	public void DsmFadeInEndsAtTheVolumeTheSoundHadBefore()
+	{
+		StandInLoop.Reset();
+		new GameObject("DontDestroyManager").AddComponent<DSM>();
+		DSM.ReadBank(BANK_SE);
+		DSM.SetBank("SE");
+		AudioSource source = DSM.ForPlayerGetAudioSource(DSM.Play("SE", "02_menu01") & 0xff);
+		Assert.Equal(0.8f, source.volume);
+
+		DSM.FadeIn(0.5f);
+		StandInLoop.Frames(40);
+
+		Assert.Equal(0.8f, source.volume);
+	}
 }
