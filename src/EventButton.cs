@@ -385,7 +385,7 @@ public class EventButton	: Selectable
 			return;
 		}
 		Vector2 _drag_pos = Vector2.zero;
-		_drag_pos = Input.GetTouch(0).position;
+		_drag_pos = Input.touchCount > 0 ? Input.GetTouch(0).position : event_data.position;
 		_drag_pos = CPositionConvert.ConvertRealToVirtualScreen( _drag_pos );
 		// Once set, the flag stays set until the next pointer down, so dragging back to the start
 		// still cancels the click.
