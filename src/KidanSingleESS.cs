@@ -290,6 +290,7 @@ public class KidanSingleESS : KidanLauncher
 								ltDescr.setEase (tweenType);
 								ltDescr.setOnComplete (() => {
 									currentPos = targetPos;
+									if (beam) { beam.UpdatePos (startPos, targetPos); }
 									SetState (STATE.HIT);
 									ltDescr = null;
 								});
@@ -314,12 +315,14 @@ public class KidanSingleESS : KidanLauncher
 				//弾移動 
 				if (ltDescr == null) {
 					
-					// While a tween is running, position and beam are left to LeanTween and not
-					// overwritten here.
+					// While a tween is running, the position is left to LeanTween and not
+					// overwritten here; the beam follows the tweened bullet.
 					if (bullet) { bullet.transform.position = currentPos; }
 					
 					//ビーム更新
 					if (beam) { beam.UpdatePos (startPos, currentPos); }
+				} else if (beam && bullet) {
+					beam.UpdatePos (startPos, bullet.transform.position);
 				}
 			}
 			break;
