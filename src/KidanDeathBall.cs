@@ -133,13 +133,14 @@ public class KidanDeathBall : KidanLauncher
 				if (doTween == true)
 				{  
 					// The tween is started once; while it runs it drives the bullet, so the manual
-					// position and beam update below is skipped.
+					// position update below is skipped and the beam follows the bullet.
 					if (ltDescrFire == null)
 					{
 						ltDescrFire = LeanTween.move(bullet.gameObject, targetPos, tweenTime);
 	                	ltDescrFire.setEase(tweenType);
 	                	ltDescrFire.setOnComplete(() => {
 							currentPos = targetPos;
+							if (beam) beam.UpdatePos(startPos, targetPos);
 	                    	SetState(STATE.HIT);
 	                    	ltDescrFire = null;
 						});
@@ -167,6 +168,10 @@ public class KidanDeathBall : KidanLauncher
 				{
 					beam.UpdatePos(startPos, currentPos);
 				}
+			}
+			else if (beam && bullet)
+			{
+				beam.UpdatePos(startPos, bullet.transform.position);
 			}
 			break;
 
