@@ -74,6 +74,34 @@ public class DataTests
 		}
 	}
 
+	// A reply listing more battle effects than the file's 8 records still saves, and a restart reads
+	// the first 8 back.
+	[Fact]
+	public void BattleEffectsPastTheFilesRecordsStillSave()
+	{
+		StandInLoop.Reset();
+		DigitalItemBattleEffectManager.DataDelete();
+		try
+		{
+			var items = new List<string>();
+			for (int i = 1; i <= 9; i++)
+			{
+				items.Add("{\"battle_effect_id\":\"" + i + "\",\"is_owned\":\"true\"}");
+			}
+			Assert.True(DigitalItemBattleEffectManager.ParseJson(LitJson.JsonMapper.ToObject("[" + string.Join(",", items) + "]")));
+
+			typeof(DigitalItemBattleEffectManager).GetField("data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<T_digital_item_data>());
+			Assert.True(DigitalItemBattleEffectManager.Load());
+
+			Assert.Equal(8, DigitalItemBattleEffectManager.Get().Count);
+			Assert.True(DigitalItemBattleEffectManager.GetFromEffectId("1").is_owned);
+		}
+		finally
+		{
+			DigitalItemBattleEffectManager.DataDelete();
+		}
+	}
+
 	// A deck parsed from a reply is saved, found again under its name and read back by Load,
 	// not kept from memory: the tutorial decks put in between are replaced by the saved ones.
 	[Fact]
