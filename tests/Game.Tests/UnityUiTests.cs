@@ -75,6 +75,23 @@ public class UnityUiTests
 		Assert.True(system.IsSelectObjectTag(GameDefine.TAG.NONE));
 	}
 
+	// A pointer with no touch, such as a mouse, that drags across an EventButton before releasing does not click it.
+	[Fact]
+	public void MouseDragAcrossAnEventButtonCancelsItsClick()
+	{
+		StandInLoop.Reset();
+		RectTransform rect = NewRect("Button", null, new Vector2(100f, 40f));
+		var button = rect.gameObject.AddComponent<EventButton>();
+		int clicks = 0;
+		button.SetPointerClickProc(() => clicks++);
+
+		ExecuteEvents.Execute(rect.gameObject, Pointer(Vector2.zero), ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.Execute(rect.gameObject, Pointer(Vector2.zero), ExecuteEvents.beginDragHandler);
+		ExecuteEvents.Execute(rect.gameObject, Pointer(new Vector2(200f, 0f)), ExecuteEvents.dragHandler);
+		ExecuteEvents.Execute(rect.gameObject, Pointer(new Vector2(200f, 0f)), ExecuteEvents.pointerClickHandler);
+		Assert.Equal(0, clicks);
+	}
+
 	// A click on an EventButton calls its proc and, when flagged, also reaches the handler above it; a button that is not interactable ignores it.
 	[Fact]
 	public void ClickOnEventButtonCallsItsProcAndForwardsWhenFlagged()
