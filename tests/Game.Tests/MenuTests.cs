@@ -119,4 +119,19 @@ public class MenuTests
 		Assert.Equal(0.25f, volumes[ids["SE"]]);
 		Assert.Equal(1f, volumes[ids["BGM"]]);
 	}
+
+	[Fact]
+	public void BattleResultEndButtonLeavesForTheBattleTop()
+	{
+		StandInLoop.Reset();
+		var result = new GameObject("MenuStateBattleResult").AddComponent<MenuStateBattleResult>();
+		// The result is shown and its buttons wait in UPDATE.
+		var update = System.Enum.Parse(typeof(MenuStateBattleResult).GetNestedType("PHASE", BindingFlags.NonPublic), "UPDATE");
+		typeof(MenuStateBase).GetField("m_Phase", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(result, (int)update);
+
+		result.ClickBattleEnd();
+
+		Assert.True(result.IsReqChangeState());
+		Assert.Equal(MenuSceneMain.MenuState.BattleTop, result.GetChangeState());
+	}
 }
