@@ -643,11 +643,12 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         //Fire0146:ほのかに遅延がある非同期カードスプライトロードの対策で入れた文字列変数
         //Sprite差し込み時と、差し込む前で判断を変えている。値取得、格納を事前に済ませている
         m_DeckLeaderCardSpriteLoad = m_DeckLeaderCardEvent.m_CardInfo.m_Card.id;
+        string load_id = m_DeckLeaderCardSpriteLoad;
         CardSpriteManager.LoadAsyncWithCache(m_DeckLeaderCardEvent.m_CardInfo.m_Card.id, delegate(Sprite sprite)
         {
             //Fire0146:ほのかに遅延がある非同期カードスプライトロードの対策で入れた文字列変数
             //Sprite差し込み時と、差し込む前で判断を変えている。
-            if (m_DeckLeaderCardSpriteLoad == m_DeckLeaderCardEvent.m_CardInfo.m_Card.id)
+            if (m_DeckLeaderCardSpriteLoad == load_id)
             {
                 m_DeckLeaderCardEvent.m_CardImage.sprite = sprite;
             }

@@ -1061,10 +1061,11 @@ public class MenuStateCardDeckEdit : MenuStateBase
 			// holds only one cache reference.
 			AssetBundleResourceCache.Release(m_DeckLeaderCardEvent.m_CardImage.sprite);
 			m_DeckLeaderCardSpriteLoad = m_DeckLeaderCardEvent.m_CardInfo.m_Card.id;
+			string load_id = m_DeckLeaderCardSpriteLoad;
 			CardSpriteManager.LoadAsyncWithCache(m_DeckLeaderCardEvent.m_CardInfo.m_Card.id, (Sprite sprite)=> {
-				// Loads can finish out of order. A sprite that no longer matches the current
-				// leader id is released instead of shown.
-				if(m_DeckLeaderCardSpriteLoad == m_DeckLeaderCardEvent.m_CardInfo.m_Card.id)
+				// Loads can finish out of order. A sprite for an id other than the one requested
+				// last is released instead of shown.
+				if(m_DeckLeaderCardSpriteLoad == load_id)
 				{
 					m_DeckLeaderCardEvent.m_CardImage.sprite = sprite;
 				}
