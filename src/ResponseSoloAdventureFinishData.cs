@@ -109,9 +109,8 @@ public class ResponseSoloAdventureFinishData
       sub_obj = content.GetField("is_weekness");
       if (sub_obj != null)
       {
-        // Only the exact text "true" counts as set, so any other value, including a differently
-        // cased one, reads as false.
-        m_data.is_weekness = sub_obj.ToString() == "true";
+        // Only the text "true", in any letter case, counts as set; any other value reads as false.
+        m_data.is_weekness = string.Equals(sub_obj.ToString(), "true", StringComparison.OrdinalIgnoreCase);
       }
 
       // The flag is also copied onto the shared entry from SoloAdventureManager so other screens
