@@ -89,9 +89,8 @@ public class StateChangeButton : MonoBehaviour
 	
 	public void SetVisible( bool visible )
 	{
-		// The argument is ignored. The bar is always hidden here, with alpha 0.
-		m_IsVisible = false;
-		m_MyCanvasGroup.alpha = 0.0f;
+		m_IsVisible = visible;
+		m_MyCanvasGroup.alpha = visible ? 1.0f : 0.0f;
 	}
 
 	public void SetInteractable( bool interactable )
