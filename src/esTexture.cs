@@ -133,9 +133,10 @@ public class esTexture
 					errors.Add( "恐らく拡大縮小させるためのものですが、再現できません。" );
 					continue;
 				}
+				// Only the nearest tile count matches, so a width of 1/12 is not also taken for 1/11 or 1/13.
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( width - ( 1.0f/(float)i ) ) < 0.01f )
+					if( Mathf.Abs( width - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/width + 0.5f ) )
 					{
 						// The first matching key sets the division. A later key with a different
 						// tile size adds a warning and keeps the first division.
@@ -151,7 +152,7 @@ public class esTexture
 				}
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( height - ( 1.0f/(float)i ) ) < 0.01f )
+					if( Mathf.Abs( height - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/height + 0.5f ) )
 					{
 						if( divY != 1 && divY != i )
 						{
