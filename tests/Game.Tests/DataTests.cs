@@ -189,4 +189,48 @@ public class DataTests
 		Assert.Null(reply.dataJson);
 		Assert.False(ConnectBase.IsFaildedSave());
 	}
+
+	// A scan bonus reply granting two copies of a card and a matching message: both reach the
+	// rewards handed out.
+	[Fact]
+	public void ScanBonusRewardHandsOutItsCardCopiesAndMatchingMessage()
+	{
+		StandInLoop.Reset();
+		CardScanBonusDataManager.ParseJson(LitJson.JsonMapper.ToObject(
+			"[{\"stamp_count\":\"3\",\"card_id\":\"101\",\"card_quantity\":2,\"matching_message_id\":\"5\"}]"));
+
+		List<Reward> given = Reward.RewardDistribution(new List<Reward>(CardScanBonusDataManager.Get()));
+
+		Assert.Contains(given, r => r.card_id == "101" && r.card_quantity == 2);
+		Assert.Contains(given, r => r.matching_message_id == "5");
+	}
+
+	// Every reply parsed fills the login history to 30 entries, no more: after 30 days and one
+	// more reply, the next day drops the oldest and comes last.
+	[Fact]
+	public void LoginHistoryKeepsThirtyDaysAcrossReplies()
+	{
+		StandInLoop.Reset();
+		UserStatusManager.login = new List<UserStatusManager.LoginInfo>();
+		LitJson.JsonData reply = LitJson.JsonMapper.ToObject("{\"money\":\"100\"}");
+		try
+		{
+			Assert.True(UserStatusManager.ParseJson(reply));
+			System.DateTime day = new System.DateTime(2024, 1, 1);
+			for (int i = 0; i < 30; i++)
+			{
+				UserStatusManager.SetLogin(day.AddDays(i));
+			}
+			Assert.True(UserStatusManager.ParseJson(reply));
+			UserStatusManager.SetLogin(day.AddDays(30));
+
+			Assert.Equal(30, UserStatusManager.login.Count);
+			Assert.Equal(2, UserStatusManager.login[0].day);
+			Assert.Equal(31, UserStatusManager.login[29].day);
+		}
+		finally
+		{
+			UserStatusManager.DataDelete();
+		}
+	}
 }
