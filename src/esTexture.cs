@@ -86,20 +86,26 @@ public class esTexture
 		// keys are never examined.
 		if( enable_cropping != 0 )
 		{
+			float bestX = 0.01f;
 			for( int i = 2; i < 16; i++ )
 			{
 				// The width counts as 1/i within 0.01. For example 0.25 gives divX 4. The loop
-				// keeps the last i that matches, and a width that matches nothing leaves divX
+				// keeps the i that matches most closely, and a width that matches nothing leaves divX
 				// unchanged.
-				if( Mathf.Abs( cropping_w - ( 1.0f/(float)i ) ) < 0.01f )
+				float diffX = Mathf.Abs( cropping_w - ( 1.0f/(float)i ) );
+				if( diffX < bestX )
 				{
+					bestX = diffX;
 					divX = i;
 				}
 			}
+			float bestY = 0.01f;
 			for( int i = 2; i < 16; i++ )
 			{
-				if( Mathf.Abs( cropping_h - ( 1.0f/(float)i ) ) < 0.01f )
+				float diffY = Mathf.Abs( cropping_h - ( 1.0f/(float)i ) );
+				if( diffY < bestY )
 				{
+					bestY = diffY;
 					divY = i;
 				}
 			}
@@ -127,9 +133,10 @@ public class esTexture
 					errors.Add( "恐らく拡大縮小させるためのものですが、再現できません。" );
 					continue;
 				}
+				// Only the nearest tile count matches, so a width of 1/12 is not also taken for 1/11 or 1/13.
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( width - ( 1.0f/(float)i ) ) < 0.01f )
+					if( Mathf.Abs( width - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/width + 0.5f ) )
 					{
 						// The first matching key sets the division. A later key with a different
 						// tile size adds a warning and keeps the first division.
@@ -145,7 +152,7 @@ public class esTexture
 				}
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( height - ( 1.0f/(float)i ) ) < 0.01f )
+					if( Mathf.Abs( height - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/height + 0.5f ) )
 					{
 						if( divY != 1 && divY != i )
 						{

@@ -74,6 +74,34 @@ public class DataTests
 		}
 	}
 
+	// A reply listing more battle effects than the file's 8 records still saves, and a restart reads
+	// the first 8 back.
+	[Fact]
+	public void BattleEffectsPastTheFilesRecordsStillSave()
+	{
+		StandInLoop.Reset();
+		DigitalItemBattleEffectManager.DataDelete();
+		try
+		{
+			var items = new List<string>();
+			for (int i = 1; i <= 9; i++)
+			{
+				items.Add("{\"battle_effect_id\":\"" + i + "\",\"is_owned\":\"true\"}");
+			}
+			Assert.True(DigitalItemBattleEffectManager.ParseJson(LitJson.JsonMapper.ToObject("[" + string.Join(",", items) + "]")));
+
+			typeof(DigitalItemBattleEffectManager).GetField("data", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<T_digital_item_data>());
+			Assert.True(DigitalItemBattleEffectManager.Load());
+
+			Assert.Equal(8, DigitalItemBattleEffectManager.Get().Count);
+			Assert.True(DigitalItemBattleEffectManager.GetFromEffectId("1").is_owned);
+		}
+		finally
+		{
+			DigitalItemBattleEffectManager.DataDelete();
+		}
+	}
+
 	// A deck parsed from a reply is saved, found again under its name and read back by Load,
 	// not kept from memory: the tutorial decks put in between are replaced by the saved ones.
 	[Fact]
@@ -105,6 +133,25 @@ public class DataTests
 			DeckManager.DataDelete();
 			UserCardDataManager.DataDelete();
 		}
+	}
+
+	// As the deck edit screen lists a deck: copies are stacked by type, then expired time-limited
+	// copies are dropped. A friend copy of a card beside a time-limited copy stays its own entry.
+	[Fact]
+	public void StackedDeckKeepsAFriendCopyBesideATimeLimitedCopyInItsPeriod()
+	{
+		M_card card = new M_card { id = "41" };
+		CardSystemInfo friend = new CardSystemInfo { m_Card = card, m_IsFriendCard = true };
+		friend.m_UniqueData.Add(new CardSystemInfo.UniqueData("7", "900"));
+		CardSystemInfo limited = new CardSystemInfo { m_Card = card, m_IsTimeLimited = true };
+		limited.m_UniqueData.Add(new CardSystemInfo.UniqueData("8", 1000, 2000));
+
+		List<CardSystemInfo> list = CardSystemInfo.GetSumEachType(new List<CardSystemInfo> { limited, friend });
+		list = CardSystemInfo.RemoveExpiredCard(list, 1500);
+
+		Assert.Equal(2, CardSystemInfo.CalcSumAll(list));
+		CardSystemInfo stacked = Assert.Single(list, info => info.m_IsFriendCard);
+		Assert.False(stacked.m_IsTimeLimited);
 	}
 
 	// Delete finds the file under the name Save wrote it, so a deleted deck is no longer loadable.
@@ -141,5 +188,49 @@ public class DataTests
 		Assert.True(reply.result);
 		Assert.Null(reply.dataJson);
 		Assert.False(ConnectBase.IsFaildedSave());
+	}
+
+	// A scan bonus reply granting two copies of a card and a matching message: both reach the
+	// rewards handed out.
+	[Fact]
+	public void ScanBonusRewardHandsOutItsCardCopiesAndMatchingMessage()
+	{
+		StandInLoop.Reset();
+		CardScanBonusDataManager.ParseJson(LitJson.JsonMapper.ToObject(
+			"[{\"stamp_count\":\"3\",\"card_id\":\"101\",\"card_quantity\":2,\"matching_message_id\":\"5\"}]"));
+
+		List<Reward> given = Reward.RewardDistribution(new List<Reward>(CardScanBonusDataManager.Get()));
+
+		Assert.Contains(given, r => r.card_id == "101" && r.card_quantity == 2);
+		Assert.Contains(given, r => r.matching_message_id == "5");
+	}
+
+	// Every reply parsed fills the login history to 30 entries, no more: after 30 days and one
+	// more reply, the next day drops the oldest and comes last.
+	[Fact]
+	public void LoginHistoryKeepsThirtyDaysAcrossReplies()
+	{
+		StandInLoop.Reset();
+		UserStatusManager.login = new List<UserStatusManager.LoginInfo>();
+		LitJson.JsonData reply = LitJson.JsonMapper.ToObject("{\"money\":\"100\"}");
+		try
+		{
+			Assert.True(UserStatusManager.ParseJson(reply));
+			System.DateTime day = new System.DateTime(2024, 1, 1);
+			for (int i = 0; i < 30; i++)
+			{
+				UserStatusManager.SetLogin(day.AddDays(i));
+			}
+			Assert.True(UserStatusManager.ParseJson(reply));
+			UserStatusManager.SetLogin(day.AddDays(30));
+
+			Assert.Equal(30, UserStatusManager.login.Count);
+			Assert.Equal(2, UserStatusManager.login[0].day);
+			Assert.Equal(31, UserStatusManager.login[29].day);
+		}
+		finally
+		{
+			UserStatusManager.DataDelete();
+		}
 	}
 }
