@@ -32,6 +32,25 @@ internal class CanvasRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
         public abstract bool Filter(Vector2 sp, Camera eventCamera);
 
         /// <summary>
+        /// Converts a touch to world space, projecting onto the plane of m_RectTrans when it is set; a
+        /// Screen Space Overlay canvas passes a null camera, where screen space is world space.
+        /// </summary>
+        protected Vector2 ScreenToWorld(Vector2 sp, Camera eventCamera)
+        {
+            Vector2 vPos = sp;
+            Vector3 wPos;
+            if (m_RectTrans != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(m_RectTrans, sp, eventCamera, out wPos))
+            {
+                vPos = wPos;
+            }
+            else if (eventCamera != null)
+            {
+                vPos = eventCamera.ScreenToWorldPoint(sp);
+            }
+            return vPos;
+        }
+
+        /// <summary>
         /// 基準点とする場合のRectTrans.
         /// </summary>
         /// <param name="rect"></param>
@@ -102,18 +121,7 @@ internal class CanvasRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
         public override bool Filter(Vector2 sp, Camera eventCamera)
         {
             Rect filterRect = GetRect();
-            // Compares in world space, projecting onto the plane of m_RectTrans when it is set; a
-            // Screen Space Overlay canvas passes a null camera, where screen space is world space.
-            Vector2 vPos = sp;
-            Vector3 wPos;
-            if (m_RectTrans != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(m_RectTrans, sp, eventCamera, out wPos))
-            {
-                vPos = wPos;
-            }
-            else if (eventCamera != null)
-            {
-                vPos = eventCamera.ScreenToWorldPoint(sp);
-            }
+            Vector2 vPos = ScreenToWorld(sp, eventCamera);
             return filterRect.Contains(vPos);
         }
 
@@ -177,16 +185,7 @@ internal class CanvasRaycastFilter : MonoBehaviour, ICanvasRaycastFilter
         /// <returns></returns>
         public override bool Filter(Vector2 sp, Camera eventCamera)
         {
-            Vector2 vPos = sp;
-            Vector3 wPos;
-            if (m_RectTrans != null && RectTransformUtility.ScreenPointToWorldPointInRectangle(m_RectTrans, sp, eventCamera, out wPos))
-            {
-                vPos = wPos;
-            }
-            else if (eventCamera != null)
-            {
-                vPos = eventCamera.ScreenToWorldPoint(sp);
-            }
+            Vector2 vPos = ScreenToWorld(sp, eventCamera);
             // Squared distance against the squared radius avoids a square root; a point exactly on
             // the edge is outside.
             return (GetPos() - vPos).sqrMagnitude < Mathf.Pow(m_Radius, 2f);
