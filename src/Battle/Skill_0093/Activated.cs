@@ -356,7 +356,7 @@ namespace Battle.Skill_0093
 							// Only the acting side writes the position and index to the log,
 							// because the replaying side read them from the log in SELECT_WAITING.
 							PlayLogInfo.Param[(int)SKILL_PARAM_0093.SELECT_POSITION] = (int)m_SelectCard.Info.Position;
-							PlayLogInfo.Param[(int)SKILL_PARAM_0093.SELECT_INDEX] = (int)m_SelectCard.Info.PosIndex;
+							PlayLogInfo.Param[(int)SKILL_PARAM_0093.SELECT_INDEX] = m_SelectCard.Info.PosIndex;
 							PlayLog.Instance.AddLog(PlayLogInfo);
 						}
 

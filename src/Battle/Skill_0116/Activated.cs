@@ -442,7 +442,7 @@ namespace Battle.Skill_0116
 						m_SelectCard[i].Info.PosNum						= current_player.CharacterCard.Count + m_SelectNum;
 
 						// Staggers arrivals by half a second per card.
-						float delay = ((float)i) * 0.5f;
+						float delay = i * 0.5f;
 
 						m_SelectCard[i].SetDelay( delay );
 						current_player.AppendList( 	current_player.CharacterCard,		m_SelectCard[i].Info );

@@ -356,7 +356,7 @@ namespace Battle.Skill_0117
 						// both cards.
 						m_SelectCard[i].Info.PosNum						= base_count + m_SelectNum;
 
-						float delay = ((float)i) * 0.5f;
+						float delay = i * 0.5f;
 
 						m_SelectCard[i].SetDelay( delay );
 						current_player.AppendList( 	current_player.CharacterCard,		m_SelectCard[i].Info );

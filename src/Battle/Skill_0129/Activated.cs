@@ -271,7 +271,7 @@ namespace Battle.Skill_0129 {
 				int	trimNum = current_player.TrimList( current_player.EnergyCard, CardInfo.POSITION.ENERGY );				
 					
 				//エナジー数の表示を修正して
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, Info.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, Info.PlayerType );
 					
 				//ドロップ数の表示を修正する
 				Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);

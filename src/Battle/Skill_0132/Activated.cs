@@ -259,7 +259,7 @@ namespace Battle.Skill_0132
 					int moved_energy_offset = current_player.TrimList(current_player.EnergyCard, CardInfo.POSITION.ENERGY);
 					
 					//レベル更新
-					Field.Instance.m_FieldUI.SetEnergyNumber((float)current_player.EnergyCard.Count, Info.PlayerType);
+					Field.Instance.m_FieldUI.SetEnergyNumber(current_player.EnergyCard.Count, Info.PlayerType);
 					Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);
 
 					//発動発動かチェック

@@ -317,7 +317,7 @@ namespace Battle.Skill_0231
                     // 移動したカードのインデックスを更新.
                     int index_update_num = current_player.TrimList(current_player.EnergyCard, CardInfo.POSITION.ENERGY);
 
-                    Field.Instance.m_FieldUI.SetEnergyNumber((float)current_player.EnergyCard.Count, Info.PlayerType);
+                    Field.Instance.m_FieldUI.SetEnergyNumber(current_player.EnergyCard.Count, Info.PlayerType);
                     Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);
                     // If paying the cost emptied the energy area, there is nothing to place. The
                     // log is finalised with zero counts and -1 indices, and EXEC then ends at once
@@ -538,7 +538,7 @@ namespace Battle.Skill_0231
                     }
                     // 移動したカードのインデックスを更新.
                     current_player.TrimList(current_player.EnergyCard, CardInfo.POSITION.ENERGY);
-                    Field.Instance.m_FieldUI.SetEnergyNumber((float)current_player.EnergyCard.Count, Info.PlayerType);
+                    Field.Instance.m_FieldUI.SetEnergyNumber(current_player.EnergyCard.Count, Info.PlayerType);
                     m_State = STATE.EXEC;
                     break;
                 case STATE.EXEC:

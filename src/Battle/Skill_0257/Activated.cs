@@ -243,7 +243,7 @@ namespace Battle.Skill_0257
 				// エナジーを控え室へ移動
 				current_player.AppendList( current_player.DropCard, current_player.EnergyCard, CardInfo.POSITION.DROP );
 				current_player.TrimList( current_player.EnergyCard, CardInfo.POSITION.ENERGY );
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, current_player.HeroCard.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, current_player.HeroCard.PlayerType );
 				Field.Instance.DropParamUpdate( current_player.DropCard.Count, current_player.HeroCard.PlayerType );
 
 				m_DropCnt = 0;

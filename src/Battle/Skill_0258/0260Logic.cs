@@ -307,7 +307,7 @@ namespace Battle.Skill_0258
 				}
 
 				// エナジー数修正
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)target_player.EnergyCard.Count, target_player.HeroCard.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( target_player.EnergyCard.Count, target_player.HeroCard.PlayerType );
 
 				m_State = STATE.END;
 				break;

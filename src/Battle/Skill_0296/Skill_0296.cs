@@ -352,7 +352,7 @@ namespace Battle.Skill_0296
 
 						// Cards set at 0.5-second steps so several placements animate one after
 						// another.
-						float	delay		= ( ( float )i*0.5f );
+						float	delay		= ( i*0.5f );
 						m_SelectCard[i].SetDelay( delay );
 
 						current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info );

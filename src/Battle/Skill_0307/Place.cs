@@ -388,7 +388,7 @@ namespace Battle.Skill_0307
                         m_SelectCard[i].Info.PosIndex	= current_player.CharacterCard.Count + i;
                         m_SelectCard[i].Info.PosNum		= current_player.CharacterCard.Count + m_SelectNum;
                         // Cards are staggered 0.5 s apart.
-                        float	delay	= ( (float)i ) * 0.5f;
+                        float	delay	= i * 0.5f;
                         m_SelectCard[i].SetDelay( delay );
 
                         current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info, null );

@@ -395,7 +395,7 @@ namespace Battle.Skill_0308
                         m_SelectCard[i].Info.PosNum		= current_player.CharacterCard.Count + m_SelectNum;
                         // Skill state is reset because the card returns from the drop pile.
                         m_SelectCard[i].Info.SkillReset( );
-                        float	delay	= ( (float)i ) * 0.5f;
+                        float	delay	= i * 0.5f;
                         m_SelectCard[i].SetDelay( delay );
                         current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info, null );
                     }

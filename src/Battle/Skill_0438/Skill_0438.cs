@@ -198,7 +198,7 @@ namespace Battle
                     move_num = current_player.AppendList(current_player.DropCard, current_player.EnergyCard, CardInfo.POSITION.DROP);
                     int trim_num = current_player.TrimList(current_player.EnergyCard, CardInfo.POSITION.ENERGY);
 
-                    Field.Instance.m_FieldUI.SetEnergyNumber((float)current_player.EnergyCard.Count, Info.PlayerType);       //エネルギー数
+                    Field.Instance.m_FieldUI.SetEnergyNumber(current_player.EnergyCard.Count, Info.PlayerType);       //エネルギー数
                     Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);             //ドロップ枚数
 
                     // The boost applies only when the hero's feature passes IsFeatureMogina; if

@@ -179,9 +179,9 @@ namespace Battle
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 						{
 							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_NUM	]	= 0;
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= (int)CardInfo.INDEX_INVALID;
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= CardInfo.INDEX_INVALID;
 							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_NUM ]	= 0;
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_INDEX	]	= (int)CardInfo.INDEX_INVALID;
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_INDEX	]	= CardInfo.INDEX_INVALID;
 							PlayLog.Instance.AddLog( PlayLogInfo );
 						}
 
@@ -207,9 +207,9 @@ namespace Battle
 							if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 							{
 								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_NUM	]	= 0;
-								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= (int)CardInfo.INDEX_INVALID;
+								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= CardInfo.INDEX_INVALID;
 								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_NUM ]	= 0;
-								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_INDEX	]	= (int)CardInfo.INDEX_INVALID;
+								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_INDEX	]	= CardInfo.INDEX_INVALID;
 
 								m_SelectNum									= Field.Instance.m_SelectCardListFlow.GetSelectNum();
 								PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_NUM ]	= m_SelectNum;
@@ -254,7 +254,7 @@ namespace Battle
 						log.LogType				= PlayLogInfo.TYPE.SKILL;
 
 						log.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_NUM ]	= 0;
-						log.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= (int)CardInfo.INDEX_INVALID;
+						log.Param[ (int)SKILL_PARAM_0460.SELECT_CHARA_INDEX ]	= CardInfo.INDEX_INVALID;
 						PlayLog.Instance.AddLog( log );
 					}
 
@@ -394,7 +394,7 @@ namespace Battle
 						{	// キャラ配置エフェクト
 							// Each card's placement is staggered by half a second, so the third
 							// card starts at 1.0s.
-							float		num		= (float)i * 0.5f;
+							float		num		= i * 0.5f;
 							m_SelectCard[ i ].SetDelay( num );
 						}
 

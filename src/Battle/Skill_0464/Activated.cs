@@ -137,9 +137,9 @@ namespace Battle
 						if( current_player.LifeCard.Count == 1 )
 						{
 							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_NUM							]	= 0;
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_1			]	= (int)CardInfo.INDEX_INVALID;
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_2			]	= (int)CardInfo.INDEX_INVALID;
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_3			]	= (int)CardInfo.INDEX_INVALID;
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_1			]	= CardInfo.INDEX_INVALID;
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_2			]	= CardInfo.INDEX_INVALID;
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_3			]	= CardInfo.INDEX_INVALID;
 							PlayLog.Instance.AddLog( PlayLogInfo );
 						}
 					}
@@ -214,7 +214,7 @@ namespace Battle
 							PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_NUM							]	= 0;
 							for( int i=0; i<SELECT_NUM; i++ )
 							{
-								PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_1 + i	]	= (int)CardInfo.INDEX_INVALID;
+								PlayLogInfo.Param[ (int)SKILL_PARAM_0464.SELECT_CHARACTER_INDEX_1 + i	]	= CardInfo.INDEX_INVALID;
 							}
 
 							m_SelectNum	= Field.Instance.m_SelectCardListFlow.GetSelectNum();
@@ -272,7 +272,7 @@ namespace Battle
 
 							Vector3		pos		= Field.Instance.m_FieldUI.GetEnergyPos( m_SelectCard[ i ].Info.PlayerType );
 
-							float		delay	= (float)i * 0.2f;
+							float		delay	= i * 0.2f;
 
 							LeanTween.move( card.Card.gameObject, new Vector3( pos.x, pos.y, 0.0f ), 0.3f )
 							.setDelay( delay )

@@ -431,14 +431,14 @@ namespace Battle.Skill_0469
 					m_SelectCard[select].Info.PosNum = current_player.BulletCard.Count + m_SelectNum;
 
 					// Moves are staggered by 0.5 seconds per card.
-					float delay = (float)( select ) * 0.5f;
+					float delay = select * 0.5f;
 					m_SelectCard[select].SetDelay( delay );
 					current_player.AppendList( current_player.BulletCard, m_SelectCard[select].Info, null );
 				}
 
 				// エネルギー領域を詰める
 				current_player.TrimList( current_player.EnergyCard, CardInfo.POSITION.ENERGY );
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, Info.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, Info.PlayerType );
 
 				m_State = STATE.EXEC;
 				break;

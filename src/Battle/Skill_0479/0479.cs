@@ -13,7 +13,7 @@ namespace Battle.Skill_0479 {
     }
     public static SkillBase Create() {
       var obj = new Attack();
-      obj.SetParam((int)DRAW_PARAM, (int)POWER_UP_PARAM, TARGET_TYPE.LEADER, 0, DRAW_TYPE.HAND);
+      obj.SetParam(DRAW_PARAM, POWER_UP_PARAM, TARGET_TYPE.LEADER, 0, DRAW_TYPE.HAND);
       return obj;
     }
   }
@@ -243,7 +243,7 @@ namespace Battle.Skill_0479 {
             if(e_value > 2) {
               e_value = 2;
             }
-            data.card_point += (0.5f * (float)e_value);
+            data.card_point += (0.5f * e_value);
           }
         }
         var h_count = 0;
@@ -280,7 +280,7 @@ namespace Battle.Skill_0479 {
           // 0.2.
           var l_value = target_player.LifeCard.Count - 3;
           if(l_value > 0) {
-            data.card_point -= (0.1f * (float)l_value);
+            data.card_point -= (0.1f * l_value);
           }
         }
         //自分のライフが2以下なら、使いたい

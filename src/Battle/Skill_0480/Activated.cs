@@ -440,7 +440,7 @@ namespace Battle.Skill_0480
 
             // -- 相手のキャラカードを捨てる（パワー）
 
-            float max_power_num = (float)0;
+            float max_power_num = 0;
             int target_num = 0;
             CommonScoreData common = Field.Instance.m_MissionData.GetCommonScore(current_player.LifeCard.Count);
             // First pass finds the highest score among breakable opponents. The second pass picks

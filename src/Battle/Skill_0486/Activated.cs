@@ -304,12 +304,12 @@ namespace Battle
 					}
 					break;
 				case STATE.CONNECT_MOVE:
-					m_SelectNum							= (int)PlayLogInfo.Param[(int)SKILL_PARAM_0486.SELECT_DROP_NUM];
+					m_SelectNum							= PlayLogInfo.Param[(int)SKILL_PARAM_0486.SELECT_DROP_NUM];
 					if( m_SelectNum > 0 )
 					{
 						for( int i = 0; i < m_SelectNum; i ++ )
 						{
-							int index					= (int)PlayLogInfo.Param[(int)SKILL_PARAM_0486.SELECT_DROP_INDEX + i ];
+							int index					= PlayLogInfo.Param[(int)SKILL_PARAM_0486.SELECT_DROP_INDEX + i ];
 							m_SelectCard[ i ]			= current_player.DropCard[ index ].Card;
 						}
 						m_State				= STATE.FOCUS_UP;
