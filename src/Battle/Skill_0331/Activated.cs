@@ -155,7 +155,7 @@ namespace Battle
 
             public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
             {
-                bool flag = false;
+                bool isEnd = false;
                 switch (this.m_State)
                 {
                     case STATE.LIFE_DROP:
@@ -355,12 +355,12 @@ namespace Battle
                     {
                         // Finishes only when no placed card is still moving. The aura and sound
                         // play once per card, as its move ends.
-                        bool flag2 = false;
+                        bool isMoving = false;
                         for (int l = 0; l < this.m_SelectNum; l++)
                         {
                             if (this.m_SelectCard[l].Info.IsState(CardInfo.STATE.MOVE))
                             {
-                                flag2 = true;
+                                isMoving = true;
                             }
                             else if (!this.m_MoveEnd[l])
                             {
@@ -369,14 +369,14 @@ namespace Battle
                                 this.m_MoveEnd[l] = true;
                             }
                         }
-                        if (!flag2)
+                        if (!isMoving)
                         {
-                            flag = true;
+                            isEnd = true;
                         }
                         break;
                     }
                 }
-                return flag;
+                return isEnd;
             }
 
             public override void Reset()

@@ -84,7 +84,7 @@ namespace Battle
 
             public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
             {
-                bool flag = false;
+                bool isEnd = false;
                 switch (m_State)
                 {
                     case STATE.DRAW:
@@ -108,16 +108,16 @@ namespace Battle
                     // Waits for every hand card to finish moving before ending.
                     case STATE.MOVE_WAIT:
                     {
-                        bool flag2 = false;
+                        bool isMoving = false;
                         for (int j = 0; j < current_player.HandCard.Count; j++)
                         {
                             if (current_player.HandCard[j].IsState(CardInfo.STATE.MOVE))
                             {
-                                flag2 = true;
+                                isMoving = true;
                                 break;
                             }
                         }
-                        if (!flag2)
+                        if (!isMoving)
                         {
                             m_State = STATE.END;
                         }
@@ -126,10 +126,10 @@ namespace Battle
                     // END stays set after finishing; the state only returns to NONE when IsExecute
                     // sees a new turn.
                     case STATE.END:
-                        flag = true;
+                        isEnd = true;
                         break;
                 }
-                return flag;
+                return isEnd;
             }
 
             /// <summary>

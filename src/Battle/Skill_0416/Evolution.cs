@@ -48,15 +48,15 @@ namespace Battle
                             }
                             else if (is_last && (ai_player.LifeCard.Count <= 2))
                             {
-                                int num = 0;
+                                int breakDoneNum = 0;
                                 for (int i = 0; i < target_player.CharacterCard.Count; i++)
                                 {
                                     if (target_player.CharacterCard[i].IsState(CardInfo.STATE.BREAK_DONE))
                                     {
-                                        num++;
+                                        breakDoneNum++;
                                     }
                                 }
-                                if (num < 2)
+                                if (breakDoneNum < 2)
                                 {
                                     item.card_point = 5f;
                                     list.Add(item);

@@ -134,7 +134,7 @@ namespace Battle
 
             public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
             {
-                bool flag = false;
+                bool isEnd = false;
                 switch (this.m_State)
                 {
                     case Activated.STATE.FADE:
@@ -172,10 +172,10 @@ namespace Battle
 
                     case Activated.STATE.UP_WAITING:
                     case Activated.STATE.END:
-                        flag = true;
+                        isEnd = true;
                         break;
                 }
-                return flag;
+                return isEnd;
             }
 
             public override void Stop()
@@ -215,16 +215,16 @@ namespace Battle
                 // null, not an empty list.
                 if (((target_player.LifeCard.Count == 3) && (ai_player.AttackCard != null)) && (ai_player.AttackCard.Position == CardInfo.POSITION.HERO))
                 {
-                    bool flag = false;
+                    bool isHandCountMatch = false;
                     if (ai_player.HandCard.Count <= 3)
                     {
-                        flag = true;
+                        isHandCountMatch = true;
                     }
                     else if (ai_player.HandCard.Count >= 8)
                     {
-                        flag = true;
+                        isHandCountMatch = true;
                     }
-                    if (flag)
+                    if (isHandCountMatch)
                     {
                         List<ThinkingRoutineBase.EvaluationData> list = new List<ThinkingRoutineBase.EvaluationData>();
                         ThinkingRoutineBase.EvaluationData item = new ThinkingRoutineBase.EvaluationData();

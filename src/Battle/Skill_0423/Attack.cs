@@ -192,17 +192,17 @@ namespace Battle.Skill_0423
 					if (!m_CheckBattleArea)
 					{
 						m_CheckBattleArea = true;
-						int num = 0;
+						int targetNum = 0;
 						for (int i = 0; i < current_player.CharacterCard.Count; i++)
 						{
 							if (CardTable.IsFeatureMogina(current_player.CharacterCard[i].FeatureID))
 							{
-								num++;
+								targetNum++;
 							}
 						}
 						// Example: two or more matching characters give m_UpFlag true, a second
 						// draw and a power raise; one or none ends after the first draw.
-						m_UpFlag = num >= BORDER_TARGET_NUM;
+						m_UpFlag = targetNum >= BORDER_TARGET_NUM;
 
 						if (m_UpFlag)
 						{

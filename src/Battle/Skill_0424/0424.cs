@@ -102,17 +102,17 @@ namespace Battle.Skill_0424
 
 				case STATE.MOVE_WAIT:
 					{
-						bool flag = false;
+						bool isMoving = false;
 						for (int i = 0; i < current_player.HandCard.Count; i++)
 						{
 							if (current_player.HandCard[i].IsState(CardInfo.STATE.MOVE))
 							{
-								flag = true;
+								isMoving = true;
 								break;
 							}
 						}
 						// Waits until no hand card is still moving before raising power.
-						if (flag)
+						if (isMoving)
 						{
 							break;
 						}

@@ -109,16 +109,16 @@ namespace Battle.Skill_0426
 
 				case STATE.MOVE_WAIT:
 					{
-						bool flag = false;
+						bool isMoving = false;
 						for (int i = 0; i < current_player.HandCard.Count; i++)
 						{
 							if (current_player.HandCard[i].IsState(CardInfo.STATE.MOVE))
 							{
-								flag = true;
+								isMoving = true;
 								break;
 							}
 						}
-						if (flag)
+						if (isMoving)
 						{
 							break;
 						}
