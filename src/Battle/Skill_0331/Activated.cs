@@ -19,7 +19,7 @@ namespace Battle
             private STATE m_State;
             private int m_ExecTurn;
             private StateInfo m_StateInfo;
-            private Card[] m_SelectCard = new Card[1];
+            private Card[] m_SelectCard = new Card[SELECT_NUM];
             private int m_SelectNum;
             private int m_DropNum;
             private int m_DropCnt;
@@ -27,14 +27,14 @@ namespace Battle
             /// Sized for SELECT_NUM; m_SelectCard, m_MoveEnd and m_DropIndex hold at most one
             /// entry, so the select and drop counts must stay at or below one.
             /// </summary>
-            private bool[] m_MoveEnd = new bool[1];
-            private int[] m_DropIndex = new int[1];
+            private bool[] m_MoveEnd = new bool[SELECT_NUM];
+            private int[] m_DropIndex = new int[SELECT_NUM];
             private LifeToDrop m_LifeToDrop = new LifeToDrop();
             private BattleToDrop m_BattleToDrop = new BattleToDrop();
 
             /// <summary>
-            /// Indices into PlayLogInfo.Param. The steps below read and write slots 4 to 9 by
-            /// number, so these values and those literals must stay in step.
+            /// Indices into PlayLogInfo.Param. The steps below read and write slots 4 to 9 through
+            /// these names.
             /// </summary>
             public enum SKILL_PARAM_0331
             {
@@ -132,7 +132,7 @@ namespace Battle
                 }
                 // Clears the one aura-played flag so that EXEC plays the placement effect again on
                 // this use.
-                for (int i = 0; i < 1; i++)
+                for (int i = 0; i < SELECT_NUM; i++)
                 {
                     this.m_MoveEnd[i] = false;
                 }
@@ -142,9 +142,9 @@ namespace Battle
                 // not reach the later AddLog calls.
                 if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo) && (current_player.LifeCard.Count == 1))
                 {
-                    this.PlayLogInfo.Param[4] = 0;
-                    this.PlayLogInfo.Param[5] = -1;
-                    this.PlayLogInfo.Param[6] = -1;
+                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_NUM] = 0;
+                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_1] = -1;
+                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_2] = -1;
                     PlayLog.Instance.AddLog(this.PlayLogInfo);
                 }
                 // Always drops exactly one life card before any deck selection.
@@ -177,9 +177,9 @@ namespace Battle
                                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
                                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_FEATURE);
                                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.HEAD_DRAW);
-                                    Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+                                    Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
                                     Field.Instance.m_SelectCardListFlow.MinNum = 0;
-                                    Field.Instance.m_SelectCardListFlow.HeadDrawNum = 3;
+                                    Field.Instance.m_SelectCardListFlow.HeadDrawNum = HEAD_DRAW_NUM;
                                     Field.Instance.m_SelectCardListFlow.AddTargetFeatureID(this.TARGET_FEATURE_ID);
                                     Field.Instance.m_HandScrollList.End();
                                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
@@ -221,25 +221,25 @@ namespace Battle
                             Field.Instance.m_SelectCardListFlow.Out(delegate {
                                 // Reset every log slot first, so that stale indices from an
                                 // earlier use never reach the log.
-                                this.PlayLogInfo.Param[4] = 0;
-                                this.PlayLogInfo.Param[5] = -1;
-                                this.PlayLogInfo.Param[6] = -1;
-                                this.PlayLogInfo.Param[7] = 0;
-                                this.PlayLogInfo.Param[8] = -1;
-                                this.PlayLogInfo.Param[9] = -1;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_NUM] = 0;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_1] = -1;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_2] = -1;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_NUM] = 0;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_INDEX_1] = -1;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_INDEX_2] = -1;
                                 this.m_SelectNum = Field.Instance.m_SelectCardListFlow.GetSelectNum();
-                                this.PlayLogInfo.Param[4] = this.m_SelectNum;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_NUM] = this.m_SelectNum;
                                 for (int j = 0; j < this.m_SelectNum; j++)
                                 {
                                     this.m_SelectCard[j] = Field.Instance.m_SelectCardListFlow.GetSelectCard(j);
-                                    this.PlayLogInfo.Param[5 + j] = this.m_SelectCard[j].Info.PosIndex;
+                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_1 + j] = this.m_SelectCard[j].Info.PosIndex;
                                 }
                                 // The character area holds four cards; any excess is the drop
                                 // count. Example: 1 selected + 4 on the field = 5, so one card
                                 // must be dropped.
                                 if ((this.m_SelectNum + current_player.CharacterCard.Count) > 4)
                                 {
-                                    this.PlayLogInfo.Param[7] = ((this.m_SelectNum + current_player.CharacterCard.Count) - 4);
+                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_NUM] = ((this.m_SelectNum + current_player.CharacterCard.Count) - 4);
                                 }
                                 this.m_DropCnt = 0;
                                 this.m_State = STATE.BATTLE_DROP_CHECK;
@@ -252,18 +252,18 @@ namespace Battle
                         // Rebuilds the selection from the log. Slot 5+i is an index into the
                         // deck-position list, so the deck order must match the order at the time
                         // of logging (before the shuffle in DECK_MOVE).
-                        this.m_SelectNum = this.PlayLogInfo.Param[4];
+                        this.m_SelectNum = this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_NUM];
                         List<CardInfo> deck = current_player.Deck.GetCard(CardInfo.POSITION.DECK);
                         for (int i = 0; i < this.m_SelectNum; i++)
                         {
-                            int index = this.PlayLogInfo.Param[5 + i];
+                            int index = this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DECK_INDEX_1 + i];
                             this.m_SelectCard[i] = deck[index].Card;
                         }
                         // Param[7] is the logged drop count; indices 8 onward are the chosen
                         // battle cards.
-                        for (int j = 0; j < this.PlayLogInfo.Param[7]; j++)
+                        for (int j = 0; j < this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_NUM]; j++)
                         {
-                            this.m_DropIndex[j] = this.PlayLogInfo.Param[8 + j];
+                            this.m_DropIndex[j] = this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_INDEX_1 + j];
                         }
                         this.m_DropCnt = 0;
                         this.m_State = STATE.BATTLE_DROP_CHECK;
@@ -301,7 +301,7 @@ namespace Battle
                             {
                                 // Records which card was actually dropped, so that replay
                                 // reproduces it.
-                                this.PlayLogInfo.Param[8 + this.m_DropCnt] = this.m_BattleToDrop.m_DropIndex;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_INDEX_1 + this.m_DropCnt] = this.m_BattleToDrop.m_DropIndex;
                             }
                             this.m_DropCnt++;
                             this.m_State = STATE.BATTLE_DROP_CHECK;

@@ -85,7 +85,7 @@ namespace Battle
                         return base.SetReady(false);
                     }
                     // A hand card is needed to pay the discard cost.
-                    if (current_player.HandCard.Count < 1)
+                    if (current_player.HandCard.Count < HAND_DROP_NUM)
                     {
                         return base.SetReady(false);
                     }
@@ -123,7 +123,7 @@ namespace Battle
                 if (!isPlayerSelect)
                 {
                     // Replay or opponent path: the hand index to drop comes from the log.
-                    this.m_HandToDrop.m_SelectHandIndex = this.PlayLogInfo.Param[3];
+                    this.m_HandToDrop.m_SelectHandIndex = this.PlayLogInfo.Param[(int)SKILL_PARAM_0417.SELECT_HAND_INDEX];
                 }
                 this.m_HandToDrop.TargetType = HandToDrop.TARGET.NONE;
                 this.m_HandToDrop.StartFlow(isPlayerSelect);
@@ -148,7 +148,7 @@ namespace Battle
                             Field.Instance.m_FieldUI.FadeOut(null, 0f);
                             if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                             {
-                                this.PlayLogInfo.Param[3] = this.m_HandToDrop.m_SelectHandIndex;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0417.SELECT_HAND_INDEX] = this.m_HandToDrop.m_SelectHandIndex;
                                 PlayLog.Instance.AddLog(this.PlayLogInfo);
                             }
                             this.m_State = Activated.STATE.UP_PARAM;
@@ -156,10 +156,10 @@ namespace Battle
                         break;
 
                     case Activated.STATE.UP_PARAM:
-                        base.BattleFieldPowerUp(this.m_StateInfo, current_player, target_player, 0x1388, null);
+                        base.BattleFieldPowerUp(this.m_StateInfo, current_player, target_player, POWER_UP_PARAM, null);
                         // The hand is counted after the discard, so seven or more cards must
                         // remain.
-                        if (current_player.HandCard.Count >= 7)
+                        if (current_player.HandCard.Count >= HAND_BORDER)
                         {
                             this.Info.Strike++;
                             this.Info.IsUpdateParam = true;
@@ -197,7 +197,7 @@ namespace Battle
             {
                 if (this.m_State == Activated.STATE.UP_WAITING)
                 {
-                    base.BattleFieldPowerDown(this.m_StateInfo, this.m_CurrentPlayer, this.m_TargetPlayer, 0x1388, null, false);
+                    base.BattleFieldPowerDown(this.m_StateInfo, this.m_CurrentPlayer, this.m_TargetPlayer, POWER_UP_PARAM, null, false);
                     if (this.m_IsUpStrike)
                     {
                         this.Info.Strike--;
@@ -250,7 +250,7 @@ namespace Battle
                     {
                         if ((minPower == 0) || (minPower > current_player.HandCard[i].Power))
                         {
-                            log.Param[3] = current_player.HandCard[i].PosIndex;
+                            log.Param[(int)SKILL_PARAM_0417.SELECT_HAND_INDEX] = current_player.HandCard[i].PosIndex;
                             minPower = current_player.HandCard[i].Power;
                         }
                     }
