@@ -19,7 +19,7 @@ public class Attack : DefaultAttack
 	public static SkillBase Create()
 	{
 		Attack attack = new Attack();
-		attack.SetParam( 1, 0, TARGET_TYPE.NONE, 0 );
+		attack.SetParam( DRAW_PARAM, POWER_UP_PARAM, TARGET_TYPE.NONE, 0 );
 		return attack;
 	}
 

@@ -18,7 +18,7 @@ namespace Battle
             public static SkillBase Create()
             {
                 Attack attack = new Attack();
-                attack.SetParam(1, 0x1388, DefaultAttack.TARGET_TYPE.LEADER, 0, DefaultAttack.DRAW_TYPE.HAND);
+                attack.SetParam(DRAW_PARAM, POWER_UP_PARAM, DefaultAttack.TARGET_TYPE.LEADER, 0, DefaultAttack.DRAW_TYPE.HAND);
                 return attack;
             }
         }

@@ -90,7 +90,7 @@ namespace Battle
                     case STATE.DRAW:
                         // Draws exactly DRAW_NUM (1) card, then renumbers the whole hand so that
                         // positions stay consecutive.
-                        current_player.Deck.Draw(current_player.HandCard, 1);
+                        current_player.Deck.Draw(current_player.HandCard, DRAW_NUM);
                         for (int i = 0; i < current_player.HandCard.Count; i++)
                         {
                             current_player.HandCard[i].PosIndex = i;

@@ -21,7 +21,7 @@ namespace Battle
             public static SkillBase Create()
             {
                 Evolution evolution = new Evolution();
-                evolution.SetParam(3, 1, TYPE.HAND);
+                evolution.SetParam(LEVEL_BORDER, DRAW_NUM, TYPE.HAND);
                 return evolution;
             }
 
