@@ -97,7 +97,7 @@ namespace Battle.Skill_0004
 			if ( m_IsExecute )
 			{
 				//ライフが4未満なら.
-				if ( target_player.LifeCard.Count < 4 )
+				if ( target_player.LifeCard.Count < LIFE_PARAM )
 				{
 					//終了.
 					Stop();
@@ -116,7 +116,7 @@ namespace Battle.Skill_0004
 			}
 			
 			//ライフが4未満.
-			if ( target_player.LifeCard.Count < 4 )
+			if ( target_player.LifeCard.Count < LIFE_PARAM )
 			{
 				return false;
 			}

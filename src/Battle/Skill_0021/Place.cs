@@ -147,7 +147,7 @@ namespace Battle.Skill_0021
 						{
 							// No candidate in hand, so a "not used" log is still sent so the other
 							// side can leave its waiting state.
-							PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_CONFIRM] = 0;
+							PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_CONFIRM] = (int)SELECT_TYPE.NO;
 							PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_DROP_INDEX] = -1;
 							PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_HAND_INDEX] = -1;
 							PlayLog.Instance.AddLog(PlayLogInfo);
@@ -301,7 +301,7 @@ namespace Battle.Skill_0021
 						new_log.LogStateInfo.PlayPlayerID = current_player.Info.ID;
 						new_log.LogType = PlayLogInfo.TYPE.SKILL;
 						//確認に答えない場合
-						new_log.Param[(int)SKILL_PARAM_0021.SELECT_CONFIRM] = 0;
+						new_log.Param[(int)SKILL_PARAM_0021.SELECT_CONFIRM] = (int)SELECT_TYPE.NO;
 						new_log.Param[(int)SKILL_PARAM_0021.SELECT_HAND_INDEX] = -1;
 						for(int i = 0; i < current_player.HandCard.Count; ++i)
 						{

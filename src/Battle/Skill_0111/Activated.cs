@@ -83,7 +83,7 @@ namespace Battle
 						return SetReady(false);
 
 					// Needs at least ENERGY_NUM (2) energy to pay the cost.
-					if (current_player.EnergyCard.Count < 2)
+					if (current_player.EnergyCard.Count < ENERGY_NUM)
 						return SetReady(false);
 
 					return SetReady(true);

@@ -222,7 +222,7 @@ namespace Battle.Skill_0235
                         }
                         if (!is_play_player)
                         {
-                            for (int i = 0; i < 2; i++)
+                            for (int i = 0; i < DROP_NUM; i++)
                             {
                                 // Replay: the indices chosen on the acting side are passed to the
                                 // drop flow before it starts.
@@ -240,7 +240,7 @@ namespace Battle.Skill_0235
                         }
                         if (is_play_player)
                         {
-                            for (int i = 0; i < 2; i++)
+                            for (int i = 0; i < DROP_NUM; i++)
                             {
                                 PlayLogInfo.Param[(int)SKILL_PARAM_0235.SELECT_CHARACTER_INDEX + i] = -1;
                             }
@@ -255,7 +255,7 @@ namespace Battle.Skill_0235
                     {
                         if (is_play_player)
                         {
-                            for (int i = 0; i < 2; i++)
+                            for (int i = 0; i < DROP_NUM; i++)
                             {
                                 // Copies the chosen indices into the log before adding it. This is
                                 // the only place the acting side sends them.

@@ -324,7 +324,7 @@ namespace Battle.Skill_0424
 					{
 						SingletonMonoBehaviour<ChessClock>.Instance.StopTime();
 						// Declining is logged at once, since no further choices follow.
-						PlayLogInfo.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = 0;
+						PlayLogInfo.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = (int)SELECT_TYPE.NO;
 						PlayLog.Instance.AddLog(PlayLogInfo);
 						m_State = STATE.CLOSE;
 					});
@@ -332,7 +332,7 @@ namespace Battle.Skill_0424
 					Field.Instance.m_FieldUI.SetConfirmButtonBlueCallBack(() =>
 					{
 						SingletonMonoBehaviour<ChessClock>.Instance.StopTime();
-						PlayLogInfo.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = 1;
+						PlayLogInfo.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = (int)SELECT_TYPE.YES;
 
 						m_HandToDrop.TargetType = HandToDrop.TARGET.NONE;
 						m_HandToDrop.StartFlow(true);
@@ -563,11 +563,11 @@ namespace Battle.Skill_0424
 					}
 
 					// Save selected information in the log.
-					log.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = (existActive) ? 1 : 0;
+					log.Param[(int)SKILL_PARAM_0424.SELECT_CONFIRM] = (existActive) ? (int)SELECT_TYPE.YES : (int)SELECT_TYPE.NO;
 					if (existActive)
 					{
 						log.Param[(int)SKILL_PARAM_0424.SELECT_HAND_INDEX] = minIndex;
-						log.Param[(int)SKILL_PARAM_0424.SELECT_CHARACTER_NUM] = 1;
+						log.Param[(int)SKILL_PARAM_0424.SELECT_CHARACTER_NUM] = ACTIVE_NUM;
 						log.Param[(int)SKILL_PARAM_0424.SELECT_CHARACTER_INDEX] = maxIndex;
 					}
 				}

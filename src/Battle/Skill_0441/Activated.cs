@@ -51,7 +51,7 @@ namespace Battle.Skill_0441
         /// Sized for at most two picks, which matches MaxNum and the two target names. A larger
         /// selection count would overrun this array.
         /// </summary>
-        private Card[] m_SelectCard = new Card[2];
+        private Card[] m_SelectCard = new Card[SELECT_NUM];
         private int m_MoveIndex = 0;
         private HandToDrop m_HandToDrop = new HandToDrop();
         private LifeToDrop m_LifeToDrop = new LifeToDrop();
@@ -246,7 +246,7 @@ namespace Battle.Skill_0441
                                 Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_IS_NOSKILL);
 
                                 // 条件を指定(枚数, キャラ名)
-                                Field.Instance.m_SelectCardListFlow.MaxNum = 2;
+                                Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
                                 Field.Instance.m_SelectCardListFlow.MinNum = 0;
                                 // Each target name is added with a count of 1, so at most one card
                                 // per name can be chosen. With two names and MaxNum 2, a full pick

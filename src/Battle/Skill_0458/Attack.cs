@@ -93,8 +93,8 @@ namespace Battle.Skill_0458
                 Player player = Field.Instance.GetPlayer(this.Info.PlayerID);
                 if (player.EnergyCard.Count >= ENERGY_BORDER)
                 {
-                    // Same value as POWER_UP_PARAM. It only counts during the battle phase.
-                    return 9000;
+                    // It only counts during the battle phase.
+                    return POWER_UP_PARAM;
                 }
             }
             return 0;
