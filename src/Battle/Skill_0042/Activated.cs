@@ -227,9 +227,8 @@ public class Activated : SkillBase
 						PlayLogInfo.Param[ (int)SKILL_PARAM_0042.SELECT_DECK_NUM ]		= m_SelectNum;
 						for( int i = 0; i < m_SelectNum; i ++ ){
 							m_SelectCard[ i ] = Field.Instance.m_SelectCardListFlow.GetSelectCard( i );
-							// Slot 5 + i equals SELECT_DECK_INDEX_1 + i, so picks land in slots 5
-							// and 6; MaxNum of 2 keeps i within range.
-							PlayLogInfo.Param[ 5 + i ] = m_SelectCard[ i ].Info.PosIndex;
+							// Picks land in slots 5 and 6; MaxNum of 2 keeps i within range.
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0042.SELECT_DECK_INDEX_1 + i ] = m_SelectCard[ i ].Info.PosIndex;
 						}
 						// ドロップ枚数を計算
 						if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
