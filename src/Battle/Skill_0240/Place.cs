@@ -272,7 +272,7 @@ namespace Battle.Skill_0240
 						Field.Instance.m_SelectCardListFlow.TypeClear();
 						Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_MIN_MAX );
 						Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_CHARA );
-						Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						// A minimum of 0 lets the player take no card from the deck.
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_NAME );

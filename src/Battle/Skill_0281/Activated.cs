@@ -237,7 +237,7 @@ namespace Battle.Skill_0281
 				Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
-				Field.Instance.m_SelectCardListFlow.NeedNum = 1;
+				Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
 				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 				Field.Instance.m_HandScrollList.End();
 				m_State = STATE.ENERGY_SELECT;

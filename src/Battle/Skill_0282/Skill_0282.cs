@@ -263,7 +263,7 @@ namespace Battle.Skill_0282
           Field.Instance.m_FieldUI.SetConfirmWindowActive( true );
           Field.Instance.m_SelectCardListFlow.TypeClear();
           Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
-          Field.Instance.m_SelectCardListFlow.NeedNum = 1;
+          Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
           Field.Instance.m_SelectCardListFlow.In( pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY );
 					Field.Instance.m_HandScrollList.End();
 
@@ -315,7 +315,7 @@ namespace Battle.Skill_0282
 		          Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_ID );
 		          // Allows zero or one card, so the player may decline even if a matching card is
 		          // in the deck.
-		          Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+		          Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 		         	Field.Instance.m_SelectCardListFlow.MinNum = 0;
 		          Field.Instance.m_SelectCardListFlow.AddTargetID( TARGET_SYS_ID );
 		          Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );

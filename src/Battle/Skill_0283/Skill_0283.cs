@@ -232,7 +232,7 @@ namespace Battle.Skill_0283
 			          Field.Instance.m_SelectCardListFlow.TypeClear();
 			          Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_MIN_MAX );
 			          Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_ID );
-			          Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+			          Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 			         	// A minimum of zero lets the player decline the pick.
 			         	Field.Instance.m_SelectCardListFlow.MinNum = 0;
 			          Field.Instance.m_SelectCardListFlow.AddTargetID( TARGET_SYS_ID );

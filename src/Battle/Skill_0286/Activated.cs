@@ -193,7 +193,7 @@ namespace Battle.Skill_0286
 							Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_LEVEL );
 							Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_IS_NOSKILL );
 							Field.Instance.m_SelectCardListFlow.TargetLevelBorder = 1;		// BP1以下
-							Field.Instance.m_SelectCardListFlow.MaxNum = 1;		// 1枚だけ選択可能
+							Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;		// 1枚だけ選択可能
 							// MinNum 0 lets the player pick nothing, and then no card moves.
 							Field.Instance.m_SelectCardListFlow.MinNum = 0;
 							Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( TARGET_FEATURE_ID );

@@ -187,7 +187,7 @@ namespace Battle.Skill_0307
                     // Selection is limited to cost-zero deck cards without skills, picking zero or
                     // one card.
                     Field.Instance.m_SelectCardListFlow.TargetLevelBorder	= 0;
-                    Field.Instance.m_SelectCardListFlow.MaxNum	= 1;
+                    Field.Instance.m_SelectCardListFlow.MaxNum	= SELECT_NUM;
                     Field.Instance.m_SelectCardListFlow.MinNum	= 0;
                     Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 

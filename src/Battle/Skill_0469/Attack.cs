@@ -308,7 +308,7 @@ namespace Battle.Skill_0469
 						// name, and 0 to 1 picks.
 						Field.Instance.m_SelectCardListFlow.TargetLevelBorder = LEVEL_BORDER;
 						Field.Instance.m_SelectCardListFlow.SetSelectType( Battle.SelectCardList.TYPE.NUM_MIN_MAX );
-						Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						for( int i = 0; i < TARGET_CARD_CHARID.Length; i++ ){
 							Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_CARD_CHARID[i], 1 );
