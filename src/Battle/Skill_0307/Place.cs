@@ -187,7 +187,7 @@ namespace Battle.Skill_0307
                     // Selection is limited to cost-zero deck cards without skills, picking zero or
                     // one card.
                     Field.Instance.m_SelectCardListFlow.TargetLevelBorder	= 0;
-                    Field.Instance.m_SelectCardListFlow.MaxNum	= 1;
+                    Field.Instance.m_SelectCardListFlow.MaxNum	= SELECT_NUM;
                     Field.Instance.m_SelectCardListFlow.MinNum	= 0;
                     Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
@@ -388,7 +388,7 @@ namespace Battle.Skill_0307
                         m_SelectCard[i].Info.PosIndex	= current_player.CharacterCard.Count + i;
                         m_SelectCard[i].Info.PosNum		= current_player.CharacterCard.Count + m_SelectNum;
                         // Cards are staggered 0.5 s apart.
-                        float	delay	= ( (float)i ) * 0.5f;
+                        float	delay	= i * 0.5f;
                         m_SelectCard[i].SetDelay( delay );
 
                         current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info, null );

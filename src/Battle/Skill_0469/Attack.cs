@@ -308,7 +308,7 @@ namespace Battle.Skill_0469
 						// name, and 0 to 1 picks.
 						Field.Instance.m_SelectCardListFlow.TargetLevelBorder = LEVEL_BORDER;
 						Field.Instance.m_SelectCardListFlow.SetSelectType( Battle.SelectCardList.TYPE.NUM_MIN_MAX );
-						Field.Instance.m_SelectCardListFlow.MaxNum = 1;
+						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						for( int i = 0; i < TARGET_CARD_CHARID.Length; i++ ){
 							Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_CARD_CHARID[i], 1 );
@@ -431,14 +431,14 @@ namespace Battle.Skill_0469
 					m_SelectCard[select].Info.PosNum = current_player.BulletCard.Count + m_SelectNum;
 
 					// Moves are staggered by 0.5 seconds per card.
-					float delay = (float)( select ) * 0.5f;
+					float delay = select * 0.5f;
 					m_SelectCard[select].SetDelay( delay );
 					current_player.AppendList( current_player.BulletCard, m_SelectCard[select].Info, null );
 				}
 
 				// エネルギー領域を詰める
 				current_player.TrimList( current_player.EnergyCard, CardInfo.POSITION.ENERGY );
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, Info.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, Info.PlayerType );
 
 				m_State = STATE.EXEC;
 				break;
