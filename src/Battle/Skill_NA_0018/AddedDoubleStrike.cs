@@ -24,7 +24,7 @@ namespace Skill_NA_0018
         {
             // アタック時：相手リーダー３枚ドロー
             var damage_info = new AddedDoubleStrike();
-            damage_info.SetParam((int)0, (int)0, TARGET_TYPE.LEADER, (int)0, DRAW_TYPE.HAND );
+            damage_info.SetParam(0, 0, TARGET_TYPE.LEADER, 0, DRAW_TYPE.HAND );
             return damage_info;
         }
 

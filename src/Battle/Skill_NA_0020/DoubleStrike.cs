@@ -25,7 +25,7 @@ namespace Skill_NA_0020
         {
             // アタック時：相手リーダー３枚ドロー
             var damage_info = new DoubleStrike();
-            damage_info.SetParam((int)0, (int)0, TARGET_TYPE.LEADER, (int)0, DRAW_TYPE.HAND);
+            damage_info.SetParam(0, 0, TARGET_TYPE.LEADER, 0, DRAW_TYPE.HAND);
             return damage_info;
         }
 

@@ -45,7 +45,7 @@ namespace Skill_NA_0034
             var evo = new Evolution();
             // Passes 4 as the life border and 2 as the draw count, with the result going to the
             // hand.
-            evo.SetParam((int)LIFE_BORDER, (int)DRAW_NUM, DefaultEvolution.TYPE.HAND);
+            evo.SetParam(LIFE_BORDER, DRAW_NUM, DefaultEvolution.TYPE.HAND);
             return evo;
         }
     }

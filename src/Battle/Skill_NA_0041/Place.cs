@@ -149,7 +149,7 @@ namespace Skill_NA_0041
 
                         // 対象範囲はプレイヤーキャラクターのみ
                         m_DeckToHand.SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_CHARA);
-                        m_DeckToHand.SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID, (int)SELECT_NUM); // 仕様が増えたら追加できる
+                        m_DeckToHand.SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID, SELECT_NUM); // 仕様が増えたら追加できる
 
                         // パラメータ代入
                         m_DeckToHand.SelectCardListFlow.HeadDrawNum = HEAD_DRAW_NUM;

@@ -169,7 +169,7 @@ namespace Battle.Skill_NA_0063
 									
 									// The energy's position index is logged so a replay can find
 									// the same card.
-									PlayLogInfo.Param[(int)SKILL_PARAM_0063.SELECT_INDEX] = (int)m_SelectCard.Info.PosIndex;
+									PlayLogInfo.Param[(int)SKILL_PARAM_0063.SELECT_INDEX] = m_SelectCard.Info.PosIndex;
 								}
 							}
 							

@@ -158,7 +158,7 @@ namespace Battle.Skill_NA_0152
 							current_player.HandCard[i].SetState( CardInfo.STATE.CONTROL , false );
 						}
 
-						LTDescr effect = LeanTween.value( Card.gameObject , (float)rest_num , (float)current_player.Deck.GetRestNum( false ) , 0.1f * m_DrawParam.m_Card );
+						LTDescr effect = LeanTween.value( Card.gameObject , rest_num , current_player.Deck.GetRestNum( false ) , 0.1f * m_DrawParam.m_Card );
 						
 						effect.setOnUpdate( Field.Instance.DeckParamUpdate );
 						effect.setOnUpdateParam( Info.PlayerType );
