@@ -104,23 +104,23 @@ namespace Battle.Skill_NA_0161
 				{
 					return base.SetReady(false);
 				}
-				bool flag = false;
+				bool has_selectable = false;
 				// At least one drop-pile card must match either character ID, and the opponent's
 				// total character power must be above zero.
 				for (int i = 0; i < current_player.DropCard.Count; i++)
 				{
 					if (this.IsSelectableCard(current_player.DropCard[i]))
 					{
-						flag = true;
+						has_selectable = true;
 						break;
 					}
 				}
-				int num = 0;
+				int total_power = 0;
 				for (int j = 0; j < target_player.CharacterCard.Count; j++)
 				{
-					num += target_player.CharacterCard[j].Power;
+					total_power += target_player.CharacterCard[j].Power;
 				}
-				if (!flag || num <= 0)
+				if (!has_selectable || total_power <= 0)
 				{
 					return base.SetReady(false);
 				}
@@ -209,9 +209,9 @@ namespace Battle.Skill_NA_0161
 					{
 						// On the local player's own log the selection is made by the flow;
 						// otherwise the indexes recorded in the log are replayed.
-						bool flag = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
+						bool is_play_player = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
 						this.m_DropToHand.TypeClear();
-						if (!flag)
+						if (!is_play_player)
 						{
 							this.m_DropToHand.m_SelectNum = this.PlayLogInfo.Param[3];
 							for (int j = 0; j < this.m_DropToHand.m_SelectNum; j++)
@@ -219,7 +219,7 @@ namespace Battle.Skill_NA_0161
 								this.m_DropToHand.AddSelectIndex(this.PlayLogInfo.Param[4 + j]);
 							}
 						}
-						this.m_DropToHand.StartFlow(flag, current_player, target_player);
+						this.m_DropToHand.StartFlow(is_play_player, current_player, target_player);
 						this.m_State = Activated.STATE.DROP_BATTLE;
 					}
 				}
@@ -369,62 +369,62 @@ namespace Battle.Skill_NA_0161
 			ai_log.Param[4] = -1;
 			ai_log.Param[5] = -1;
 			ai_log.Param[6] = -1;
-			List<CardInfo> list = new List<CardInfo>(current_player.DropCard);
-			list.RemoveAll((CardInfo info) => !this.IsSelectableCard(info));
-			int num = -1;
-			int num2 = list.FindIndex((CardInfo x) => x.SysID == "154");
-			if (num2 != -1 && num == -1)
+			List<CardInfo> drop_pile = new List<CardInfo>(current_player.DropCard);
+			drop_pile.RemoveAll((CardInfo info) => !this.IsSelectableCard(info));
+			int select_index_1 = -1;
+			int found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "154");
+			if (found_index != -1 && select_index_1 == -1)
 			{
-				num = list[num2].PosIndex;
+				select_index_1 = drop_pile[found_index].PosIndex;
 			}
-			num2 = list.FindIndex((CardInfo x) => x.SysID == "155");
-			if (num2 != -1 && num == -1)
+			found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "155");
+			if (found_index != -1 && select_index_1 == -1)
 			{
-				num = list[num2].PosIndex;
+				select_index_1 = drop_pile[found_index].PosIndex;
 			}
-			num2 = list.FindIndex((CardInfo x) => x.SysID == "156");
-			if (num2 != -1 && num == -1)
+			found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "156");
+			if (found_index != -1 && select_index_1 == -1)
 			{
-				num = list[num2].PosIndex;
+				select_index_1 = drop_pile[found_index].PosIndex;
 			}
-			int num3 = -1;
-			num2 = list.FindIndex((CardInfo x) => x.SysID == "157");
-			if (num2 != -1 && num3 == -1)
+			int select_index_2 = -1;
+			found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "157");
+			if (found_index != -1 && select_index_2 == -1)
 			{
-				num3 = list[num2].PosIndex;
+				select_index_2 = drop_pile[found_index].PosIndex;
 			}
-			num2 = list.FindIndex((CardInfo x) => x.SysID == "158");
-			if (num2 != -1 && num3 == -1)
+			found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "158");
+			if (found_index != -1 && select_index_2 == -1)
 			{
-				num3 = list[num2].PosIndex;
+				select_index_2 = drop_pile[found_index].PosIndex;
 			}
-			num2 = list.FindIndex((CardInfo x) => x.SysID == "159");
-			if (num2 != -1 && num3 == -1)
+			found_index = drop_pile.FindIndex((CardInfo x) => x.SysID == "159");
+			if (found_index != -1 && select_index_2 == -1)
 			{
-				num3 = list[num2].PosIndex;
+				select_index_2 = drop_pile[found_index].PosIndex;
 			}
-			if (num != -1 || num3 != -1)
+			if (select_index_1 != -1 || select_index_2 != -1)
 			{
-				int num4 = 0;
-				if (num != -1)
+				int select_num = 0;
+				if (select_index_1 != -1)
 				{
-					ai_log.Param[4 + num4] = num;
-					num4++;
+					ai_log.Param[4 + select_num] = select_index_1;
+					select_num++;
 				}
-				if (num3 != -1)
+				if (select_index_2 != -1)
 				{
-					ai_log.Param[4 + num4] = num3;
-					num4++;
+					ai_log.Param[4 + select_num] = select_index_2;
+					select_num++;
 				}
-				ai_log.Param[3] = num4;
+				ai_log.Param[3] = select_num;
 			}
-			List<CardInfo> list2 = new List<CardInfo>(target_player.CharacterCard);
+			List<CardInfo> chara_list = new List<CardInfo>(target_player.CharacterCard);
 			// Descending by power, so index 0 is the strongest; an empty field leaves Param[6] at
 			// -1.
-			list2.Sort((CardInfo x, CardInfo y) => -x.Power.CompareTo(y.Power));
-			if (list2.Count > 0)
+			chara_list.Sort((CardInfo x, CardInfo y) => -x.Power.CompareTo(y.Power));
+			if (chara_list.Count > 0)
 			{
-				ai_log.Param[6] = list2[0].PosIndex;
+				ai_log.Param[6] = chara_list[0].PosIndex;
 			}
 		}
 

@@ -18,9 +18,9 @@ namespace Battle.Skill_NA_0162
 
 		public static SkillBase Create()
 		{
-			Attack_2 attack_ = new Attack_2();
-			attack_.SetParam(0, 0, DefaultAttack.TARGET_TYPE.BATTLE, 0, DefaultAttack.DRAW_TYPE.HAND);
-			return attack_;
+			Attack_2 attack_2 = new Attack_2();
+			attack_2.SetParam(0, 0, DefaultAttack.TARGET_TYPE.BATTLE, 0, DefaultAttack.DRAW_TYPE.HAND);
+			return attack_2;
 		}
 
 		public override bool IsExecute(StateInfo state_info, Player current_player, Player target_player)
@@ -53,7 +53,7 @@ namespace Battle.Skill_NA_0162
 		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
 		{
 			bool result = false;
-			bool flag = this.m_StateInfo.IsPlayPlayer();
+			bool isPlayPlayer = this.m_StateInfo.IsPlayPlayer();
 			switch (this.m_State)
 			{
 			case Attack_2.STATE.MOVE_WAIT:

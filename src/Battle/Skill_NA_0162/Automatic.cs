@@ -94,16 +94,16 @@ namespace Battle.Skill_NA_0162
 			{
 				// Copies already on the character field are skipped; this card itself is never
 				// marked.
-				List<CardInfo> card = current_player.Deck.GetCard(CardInfo.POSITION.NONE);
-				for (int i = 0; i < card.Count; i++)
+				List<CardInfo> card_list = current_player.Deck.GetCard(CardInfo.POSITION.NONE);
+				for (int i = 0; i < card_list.Count; i++)
 				{
-					if (card[i].UID != this.Info.UID)
+					if (card_list[i].UID != this.Info.UID)
 					{
-						if (card[i].Position != CardInfo.POSITION.CHARACTER)
+						if (card_list[i].Position != CardInfo.POSITION.CHARACTER)
 						{
-							if (card[i].SysID == this.Info.SysID)
+							if (card_list[i].SysID == this.Info.SysID)
 							{
-								card[i].SetState(CardInfo.STATE.PRESSURE, true, true);
+								card_list[i].SetState(CardInfo.STATE.PRESSURE, true, true);
 							}
 						}
 					}
@@ -125,14 +125,14 @@ namespace Battle.Skill_NA_0162
 		public override void Stop()
 		{
 			this.m_State = Automatic.STATE.END;
-			List<CardInfo> card = this.m_CurrentPlayer.Deck.GetCard(CardInfo.POSITION.NONE);
-			for (int i = 0; i < card.Count; i++)
+			List<CardInfo> card_list = this.m_CurrentPlayer.Deck.GetCard(CardInfo.POSITION.NONE);
+			for (int i = 0; i < card_list.Count; i++)
 			{
-				if (card[i].UID != this.Info.UID)
+				if (card_list[i].UID != this.Info.UID)
 				{
-					if (card[i].SysID == this.Info.SysID)
+					if (card_list[i].SysID == this.Info.SysID)
 					{
-						card[i].SetState(CardInfo.STATE.PRESSURE, false, true);
+						card_list[i].SetState(CardInfo.STATE.PRESSURE, false, true);
 					}
 				}
 			}

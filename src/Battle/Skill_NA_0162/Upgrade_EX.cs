@@ -46,7 +46,7 @@ namespace Battle.Skill_NA_0162
 				{
 					return base.SetReady(false);
 				}
-				bool flag = false;
+				bool has_target = false;
 				switch (this.m_TargetType)
 				{
 				case DefaultUpgrade.TARGET_TYPE.CHARA_ID:
@@ -54,7 +54,7 @@ namespace Battle.Skill_NA_0162
 					{
 						if (player.CharacterCard[i].CharaID == this.TargetName)
 						{
-							flag = true;
+							has_target = true;
 							break;
 						}
 					}
@@ -64,13 +64,13 @@ namespace Battle.Skill_NA_0162
 					{
 						if (player.CharacterCard[j].SysID == this.TargetSysID)
 						{
-							flag = true;
+							has_target = true;
 							break;
 						}
 					}
 					break;
 				}
-				if (!flag)
+				if (!has_target)
 				{
 					return base.SetReady(false);
 				}
@@ -100,11 +100,11 @@ namespace Battle.Skill_NA_0162
 			case Upgrade_EX.EX_STATE.HAND_DROP:
 			{
 				this.m_MultiHandToDrop.Clear();
-				List<CardInfo> list = new List<CardInfo>();
-				List<CardInfo> list2 = new List<CardInfo>(current_player.HandCard);
+				List<CardInfo> drop_list = new List<CardInfo>();
+				List<CardInfo> hand_list = new List<CardInfo>(current_player.HandCard);
 				// This card is excluded so it can never be chosen as a discard.
-				list2.RemoveAll((CardInfo info) => info.UID == this.Info.UID);
-				string[] array = new string[]
+				hand_list.RemoveAll((CardInfo info) => info.UID == this.Info.UID);
+				string[] priority_sys_ids = new string[]
 				{
 					"164",
 					"165",
@@ -113,47 +113,47 @@ namespace Battle.Skill_NA_0162
 				};
 				// Listed IDs come first; each is taken once and removed so it cannot be picked
 				// twice.
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < priority_sys_ids.Length; i++)
 				{
-					int num = list2.FindIndex((CardInfo x) => x.SysID == array[i]);
-					if (num != -1)
+					int found_index = hand_list.FindIndex((CardInfo x) => x.SysID == priority_sys_ids[i]);
+					if (found_index != -1)
 					{
-						list.Add(list2[num]);
-						list2.RemoveAt(num);
+						drop_list.Add(hand_list[found_index]);
+						hand_list.RemoveAt(found_index);
 					}
 				}
 				// Adds one card from every system ID that appears at least twice, highest combo
 				// power first, and loops until no duplicated ID is left.
-				if (list.Count < 2)
+				if (drop_list.Count < 2)
 				{
 					while (true)
 					{
-						List<CardInfo> list3 = new List<CardInfo>();
-						foreach (CardInfo cardInfo in list2)
+						List<CardInfo> duplicate_list = new List<CardInfo>();
+						foreach (CardInfo cardInfo in hand_list)
 						{
-							int num = list2.FindAll((CardInfo temp) => temp.SysID == cardInfo.SysID).Count;
-							if (num >= 2 && list3.Find((CardInfo x) => x.SysID == cardInfo.SysID) == null)
+							int same_count = hand_list.FindAll((CardInfo temp) => temp.SysID == cardInfo.SysID).Count;
+							if (same_count >= 2 && duplicate_list.Find((CardInfo x) => x.SysID == cardInfo.SysID) == null)
 							{
-								list3.Add(cardInfo);
+								duplicate_list.Add(cardInfo);
 							}
 						}
-						if (list3.Count <= 0)
+						if (duplicate_list.Count <= 0)
 						{
 							break;
 						}
-						list3.Sort((CardInfo x, CardInfo y) => -x.ComboPower.CompareTo(y.ComboPower));
-						for (int j = 0; j < list3.Count; j++)
+						duplicate_list.Sort((CardInfo x, CardInfo y) => -x.ComboPower.CompareTo(y.ComboPower));
+						for (int j = 0; j < duplicate_list.Count; j++)
 						{
-							list.Add(list3[j]);
-							list2.Remove(list3[j]);
+							drop_list.Add(duplicate_list[j]);
+							hand_list.Remove(duplicate_list[j]);
 						}
 					}
 				}
-				// Fallback by a fixed priority order; these cards are not removed from list2, and
+				// Fallback by a fixed priority order; these cards are not removed from hand_list, and
 				// each ID adds at most one.
-				if (list.Count < 2)
+				if (drop_list.Count < 2)
 				{
-					string[] array2 = new string[]
+					string[] fallback_sys_ids = new string[]
 					{
 						"156",
 						"159",
@@ -166,22 +166,22 @@ namespace Battle.Skill_NA_0162
 						"162",
 						"163"
 					};
-					for (int k = 0; k < array2.Length; k++)
+					for (int k = 0; k < fallback_sys_ids.Length; k++)
 					{
-						int num2 = list2.FindIndex((CardInfo x) => x.SysID == array2[k]);
-						if (num2 != -1)
+						int found_index = hand_list.FindIndex((CardInfo x) => x.SysID == fallback_sys_ids[k]);
+						if (found_index != -1)
 						{
-							list.Add(list2[num2]);
+							drop_list.Add(hand_list[found_index]);
 						}
 					}
 				}
 				// With fewer than two candidates no indexes are preset and the flow starts with
 				// none chosen.
-				if (list.Count >= 2)
+				if (drop_list.Count >= 2)
 				{
 					for (int l = 0; l < 2; l++)
 					{
-						this.m_MultiHandToDrop.m_SelectHandIndex.Add(list[l].PosIndex);
+						this.m_MultiHandToDrop.m_SelectHandIndex.Add(drop_list[l].PosIndex);
 					}
 				}
 				this.m_MultiHandToDrop.StartFlow(false, 2);
@@ -198,11 +198,11 @@ namespace Battle.Skill_NA_0162
 			{
 				// The upgraded card takes over the target's states before SetUpgrade copies the
 				// rest.
-				CardInfo cardInfo2 = this.Card.GetCardInfo(false);
-				CardInfo cardInfo3 = this.TargetCard.GetCardInfo(false);
-				cardInfo2.State = cardInfo3.State;
-				cardInfo2.SetUpgrade(cardInfo3);
-				this.m_UpgradeEffectFlow.Init(current_player, cardInfo2, cardInfo3);
+				CardInfo upgrade_info = this.Card.GetCardInfo(false);
+				CardInfo target_info = this.TargetCard.GetCardInfo(false);
+				upgrade_info.State = target_info.State;
+				upgrade_info.SetUpgrade(target_info);
+				this.m_UpgradeEffectFlow.Init(current_player, upgrade_info, target_info);
 				this.m_ExState = Upgrade_EX.EX_STATE.EXEC;
 				break;
 			}

@@ -26,22 +26,22 @@ namespace Battle.Skill_NA_0163
 		public override void SetDropCardList()
 		{
 			base.m_DropIndexList.Clear();
-			List<CardInfo> list = new List<CardInfo>(base.m_CurrentPlayer.HandCard);
-			List<CardInfo> list2 = new List<CardInfo>(list);
-			list2.RemoveAll((CardInfo info) => !CardTable.IsContainChar(info.CharaID, "孫悟空:Br", null) || info.PosIndex == this.Info.PosIndex);
+			List<CardInfo> hand_collect = new List<CardInfo>(base.m_CurrentPlayer.HandCard);
+			List<CardInfo> goku_list = new List<CardInfo>(hand_collect);
+			goku_list.RemoveAll((CardInfo info) => !CardTable.IsContainChar(info.CharaID, "孫悟空:Br", null) || info.PosIndex == this.Info.PosIndex);
 			// int.Parse throws if a SysID is not numeric.
-			list2.Sort((CardInfo x, CardInfo y) => -int.Parse(x.SysID).CompareTo(int.Parse(y.SysID)));
-			List<CardInfo> list3 = new List<CardInfo>(list);
-			list3.RemoveAll((CardInfo info) => !CardTable.IsContainChar(info.CharaID, "ベジータ:Br", null) || info.PosIndex == this.Info.PosIndex);
-			list3.Sort((CardInfo x, CardInfo y) => -int.Parse(x.SysID).CompareTo(int.Parse(y.SysID)));
-			for (int i = 0; i < list2.Count; i++)
+			goku_list.Sort((CardInfo x, CardInfo y) => -int.Parse(x.SysID).CompareTo(int.Parse(y.SysID)));
+			List<CardInfo> vegeta_list = new List<CardInfo>(hand_collect);
+			vegeta_list.RemoveAll((CardInfo info) => !CardTable.IsContainChar(info.CharaID, "ベジータ:Br", null) || info.PosIndex == this.Info.PosIndex);
+			vegeta_list.Sort((CardInfo x, CardInfo y) => -int.Parse(x.SysID).CompareTo(int.Parse(y.SysID)));
+			for (int i = 0; i < goku_list.Count; i++)
 			{
-				for (int j = 0; j < list3.Count; j++)
+				for (int j = 0; j < vegeta_list.Count; j++)
 				{
-					if (list2[i].Power == list3[j].Power)
+					if (goku_list[i].Power == vegeta_list[j].Power)
 					{
-						base.m_DropIndexList.Add(list2[i].PosIndex);
-						base.m_DropIndexList.Add(list3[j].PosIndex);
+						base.m_DropIndexList.Add(goku_list[i].PosIndex);
+						base.m_DropIndexList.Add(vegeta_list[j].PosIndex);
 						break;
 					}
 				}
