@@ -201,7 +201,7 @@ namespace Battle.Skill_NA_0161
 					}
 					// Param[3] is the drop-to-hand count, Param[4..5] the drop indexes, and
 					// Param[6] the opposing target PosIndex or -1 when there is none.
-					if (this.PlayLogInfo.Param[3] == 0 && this.PlayLogInfo.Param[6] != -1)
+					if (this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_NUM] == 0 && this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] != -1)
 					{
 						this.m_State = Activated.STATE.POWER_DOWN;
 					}
@@ -213,10 +213,10 @@ namespace Battle.Skill_NA_0161
 						this.m_DropToHand.TypeClear();
 						if (!is_play_player)
 						{
-							this.m_DropToHand.m_SelectNum = this.PlayLogInfo.Param[3];
+							this.m_DropToHand.m_SelectNum = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_NUM];
 							for (int j = 0; j < this.m_DropToHand.m_SelectNum; j++)
 							{
-								this.m_DropToHand.AddSelectIndex(this.PlayLogInfo.Param[4 + j]);
+								this.m_DropToHand.AddSelectIndex(this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX_1 + j]);
 							}
 						}
 						this.m_DropToHand.StartFlow(is_play_player, current_player, target_player);
@@ -228,7 +228,7 @@ namespace Battle.Skill_NA_0161
 				if (this.m_DropToHand.UpdateFlow(pahse, base.StateInfo, this.Info))
 				{
 					base.OpponentSelectEnd(current_player, target_player);
-					if (this.PlayLogInfo.Param[6] != -1)
+					if (this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] != -1)
 					{
 						this.m_State = Activated.STATE.POWER_DOWN;
 					}
@@ -263,11 +263,11 @@ namespace Battle.Skill_NA_0161
 					{
 						base.PlayLogInfo = log;
 						// Nothing to return and no target means the skill ends with no effect.
-						if (log.Param[3] > 0 || log.Param[6] != -1)
+						if (log.Param[(int)SKILL_PARAM_SUB.SELECT_NUM] > 0 || log.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] != -1)
 						{
 							for (int m = 0; m < target_player.CharacterCard.Count; m++)
 							{
-								if (target_player.CharacterCard[m].PosIndex == this.PlayLogInfo.Param[6])
+								if (target_player.CharacterCard[m].PosIndex == this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX])
 								{
 									this.m_TargetCard = target_player.CharacterCard[m].Card;
 									break;
@@ -290,7 +290,7 @@ namespace Battle.Skill_NA_0161
 				break;
 			case Activated.STATE.POWER_DOWN:
 				// The amount actually lowered is kept so PowerReset can add exactly that back.
-				this.m_PowerDownParam = base.CommonFieldPowerDownTarget(base.StateInfo, current_player, target_player, 10000, this.m_TargetCard, true);
+				this.m_PowerDownParam = base.CommonFieldPowerDownTarget(base.StateInfo, current_player, target_player, POWER_DOWN_PARAM, this.m_TargetCard, true);
 				this.m_CheckPower.StartFlow(this.m_TargetCard, current_player, target_player);
 				this.m_State = Activated.STATE.CHECK_POWER;
 				break;
@@ -365,10 +365,10 @@ namespace Battle.Skill_NA_0161
 		public override void AIPlayLog(PlayLogInfo ai_log, Player current_player, Player target_player)
 		{
 			base.AIPlayLog(ai_log, current_player, target_player);
-			ai_log.Param[3] = 0;
-			ai_log.Param[4] = -1;
-			ai_log.Param[5] = -1;
-			ai_log.Param[6] = -1;
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_NUM] = 0;
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX_1] = -1;
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX_2] = -1;
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] = -1;
 			List<CardInfo> drop_pile = new List<CardInfo>(current_player.DropCard);
 			drop_pile.RemoveAll((CardInfo info) => !this.IsSelectableCard(info));
 			int select_index_1 = -1;
@@ -408,15 +408,15 @@ namespace Battle.Skill_NA_0161
 				int select_num = 0;
 				if (select_index_1 != -1)
 				{
-					ai_log.Param[4 + select_num] = select_index_1;
+					ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX_1 + select_num] = select_index_1;
 					select_num++;
 				}
 				if (select_index_2 != -1)
 				{
-					ai_log.Param[4 + select_num] = select_index_2;
+					ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_TARGET_INDEX_1 + select_num] = select_index_2;
 					select_num++;
 				}
-				ai_log.Param[3] = select_num;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_NUM] = select_num;
 			}
 			List<CardInfo> chara_list = new List<CardInfo>(target_player.CharacterCard);
 			// Descending by power, so index 0 is the strongest; an empty field leaves Param[6] at
@@ -424,7 +424,7 @@ namespace Battle.Skill_NA_0161
 			chara_list.Sort((CardInfo x, CardInfo y) => -x.Power.CompareTo(y.Power));
 			if (chara_list.Count > 0)
 			{
-				ai_log.Param[6] = chara_list[0].PosIndex;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] = chara_list[0].PosIndex;
 			}
 		}
 

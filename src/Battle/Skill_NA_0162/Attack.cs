@@ -18,14 +18,14 @@ namespace Battle.Skill_NA_0162
 		{
 			EffectManager.Instance.Play(EffectManager.EFFECT.SKILL_EXEC, base.Card.gameObject, base.Card.GetCardEffectRot(), 0f);
 			// Stop undoes exactly this increment, so the two must stay paired.
-			this.CheckUpdateStrikeParam(this.aip, 1);
+			this.CheckUpdateStrikeParam(this.aip, STRIKE_UP_PARAM);
 			this.Info.Strike++;
 			this.Info.IsUpdateParam = true;
 		}
 
 		public override void Stop()
 		{
-			this.CheckUpdateStrikeParam(this.aip, 1);
+			this.CheckUpdateStrikeParam(this.aip, STRIKE_UP_PARAM);
 			this.Info.Strike--;
 			this.Info.IsUpdateParam = true;
 			base.Stop();
@@ -33,7 +33,7 @@ namespace Battle.Skill_NA_0162
 
 		public override int ExpectationStrike()
 		{
-			return 1;
+			return STRIKE_UP_PARAM;
 		}
 	}
 }

@@ -67,7 +67,7 @@ namespace Battle.Skill_NA_0162
 			{
 				if (target_player.GetCharacterCardCount() <= 0)
 				{
-					this.m_LifeToDrop.StartFlow(2);
+					this.m_LifeToDrop.StartFlow(DROP_NUM);
 					this.m_State = Automatic.STATE.LIFE_DROP;
 				}
 				else

@@ -124,7 +124,7 @@ namespace Battle.Skill_NA_0162
 				}
 				// Adds one card from every system ID that appears at least twice, highest combo
 				// power first, and loops until no duplicated ID is left.
-				if (drop_list.Count < 2)
+				if (drop_list.Count < HAND_DROP_NUM)
 				{
 					while (true)
 					{
@@ -151,7 +151,7 @@ namespace Battle.Skill_NA_0162
 				}
 				// Fallback by a fixed priority order; these cards are not removed from hand_list, and
 				// each ID adds at most one.
-				if (drop_list.Count < 2)
+				if (drop_list.Count < HAND_DROP_NUM)
 				{
 					string[] fallback_sys_ids = new string[]
 					{
@@ -177,14 +177,14 @@ namespace Battle.Skill_NA_0162
 				}
 				// With fewer than two candidates no indexes are preset and the flow starts with
 				// none chosen.
-				if (drop_list.Count >= 2)
+				if (drop_list.Count >= HAND_DROP_NUM)
 				{
-					for (int l = 0; l < 2; l++)
+					for (int l = 0; l < HAND_DROP_NUM; l++)
 					{
 						this.m_MultiHandToDrop.m_SelectHandIndex.Add(drop_list[l].PosIndex);
 					}
 				}
-				this.m_MultiHandToDrop.StartFlow(false, 2);
+				this.m_MultiHandToDrop.StartFlow(false, HAND_DROP_NUM);
 				this.m_ExState = Upgrade_EX.EX_STATE.HAND_DROP_WAIT;
 				break;
 			}
