@@ -222,7 +222,7 @@ namespace Battle.Skill_NA_0154
 
 			// 上から７枚めくった後デッキはシャッフルされる
 			case STATE.DECK_SHUFFLE :
-				int shuffle_num = 7 - m_DeckToBattle.m_SelectNum;
+				int shuffle_num = HEAD_DRAW_NUM - m_DeckToBattle.m_SelectNum;
 				for( int i=0;i<shuffle_num;i++ )
 				{
 					current_player.Deck.TailAddCard( current_player.Deck.GetDeckTop() );
@@ -288,7 +288,7 @@ namespace Battle.Skill_NA_0154
 			// デッキの全てのカードを取得
 			List<CardInfo> deck_card = current_player.Deck.GetCard( CardInfo.POSITION.DECK );
 
-			int num = Mathf.Min( deck_card.Count , 7 );
+			int num = Mathf.Min( deck_card.Count , HEAD_DRAW_NUM );
 			deck_card.RemoveRange( num , deck_card.Count - num );
 			deck_card.RemoveAll( info => { return !IsSelectableCard( info ); } );
 

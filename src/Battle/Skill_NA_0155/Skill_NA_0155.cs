@@ -80,7 +80,7 @@ namespace Battle
                     if (IsPlaceCheck(current_player))
                     {
                         // ドロップに2枚以上あるならば
-                        if( current_player.DropCard.Count < 2 )         return false;
+                        if( current_player.DropCard.Count < SPARKING_NUM )         return false;
 
                         m_State = STATE.PLACE_EXEC;
                         return true;
@@ -260,7 +260,7 @@ namespace Battle
 
                 // Only the top five cards are candidates; a deck of 3 gives 3, and RemoveRange
                 // removes nothing past the end.
-                int select_index_count = Mathf.Min( check_list.Count, 5 );
+                int select_index_count = Mathf.Min( check_list.Count, HEAD_DRAW_NUM );
 
                 // 不要な情報を削除
                 check_list.RemoveRange(select_index_count, check_list.Count-select_index_count);

@@ -187,7 +187,7 @@ namespace Battle
                                 else {
                                     // With nothing picked, all 3 top cards go to the bottom, one
                                     // at a time, in their top-down order.
-                                    for (int i = 0; i < 3; ++i ) {
+                                    for (int i = 0; i < HEAD_DRAW_NUM; ++i ) {
                                         current_player.Deck.TailAddCard(current_player.Deck.GetDeckTop());
                                     }
 
@@ -206,7 +206,7 @@ namespace Battle
                         if (m_DeckToHand.UpdateFlow(pahse, this.StateInfo, Info))
                         {
                             // Cards left over go to the bottom: picking 1 of 3 moves 2 cards.
-                            for (int i = 0; i < 3-m_DeckToHand.m_SelectNum; ++i ) {
+                            for (int i = 0; i < HEAD_DRAW_NUM-m_DeckToHand.m_SelectNum; ++i ) {
                                 current_player.Deck.TailAddCard(current_player.Deck.GetDeckTop());
                             }
 
@@ -284,7 +284,7 @@ namespace Battle
                 
                 // Only the top three cards are candidates, matching the three cards moved to the
                 // bottom.
-                int select_index_count = Mathf.Min( check_list.Count, 3 );
+                int select_index_count = Mathf.Min( check_list.Count, HEAD_DRAW_NUM );
 
                 // 不要な情報を削除
                 check_list.RemoveRange(select_index_count, check_list.Count-select_index_count);

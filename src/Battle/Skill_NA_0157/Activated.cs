@@ -91,7 +91,7 @@ namespace Battle
                         return SetReady(false);
                     }
                     // ドロップが3枚未満ならば
-                    if (current_player.DropCard.Count < 3) {
+                    if (current_player.DropCard.Count < SPARKING_NUM) {
                         return SetReady(false);
                     }
                     // 自分の場のキャラが4枚あるならば
@@ -159,7 +159,7 @@ namespace Battle
                                 m_DeckToBattle.SelectCardListFlow.AddTargetColor(TARGET_COLOR);
                                 m_DeckToBattle.SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID, 1);
 
-                                m_DeckToBattle.SelectCardListFlow.HeadDrawNum = 7;
+                                m_DeckToBattle.SelectCardListFlow.HeadDrawNum = HEAD_DRAW_NUM;
                                 m_DeckToBattle.SelectCardListFlow.MinNum = 0;
                                 m_DeckToBattle.SelectCardListFlow.MaxNum = SELECT_NUM;
                             }
@@ -303,7 +303,7 @@ namespace Battle
                 List<CardInfo> check_list = current_player.Deck.GetCard(CardInfo.POSITION.DECK);
                 
                 // Only the top seven cards are candidates, the same count as HeadDrawNum.
-                int select_index_count = Mathf.Min( check_list.Count, 7 );
+                int select_index_count = Mathf.Min( check_list.Count, HEAD_DRAW_NUM );
 
                 // 不要な情報を削除
                 check_list.RemoveRange(select_index_count, check_list.Count-select_index_count);

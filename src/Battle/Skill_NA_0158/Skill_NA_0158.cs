@@ -98,7 +98,7 @@ namespace Battle.Skill_NA_0158
                 {
                     // The skill is only offered with at least two cards in the discard pile. On
                     // this path the state stays PLACE and not NONE, so the check is not repeated.
-                    if (current_player.DropCard.Count < 2)
+                    if (current_player.DropCard.Count < SPARKING_NUM)
                     {
                         return false;
                     }
