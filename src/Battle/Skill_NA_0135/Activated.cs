@@ -157,9 +157,7 @@ namespace Battle
                             bool is_ope = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
                             if (!is_ope)
                             {
-                                // Param[4] is read directly, not through SKILL_PARAM_SUB; it must
-                                // match the slot that holds the drop target in the log.
-                                m_TargetCharaToDrop.m_SelectCharaIndex[0] = this.PlayLogInfo.Param[4];
+                                m_TargetCharaToDrop.m_SelectCharaIndex[0] = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_DROP_INDEX_1];
                             }
 
                             for (int i = 0; i < target_player.CharacterCard.Count; i++)

@@ -211,7 +211,7 @@ namespace Battle
                         if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
                         {
                             //ライフドローへ
-                            if (PlayLogInfo.Param[4] > 0)
+                            if (PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_LIFE_NUM] > 0)
                             {
                                 m_LifeDrawToHand.StartFlow(Mathf.Min(current_player.LifeCard.Count, PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_LIFE_NUM]));
                                 m_State = STATE.LIFE_TO_HAND;

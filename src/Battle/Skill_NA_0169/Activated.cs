@@ -279,8 +279,8 @@ namespace Battle.Skill_NA_0169
 					int idx = -1;
 					if( !IsOperationPlayer( this.StateInfo, current_player ) ) {
 						// 送られてきたやつ反映.
-						m_BattleToDrop.m_DropIndex = this.PlayLogInfo.Param[4];
-						idx = this.PlayLogInfo.Param[4];
+						m_BattleToDrop.m_DropIndex = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_DROP_INDEX];
+						idx = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_DROP_INDEX];
 					}
 					else {
 						is_player = true;
@@ -371,7 +371,7 @@ namespace Battle.Skill_NA_0169
 					if( !is_player )
 					{
 						// オペレーションプレイヤーじゃなかったら入れ替え場面スキップ.
-						m_HandToBattle.m_SelectHandIndex = this.PlayLogInfo.Param[5];
+						m_HandToBattle.m_SelectHandIndex = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_SUMMON_INDEX];
 						m_HandToBattle.StartFlow( is_player );
 						m_State = STATE.SUMMON_SELECT_CARD;
 					}
@@ -481,17 +481,17 @@ namespace Battle.Skill_NA_0169
 
 							// Param[3] selects the branch, 2 for summon and 1 for power-up, and a
 							// -1 index in the matching slot means that choice was declined.
-							if( this.PlayLogInfo.Param[3] == 2 ) {
+							if( this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_SKILL_NUM] == (int)USE_SKILL_TYPE.SUMMON ) {
 								// サモンの場合は、相手がバトルから入れ替えて使う選択をした場合.
-								if( this.PlayLogInfo.Param[5] != -1 ) {
+								if( this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_SUMMON_INDEX] != -1 ) {
 									m_State = STATE.SELECT_SKILL_SUMMON;
 								}
 								else {
 									m_State = STATE.END;
 								}
 							}
-							else if( this.PlayLogInfo.Param[3] == 1 ) {	// パワーアップは
-								if( this.PlayLogInfo.Param[4] != -1 ) {
+							else if( this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_SKILL_NUM] == (int)USE_SKILL_TYPE.POWERUP ) {	// パワーアップは
+								if( this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_DROP_INDEX] != -1 ) {
 									// 自分の操作じゃない相手の操作によって動いてる.
 									m_Select_Type = USE_SKILL_TYPE.POWERUP;
 									m_CurrentPlayer = current_player;
@@ -569,9 +569,9 @@ namespace Battle.Skill_NA_0169
 			base.AIPlayLog( ai_log, current_player, target_player );
 
 			// 初期化.
-			ai_log.Param[3] = 0;	//　選択すキルの初期化.
-			ai_log.Param[4] = -1;	//　パワーアップ場のインデックス初期化.
-			ai_log.Param[5] = -1;   //	召喚スキルのインデックス.
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_SKILL_NUM] = (int)USE_SKILL_TYPE.NONE;	//　選択すキルの初期化.
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_DROP_INDEX] = -1;	//　パワーアップ場のインデックス初期化.
+			ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_SUMMON_INDEX] = -1;   //	召喚スキルのインデックス.
 
 			if( m_Select_Type == USE_SKILL_TYPE.SUMMON ) {
 				UseSummonSkillAI( ai_log, current_player );
@@ -608,8 +608,8 @@ namespace Battle.Skill_NA_0169
 				if( card_info.PosIndex >= current_player.HandCard.Count ) {
 					continue;
 				}
-				ai_log.Param[3] = 2;
-				ai_log.Param[5] = card_info.PosIndex;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_SKILL_NUM] = (int)USE_SKILL_TYPE.SUMMON;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_SUMMON_INDEX] = card_info.PosIndex;
 				break;
 			}
 		}
@@ -685,8 +685,8 @@ namespace Battle.Skill_NA_0169
 				if( card_info.PosIndex >= current_player.CharacterCard.Count ) {
 					continue;
 				}
-				ai_log.Param[3] = 1;
-				ai_log.Param[4] = card_info.PosIndex;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_SKILL_NUM] = (int)USE_SKILL_TYPE.POWERUP;
+				ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_DROP_INDEX] = card_info.PosIndex;
 				break;
 			}
 		}
