@@ -109,16 +109,16 @@ namespace Battle.Skill_NA_0130
 				switch(m_State){
 				case STATE.ADD_SKILL:	// スキルを追加
 					{
-						bool add_chech = false;
+						bool add_check = false;
 						// Skips adding the skill when a DoubleAttack is already present, so
 						// repeated triggers add only one.
 						for(int i=0;i<Info.SkillList.Count;i++){
 							if( Info.SkillList[i] is Battle.Skill_NA_0130.DoubleAttack){
-								add_chech = true;
+								add_check = true;
 								break;
 							}
 						}
-						if(!add_chech){
+						if(!add_check){
 							EffectManager.Instance.Play( EffectManager.EFFECT.SKILL_UPPDER_FIELD,Info.Card.gameObject,Card.GetCardEffectRot());
 							DSM.Play("SE","20_skill_powerup");
 							SkillBase.ExecutedInfo executedinfo = new ExecutedInfo();

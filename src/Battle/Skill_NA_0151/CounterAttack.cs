@@ -362,10 +362,10 @@ namespace Battle
                 if (current_player.CharacterCard.Count > 0)
                 {
                     bool isHandCard = current_player.HandCard.FindIndex(x => x.SysID == "136" || x.SysID == "137") != -1;
-                    var wClassList = current_player.CharacterCard.FindIndex(x => x.SysID == "138");
-                    if ((wClassList != -1) && isHandCard)
+                    var index138 = current_player.CharacterCard.FindIndex(x => x.SysID == "138");
+                    if ((index138 != -1) && isHandCard)
                     {
-                        ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_INDEX] = current_player.CharacterCard[wClassList].PosIndex;
+                        ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_INDEX] = current_player.CharacterCard[index138].PosIndex;
                     }
 
                     if (ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_BATTLE_INDEX] == -1)

@@ -103,7 +103,7 @@ namespace Battle.Skill_NA_0164
 			// counter can be used again.
 			if (m_TargetEnemyCard != null && IsEndTurn(state_info))
 			{
-				PowerResetTrun();
+				PowerResetTurn();
 				m_TargetEnemyCard = null;
 				Stop();
 			}
@@ -325,7 +325,7 @@ namespace Battle.Skill_NA_0164
 									break;
 								}
 							}
-							// The value actually subtracted is kept so PowerResetTrun restores
+							// The value actually subtracted is kept so PowerResetTurn restores
 							// exactly that amount, even if it differs from POWER_DOWN_PARAM.
 							m_PowerDownParam = CommonFieldPowerDownTarget(StateInfo, current_player, target_player, POWER_DOWN_PARAM, m_TargetEnemyCard);
 						}
@@ -575,7 +575,7 @@ namespace Battle.Skill_NA_0164
 			}
 		}
 
-		private void PowerResetTrun()
+		private void PowerResetTurn()
 		{
 			if (m_TargetEnemyCard != null)
 			{

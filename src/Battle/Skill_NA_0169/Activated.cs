@@ -577,7 +577,7 @@ namespace Battle.Skill_NA_0169
 				UseSummonSkillAI( ai_log, current_player );
 			}
 			else if( m_Select_Type == USE_SKILL_TYPE.POWERUP ) {
-				UsePoworUpAI( ai_log, current_player );
+				UsePowerUpAI( ai_log, current_player );
 			}
 		}
 
@@ -663,7 +663,7 @@ namespace Battle.Skill_NA_0169
 			return score;
 		}
 
-		private void UsePoworUpAI( PlayLogInfo ai_log, Player current_player )
+		private void UsePowerUpAI( PlayLogInfo ai_log, Player current_player )
 		{
 			m_CurrentPlayer = current_player;
 

@@ -381,7 +381,7 @@ namespace Battle.Skill_NA_0174 {
         //特徴にサイヤ人を持つカードに限る
         private List<CardInfo> GetSummonCardList(List<CardInfo> hand_card)
         {
-            List<CardInfo> summon_car_info = new List<CardInfo>();
+            List<CardInfo> summon_card_info = new List<CardInfo>();
 
             foreach (CardInfo card_info in hand_card)
             {
@@ -393,10 +393,10 @@ namespace Battle.Skill_NA_0174 {
                     continue;
                 }
 
-                summon_car_info.Add(card_info);
+                summon_card_info.Add(card_info);
             }
 
-            return summon_car_info;
+            return summon_card_info;
         }
 
         // カードにスコアを与える
