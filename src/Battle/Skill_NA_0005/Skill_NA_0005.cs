@@ -15,7 +15,7 @@ public class Automatic : DefaultAttack
         public static SkillBase Create()
         {
             Automatic instance = new Automatic();
-            instance.SetParam(0,POWER_UP_PARAM,TARGET_TYPE.NONE,END_TYPE.TURN_END,0,DRAW_TYPE.HAND);
+            instance.SetParam(DRAW_NUM,POWER_UP_PARAM,TARGET_TYPE.NONE,END_TYPE.TURN_END,0,DRAW_TYPE.HAND);
             return instance;
         }
    }

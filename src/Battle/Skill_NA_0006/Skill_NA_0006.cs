@@ -13,7 +13,7 @@ public class Automatic : DefaultAttack
     {
         Automatic instance = new Automatic();
         // Same as Skill_NA_0005 but with 1 as the first parameter.
-        instance.SetParam(1, POWER_UP_PARAM, TARGET_TYPE.NONE, END_TYPE.TURN_END, 0, DRAW_TYPE.HAND);
+        instance.SetParam(DRAW_NUM, POWER_UP_PARAM, TARGET_TYPE.NONE, END_TYPE.TURN_END, 0, DRAW_TYPE.HAND);
         return instance;
     }
 }
