@@ -109,12 +109,12 @@ public class CardBinderScroll : UIBehaviour
 
   public void ContentSizeStretch()
   {
-    RectTransform component = ((Component) this.m_InfiniteScroll).GetComponent<RectTransform>();
+    RectTransform component = this.m_InfiniteScroll.GetComponent<RectTransform>();
     Vector2 sizeDelta = component.sizeDelta;
     if (this.m_InfiniteScroll.direction == InfiniteScroll.Direction.Horizontal)
-      sizeDelta.x = this.m_InfiniteScroll.ItemScale * (float) Mathf.CeilToInt((float) (this.m_ItemMax / 2 + 1));
+      sizeDelta.x = this.m_InfiniteScroll.ItemScale * Mathf.CeilToInt(this.m_ItemMax / 2 + 1);
     else if (this.m_InfiniteScroll.direction == InfiniteScroll.Direction.Vertical)
-      sizeDelta.y = this.m_InfiniteScroll.ItemScale * (float) (this.m_ItemMax / 2 + 1);
+      sizeDelta.y = this.m_InfiniteScroll.ItemScale * (this.m_ItemMax / 2 + 1);
     component.sizeDelta = sizeDelta;
   }
 
@@ -125,7 +125,7 @@ public class CardBinderScroll : UIBehaviour
       while (enumerator.MoveNext())
       {
         RectTransform current = enumerator.Current;
-        CanvasCardEvent component = ((Component) current).GetComponent<CanvasCardEvent>();
+        CanvasCardEvent component = current.GetComponent<CanvasCardEvent>();
         component.SetCardSize(this.m_Size);
         component.SetThrowEventRootEnable(true);
         component.SetLongPressEnable(this.m_LongPressEnable);
@@ -156,7 +156,7 @@ public class CardBinderScroll : UIBehaviour
       go.SetActive(true);
       // Releases the previous card art back to the cache before showing the card back, so recycled
       // items do not hold stale sprites.
-      if ((UnityEngine.Object) component.m_CardImage.sprite != (UnityEngine.Object) this.m_CardSpriteManager.m_CardBackSprite)
+      if (component.m_CardImage.sprite != this.m_CardSpriteManager.m_CardBackSprite)
       {
         AssetBundleResourceCache.Release(component.m_CardImage.sprite);
         component.m_CardImage.sprite = this.m_CardSpriteManager.m_CardBackSprite;
@@ -168,25 +168,25 @@ public class CardBinderScroll : UIBehaviour
       {
         component.m_CardInfo = new CardSystemInfo(cardSystemInfo);
         CanvasCardDecoration cardDecoration = component.GetCardDecoration();
-        if ((UnityEngine.Object) cardDecoration != (UnityEngine.Object) null)
+        if (cardDecoration != null)
         {
           cardDecoration.SetIconType(cardSystemInfo);
           cardDecoration.SetCardNum(component.m_CardInfo.m_UniqueData.Count);
         }
         else
-          Debug.LogWarning((object) "decoration is null");
+          Debug.LogWarning("decoration is null");
         // A reused item may show another card by the time loading finishes; the sprite is kept
         // only if the item still shows the same card id, otherwise it is released.
-        this.m_CardSpriteManager.LoadAsyncCache(component.m_CardInfo.m_Card.id, (Action<Sprite>) (sprite =>
+        this.m_CardSpriteManager.LoadAsyncCache(component.m_CardInfo.m_Card.id, sprite =>
         {
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null && component.m_CardInfo.m_Card.id == cardSystemInfo.m_Card.id)
+          if (component != null && component.m_CardInfo.m_Card.id == cardSystemInfo.m_Card.id)
             component.m_CardImage.sprite = sprite;
           else
           {
             this.m_CardSpriteManager.Release(sprite);
-            Debug.LogWarning((object) "Cancel LoadAsyncCache Sprite Set");
+            Debug.LogWarning("Cancel LoadAsyncCache Sprite Set");
           }
-        }));
+        });
       }
     }
   }
@@ -214,9 +214,9 @@ public class CardBinderScroll : UIBehaviour
     {
       while (enumerator.MoveNext())
       {
-        CanvasCardEvent component = ((Component) enumerator.Current).GetComponent<CanvasCardEvent>();
+        CanvasCardEvent component = enumerator.Current.GetComponent<CanvasCardEvent>();
         AssetBundleResourceCache.Release(component.m_CardImage.sprite);
-        component.m_CardImage.sprite = (Sprite) null;
+        component.m_CardImage.sprite = null;
       }
     }
     base.OnDestroy();
