@@ -44,7 +44,7 @@ internal class BackgroungFill : MonoBehaviour
             {
                 // Extra width is split four ways; e.g. a 2:1 screen gives 1278 wide, (1278 - 1136)
                 // * 0.25 + 1 = 36.5.
-                float curr_aspect = (float)Screen.width / (float)Screen.height;
+                float curr_aspect = (float)Screen.width / Screen.height;
                 float curr_width = curr_aspect * 639;
                 adjust = ((curr_width - 1136) * 0.25f) + 1f;
                 adjust += 1136 * (1f - scale.x) * 0.25f;
@@ -56,19 +56,19 @@ internal class BackgroungFill : MonoBehaviour
             {
                 // E.g. a 4:3 portrait-height ratio of 0.75 gives 852 high and (852 - 639) * 0.25 =
                 // 53.25.
-                float curr_aspect = (float)Screen.height / (float)Screen.width;
+                float curr_aspect = (float)Screen.height / Screen.width;
                 float curr_height = curr_aspect * 1136;
                 adjust = (curr_height - 639 * scale.y) * 0.25f;
             }
             else if (side == SIDE.LEFT || side == SIDE.RIGHT)
             {
-                float curr_aspect = (float)Screen.width / (float)Screen.height;
+                float curr_aspect = (float)Screen.width / Screen.height;
                 float curr_width = curr_aspect * 639;
                 adjust = (curr_width - 1136 * scale.x) * 0.25f + 1;
             }
             else if (side == SIDE.MOST_UP || side == SIDE.MOST_DOWN)
             {
-                float curr_aspect = (float)Screen.height / (float)Screen.width;
+                float curr_aspect = (float)Screen.height / Screen.width;
                 float curr_height = curr_aspect * 1136;
                 adjust = (curr_height - 1136 * scale.x * 3f / 4f) * 0.25f;
             }

@@ -244,7 +244,7 @@ public class CCameraControl : MonoBehaviour {
 
         if (m_cameraList.ContainsKey(name))
         {
-            camera = (Camera)m_cameraList[name];
+            camera = m_cameraList[name];
         }
 
         return camera;
@@ -261,7 +261,7 @@ public class CCameraControl : MonoBehaviour {
 
         if (m_cameraParams.ContainsKey(name))
         {
-            param = (CCameraParam)m_cameraParams[name];
+            param = m_cameraParams[name];
         }
 
         return param;

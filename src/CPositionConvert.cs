@@ -57,8 +57,8 @@ public class CPositionConvert
         // The virtual width the screen would have if its height were 639.
         float vwRate_W = fAspectW * SCREEN_H;
         // 画素情報
-        float a1 = screenWidth / (float)SCREEN_W;
-        float b1 = screenHeight / (float)SCREEN_H;
+        float a1 = screenWidth / SCREEN_W;
+        float b1 = screenHeight / SCREEN_H;
         float c1 = System.Math.Min(a1, b1);
 
         // 解像度が低く横幅が小さい時の対応
@@ -74,7 +74,7 @@ public class CPositionConvert
 
             // 本来の位置計算
             pos.x = pos.x / vwRate_W * screenWidth;
-            pos.y = pos.y / (float)SCREEN_H * screenHeight;            
+            pos.y = pos.y / SCREEN_H * screenHeight;            
         }
         // 解像度が高く，横幅が大きい時の対応
         // 倍率をもとめる
@@ -89,7 +89,7 @@ public class CPositionConvert
 
             // 本来の位置計算
             pos.y = pos.y / vhRate_H * screenHeight;
-            pos.x = pos.x / (float)SCREEN_W * screenWidth;            
+            pos.x = pos.x / SCREEN_W * screenWidth;            
         }
 
         return pos;
@@ -119,8 +119,8 @@ public class CPositionConvert
             screenHeight = scrH;
         }
         Vector2 pos;
-        float a1 = screenWidth / (float)SCREEN_W;
-        float b1 = screenHeight / (float)SCREEN_H;
+        float a1 = screenWidth / SCREEN_W;
+        float b1 = screenHeight / SCREEN_H;
         float c1 = System.Math.Min(a1, b1);
         // Both axes use the smaller scale so sizes keep their shape; results are cut down to whole
         // pixels.
@@ -147,7 +147,7 @@ public class CPositionConvert
         float poslocalY = pos.y - Screen.height / 2f;
         pos.y = poslocalY + vhRate_H / 2;
                     
-        pos.x = pos.x / (float)Screen.width * virtualH;         
+        pos.x = pos.x / Screen.width * virtualH;         
         pos.y = pos.y / vhRate_H * virtualW;         
     	pos.x += - virtualH / 2;
         pos.y += - virtualW / 2;
@@ -222,7 +222,7 @@ public class CPositionConvert
 
         // Each axis has its own rate, so on screens that are not 1136:639 the result stretches
         // rather than fits with bars.
-        rate = new Vector2((float)SCREEN_W / (float)Screen.width, (float)SCREEN_H / (float)Screen.height);
+        rate = new Vector2((float)SCREEN_W / Screen.width, (float)SCREEN_H / Screen.height);
     }
 
     /// <summary>

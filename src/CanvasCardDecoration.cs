@@ -282,7 +282,7 @@ public class CanvasCardDecoration : MonoBehaviour
     // カード枚数.
     private void InstantiateCardNumObj()
     {
-        m_CardNumRoot = Instantiate(m_CardNumPrefab) as GameObject;
+        m_CardNumRoot = Instantiate(m_CardNumPrefab);
         m_CardNumRoot.name = OBJ_NAME_NUM;
         m_CardNumRoot.transform.SetParent(this.transform, false);
 
@@ -300,7 +300,7 @@ public class CanvasCardDecoration : MonoBehaviour
     // カード売却画面用.
     private void InstantiateCardSellNumObj()
     {
-        m_CardNumRoot = Instantiate(m_CardSellNumPrefab) as GameObject;
+        m_CardNumRoot = Instantiate(m_CardSellNumPrefab);
         m_CardNumRoot.name = OBJ_NAME_NUM;
         m_CardNumRoot.transform.SetParent(this.transform, false);
 

@@ -69,7 +69,7 @@ public class CanvasCardGetListDialog : MonoBehaviour
   public void SetCardListID(List<CardGetSystemInfo> cardget_info_list, Sprite[] sp)
   {
     m_CardList.Clear();
-    GameObject first = (GameObject)Object.Instantiate(m_MenuCardGetPrefab);
+    GameObject first = Object.Instantiate(m_MenuCardGetPrefab);
     CanvasCard canvas_card = first.GetComponent<CanvasCard>();
     int card_width = (int)canvas_card.m_CardImage.GetComponent<RectTransform>().sizeDelta.x;
     // Half the width of a full row of five. For example, a 100-wide card gives (500 + 80) / 2 =
@@ -86,7 +86,7 @@ public class CanvasCardGetListDialog : MonoBehaviour
       }
       else
       {
-        card = (GameObject)Object.Instantiate(m_MenuCardGetPrefab);
+        card = Object.Instantiate(m_MenuCardGetPrefab);
       }
       m_CardList.Add(card);
       card.transform.SetParent(parent, false);

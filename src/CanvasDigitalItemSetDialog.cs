@@ -58,7 +58,7 @@ public class CanvasDigitalItemSetDialog : CanvasLayerSorting
 		{
             digitalitem.SetSize(MenuDigitalItem.SIZE_TYPE.LIST);
             var menu_char = DigitalItemMenuCharTable.Get(item_system_id);
-            digitalitem.SetPosImageLeftUp(new Vector2((float)menu_char.small_uv_pos_x, (float)menu_char.small_uv_pos_y));
+            digitalitem.SetPosImageLeftUp(new Vector2(menu_char.small_uv_pos_x, menu_char.small_uv_pos_y));
         });
 
 		// The table format takes category name as {0} and item name as {1}.

@@ -67,7 +67,7 @@ public class CanvasNoticeDialog : MonoBehaviour
 				// Looked up again by the stored ID rather than captured, so the latest SetMenuChar
 				// call decides the position when loading finishes.
 				M_menu_char tableData = DigitalItemMenuCharTable.Get(m_MenuCharID);
-				m_DigitalItem.SetPosImageLeftUp(new Vector2((float)tableData.small_uv_pos_x, (float)tableData.small_uv_pos_y));
+				m_DigitalItem.SetPosImageLeftUp(new Vector2(tableData.small_uv_pos_x, tableData.small_uv_pos_y));
 
 			});
 		}

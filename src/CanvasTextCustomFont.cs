@@ -28,7 +28,7 @@ public class CanvasTextCustomFont : Text {
 		// zero.
 		float scale = 0;
 		if(DefaultCustomFontSize > 0 && CustomFontSize > 0) {
-			scale = (float)CustomFontSize / (float)DefaultCustomFontSize;
+			scale = (float)CustomFontSize / DefaultCustomFontSize;
 		}
 		
 		transform.localScale = new Vector3 (scale, scale, 1);

@@ -436,7 +436,7 @@ public class CardSearch : MonoBehaviour
     {
         // Clones this panel before any setup runs and keeps the clone as a hidden template for sub
         // windows. It has to come first so the template isn't already set up as a main window.
-        var obj = Instantiate(gameObject) as GameObject;
+        var obj = Instantiate(gameObject);
         m_CardSearchPrefab = obj;
         m_CardSearchPrefab.transform.SetParent(transform, false);
         m_CardSearchPrefab.SetActive(false);
@@ -898,7 +898,7 @@ public class CardSearch : MonoBehaviour
                                 // clone, so the copy starts active and runs Awake, then turned off
                                 // again.
                                 m_CardSearchPrefab.SetActive(true);
-                                var obj = Instantiate(m_CardSearchPrefab) as GameObject;
+                                var obj = Instantiate(m_CardSearchPrefab);
                                 m_CardSearchPrefab.SetActive(false);
 
                                 m_SubInstance = obj.GetComponent<CardSearch>();

@@ -112,7 +112,7 @@ public abstract class ConnectBase
 	{
 		// This builds a reply from null so ProcResult and the callback still run after a
 		// connection error.
-		ResponseData response = new ResponseData((string)null);
+		ResponseData response = new ResponseData(null);
 		ProcResult(response);
 
 		if (m_CallbackProc != null) m_CallbackProc(this, response);

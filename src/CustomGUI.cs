@@ -345,7 +345,7 @@ class CustomGUI
     {
         // Screens no wider than 16:9 size text from width, wider ones from height, so text stays
         // about the same size relative to the 16:9 area.
-        bool iPhone = ((float)Screen.width / (float)Screen.height) <= 1.7777f;
+        bool iPhone = ((float)Screen.width / Screen.height) <= 1.7777f;
         if(iPhone)
         {
             font_size = (int)(Screen.width * 0.027f);
@@ -363,6 +363,6 @@ class CustomGUI
         SetGUIStyle(GUI.skin.textField, (int)(font_size * 1.5f), FontStyle.Normal);
         SetGUIStyle(GUI.skin.textArea, font_size, FontStyle.Normal);
         SetGUIStyle(GUI.skin.box, (int)(font_size * 1.2f), FontStyle.Normal);
-        SetGUIStyle(GUI.skin.toggle, (int)font_size, FontStyle.Normal);
+        SetGUIStyle(GUI.skin.toggle, font_size, FontStyle.Normal);
     }
 }

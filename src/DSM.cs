@@ -1405,7 +1405,7 @@ class DSM : MonoBehaviour
 			
 			if( ( f.filter_flag & (int)FilterFlag.LOWPASS ) != 0 ) {
 				AudioLowPassFilter lp = audio.gameObject.GetComponent<AudioLowPassFilter>();
-				lp.cutoffFrequency = (float)f.param_int[ "lp_cutoff_freq" ];
+				lp.cutoffFrequency = f.param_int[ "lp_cutoff_freq" ];
 				lp.lowpassResonanceQ = f.param_float[ "lp_resonanceq" ];
 				lp.enabled = true;
 			} else {
@@ -1415,7 +1415,7 @@ class DSM : MonoBehaviour
 			
 			if( ( f.filter_flag & (int)FilterFlag.HIGHPASS ) != 0 ) {
 				AudioHighPassFilter hp = audio.gameObject.GetComponent<AudioHighPassFilter>();
-				hp.cutoffFrequency = (float)f.param_int[ "hp_cutoff_freq" ];
+				hp.cutoffFrequency = f.param_int[ "hp_cutoff_freq" ];
 				hp.highpassResonanceQ = f.param_float[ "hp_resonanceq" ];
 				hp.enabled = true;
 			} else {
@@ -1426,7 +1426,7 @@ class DSM : MonoBehaviour
 			if( ( f.filter_flag & (int)FilterFlag.ECHO ) != 0 ) {
 				AudioEchoFilter echo = audio.gameObject.GetComponent<AudioEchoFilter>();
 				echo.decayRatio = f.param_float[ "ec_decayratio" ];
-				echo.delay = (float)f.param_int[ "ec_delay" ];
+				echo.delay = f.param_int[ "ec_delay" ];
 				echo.dryMix = f.param_float[ "ec_drymix" ];
 				echo.wetMix = f.param_float[ "ec_wetmix" ];
 				echo.enabled = true;

@@ -295,7 +295,7 @@ public class DeckCardList : MonoBehaviour {
 
 		// カードのスクロール
 		{
-			GameObject go = GameObject.Instantiate(m_CardListPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(m_CardListPrefab);
 			go.transform.localPosition = new Vector3(0.0f, 24.0f);
 			go.transform.SetParent(transform, false);
 			m_CardScroll = go.GetComponent<CardScroll>();
@@ -337,7 +337,7 @@ public class DeckCardList : MonoBehaviour {
 
 		// リーダー画像
 		{
-			GameObject go = GameObject.Instantiate(m_MenuCardPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(m_MenuCardPrefab);
 			go.transform.SetParent(transform, false);
 
 			m_DeckLeaderCardEvent = go.GetComponent<CanvasCardEvent>();
@@ -364,7 +364,7 @@ public class DeckCardList : MonoBehaviour {
 
 		// デッキを分解する
 		{
-			GameObject go = GameObject.Instantiate(m_CardItemizeDialogPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(m_CardItemizeDialogPrefab);
 			go.transform.SetParent(transform, false);
 			m_CardItemizeDialog = go.GetComponent<CardItemizeDialog>();
 			// Given the list as it is now; the list passed again on open is the one shown, since
@@ -477,7 +477,7 @@ public class DeckCardList : MonoBehaviour {
 	private void OpenCardDetail(CanvasCard card)
 	{
 		if (m_CanvasCardDetail == null) {
-			var obj = Object.Instantiate(m_CanvasCardDetailPrefab) as GameObject;
+			var obj = Object.Instantiate(m_CanvasCardDetailPrefab);
 			obj.transform.SetParent(transform, false);
 
 			RectTransform rect = obj.GetComponent<RectTransform>();

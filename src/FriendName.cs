@@ -477,7 +477,7 @@ public class FriendName : MonoBehaviour
         m_ColumnNum = 3;
         // Row count is the ceiling of buttons divided by columns, so a partial last row still gets
         // a full row. Example: 7 names over 3 columns give 2 full rows plus 1 extra, so 3 rows.
-        row = (int)(m_ButtonNum / m_ColumnNum);
+        row = m_ButtonNum / m_ColumnNum;
         if (m_ButtonNum % m_ColumnNum != 0)
         {
             row += 1;

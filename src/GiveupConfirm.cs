@@ -237,7 +237,7 @@ public class GiveupConfirm : MonoBehaviour
 	
 	public int AddButton( string btn_text, Vector3 pos )
 	{
-		GameObject btn_obj		= GameObject.Instantiate( m_CanvasButtonPrefab ) as GameObject;
+		GameObject btn_obj		= GameObject.Instantiate( m_CanvasButtonPrefab );
 		
 		btn_obj.transform.SetParent( m_DialogRect, false );
 		btn_obj.transform.localPosition	= pos;

@@ -436,7 +436,7 @@ public class KidanPKH : KidanLauncher
 			// For example, with Long 0.5, Short 0.1 and CntMax 4, the count after the first hit is
 			// 1, giving c_ratio 0.75 and an interval of 0.4 s; from the fourth hit on it stays 0.1
 			// s. A CntMax of zero divides by zero.
-			var c_ratio  = 1f - (float)m_DamageEffCnt / (float)tornadoDamageIntervalCntMax;
+			var c_ratio  = 1f - (float)m_DamageEffCnt / tornadoDamageIntervalCntMax;
 			var interval = tornadoDamageIntervalShort + (c_ratio * t_ratio);
 			isDamageStart = (m_PhaseTime - interval > m_DamageEffLastFired);
 		}

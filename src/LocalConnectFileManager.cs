@@ -56,7 +56,7 @@ public class LocalConnectFileManager : BaseSaveFileManager
 		{
 			// データを暗号化し、BASE64エンコード
 			string work = System.Convert.ToBase64String( StringEncrypter.EncryptString( data, PASSWORD, STAGEIV, false ) );
-			string encryptData = work as string;
+			string encryptData = work;
 			
 			// データファイル名を暗号化して取得
 			string encryptName = StringEncrypter.GetEncryptString( name, PASSWORD, STAGEIV, false );
