@@ -85,11 +85,11 @@ public class CardBinderScroll : UIBehaviour
     {
       while (enumerator.MoveNext())
       {
-        CardSystemInfo current = enumerator.Current;
+        CardSystemInfo card = enumerator.Current;
         CardBinderScroll.CardInfo cardInfo = new CardBinderScroll.CardInfo();
         // Each entry holds a copy of the passed card info.
-        cardInfo.m_CardId = new CardSystemInfo(current);
-        cardInfo.m_CardParam = CardTable.Get(current.m_Card.id);
+        cardInfo.m_CardId = new CardSystemInfo(card);
+        cardInfo.m_CardParam = CardTable.Get(card.m_Card.id);
         this.m_CardList.Add(cardInfo);
       }
     }
@@ -109,13 +109,13 @@ public class CardBinderScroll : UIBehaviour
 
   public void ContentSizeStretch()
   {
-    RectTransform component = this.m_InfiniteScroll.GetComponent<RectTransform>();
-    Vector2 sizeDelta = component.sizeDelta;
+    RectTransform rectTransform = this.m_InfiniteScroll.GetComponent<RectTransform>();
+    Vector2 sizeDelta = rectTransform.sizeDelta;
     if (this.m_InfiniteScroll.direction == InfiniteScroll.Direction.Horizontal)
       sizeDelta.x = this.m_InfiniteScroll.ItemScale * Mathf.CeilToInt(this.m_ItemMax / 2 + 1);
     else if (this.m_InfiniteScroll.direction == InfiniteScroll.Direction.Vertical)
       sizeDelta.y = this.m_InfiniteScroll.ItemScale * (this.m_ItemMax / 2 + 1);
-    component.sizeDelta = sizeDelta;
+    rectTransform.sizeDelta = sizeDelta;
   }
 
   private void SetupCard()
@@ -124,18 +124,18 @@ public class CardBinderScroll : UIBehaviour
     {
       while (enumerator.MoveNext())
       {
-        RectTransform current = enumerator.Current;
-        CanvasCardEvent component = current.GetComponent<CanvasCardEvent>();
-        component.SetCardSize(this.m_Size);
-        component.SetThrowEventRootEnable(true);
-        component.SetLongPressEnable(this.m_LongPressEnable);
-        component.SetPointerClickProc(new UnityAction<CanvasCard>(this.OnClick));
-        component.SetLongPressProc(new UnityAction<CanvasCardEvent>(this.OnLongPress));
+        RectTransform item = enumerator.Current;
+        CanvasCardEvent cardEvent = item.GetComponent<CanvasCardEvent>();
+        cardEvent.SetCardSize(this.m_Size);
+        cardEvent.SetThrowEventRootEnable(true);
+        cardEvent.SetLongPressEnable(this.m_LongPressEnable);
+        cardEvent.SetPointerClickProc(new UnityAction<CanvasCard>(this.OnClick));
+        cardEvent.SetLongPressProc(new UnityAction<CanvasCardEvent>(this.OnLongPress));
         // Width is card width plus 18 padding; anchors stretch vertically from the left edge.
-        current.sizeDelta = new Vector2(CanvasCard.SIZE_LIST[(int) this.m_Size].x + 18f, current.sizeDelta.y);
-        current.anchorMin = new Vector2(0.0f, 0.0f);
-        current.anchorMax = new Vector2(0.0f, 1f);
-        current.pivot = new Vector2(0.0f, 0.5f);
+        item.sizeDelta = new Vector2(CanvasCard.SIZE_LIST[(int) this.m_Size].x + 18f, item.sizeDelta.y);
+        item.anchorMin = new Vector2(0.0f, 0.0f);
+        item.anchorMax = new Vector2(0.0f, 1f);
+        item.pivot = new Vector2(0.0f, 0.5f);
       }
     }
   }
@@ -149,38 +149,38 @@ public class CardBinderScroll : UIBehaviour
     else
     {
       // idx is already below m_ItemMax here, so the modulo leaves it unchanged.
-      int index1 = idx % this.m_ItemMax;
-      if (!this.m_CardEventList.ContainsKey(index1))
-        this.m_CardEventList[index1] = go.GetComponent<CanvasCardEvent>();
-      CanvasCardEvent component = this.m_CardEventList[index1];
+      int index = idx % this.m_ItemMax;
+      if (!this.m_CardEventList.ContainsKey(index))
+        this.m_CardEventList[index] = go.GetComponent<CanvasCardEvent>();
+      CanvasCardEvent cardEvent = this.m_CardEventList[index];
       go.SetActive(true);
       // Releases the previous card art back to the cache before showing the card back, so recycled
       // items do not hold stale sprites.
-      if (component.m_CardImage.sprite != this.m_CardSpriteManager.m_CardBackSprite)
+      if (cardEvent.m_CardImage.sprite != this.m_CardSpriteManager.m_CardBackSprite)
       {
-        AssetBundleResourceCache.Release(component.m_CardImage.sprite);
-        component.m_CardImage.sprite = this.m_CardSpriteManager.m_CardBackSprite;
+        AssetBundleResourceCache.Release(cardEvent.m_CardImage.sprite);
+        cardEvent.m_CardImage.sprite = this.m_CardSpriteManager.m_CardBackSprite;
       }
       CardSystemInfo cardSystemInfo = null;
       if (this.m_CardList != null && idx < this.m_CardList.Count)
         cardSystemInfo = this.m_CardList[idx].m_CardId;
       if (cardSystemInfo != null)
       {
-        component.m_CardInfo = new CardSystemInfo(cardSystemInfo);
-        CanvasCardDecoration cardDecoration = component.GetCardDecoration();
+        cardEvent.m_CardInfo = new CardSystemInfo(cardSystemInfo);
+        CanvasCardDecoration cardDecoration = cardEvent.GetCardDecoration();
         if (cardDecoration != null)
         {
           cardDecoration.SetIconType(cardSystemInfo);
-          cardDecoration.SetCardNum(component.m_CardInfo.m_UniqueData.Count);
+          cardDecoration.SetCardNum(cardEvent.m_CardInfo.m_UniqueData.Count);
         }
         else
           Debug.LogWarning("decoration is null");
         // A reused item may show another card by the time loading finishes; the sprite is kept
         // only if the item still shows the same card id, otherwise it is released.
-        this.m_CardSpriteManager.LoadAsyncCache(component.m_CardInfo.m_Card.id, sprite =>
+        this.m_CardSpriteManager.LoadAsyncCache(cardEvent.m_CardInfo.m_Card.id, sprite =>
         {
-          if (component != null && component.m_CardInfo.m_Card.id == cardSystemInfo.m_Card.id)
-            component.m_CardImage.sprite = sprite;
+          if (cardEvent != null && cardEvent.m_CardInfo.m_Card.id == cardSystemInfo.m_Card.id)
+            cardEvent.m_CardImage.sprite = sprite;
           else
           {
             this.m_CardSpriteManager.Release(sprite);
@@ -214,9 +214,9 @@ public class CardBinderScroll : UIBehaviour
     {
       while (enumerator.MoveNext())
       {
-        CanvasCardEvent component = enumerator.Current.GetComponent<CanvasCardEvent>();
-        AssetBundleResourceCache.Release(component.m_CardImage.sprite);
-        component.m_CardImage.sprite = null;
+        CanvasCardEvent cardEvent = enumerator.Current.GetComponent<CanvasCardEvent>();
+        AssetBundleResourceCache.Release(cardEvent.m_CardImage.sprite);
+        cardEvent.m_CardImage.sprite = null;
       }
     }
     base.OnDestroy();
