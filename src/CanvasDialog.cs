@@ -116,7 +116,7 @@ public class CanvasDialog : MonoBehaviour
 					// Half the spacing goes to each side of btn_pos, so with the default 200 the
 					// Yes and No buttons sit 100 left and 100 right of centre; the LARGE size uses
 					// 260, giving 130 each way.
-					Vector3 vector = ((size_type != CanvasDialog.SIZE_TYPE.LARGE) ? BTN_WIDTH_OFS : BTN_WIDTH_OFS_LARGE) / 2f;
+					Vector3 btn_half_ofs = ((size_type != CanvasDialog.SIZE_TYPE.LARGE) ? BTN_WIDTH_OFS : BTN_WIDTH_OFS_LARGE) / 2f;
 					active_button_idx = new List<int> ();
 					active_button_idx.Add (0);
 					active_button_idx.Add (1);
@@ -125,20 +125,20 @@ public class CanvasDialog : MonoBehaviour
 					if (m_ButtonList != null && m_ButtonList.Count > 0) {
 						if (m_ButtonList.Count > 1) {
 							m_ButtonList [0].SetText (StringTable.Instance.GetText ("word_yes"), true);
-							m_ButtonList [0].m_Rect.localPosition = btn_pos - vector;
+							m_ButtonList [0].m_Rect.localPosition = btn_pos - btn_half_ofs;
 							m_ButtonList [0].SetButtonSprite (CanvasButton.SPRITE.DECIDE);
 							m_ButtonList [1].SetText (StringTable.Instance.GetText ("word_no"), true);
-							m_ButtonList [1].m_Rect.localPosition = btn_pos + vector;
+							m_ButtonList [1].m_Rect.localPosition = btn_pos + btn_half_ofs;
 							m_ButtonList [1].SetButtonSprite (CanvasButton.SPRITE.CANCEL);
 						} else if (m_ButtonList.Count > 0) {
 							m_ButtonList [0].SetText (StringTable.Instance.GetText ("word_yes"), true);
-							m_ButtonList [0].m_Rect.localPosition = btn_pos - vector;
+							m_ButtonList [0].m_Rect.localPosition = btn_pos - btn_half_ofs;
 							m_ButtonList [0].SetButtonSprite (CanvasButton.SPRITE.DECIDE);
-							AddButton (StringTable.Instance.GetText ("word_no"), btn_pos + vector);
+							AddButton (StringTable.Instance.GetText ("word_no"), btn_pos + btn_half_ofs);
 						}
 					} else {
-						AddButton (StringTable.Instance.GetText ("word_yes"), btn_pos - vector);
-						AddButton (StringTable.Instance.GetText ("word_no"), btn_pos + vector);
+						AddButton (StringTable.Instance.GetText ("word_yes"), btn_pos - btn_half_ofs);
+						AddButton (StringTable.Instance.GetText ("word_no"), btn_pos + btn_half_ofs);
 					}
 					break;
 				}
@@ -160,10 +160,10 @@ public class CanvasDialog : MonoBehaviour
 				}
 				// Walks backwards so RemoveAt does not shift the indices still to be visited.
 				for (int j = m_ButtonList.Count - 1; j >= 0; j--) {
-					bool flag = active_button_idx.Exists ((int idx) => {
+					bool is_active = active_button_idx.Exists ((int idx) => {
 						return idx == j;
 					});
-					if (!flag) {
+					if (!is_active) {
 						UnityEngine.Object.Destroy (m_ButtonList [j].gameObject);
 						m_ButtonList.RemoveAt (j);
 					}
@@ -311,30 +311,30 @@ public class CanvasDialog : MonoBehaviour
 		Vector2 sizeDelta = m_BgRectTrans.sizeDelta;
 		// Needed height is the text height plus a 30 margin plus the 120 footer; for example a
 		// 300-high text gives 450, which replaces a 400-high background.
-		float num = rectTransform.sizeDelta.y + 30f + HEIGHT_DIALOG_FOOT;
+		float need_height = rectTransform.sizeDelta.y + 30f + HEIGHT_DIALOG_FOOT;
 		// The dialog only grows, never shrinks below its size-table height.
-		if (num > sizeDelta.y) {
+		if (need_height > sizeDelta.y) {
 			// With no button list there are no buttons to move.
 			for (int i = 0; m_ButtonList != null && i < m_ButtonList.Count; i++) {
 				// Buttons are moved down to 58 above the new bottom edge, measured from the
 				// centre: for a height of 450 that puts them at -225 + 58 = -167.
-				m_ButtonList [i].m_Rect.anchoredPosition = new Vector2 (m_ButtonList [i].m_Rect.anchoredPosition.x, -(num * 0.5f) + BTN_OFS_DIALOG_STRETCH_BOTTOM);
+				m_ButtonList [i].m_Rect.anchoredPosition = new Vector2 (m_ButtonList [i].m_Rect.anchoredPosition.x, -(need_height * 0.5f) + BTN_OFS_DIALOG_STRETCH_BOTTOM);
 			}
-			m_BgRectTrans.sizeDelta = new Vector2 (m_BgRectTrans.sizeDelta.x, num);
+			m_BgRectTrans.sizeDelta = new Vector2 (m_BgRectTrans.sizeDelta.x, need_height);
 		}
 	}
 
 	public int AddText (string text, Vector3 pos)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate (m_DialogTextPrefab);
-		gameObject.transform.SetParent (m_BgRectTrans, false);
-		gameObject.transform.localPosition = pos;
-		HyphenationJpn component = gameObject.GetComponent<HyphenationJpn> ();
-		component.SetText (text);
+		GameObject text_obj = UnityEngine.Object.Instantiate (m_DialogTextPrefab);
+		text_obj.transform.SetParent (m_BgRectTrans, false);
+		text_obj.transform.localPosition = pos;
+		HyphenationJpn hyphenation = text_obj.GetComponent<HyphenationJpn> ();
+		hyphenation.SetText (text);
 		if (m_HyphnationList == null) {
 			m_HyphnationList = new List<HyphenationJpn> ();
 		}
-		m_HyphnationList.Add (component);
+		m_HyphnationList.Add (hyphenation);
 		return m_HyphnationList.Count - 1;
 	}
 
@@ -354,26 +354,26 @@ public class CanvasDialog : MonoBehaviour
 
 	public int AddButton (string btn_text, Vector3 pos)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate (m_CanvasButtonPrefab);
-		gameObject.transform.SetParent (m_BgRectTrans, false);
-		gameObject.transform.localPosition = pos;
-		CanvasButton component = gameObject.GetComponent<CanvasButton>();
-		component.m_EventBtn.SetPointerClickProc (OnPointerClick);
-		component.SetText (btn_text, true);
+		GameObject btn_obj = UnityEngine.Object.Instantiate (m_CanvasButtonPrefab);
+		btn_obj.transform.SetParent (m_BgRectTrans, false);
+		btn_obj.transform.localPosition = pos;
+		CanvasButton button = btn_obj.GetComponent<CanvasButton>();
+		button.m_EventBtn.SetPointerClickProc (OnPointerClick);
+		button.SetText (btn_text, true);
 		if (CanvasButton.NORMAL_BTN_TEXT.Contains (btn_text)) {
-			component.SetButtonSprite (CanvasButton.SPRITE.NORMAL);
+			button.SetButtonSprite (CanvasButton.SPRITE.NORMAL);
 		} else if (CanvasButton.DECIDE_BTN_TEXT.Contains (btn_text)) {
-			component.SetButtonSprite (CanvasButton.SPRITE.DECIDE);
+			button.SetButtonSprite (CanvasButton.SPRITE.DECIDE);
 		} else if (CanvasButton.CANCEL_BTN_TEXT.Contains (btn_text)) {
-			component.SetButtonSprite (CanvasButton.SPRITE.CANCEL);
+			button.SetButtonSprite (CanvasButton.SPRITE.CANCEL);
 		}
 		if (m_ButtonList == null) {
 			m_ButtonList = new List<CanvasButton> ();
 		}
 		// The one-based suffix is what OnPointerClick parses back into the button number, so
 		// renaming buttons or changing this format breaks click reporting.
-		component.name = "DialogButton" + (m_ButtonList.Count + 1);
-		m_ButtonList.Add (component);
+		button.name = "DialogButton" + (m_ButtonList.Count + 1);
+		m_ButtonList.Add (button);
 		return m_ButtonList.Count - 1;
 	}
 
@@ -444,14 +444,14 @@ public class CanvasDialog : MonoBehaviour
 			// Buttons are named "DialogButton" plus a one-based count when added, so the first
 			// button parses to 1 and the second to 2; a name without a numeric suffix would make
 			// int.Parse throw.
-			int num = int.Parse (obj.name.Replace ("DialogButton", string.Empty));
+			int btn_no = int.Parse (obj.name.Replace ("DialogButton", string.Empty));
 			if (m_OnPointerClickIsYes != null) {
 				// Yes is always the first added button (number 1), so any other button reports
 				// false.
-				m_OnPointerClickIsYes (num == 1);
+				m_OnPointerClickIsYes (btn_no == 1);
 			}
 			if (m_OnPointerClickIdx != null) {
-				m_OnPointerClickIdx (num);
+				m_OnPointerClickIdx (btn_no);
 			}
 		} else {
 			Debug.LogWarning ("OnPointerClick name:" + obj.name);
