@@ -91,8 +91,7 @@ public class CanvasDialog : MonoBehaviour
 			if (_font != null) {
 				// Assumes the first text exists by now, either reused or just created by AddText
 				// above.
-				Text component = m_HyphnationList [0].GetComponent<Text>();
-				component.font = _font;
+				m_HyphnationList [0].GetComponent<Text>().font = _font;
 			}
 		}
 		m_BgRectTrans.localScale = scale;
