@@ -55,7 +55,7 @@ public class CardBinderScroll : UIBehaviour
     this.m_ItemMax = data_num;
     this.m_Size = size;
     // The double-size layout uses the shorter 200 height, other sizes 230.
-    this.m_MyRect.sizeDelta = new Vector2(this.m_MyRect.sizeDelta.x, this.m_Size == CanvasCard.SIZE_TYPE.LIST_DOUBLE ? 200f : 230f);
+    this.m_MyRect.sizeDelta = new Vector2(this.m_MyRect.sizeDelta.x, this.m_Size == CanvasCard.SIZE_TYPE.LIST_DOUBLE ? CARD_SCROLL_HEIGHT_SMALL : CARD_SCROLL_HEIGHT_LARGE);
     this.m_InfiniteScroll.SetItemScale(CanvasCard.SCROLL_SIZE_LIST[(int) size].x);
     this.m_InfiniteScroll.SetItemScalePerpendicular(CanvasCard.SCROLL_SIZE_LIST[(int) size].y + 10f);
     // Two items per column, which is why item counts are halved when sizing the content.
