@@ -310,7 +310,7 @@ public class CanvasDialog : MonoBehaviour
 		Vector2 sizeDelta = m_BgRectTrans.sizeDelta;
 		// Needed height is the text height plus a 30 margin plus the 120 footer; for example a
 		// 300-high text gives 450, which replaces a 400-high background.
-		float need_height = rectTransform.sizeDelta.y + 30f + HEIGHT_DIALOG_FOOT;
+		float need_height = rectTransform.sizeDelta.y + HEIGHT_DIALOG_HEAD + HEIGHT_DIALOG_FOOT;
 		// The dialog only grows, never shrinks below its size-table height.
 		if (need_height > sizeDelta.y) {
 			// With no button list there are no buttons to move.
@@ -371,7 +371,7 @@ public class CanvasDialog : MonoBehaviour
 		}
 		// The one-based suffix is what OnPointerClick parses back into the button number, so
 		// renaming buttons or changing this format breaks click reporting.
-		button.name = "DialogButton" + (m_ButtonList.Count + 1);
+		button.name = BTN_NAME + (m_ButtonList.Count + 1);
 		m_ButtonList.Add (button);
 		return m_ButtonList.Count - 1;
 	}
@@ -436,14 +436,14 @@ public class CanvasDialog : MonoBehaviour
 	private void OnPointerClick (GameObject obj, BaseEventData event_data)
 	{
 		// Clicks from anything not created by AddButton are only logged.
-		if (obj.name.IndexOf ("DialogButton") != -1) {
+		if (obj.name.IndexOf (BTN_NAME) != -1) {
 			if (m_OnPointerClick != null) {
 				m_OnPointerClick();
 			}
 			// Buttons are named "DialogButton" plus a one-based count when added, so the first
 			// button parses to 1 and the second to 2; a name without a numeric suffix would make
 			// int.Parse throw.
-			int btn_no = int.Parse (obj.name.Replace ("DialogButton", string.Empty));
+			int btn_no = int.Parse (obj.name.Replace (BTN_NAME, string.Empty));
 			if (m_OnPointerClickIsYes != null) {
 				// Yes is always the first added button (number 1), so any other button reports
 				// false.
