@@ -63,7 +63,7 @@ public class CPositionConvert
 
         // 解像度が低く横幅が小さい時の対応
         // 倍率をもとめる
-        if (vhRate_H < 639)
+        if (vhRate_H < SCREEN_H)
         {
             // 場所を調整する
             
