@@ -264,7 +264,7 @@ public class CardScroll : UIBehaviour
         m_IsEnableItemDrag = enable;
     }
 
-    public void SetItemDragVec(Vector2 vec, float euler_half = 60f)
+    public void SetItemDragVec(Vector2 vec, float euler_half = DRAG_CHECK_EULER_HALF)
     {
         m_DragCheckVec = vec;
         m_DragCheckEulerHalf = euler_half;
