@@ -706,18 +706,18 @@ internal class DeckManager : ParamSaveLoad {
 				end_at = (int)field;
 			}
 
-			JsonData cark_data_list;
-			cark_data_list = JsonDataExtensions.GetField( row, "limited_deck_card_data" );
-			if( cark_data_list != null ) {
-				for( int index=0, num=cark_data_list.Count; index<num ; ++index ) {
+			JsonData card_data_list;
+			card_data_list = JsonDataExtensions.GetField( row, "limited_deck_card_data" );
+			if( card_data_list != null ) {
+				for( int index=0, num=card_data_list.Count; index<num ; ++index ) {
 					int card_index = 0;
 					string card_id = string.Empty;
 
-					field = JsonDataExtensions.GetField( cark_data_list[index], "index" );
+					field = JsonDataExtensions.GetField( card_data_list[index], "index" );
 					if( field != null ) {
 						card_index = int.Parse( field.ToString() );
 					}
-					field = JsonDataExtensions.GetField( cark_data_list[index], "card_id" );
+					field = JsonDataExtensions.GetField( card_data_list[index], "card_id" );
 					if( field != null ) {
 						card_id = field.ToString();
 					}
