@@ -317,19 +317,19 @@ namespace Battle
                         int restNum3 = this.m_PlayPlayer.Deck.GetRestNum(false);
                         // The deck counter tween lasts 0.2s per life card. For example, 8 life
                         // cards give 1.6s.
-                        LTDescr lTDescr = LeanTween.value(this.m_Root, (float)restNum, (float)this.m_PlayPlayer.Deck.GetRestNum(true), 0.2f * (float)this.m_PlayPlayer.LifeCard.Count);
+                        LTDescr lTDescr = LeanTween.value(this.m_Root, restNum, this.m_PlayPlayer.Deck.GetRestNum(true), 0.2f * this.m_PlayPlayer.LifeCard.Count);
                         lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
                         lTDescr.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
-                        LTDescr lTDescr2 = LeanTween.value(this.m_Root, (float)restNum2, (float)this.m_EnemyPlayer.Deck.GetRestNum(true), 0.2f * (float)this.m_EnemyPlayer.LifeCard.Count);
+                        LTDescr lTDescr2 = LeanTween.value(this.m_Root, restNum2, this.m_EnemyPlayer.Deck.GetRestNum(true), 0.2f * this.m_EnemyPlayer.LifeCard.Count);
                         lTDescr2.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
                         lTDescr2.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
                         // The life counters count up at 0.14s per card. For example, 8 cards take
                         // 1.12s.
-                        LeanTween.value(this.m_Root, 0f, (float)this.m_PlayPlayer.LifeCard.Count, (float)this.m_PlayPlayer.LifeCard.Count * 0.14f).setOnUpdate(delegate (float param)
+                        LeanTween.value(this.m_Root, 0f, this.m_PlayPlayer.LifeCard.Count, this.m_PlayPlayer.LifeCard.Count * 0.14f).setOnUpdate(delegate (float param)
                             {
                                 this.m_FieldUI.SetLifeNumber(param, Defines.PLAYER.PLAY, false);
                             });
-                        LeanTween.value(this.m_Root, 0f, (float)this.m_EnemyPlayer.LifeCard.Count, (float)this.m_EnemyPlayer.LifeCard.Count * 0.14f).setOnUpdate(delegate (float param)
+                        LeanTween.value(this.m_Root, 0f, this.m_EnemyPlayer.LifeCard.Count, this.m_EnemyPlayer.LifeCard.Count * 0.14f).setOnUpdate(delegate (float param)
                             {
                                 this.m_FieldUI.SetLifeNumber(param, Defines.PLAYER.ENEMY_1, false);
                             });
@@ -391,16 +391,16 @@ namespace Battle
                                 // The cards are spaced 110 units apart from x = -280 (slot 0) to x
                                 // = 270 (slot 5). They are staggered by 0.2s each, so the last
                                 // starts 1.0s after the first.
-                                this.m_PlayPlayer.HandCard[i].Card.SetMoveTween(new Vector3((float)(-280 + i * 110), -10f, -300f), 1f, (float)i * 0.2f, false, null);
-                                this.m_PlayPlayer.HandCard[i].Card.SetRotateTween(new Vector3(0f, 0f, 0f), 1f, (float)i * 0.2f, false, null);
-                                this.m_PlayPlayer.HandCard[i].Card.SetScaleTween(new Vector3(0.8f, 0.8f, 1f), 1f, (float)i * 0.2f, null);
+                                this.m_PlayPlayer.HandCard[i].Card.SetMoveTween(new Vector3(-280 + i * 110, -10f, -300f), 1f, i * 0.2f, false, null);
+                                this.m_PlayPlayer.HandCard[i].Card.SetRotateTween(new Vector3(0f, 0f, 0f), 1f, i * 0.2f, false, null);
+                                this.m_PlayPlayer.HandCard[i].Card.SetScaleTween(new Vector3(0.8f, 0.8f, 1f), 1f, i * 0.2f, null);
                                 Field.Instance.m_SelectFrame[i].gameObject.SetActive(false);
                                 Field.Instance.m_SelectFrame[i].transform.localPosition = new Vector3(0f, 0f, 0f);
                                 // Each frame is parented to its hand card, so frame k always
                                 // matches HandCard[k]. SELECT relies on this when it toggles a
                                 // frame by hand index.
                                 Field.Instance.m_SelectFrame[i].transform.SetParent(this.m_PlayPlayer.HandCard[i].Card.transform, false);
-                                DSM.PlayDelayed("SE", "15_cardmove", (float)i * 0.2f, false);
+                                DSM.PlayDelayed("SE", "15_cardmove", i * 0.2f, false);
                             }
                         }
                         this.m_FieldUI.SetConfirmWindowActive(true, null);
@@ -644,7 +644,7 @@ namespace Battle
                             this.m_PlayPlayer.LifeCard[k].PosNum = this.m_PlayPlayer.LifeCard.Count;
                             // Cards are staggered by 0.1s. With 8 cards, the last one starts at
                             // 0.7s and finishes its scale at 0.7 + 0.2 + 0.2 = 1.1s.
-                            float num3 = (float)k * 0.1f;
+                            float num3 = k * 0.1f;
                             this.m_PlayPlayer.LifeCard[k].SetState(CardInfo.STATE.CONTROL, true);
                             // The index is passed through setOnCompleteParam rather than captured
                             // by the lambda. A C# for-loop variable is shared across iterations,
@@ -676,7 +676,7 @@ namespace Battle
                         }
                         // The deck counter tween lasts 0.2s per life card. For example, 8 cards
                         // take 1.6s.
-                        LTDescr lTDescr = LeanTween.value(this.m_Root, (float)restNum6, (float)this.m_PlayPlayer.Deck.GetRestNum(false), 0.2f * (float)this.m_StartLifeNum);
+                        LTDescr lTDescr = LeanTween.value(this.m_Root, restNum6, this.m_PlayPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
                         lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
                         lTDescr.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
                         Vector3 lifePos2 = this.m_FieldUI.GetLifePos(this.m_EnemyPlayer.HeroCard.PlayerType);
@@ -687,7 +687,7 @@ namespace Battle
                             this.m_EnemyPlayer.LifeCard[m].Position = CardInfo.POSITION.LIFE;
                             this.m_EnemyPlayer.LifeCard[m].PosIndex = m;
                             this.m_EnemyPlayer.LifeCard[m].PosNum = this.m_EnemyPlayer.LifeCard.Count;
-                            float num4 = (float)m * 0.1f;
+                            float num4 = m * 0.1f;
                             this.m_EnemyPlayer.LifeCard[m].SetState(CardInfo.STATE.CONTROL, true);
                             LeanTween.value(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, 0f, 1f, 0.1f).setDelay(num4).setOnCompleteParam(m).setOnComplete(delegate (object index)
                                 {
@@ -709,13 +709,13 @@ namespace Battle
                             card2[n].SetState(CardInfo.STATE.MOVE, true);
                             card2[n].SetState(CardInfo.STATE.CONTROL, false);
                         }
-                        lTDescr = LeanTween.value(this.m_Root, (float)restNum7, (float)this.m_EnemyPlayer.Deck.GetRestNum(false), 0.2f * (float)this.m_StartLifeNum);
+                        lTDescr = LeanTween.value(this.m_Root, restNum7, this.m_EnemyPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
                         lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
                         lTDescr.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
                         // One shared counter tween (8 cards at 0.14s each, 1.12s in total) drives
                         // both life displays. Its completion is the only path from LIFE_ANIM to
                         // END, because LIFE_ANIM has no case.
-                        LeanTween.value(this.m_Root, 0f, (float)this.m_StartLifeNum, (float)this.m_StartLifeNum * 0.14f).setOnUpdate(new System.Action<float>(this.LifeUpParamUpdate)).setOnComplete(new System.Action(this.LifeParamComplete));
+                        LeanTween.value(this.m_Root, 0f, this.m_StartLifeNum, this.m_StartLifeNum * 0.14f).setOnUpdate(new System.Action<float>(this.LifeUpParamUpdate)).setOnComplete(new System.Action(this.LifeParamComplete));
                         DSM.Play("SE", "17_cardshuffle2");
                         this.m_State = PhasePrepare.STATE.LIFE_ANIM;
                         break;
@@ -971,7 +971,7 @@ namespace Battle
                 // The delay decreases with the index. For example, with 40 cards, index 0 waits
                 // 0.2s and index 39 waits 0.005s, so the pile animates from the far end toward the
                 // top.
-                card[i].Card.SetDelay(0.2f - 0.2f / (float)card.Count * (float)i);
+                card[i].Card.SetDelay(0.2f - 0.2f / card.Count * i);
                 card[i].SetState(CardInfo.STATE.MOVE, true);
             }
         }
