@@ -775,7 +775,7 @@ namespace Battle
                 // stored total is changed at once on the next line, so logic reads the final value
                 // before the animation ends.
                 LeanTween.cancel(Card.gameObject);
-                LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                 {
                     Field.Instance.PowerParamUpdate(value, obj);
                 }).setOnUpdateParam((int)Info.PlayerType);
@@ -796,7 +796,7 @@ namespace Battle
             if (IsTarget(target_player, cardinfo)||IsBullet(cardinfo))
             {
                 LeanTween.cancel(Card.gameObject);
-                LeanTween.value(Card.gameObject, (float)target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                LeanTween.value(Card.gameObject, target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                 {
                     Field.Instance.PowerParamUpdate(value, obj);
                 }).setOnUpdateParam((int)Info.PlayerType);
@@ -817,7 +817,7 @@ namespace Battle
             if (IsAttack(current_player, cardinfo)||IsBullet(cardinfo))
             {
                 LeanTween.cancel(Card.gameObject);
-                LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                 {
                     Field.Instance.PowerParamUpdate(value, obj);
                 }).setOnUpdateParam((int)Info.PlayerType);
@@ -842,7 +842,7 @@ namespace Battle
                 if (IsAttack(current_player,cardinfo)||IsBullet(cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                      {
                          Field.Instance.PowerParamUpdate(value, obj);
                      }).setOnUpdateParam((int)Info.PlayerType);
@@ -852,7 +852,7 @@ namespace Battle
                 else if (IsTarget(target_player, cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                      {
                          Field.Instance.PowerParamUpdate(value, obj);
                      }).setOnUpdateParam((int)Info.PlayerType);
@@ -867,7 +867,7 @@ namespace Battle
                 if (IsTarget(target_player, cardinfo)||IsBullet(cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, target_player.TargetTotalPower, (float)target_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
@@ -877,7 +877,7 @@ namespace Battle
                 else if(IsAttack(current_player,cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
@@ -903,7 +903,7 @@ namespace Battle
                 if (IsAttack(current_player, cardinfo)||IsBullet(cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                      {
                          Field.Instance.PowerParamUpdate(value, obj);
                      }).setOnUpdateParam((int)Info.PlayerType);
@@ -912,7 +912,7 @@ namespace Battle
                 else if (IsTarget(target_player, cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)target_player.TargetTotalPower, (float)target_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, target_player.TargetTotalPower, (float)target_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                      {
                          Field.Instance.PowerParamUpdate(value, obj);
                      }).setOnUpdateParam((int)Info.PlayerType);
@@ -927,7 +927,7 @@ namespace Battle
                 if (IsTarget(target_player, cardinfo)||IsBullet(cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)target_player.TargetTotalPower, (float)target_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, target_player.TargetTotalPower, (float)target_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
@@ -937,7 +937,7 @@ namespace Battle
                 else if (IsAttack(current_player, cardinfo))
                 {
                     LeanTween.cancel(Card.gameObject);
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackTotalPower, (float)current_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
@@ -964,7 +964,7 @@ namespace Battle
             if (IsTarget(current_player, cardinfo)||IsBullet(cardinfo))
             {
                 LeanTween.cancel(cardinfo.Card.gameObject);
-                LeanTween.value(cardinfo.Card.gameObject, (float)current_player.TargetTotalPower, (float)current_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                LeanTween.value(cardinfo.Card.gameObject, current_player.TargetTotalPower, (float)current_player.TargetTotalPower + up_power, 0.4f).setOnUpdate((float value, object obj) =>
                 {
                     Field.Instance.PowerParamUpdate(value, obj);
                 }).setOnUpdateParam((int)cardinfo.PlayerType);
@@ -992,7 +992,7 @@ namespace Battle
                 if (IsTarget(current_player,cardinfo) || IsBullet(cardinfo))
                 {
                     LeanTween.cancel(cardinfo.Card.gameObject);
-                    LeanTween.value(cardinfo.Card.gameObject, (float)current_player.TargetTotalPower, (float)current_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(cardinfo.Card.gameObject, current_player.TargetTotalPower, (float)current_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)cardinfo.PlayerType);
@@ -1001,7 +1001,7 @@ namespace Battle
                 else if(IsAttack(target_player, cardinfo))
                 {
                     LeanTween.cancel(cardinfo.Card.gameObject);
-                    LeanTween.value(cardinfo.Card.gameObject, (float)target_player.AttackTotalPower, (float)target_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(cardinfo.Card.gameObject, target_player.AttackTotalPower, (float)target_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)cardinfo.PlayerType);
@@ -1014,7 +1014,7 @@ namespace Battle
                 if (IsAttack(target_player, cardinfo) || IsBullet(cardinfo))
                 {
                     LeanTween.cancel(cardinfo.Card.gameObject);
-                    LeanTween.value(cardinfo.Card.gameObject, (float)target_player.AttackTotalPower, (float)target_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(cardinfo.Card.gameObject, target_player.AttackTotalPower, (float)target_player.AttackTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)cardinfo.PlayerType);
@@ -1024,7 +1024,7 @@ namespace Battle
                 else if (IsTarget(current_player, cardinfo))
                 {
                     LeanTween.cancel(cardinfo.Card.gameObject);
-                    LeanTween.value(cardinfo.Card.gameObject, (float)current_player.TargetTotalPower, (float)current_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(cardinfo.Card.gameObject, current_player.TargetTotalPower, (float)current_player.TargetTotalPower - up_power, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.PowerParamUpdate(value, obj);
                     }).setOnUpdateParam((int)cardinfo.PlayerType);
@@ -1051,7 +1051,7 @@ namespace Battle
             {
                 if (IsAttack(current_player))
                 {
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackStrike, (float)current_player.AttackStrike - up_strike, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackStrike, (float)current_player.AttackStrike - up_strike, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.StrikeParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
@@ -1066,7 +1066,7 @@ namespace Battle
                 m_StrikeParamCnt++;
                 if (IsAttack(current_player))
                 {
-                    LeanTween.value(Card.gameObject, (float)current_player.AttackStrike, (float)current_player.AttackStrike + up_strike, 0.4f).setOnUpdate((float value, object obj) =>
+                    LeanTween.value(Card.gameObject, current_player.AttackStrike, (float)current_player.AttackStrike + up_strike, 0.4f).setOnUpdate((float value, object obj) =>
                     {
                         Field.Instance.StrikeParamUpdate(value, obj);
                     }).setOnUpdateParam((int)Info.PlayerType);
