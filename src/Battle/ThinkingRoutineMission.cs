@@ -140,7 +140,7 @@ namespace Battle
                 AICardScoreData score_data = Field.Instance.m_MissionData.GetAICardScore( m_AIPlayer.HandCard[ i ].SysID );
                 // Keeps one card of each redraw type. Duplicates, and cards of type NONE, are
                 // flagged for redraw.
-                if( type_flag[ (int)score_data.redraw_type ] || (int)score_data.redraw_type == (int)REDRAW_TYPE.NONE ) {
+                if( type_flag[ (int)score_data.redraw_type ] || score_data.redraw_type == REDRAW_TYPE.NONE ) {
                     log.SetFlag( i, true );
                 } else {
                     type_flag[ (int)score_data.redraw_type ] = true;
@@ -871,7 +871,7 @@ namespace Battle
 						break;
 					default:
 						// ライフを守る - 1 でドンピシャの場合と付け足す場合（HARD）を出しておく
-						m_GuardType = (GUARD)( m_AIPlayer.LifeCard.Count - strike <= 0 ? GUARD.PERFECT : GUARD.HARD );
+						m_GuardType = m_AIPlayer.LifeCard.Count - strike <= 0 ? GUARD.PERFECT : GUARD.HARD;
 						break;
 					}
 
@@ -1022,10 +1022,10 @@ namespace Battle
 			float rtn = 0.0f;
 			int lack_power = info.AssumedPower - target_info.Power;
 
-			rtn += (float)target_info.Power / 1000.0f * point_battle_power;
+			rtn += target_info.Power / 1000.0f * point_battle_power;
 			rtn += point_battle_num;
 			rtn += Field.Instance.m_MissionData.GetCommonScore( m_AIPlayer.LifeCard.Count ).break_score;
-			rtn -= (float)lack_power / 1000.0f * point_battle_power;
+			rtn -= lack_power / 1000.0f * point_battle_power;
 
 			return rtn;
 		}
@@ -1055,7 +1055,7 @@ namespace Battle
                 rtn += Field.Instance.m_MissionData.GetCommonScore( life_num ).life_score;
             }
 			if( lack_power > 0 ) {
-				rtn -= (float)lack_power / 1000.0f * point_battle_power;
+				rtn -= lack_power / 1000.0f * point_battle_power;
 			}
 			return rtn;
 		}
