@@ -230,7 +230,7 @@ namespace Battle
 							// Position dominates by a weight of 100 and PosIndex breaks ties; e.g.
 							// a hero against a character compares by Position alone, two
 							// characters by index. Null entries sort last.
-							return ((int)(a.PosIndex).CompareTo( b.PosIndex ) + ((int)a.Position).CompareTo((int)b.Position)*100 );
+							return ((a.PosIndex).CompareTo( b.PosIndex ) + ((int)a.Position).CompareTo((int)b.Position)*100 );
 						}
 					);
 					foreach( CardInfo info in m_SelectCard )

@@ -611,7 +611,7 @@ namespace Battle
         /// </summary>
         public void OpenErrorDialog(string text, System.Action comp_func) {
 
-            GameObject go = GameObject.Instantiate(m_CanvasDialogPrefab) as GameObject;
+            GameObject go = GameObject.Instantiate(m_CanvasDialogPrefab);
             go.transform.SetParent(m_TopCanvas.transform, false);
 			CanvasDialog canvas_dialog = go.GetComponent<CanvasDialog>();
 			canvas_dialog.SetSortingLayer("Top");

@@ -267,7 +267,7 @@ namespace Battle {
 		//--------------------------------------------
 		public bool IsState( STATE state ) {
 			UInt64 flag = (UInt64)state;	// キャストの警告を回避
-			return ( ( State & flag ) != (UInt64)0 );
+			return ( ( State & flag ) != 0 );
 		}
 
 		// is_update: the card's view is refreshed from its new state as well.
@@ -309,7 +309,7 @@ namespace Battle {
 			// example, REST alone gives "00010000 00000000 ...".
 			for( int cnt=0; cnt < 64; ++cnt ) {
 				if( cnt != 0 && cnt % 8 == 0 ) stb.Append(" ");
-				stb.Append( ( State & ( (UInt64)1 << cnt ) ) != (UInt64)0 ? "1" : "0" );
+				stb.Append( ( State & ( (UInt64)1 << cnt ) ) != 0 ? "1" : "0" );
 			}
 			return stb.ToString();
 		}

@@ -92,7 +92,7 @@ namespace Battle
 
 						// PosNum equals the life count after the draw, e.g. 5 when a fifth life
 						// card arrives.
-						Field.Instance.m_FieldUI.SetLifeNumber( (float)m_DrawCard.PosNum, m_DrawCard.PlayerType );
+						Field.Instance.m_FieldUI.SetLifeNumber( m_DrawCard.PosNum, m_DrawCard.PlayerType );
 						
 						m_DrawCnt++;
 						m_State = STATE.END;

@@ -226,7 +226,7 @@ namespace Battle
 								}
 								// The deck counter animates 0.1 seconds per card drawn, so 3 cards
 								// take 0.3 seconds.
-								LTDescr d = LeanTween.value( Card.gameObject, (float)temp_num, (float)current_player.Deck.GetRestNum(), 0.1f*m_DrawParam.m_Card );
+								LTDescr d = LeanTween.value( Card.gameObject, temp_num, current_player.Deck.GetRestNum(), 0.1f*m_DrawParam.m_Card );
 								d.setOnUpdate( Field.Instance.DeckParamUpdate );
 								d.setOnUpdateParam( Info.PlayerType );
 								

@@ -284,12 +284,12 @@ namespace Battle
 						// バレットがドロップしたことにより、バトル中パーツの攻撃力を下げる。
 						if( m_StateInfo.GetCurrentPlayerID() == current_player.Info.ID )
 						{
-							LeanTween.value(this.Card.gameObject, (float)current_player.TargetTotalPower, (float)(current_player.TargetTotalPower - deletePower), 0.4f).setOnUpdate( Field.Instance.PowerParamUpdate ).setOnUpdateParam( (int)target_player.HeroCard.PlayerType);
+							LeanTween.value(this.Card.gameObject, current_player.TargetTotalPower, current_player.TargetTotalPower - deletePower, 0.4f).setOnUpdate( Field.Instance.PowerParamUpdate ).setOnUpdateParam( (int)target_player.HeroCard.PlayerType);
 							current_player.TargetTotalPower = current_player.TargetTotalPower - deletePower;
 						}
 						else
 						{
-							LeanTween.value(this.Card.gameObject, (float)target_player.AttackTotalPower, (float)(target_player.AttackTotalPower- deletePower), 0.4f).setOnUpdate( Field.Instance.PowerParamUpdate ).setOnUpdateParam( (int)target_player.HeroCard.PlayerType);
+							LeanTween.value(this.Card.gameObject, target_player.AttackTotalPower, target_player.AttackTotalPower - deletePower, 0.4f).setOnUpdate( Field.Instance.PowerParamUpdate ).setOnUpdateParam( (int)target_player.HeroCard.PlayerType);
 							target_player.AttackTotalPower = target_player.AttackTotalPower - deletePower;
 						}
 

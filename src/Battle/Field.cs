@@ -1460,7 +1460,7 @@ namespace Battle
 			case BattleScene.SCREEN_SIZE_TYPE.STRETCH:
 				{
 					// Height over width, so 16:9 landscape gives 0.5625 and 4:3 gives 0.75.
-					float screenRatio = ( (float)Screen.height / (float)Screen.width );
+					float screenRatio = ( (float)Screen.height / Screen.width );
 					float a = ( (9.0f/16.0f) );//0.5625
 					float c = ( (3.0f/4.0f) );//0.75f
 					

@@ -59,7 +59,7 @@ namespace Battle
 				switch (size)
 				{
 				case BattleScene.SCREEN_SIZE_TYPE.WIDTH_LONG:
-					float aspect_now = (float)Screen.width / (float)Screen.height;
+					float aspect_now = (float)Screen.width / Screen.height;
 					float aspect_hd = (float)1280.0f / (float)720.0f;
 
 					// Side fills appear only when the screen is wider than 16:9; for example,

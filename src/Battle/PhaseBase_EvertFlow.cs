@@ -246,7 +246,7 @@ namespace Battle
                 // ALLY turns in the negative direction and the other side in the positive one.
                 // m_CardRotY keeps the absolute angle either way.
                 var tween = LeanTween.rotateAroundLocal(m_Card.gameObject, Vector3.up,
-                    (int)m_PlayerType == (int)Defines.PLAYER.ALLY ? -EVERT_SWIPE_ROT : EVERT_SWIPE_ROT,
+                    m_PlayerType == Defines.PLAYER.ALLY ? -EVERT_SWIPE_ROT : EVERT_SWIPE_ROT,
                     0.5f)
                     .setEase(LeanTweenType.easeOutExpo)
                     .setOnUpdate((float value) =>

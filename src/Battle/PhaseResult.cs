@@ -1254,7 +1254,7 @@ namespace Battle
 				m_TargetPlayer.LifeCard[i].PosIndex	= i;
 				m_TargetPlayer.LifeCard[i].PosNum	= m_DecTargetLife;
 			}
-			LTDescr decTween = LeanTween.value( m_Root, (float)(m_TargetPlayer.LifeCard.Count), (float)(m_TargetPlayer.LifeCard.Count - m_DecTargetLife), 0.1f * m_DecTargetLife );
+			LTDescr decTween = LeanTween.value( m_Root, m_TargetPlayer.LifeCard.Count, m_TargetPlayer.LifeCard.Count - m_DecTargetLife, 0.1f * m_DecTargetLife );
 			decTween.setOnUpdate( m_FieldUI.SetLifeNumber, null );
 			decTween.setOnUpdateParam( m_TargetPlayer.HeroCard.PlayerType );
 			decTween.setOnComplete( () =>
