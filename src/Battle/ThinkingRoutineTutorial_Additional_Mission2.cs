@@ -16,12 +16,12 @@ namespace Battle
         public ThinkingRoutineTutorial_Additional_Mission2() : base()
         {
             {
-                List<string> JoinTemp6 = new List<string>();
-                JoinTemp6.Add("162");
-                JoinTemp6.Add("163");
-                JoinTemp6.Add("154");
-                JoinTemp6.Add("157");
-                SpecialCardSysIDList = JoinTemp6;
+                List<string> sysIdList = new List<string>();
+                sysIdList.Add("162");
+                sysIdList.Add("163");
+                sysIdList.Add("154");
+                sysIdList.Add("157");
+                SpecialCardSysIDList = sysIdList;
             }
         }
         protected override void Init()
@@ -44,12 +44,12 @@ namespace Battle
         }
         protected override bool JudgeCharge(PlayLogInfo log)
         {
-            int num = this.m_AIPlayer.EnergyCard.Count;
+            int energy_card_num = this.m_AIPlayer.EnergyCard.Count;
             int thinkingParam_EnergyLowBorder = this.ThinkingParam_EnergyLowBorder;
             int thinkingParam_EnergyHighBorder = this.ThinkingParam_EnergyHighBorder;
             int thinkingParam_EnergyMaxBorder = this.ThinkingParam_EnergyMaxBorder;
             int thinkingParam_EnergyNoChargeHandCardBorder = this.ThinkingParam_EnergyNoChargeHandCardBorder;
-            bool flag = false;
+            bool doCharge = false;
             CardInfo cardInfo = null;
             // With this many or fewer cards in hand the AI never charges, whatever its charge
             // level.
@@ -60,54 +60,54 @@ namespace Battle
             switch (this.ThinkingLevel_Charge)
             {
                 case ThinkingRoutineJudgeBasedStandard.THINKING_LEVEL.LEVEL1:
-                    flag = false;
+                    doCharge = false;
                     break;
                 case ThinkingRoutineJudgeBasedStandard.THINKING_LEVEL.LEVEL2:
-                    if (num < thinkingParam_EnergyLowBorder)
+                    if (energy_card_num < thinkingParam_EnergyLowBorder)
                     {
-                        flag = true;
+                        doCharge = true;
                     }
                     else
                     {
-                        flag = false;
+                        doCharge = false;
                     }
                     break;
                 case ThinkingRoutineJudgeBasedStandard.THINKING_LEVEL.LEVEL3:
-                    if (num < thinkingParam_EnergyHighBorder)
+                    if (energy_card_num < thinkingParam_EnergyHighBorder)
                     {
-                        flag = true;
+                        doCharge = true;
                     }
                     else
                     {
-                        flag = false;
+                        doCharge = false;
                     }
                     break;
                 case ThinkingRoutineJudgeBasedStandard.THINKING_LEVEL.LEVEL4:
-                    if (num < thinkingParam_EnergyMaxBorder)
+                    if (energy_card_num < thinkingParam_EnergyMaxBorder)
                     {
-                        flag = true;
+                        doCharge = true;
                     }
                     else
                     {
-                        flag = false;
+                        doCharge = false;
                     }
                     break;
                 case ThinkingRoutineJudgeBasedStandard.THINKING_LEVEL.LEVEL5:
-                    flag = true;
+                    doCharge = true;
                     break;
             }
-            if (flag == true)
+            if (doCharge == true)
             {
-                List<CardInfo> source =
+                List<CardInfo> scoreList =
                               new List<CardInfo>(this.m_AIPlayer.HandCard);
                 List<CardInfo> purpose_card_info_list = new List<CardInfo>();
                 // Cards scoring zero or less are never charged; the favoured cards get zero in
                 // GetCardScoreForCharge, so they are kept in hand.
-                source.RemoveAll((CardInfo info) => {
+                scoreList.RemoveAll((CardInfo info) => {
                     return this.GetCardScoreForCharge(info) <= 0;
                 }
                 );
-                purpose_card_info_list.AddRange(source);
+                purpose_card_info_list.AddRange(scoreList);
                 purpose_card_info_list.Sort(
                            (CardInfo x, CardInfo y) => {
                                // Ascending order puts the lowest-scoring card first, so the least
@@ -249,27 +249,27 @@ namespace Battle
             {
                 return false;
             }
-            bool flag = false;
-            CardInfo x_card_info = null;
+            bool attackFound = false;
+            CardInfo attack_info = null;
             CardInfo target_info = null;
-            List<CardInfo> cardInfos = new List<CardInfo>();
-            List<CardInfo> list = new List<CardInfo>();
-            cardInfos.AddRange(this.m_AIPlayer.CharacterCard);
-            cardInfos.Add(this.m_AIPlayer.HeroCard);
-            list.AddRange(this.m_TargetPlayer.CharacterCard);
-            list.Add(this.m_TargetPlayer.HeroCard);
+            List<CardInfo> ownCharacterList = new List<CardInfo>();
+            List<CardInfo> targetCharacterList = new List<CardInfo>();
+            ownCharacterList.AddRange(this.m_AIPlayer.CharacterCard);
+            ownCharacterList.Add(this.m_AIPlayer.HeroCard);
+            targetCharacterList.AddRange(this.m_TargetPlayer.CharacterCard);
+            targetCharacterList.Add(this.m_TargetPlayer.HeroCard);
             List<CardInfo> cardListByAttackable =
-                       this.GetCardListByAttackable(cardInfos);
+                       this.GetCardListByAttackable(ownCharacterList);
             // If any attacker can finish the opponent's leader, the AI looks only at those
             // finishing attacks and ignores every other target.
-            bool flag2 =
+            bool isFinalAttack =
                   cardListByAttackable.Find(
                      (CardInfo info) => {
                          return this.IsFinalAttack(
                         info, this.m_TargetPlayer.HeroCard);
                      }
                   ) != null;
-            if (flag2 == true)
+            if (isFinalAttack == true)
             {
                 CardInfo target_card_info = this.m_TargetPlayer.HeroCard;
                 cardListByAttackable.RemoveAll(
@@ -292,9 +292,9 @@ namespace Battle
                     if (target_card_info.IsAbleAttackTarget(
                                  this.m_AIPlayer, this.m_TargetPlayer, info))
                     {
-                        x_card_info = info;
+                        attack_info = info;
                         target_info = target_card_info;
-                        flag = true;
+                        attackFound = true;
                         break;
                     }
                 }
@@ -318,7 +318,7 @@ namespace Battle
                 {
                     CardInfo attack_card_info = current;
                     List<CardInfo> cardListByTargetable =
-                              this.GetCardListByTargetable(list, attack_card_info);
+                              this.GetCardListByTargetable(targetCharacterList, attack_card_info);
                     cardListByTargetable.Sort(
                                  (CardInfo x, CardInfo y) => {
                                      return -this.GetCardScoreForTarget(x).CompareTo(
@@ -349,7 +349,7 @@ namespace Battle
                         }
                         else
                         {
-                            CardInfo cardInfo2 =
+                            CardInfo highCostTarget =
                                   cardListByTargetable.Find(
                                  (CardInfo target) => {
                                      return target.Cost >= 3;
@@ -358,7 +358,7 @@ namespace Battle
                             // Otherwise targets with cost 3 or more are preferred; leaders are
                             // kept beside them, and cheaper characters are only attacked when no
                             // such target exists.
-                            if (cardInfo2 != null)
+                            if (highCostTarget != null)
                             {
                                 cardListByTargetable.RemoveAll(
                                              (CardInfo target) => {
@@ -368,13 +368,13 @@ namespace Battle
                             }
                             else
                             {
-                                CardInfo cardInfo3 =
+                                CardInfo leaderTarget =
                                       cardListByTargetable.Find(
                                      (CardInfo target) => {
                                          return target.IsLeaderCard();
                                      }
                                   );
-                                if (cardInfo3 != null)
+                                if (leaderTarget != null)
                                 {
                                     cardListByTargetable.RemoveAll(
                                                  (CardInfo target) => {
@@ -391,13 +391,13 @@ namespace Battle
                         // leader if it is reachable.
                         if (this.m_AIPlayer.HeroCard.IsEvert() == true)
                         {
-                            CardInfo cardInfo4 =
+                            CardInfo leaderTarget =
                                   cardListByTargetable.Find(
                                  (CardInfo target) => {
                                      return target.IsLeaderCard();
                                  }
                               );
-                            if (cardInfo4 != null)
+                            if (leaderTarget != null)
                             {
                                 cardListByTargetable.RemoveAll(
                                              (CardInfo target) => {
@@ -407,18 +407,18 @@ namespace Battle
                             }
                         }
                     }
-                    foreach (CardInfo current2 in cardListByTargetable)
+                    foreach (CardInfo target_card_info in cardListByTargetable)
                     {
-                        if (current2.IsAbleAttackTarget(
+                        if (target_card_info.IsAbleAttackTarget(
                                      this.m_AIPlayer, this.m_TargetPlayer, attack_card_info))
                         {
-                            x_card_info = attack_card_info;
-                            target_info = current2;
-                            flag = true;
+                            attack_info = attack_card_info;
+                            target_info = target_card_info;
+                            attackFound = true;
                             break;
                         }
                     }
-                    if (flag == true)
+                    if (attackFound == true)
                     {
                         break;
                     }
@@ -426,12 +426,12 @@ namespace Battle
             }
             // The legality is checked again before writing the log, because both branches can
             // leave the pair unset.
-            if (x_card_info != null && target_info != null &&
-                target_info.IsAbleAttackTarget(this.m_AIPlayer, this.m_TargetPlayer, x_card_info))
+            if (attack_info != null && target_info != null &&
+                target_info.IsAbleAttackTarget(this.m_AIPlayer, this.m_TargetPlayer, attack_info))
             {
                 log.LogType = PlayLogInfo.TYPE.BATTLE_SELECT;
-                log.Param[0] = (int)x_card_info.Position;
-                log.Param[1] = x_card_info.PosIndex;
+                log.Param[0] = (int)attack_info.Position;
+                log.Param[1] = attack_info.PosIndex;
                 log.Param[2] = (int)target_info.Position;
                 log.Param[3] = target_info.PosIndex;
                 return true;
@@ -442,54 +442,54 @@ namespace Battle
         {
             int thinkingParam_BulletHandCardBorder = 0;
             int thinkingParam_BulletCharacterCardBorder = 0;
-            int num = 0;
+            int combatTrickCardBorder = 0;
             thinkingParam_BulletHandCardBorder = this.ThinkingParam_BulletHandCardBorder;
             thinkingParam_BulletCharacterCardBorder = this.ThinkingParam_BulletCharacterCardBorder;
-            num = 0;
+            combatTrickCardBorder = 0;
             CardInfo cardInfo = null;
             CardInfo attackCard = this.m_AIPlayer.AttackCard;
             CardInfo targetCard = this.m_AIPlayer.TargetCard;
-            int comboPower = this.GetComboPower(this.m_AIPlayer.BulletCard);
-            int comboPower2 = this.GetComboPower(this.m_TargetPlayer.BulletCard);
-            int num2 = attackCard.Power + comboPower;
-            int num3 = targetCard.Power + comboPower2;
+            int ownComboPower = this.GetComboPower(this.m_AIPlayer.BulletCard);
+            int targetComboPower = this.GetComboPower(this.m_TargetPlayer.BulletCard);
+            int ownPower = attackCard.Power + ownComboPower;
+            int targetPower = targetCard.Power + targetComboPower;
             // The defender's assumed combo is only folded in when this attack would finish the
             // opponent, so the AI plans against the worst case just for the lethal swing.
-            int num4 = this.GetAssumedComboPower(this.m_TargetPlayer, attackCard, targetCard) + num3;
-            bool flag = this.IsFinalAttack(attackCard, targetCard);
-            if (flag == true)
+            int assumedTargetPower = this.GetAssumedComboPower(this.m_TargetPlayer, attackCard, targetCard) + targetPower;
+            bool isFinalAttack = this.IsFinalAttack(attackCard, targetCard);
+            if (isFinalAttack == true)
             {
-                num3 = num4;
+                targetPower = assumedTargetPower;
             }
             // The margin stays at zero, so an attacker that already equals or beats the defender's
             // total never adds a combo card.
-            if (num2 >= num3 + num)
+            if (ownPower >= targetPower + combatTrickCardBorder)
             {
                 return false;
             }
-            bool flag2 = false;
+            bool needBullet = false;
             // The need for a combo is only judged when no combo card has been played yet; once one
             // is down, the AI keeps adding cards.
-            if (comboPower == 0)
+            if (ownComboPower == 0)
             {
                 if (this.m_AIPlayer.HeroCard.IsEvert() == true)
                 {
-                    flag2 = true;
+                    needBullet = true;
                 }
                 else
                 {
                     if (this.m_AIPlayer.HandCard.Count >= thinkingParam_BulletHandCardBorder &&
                         this.m_AIPlayer.CharacterCard.Count >= thinkingParam_BulletCharacterCardBorder)
                     {
-                        flag2 = true;
+                        needBullet = true;
                     }
                 }
-                if (flag == true)
+                if (isFinalAttack == true)
                 {
-                    flag2 = true;
+                    needBullet = true;
                 }
             }
-            if (flag2 == true || comboPower > 0)
+            if (needBullet == true || ownComboPower > 0)
             {
                 List<CardInfo> purpose_card_info_list = new List<CardInfo>();
                 purpose_card_info_list.AddRange(this.m_AIPlayer.HandCard);
@@ -506,7 +506,7 @@ namespace Battle
                         );
                 // For a finishing attack, cards with no bullet score are kept as candidates so
                 // that any usable card can push the attack through.
-                if (flag == false)
+                if (isFinalAttack == false)
                 {
                     purpose_card_info_list.RemoveAll(
                                (CardInfo info) => {
@@ -523,7 +523,7 @@ namespace Battle
                 // If playing every remaining candidate still cannot push the attacker's total
                 // above the defender's, no card is spent; for example attacker 10000 plus
                 // candidates 5000 against defender 20000 gives up.
-                if (num3 > num2 + this.GetComboPower(purpose_card_info_list))
+                if (targetPower > ownPower + this.GetComboPower(purpose_card_info_list))
                 {
                     return false;
                 }
@@ -568,64 +568,64 @@ namespace Battle
             CardInfo cardInfo = null;
             CardInfo attackCard = this.m_TargetPlayer.AttackCard;
             CardInfo targetCard = this.m_TargetPlayer.TargetCard;
-            int comboPower = this.GetComboPower(this.m_TargetPlayer.BulletCard);
-            int comboPower2 = this.GetComboPower(this.m_AIPlayer.BulletCard);
-            int num = attackCard.Power + comboPower;
-            int num2 = targetCard.Power + comboPower2;
-            int num3 = this.GetAssumedComboPower(this.m_AIPlayer, attackCard, targetCard) + num2;
-            bool flag = this.IsDeadlyAttack(attackCard, targetCard);
+            int attackComboPower = this.GetComboPower(this.m_TargetPlayer.BulletCard);
+            int targetComboPower = this.GetComboPower(this.m_AIPlayer.BulletCard);
+            int attackPower = attackCard.Power + attackComboPower;
+            int targetPower = targetCard.Power + targetComboPower;
+            int assumedTargetPower = this.GetAssumedComboPower(this.m_AIPlayer, attackCard, targetCard) + targetPower;
+            bool isDeadlyAttack = this.IsDeadlyAttack(attackCard, targetCard);
             // When the defender already beats the attacker's total, no combo is needed; equal
             // power falls through, so a tie still counts as needing defense.
-            if (num2 > num)
+            if (targetPower > attackPower)
             {
                 return false;
             }
-            if (num2 > num)
+            if (targetPower > attackPower)
             {
                 return false;
             }
-            bool flag2 = false;
-            if (comboPower2 == 0)
+            bool needDefense = false;
+            if (targetComboPower == 0)
             {
                 if (this.m_AIPlayer.HandCard.Count >= thinkingParam_DefenseHandCardBorder ||
                     this.m_AIPlayer.CharacterCard.Count >= thinkingParam_DefenseCharacterCardBorder)
                 {
-                    flag2 = true;
+                    needDefense = true;
                 }
                 if (this.m_AIPlayer.CharacterCard.Count <=
                     thinkingParam_DefenseCharacterCardBorder && targetCard.IsBattleCard() == true)
                 {
-                    flag2 = true;
+                    needDefense = true;
                 }
                 if (this.m_AIPlayer.LifeCard.Count <= thinkingParam_DefenseLifeBorder &&
                     targetCard.IsLeaderCard() == true)
                 {
-                    flag2 = true;
+                    needDefense = true;
                 }
-                if (flag == true)
+                if (isDeadlyAttack == true)
                 {
-                    flag2 = true;
+                    needDefense = true;
                 }
                 // If the attacker would still match or beat even the assumed best defense,
                 // spending a card is pointless; later checks can still override this.
-                if (num >= num3)
+                if (attackPower >= assumedTargetPower)
                 {
-                    flag2 = false;
+                    needDefense = false;
                 }
                 // A critical attacker always forces a defense attempt, even after the
                 // assumed-power check above ruled it out.
                 if (this.m_TargetPlayer.AttackCard.IsOwnSkill(SKILL_TYPE.CRITICAL) == true)
                 {
-                    flag2 = true;
+                    needDefense = true;
                 }
                 // A target that cannot be knocked out never needs defending, and this check runs
                 // last so it wins over every earlier flag.
                 if (this.m_TargetPlayer.TargetCard.IsState(CardInfo.STATE.KO_DISABLED) == true)
                 {
-                    flag2 = false;
+                    needDefense = false;
                 }
             }
-            if (flag2 == true || comboPower2 > 0)
+            if (needDefense == true || targetComboPower > 0)
             {
                 List<CardInfo> purpose_card_info_list = new List<CardInfo>();
                 purpose_card_info_list.AddRange(this.m_AIPlayer.HandCard);
@@ -635,7 +635,7 @@ namespace Battle
                                return !info.IsPossibleBullet(this.m_AIPlayer, attackCard, targetCard);
                            }
                         );
-                if (flag == false)
+                if (isDeadlyAttack == false)
                 {
                     purpose_card_info_list.RemoveAll(
                                (CardInfo info) => {
@@ -662,7 +662,7 @@ namespace Battle
                               this.GetCardScoreForDefense(y));
                            }
                         );
-                if (num >= num2 + this.GetComboPower(purpose_card_info_list))
+                if (attackPower >= targetPower + this.GetComboPower(purpose_card_info_list))
                 {
                     return false;
                 }
@@ -695,7 +695,7 @@ namespace Battle
                    PlayLogInfo log, SkillFlow skill_flow)
         {
             SkillBase skillBase = null;
-            SkillBase skillBase2 =
+            SkillBase evolutionSkill =
                   skill_flow.IsExecuteEvolutionSkill(
                  this.m_AIPlayer.HeroCard.Card, this.m_AIPlayer);
             // Evolution only happens when more energy cards are held than can currently be
@@ -705,9 +705,9 @@ namespace Battle
             {
                 return false;
             }
-            if (skillBase2 != null)
+            if (evolutionSkill != null)
             {
-                skillBase = skillBase2;
+                skillBase = evolutionSkill;
             }
             if (skillBase != null)
             {
@@ -718,8 +718,8 @@ namespace Battle
         }
         protected override bool JudgeUseSkillUpgrade(PlayLogInfo log, SkillFlow skill_flow)
         {
-            CardInfo cardInfo = null;
-            CardInfo cardInfo2 = null;
+            CardInfo upgradeCardInfo = null;
+            CardInfo targetCardInfo = null;
             DefaultUpgrade defaultUpgrade = null;
             List<CardInfo> cardListByExecutableSkillType =
                        this.GetCardListByExecutableSkillType(
@@ -740,57 +740,57 @@ namespace Battle
                               this.GetCardScoreForUpgrade(y, skill_flow));
                        }
                     );
-            foreach (CardInfo current in cardListByExecutableSkillType)
+            foreach (CardInfo info in cardListByExecutableSkillType)
             {
-                cardInfo = current;
+                upgradeCardInfo = info;
                 defaultUpgrade = skill_flow.IsExecuteUpgradeSkill(
-                              current.Card, this.m_AIPlayer) as DefaultUpgrade;
+                              info.Card, this.m_AIPlayer) as DefaultUpgrade;
                 break;
             }
-            if (cardInfo != null && defaultUpgrade != null)
+            if (upgradeCardInfo != null && defaultUpgrade != null)
             {
-                List<CardInfo> list = null;
+                List<CardInfo> targetList = null;
                 switch (defaultUpgrade.TargetType)
                 {
                     case DefaultUpgrade.TARGET_TYPE.CHARA_ID:
-                        list = this.GetCardListByCharName(
+                        targetList = this.GetCardListByCharName(
                               this.m_AIPlayer.CharacterCard, defaultUpgrade.TargetName);
                         break;
                     case DefaultUpgrade.TARGET_TYPE.SYS_ID:
-                        list = new List<CardInfo>();
+                        targetList = new List<CardInfo>();
                         for (int i = 0; i < this.m_AIPlayer.CharacterCard.Count; i++)
                         {
                             if (this.m_AIPlayer.CharacterCard[i].SysID ==
                                 defaultUpgrade.TargetSysID)
                             {
-                                list.Add(this.m_AIPlayer.CharacterCard[i]);
+                                targetList.Add(this.m_AIPlayer.CharacterCard[i]);
                             }
                         }
                         break;
                 }
                 // If the upgrade has any target type other than these two, list stays null and
                 // this sort throws.
-                list.Sort(
+                targetList.Sort(
                               (CardInfo x, CardInfo y) => {
                                   return this.GetCardScoreForUpgrade(x, skill_flow).CompareTo(
                                  this.GetCardScoreForUpgrade(y, skill_flow));
                               }
                            );
-                foreach (CardInfo info in list)
+                foreach (CardInfo info in targetList)
                 {
-                    cardInfo2 = info;
+                    targetCardInfo = info;
                     break;
                 }
             }
-            if (cardInfo != null && cardInfo2 != null && defaultUpgrade != null)
+            if (upgradeCardInfo != null && targetCardInfo != null && defaultUpgrade != null)
             {
                 log.LogType = PlayLogInfo.TYPE.UPGRADE;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
-                log.Param[2] = (int)cardInfo2.Position;
+                log.Param[0] = (int)upgradeCardInfo.Position;
+                log.Param[1] = upgradeCardInfo.PosIndex;
+                log.Param[2] = (int)targetCardInfo.Position;
                 // Param 0 and 1 hold the upgrade card, and Param 2 and 3 hold the character being
                 // upgraded.
-                log.Param[3] = cardInfo2.PosIndex;
+                log.Param[3] = targetCardInfo.PosIndex;
                 if (!this.PayUpgradeCost(log, defaultUpgrade))
                 {
                     log.LogType = PlayLogInfo.TYPE.NONE;
@@ -831,11 +831,11 @@ namespace Battle
                               this.GetCardScoreForUnionSkill(y, skill_flow));
                        }
                     );
-            foreach (CardInfo current in cardListByExecutableSkillType)
+            foreach (CardInfo info in cardListByExecutableSkillType)
             {
-                cardInfo = current;
+                cardInfo = info;
                 defaultUnion = skill_flow.IsExecuteUnionSkill(
-                              current.Card, this.m_AIPlayer) as DefaultUnion;
+                              info.Card, this.m_AIPlayer) as DefaultUnion;
                 break;
             }
             if (cardInfo != null && defaultUnion != null)
@@ -881,12 +881,12 @@ namespace Battle
             {
                 return false;
             }
-            bool flag = false;
+            bool isCounterTarget = false;
             // This reads the opponent's most recent character; with no characters the index is -1
             // and the lookup throws.
-            int num =
+            int lastIndex =
                   this.m_TargetPlayer.CharacterCard.Count - 1;
-            string sysId = this.m_TargetPlayer.CharacterCard[num].SysID;
+            string sysId = this.m_TargetPlayer.CharacterCard[lastIndex].SysID;
             // The counter skill is only used when that last character is one of these cards.
             switch (sysId)
             {
@@ -896,19 +896,19 @@ namespace Battle
                 case "130":
                 case "132":
                 case "133":
-                    flag = true;
+                    isCounterTarget = true;
                     break;
             }
-            if (flag == true)
+            if (isCounterTarget == true)
             {
                 cardListByExecutableSkillType.Sort(
                               (CardInfo x, CardInfo y) => {
                                   return this.GetCardScore(x).CompareTo(this.GetCardScore(y));
                               }
                            );
-                foreach (CardInfo current in cardListByExecutableSkillType)
+                foreach (CardInfo info in cardListByExecutableSkillType)
                 {
-                    cardInfo = current;
+                    cardInfo = info;
                     break;
                 }
             }
@@ -1127,15 +1127,15 @@ namespace Battle
         }
         protected override int GetCardScoreForBullet(CardInfo card_info)
         {
-            int num = 0;
+            int score = 0;
             CardInfo attackCard = this.m_AIPlayer.AttackCard;
-            num = this.GetCardScore(card_info);
+            score = this.GetCardScore(card_info);
             string sysId = card_info.SysID;
             switch (sysId)
             {
                 case "147":
                     {
-                        CardInfo cardInfo =
+                        CardInfo partner =
                               this.m_AIPlayer.CharacterCard.Find(
                                     (CardInfo x) => {
                                         // This card is only a combo candidate while one of these
@@ -1144,71 +1144,71 @@ namespace Battle
                                                x.SysID == "138" || x.SysID == "146";
                                     }
                                  );
-                        if (cardInfo != null)
+                        if (partner != null)
                         {
                         }
                         else
                         {
-                            num = 0;
+                            score = 0;
                         }
                         break;
                     }
                 case "138":
                     {
-                        CardInfo cardInfo2 =
+                        CardInfo partner =
                               this.m_AIPlayer.CharacterCard.Find(
                                     (CardInfo x) => {
                                         return x.SysID == "138" || x.SysID == "136" || x.SysID == "137";
                                     }
                                  );
-                        if (cardInfo2 != null)
+                        if (partner != null)
                         {
                         }
                         else
                         {
-                            num = 0;
+                            score = 0;
                         }
                         break;
                     }
                 case "136":
                 case "137":
-                    num = 0;
+                    score = 0;
                     break;
             }
-            int num2 = 0;
+            int powerBorder = 0;
             // Strong characters are kept out of combos; the line is 15000 power against an evolved
             // leader and 10000 otherwise.
             if (this.m_TargetPlayer.HeroCard.IsEvert() == true)
             {
-                num2 = 15000;
+                powerBorder = 15000;
             }
             else
             {
-                num2 = 10000;
+                powerBorder = 10000;
             }
             if (card_info.Position == CardInfo.POSITION.CHARACTER &&
-                card_info.Power >= num2)
+                card_info.Power >= powerBorder)
             {
-                num = 0;
+                score = 0;
             }
-            return num;
+            return score;
         }
         protected override int GetCardScoreForDefense(CardInfo card_info)
         {
-            int num = base.GetCardScoreForDefense(card_info);
-            int num2 = 0;
+            int score = base.GetCardScoreForDefense(card_info);
+            int powerBorder = 0;
             if (this.m_TargetPlayer.HeroCard.IsEvert() == true)
             {
-                num2 = 15000;
+                powerBorder = 15000;
             }
             else
             {
-                num2 = 10000;
+                powerBorder = 10000;
             }
             if (card_info.Position == CardInfo.POSITION.CHARACTER &&
-                card_info.Power >= num2)
+                card_info.Power >= powerBorder)
             {
-                num = 0;
+                score = 0;
             }
             string sysId = card_info.SysID;
             switch (sysId)
@@ -1218,15 +1218,15 @@ namespace Battle
                 case "165":
                 case "166":
                 case "167":
-                    num += 1000;
+                    score += 1000;
                     break;
                 // Every card except these five scores zero for defense, so only they are ever used
                 // to defend outside a deadly attack.
                 default:
-                    num = 0;
+                    score = 0;
                     break;
             }
-            return num;
+            return score;
         }
         protected override int GetCardScoreForActivatedMainSkill(CardInfo card_info, SkillFlow skill_flow)
         {
@@ -1339,15 +1339,15 @@ namespace Battle
             {
                 return -1;
             }
-            int num =
+            int score =
                   base.GetCardScoreForActivatedBulletSkill(card_info, skill_flow);
             if (skillBase.GetType() == typeof(Battle.Skill_NA_0153.Activated))
             {
-                num =
+                score =
                 this.IsExecuteActivatedBulletSkill_0153_Activated(
                        skillBase as Battle.Skill_NA_0153.Activated);
             }
-            return num;
+            return score;
         }
         protected override int GetCardScoreForActivatedDefenseSkill(CardInfo card_info, SkillFlow skill_flow)
         {
@@ -1410,30 +1410,30 @@ namespace Battle
             {
                 return -1;
             }
-            int num = 0;
-            num = this.GetCardScore(card_info);
-            CardInfo cardInfo =
+            int score = 0;
+            score = this.GetCardScore(card_info);
+            CardInfo card162 =
                   this.m_AIPlayer.CharacterCard.Find(
                         (CardInfo x) => {
                             return x.SysID == "162";
                         }
                      );
             // While card 162 stands on the field and is not resting, every upgrade scores zero.
-            if (cardInfo != null && cardInfo.IsState(CardInfo.STATE.REST) == false)
+            if (card162 != null && card162.IsState(CardInfo.STATE.REST) == false)
             {
                 return 0;
             }
-            return num;
+            return score;
         }
         protected int IsExecuteActivatedMainSkill_0152_Activated(
                    Battle.Skill_NA_0152.Activated skill)
         {
-            int b = 0;
+            int score = 0;
             string[] drop_list = null;
-            int num2 = this.m_AIPlayer.EnergyCard.Count;
+            int energy_card_num = this.m_AIPlayer.EnergyCard.Count;
             // With exactly one energy card the preferred drop order changes, but the score only
             // depends on whether any listed card is in hand.
-            if (num2 != 1)
+            if (energy_card_num != 1)
             {
                 drop_list = new string[] {
                        "159",
@@ -1459,11 +1459,11 @@ namespace Battle
                            }
                         ) != null)
                 {
-                    b = 10000;
+                    score = 10000;
                     break;
                 }
             }
-            return b;
+            return score;
         }
         protected int IsExecuteActivatedMainSkill_0154_Activated(
                    Battle.Skill_NA_0154.Activated skill)
@@ -1499,21 +1499,21 @@ namespace Battle
                    Battle.Skill_NA_0160.Activated skill)
         {
             int result = 10000;
-            int num = 0;
-            int num2 = 0;
+            int vegetaCount = 0;
+            int gokuCount = 0;
             for (int i = 0; i < this.m_AIPlayer.DropCard.Count; i++)
             {
                 if (CardTable.IsContainChar(
                     this.m_AIPlayer.DropCard[i].CharaID, "ベジータ:Br"))
                 {
-                    num++;
+                    vegetaCount++;
                 }
                 else
                 {
                     if (CardTable.IsContainChar(
                         this.m_AIPlayer.DropCard[i].CharaID, "孫悟空:Br"))
                     {
-                        num2++;
+                        gokuCount++;
                     }
                     else
                     {
@@ -1521,7 +1521,7 @@ namespace Battle
                 }
             }
             // The skill needs at least one of each of the two named characters in the drop pile.
-            if (num == 0 || num2 == 0)
+            if (vegetaCount == 0 || gokuCount == 0)
             {
                 return 0;
             }
@@ -1554,47 +1554,47 @@ namespace Battle
                    Battle.Skill_NA_0161.Activated skill)
         {
             int result = 10000;
-            int num = 0;
-            int num2 = 0;
+            int vegetaCount = 0;
+            int gokuCount = 0;
             for (int i = 0; i < this.m_AIPlayer.DropCard.Count; i++)
             {
                 if (CardTable.IsContainChar(
                     this.m_AIPlayer.DropCard[i].CharaID, "ベジータ:Br"))
                 {
-                    num++;
+                    vegetaCount++;
                 }
                 else
                 {
                     if (CardTable.IsContainChar(
                         this.m_AIPlayer.DropCard[i].CharaID, "孫悟空:Br"))
                     {
-                        num2++;
+                        gokuCount++;
                     }
                     else
                     {
                     }
                 }
             }
-            if (num == 0 || num2 == 0)
+            if (vegetaCount == 0 || gokuCount == 0)
             {
                 return 0;
             }
             if (skill.Info.IsState(CardInfo.STATE.REST) == true)
             {
-                bool flag = false;
+                bool hasStrongTarget = false;
                 for (int j = 0; j < this.m_TargetPlayer.CharacterCard.Count; j++)
                 {
                     if (this.m_TargetPlayer.CharacterCard[j].IsState(CardInfo.STATE.FIELD) == false)
                     {
                         if (this.m_TargetPlayer.CharacterCard[j].Power >= 10000)
                         {
-                            flag = true;
+                            hasStrongTarget = true;
                         }
                     }
                 }
                 // A resting card skips the skill when no opposing character has 10000 or more
                 // power and the opponent still has more than 4 life cards.
-                if (flag == false && this.m_TargetPlayer.LifeCard.Count > 4)
+                if (hasStrongTarget == false && this.m_TargetPlayer.LifeCard.Count > 4)
                 {
                     return 0;
                 }
@@ -1634,23 +1634,23 @@ namespace Battle
                    Battle.Skill_NA_0153.Activated skill)
         {
             int result = 10000;
-            int num = 0;
-            int num2 = 0;
+            int gokuCount = 0;
+            int vegetaCount = 0;
             for (int i = 0; i < this.m_AIPlayer.DropCard.Count; i++)
             {
                 if (CardTable.IsContainChar(
                     this.m_AIPlayer.DropCard[i].CharaID, "孫悟空:Br"))
                 {
-                    num++;
+                    gokuCount++;
                 }
                 if (CardTable.IsContainChar(
                     this.m_AIPlayer.DropCard[i].CharaID, "ベジータ:Br"))
                 {
-                    num2++;
+                    vegetaCount++;
                 }
             }
             // The bullet skill needs at least two of each named character in the drop pile.
-            if (num >= 2 && num2 >= 2)
+            if (gokuCount >= 2 && vegetaCount >= 2)
             {
             }
             else
@@ -1698,13 +1698,13 @@ namespace Battle
                    Battle.Skill_NA_0163.Union skill)
         {
             int result = 1000;
-            CardInfo cardInfo =
+            CardInfo card162 =
                   this.m_AIPlayer.CharacterCard.Find(
                         (CardInfo x) => {
                             return x.SysID == "162";
                         }
                      );
-            if (cardInfo != null && cardInfo.IsState(CardInfo.STATE.REST) == false)
+            if (card162 != null && card162.IsState(CardInfo.STATE.REST) == false)
             {
                 return 0;
             }
@@ -1797,28 +1797,28 @@ namespace Battle
         }
         protected override List<CardInfo> GetCardListByUseableCard(List<CardInfo> card_list, ThinkingRoutineJudgeBased.THINKING_PHASE phase = ThinkingRoutineJudgeBased.THINKING_PHASE.NONE)
         {
-            List<CardInfo> list =
+            List<CardInfo> cardList =
                   new List<CardInfo>();
-            foreach (CardInfo current in card_list)
+            foreach (CardInfo info in card_list)
             {
                 bool flag = false;
-                switch (current.Position)
+                switch (info.Position)
                 {
                     case CardInfo.POSITION.HAND:
-                        flag = this.m_AIPlayer.IsOKPayCost(current);
+                        flag = this.m_AIPlayer.IsOKPayCost(info);
                         break;
                     case CardInfo.POSITION.ENERGY:
-                        flag = current.IsSelectableEnergy();
+                        flag = info.IsSelectableEnergy();
                         break;
                     default:
                         break;
                 }
                 if (flag == true)
                 {
-                    list.Add(current);
+                    cardList.Add(info);
                 }
             }
-            return list;
+            return cardList;
         }
         protected bool PayUnionCost(
                    PlayLogInfo log, DefaultUnion union_skill)
@@ -1827,9 +1827,9 @@ namespace Battle
                   this.m_AIPlayer.GetPayCostCardList(
                         this.m_AIPlayer.EnergyCard, union_skill.CostList, true);
             log.ClearFlag();
-            foreach (int current in payCostCardList)
+            foreach (int index in payCostCardList)
             {
-                log.SetFlag(current, true);
+                log.SetFlag(index, true);
             }
             // A union with zero total cost counts as paid even though no energy is flagged.
             return payCostCardList.Count > 0 || union_skill.CostList.TotalCost == 0;
@@ -1838,12 +1838,12 @@ namespace Battle
                    StateInfo.PHASE phase, int phase_state)
         {
             ThinkingRoutineTutorial_Additional_Mission2.PREPARE_STEP
-            pREPARE_STEP =
+            step =
                   (ThinkingRoutineTutorial_Additional_Mission2.PREPARE_STEP)
                   ThinkingRoutineTutorial_Additional_Mission2.s_MainStep;
             // The dialog opens once, at mulligan sub-state 5; the step is static, so Init resets
             // it for each new battle.
-            if (pREPARE_STEP == ThinkingRoutineTutorial_Additional_Mission2.PREPARE_STEP.TUTORIAL_1 &&
+            if (step == ThinkingRoutineTutorial_Additional_Mission2.PREPARE_STEP.TUTORIAL_1 &&
                 phase == StateInfo.PHASE.PREPARE && phase_state == 5)
             {
                 // Advancing the step before opening keeps the dialog from being shown twice.
