@@ -180,21 +180,21 @@ namespace Battle
                     {
                         // All hero move, rotate and scale tweens share this 0.8s duration, so the
                         // two heroes land together.
-                        float num = 0.8f;
-                        this.m_PlayHeroCard.SetMoveTweenLocal(this.m_PlayHeroCard.GetPositionPos(this.m_PlayHeroCard.Info), num, 0f, true, delegate
+                        float heroMoveTime = 0.8f;
+                        this.m_PlayHeroCard.SetMoveTweenLocal(this.m_PlayHeroCard.GetPositionPos(this.m_PlayHeroCard.Info), heroMoveTime, 0f, true, delegate
                         {
                             this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.CONTROL, false);
                             this.m_PlayPlayer.HeroCard.SetState(CardInfo.STATE.MOVE, true);
                         });
-                        this.m_PlayHeroCard.SetRotateTween(this.m_PlayHeroCard.GetPositionRotate(this.m_PlayHeroCard.Info), num, 0f, false, null);
-                        this.m_PlayHeroCard.SetScaleTween(this.m_PlayHeroCard.GetPositionScale(this.m_PlayHeroCard.Info), num, 0f, null);
-                        this.m_EnemyHeroCard.SetMoveTweenLocal(this.m_EnemyHeroCard.GetPositionPos(this.m_EnemyHeroCard.Info), num, 0f, true, delegate
+                        this.m_PlayHeroCard.SetRotateTween(this.m_PlayHeroCard.GetPositionRotate(this.m_PlayHeroCard.Info), heroMoveTime, 0f, false, null);
+                        this.m_PlayHeroCard.SetScaleTween(this.m_PlayHeroCard.GetPositionScale(this.m_PlayHeroCard.Info), heroMoveTime, 0f, null);
+                        this.m_EnemyHeroCard.SetMoveTweenLocal(this.m_EnemyHeroCard.GetPositionPos(this.m_EnemyHeroCard.Info), heroMoveTime, 0f, true, delegate
                         {
                             this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.CONTROL, false);
                             this.m_EnemyHeroCard.Info.SetState(CardInfo.STATE.MOVE, true);
                         });
-                        this.m_EnemyHeroCard.SetRotateTween(this.m_EnemyHeroCard.GetPositionRotate(this.m_EnemyHeroCard.Info), num, 0f, false, null);
-                        this.m_EnemyHeroCard.SetScaleTween(this.m_EnemyHeroCard.GetPositionScale(this.m_EnemyHeroCard.Info), num, 0f, null);
+                        this.m_EnemyHeroCard.SetRotateTween(this.m_EnemyHeroCard.GetPositionRotate(this.m_EnemyHeroCard.Info), heroMoveTime, 0f, false, null);
+                        this.m_EnemyHeroCard.SetScaleTween(this.m_EnemyHeroCard.GetPositionScale(this.m_EnemyHeroCard.Info), heroMoveTime, 0f, null);
                         EffectManager.Instance.Play(EffectManager.EFFECT.AURA_LEADER, this.m_PlayHeroCard.gameObject, this.m_PlayHeroCard.GetCardEffectRot(), 0.3f);
                         EffectManager.Instance.Play(EffectManager.EFFECT.AURA_LEADER, this.m_EnemyHeroCard.gameObject, this.m_EnemyHeroCard.GetCardEffectRot(), 0.3f);
                         DSM.PlayDelayed("SE", "34_orastart1", 0.3f, false);
@@ -228,8 +228,8 @@ namespace Battle
                             this.m_StateInfo.OrderArray = new int[2];
                             // Range(0, 100) returns an integer from 0 to 99, so "< 50" gives each
                             // side a 50% chance of going first.
-                            int num2 = UnityEngine.Random.Range(0, 100);
-                            if (num2 < 50)
+                            int orderRoll = UnityEngine.Random.Range(0, 100);
+                            if (orderRoll < 50)
                             {
                                 this.m_OrderAnim.ChangeAnime(SingletonMonoBehaviour<BattleResource>.Instance.GetAnim(ANIM_NAME.PLAY_FIRST), false);
                                 this.m_StateInfo.OrderArray[0] = this.m_StateInfo.PlayPlayerID;
@@ -310,19 +310,19 @@ namespace Battle
                     {
                         // Deck counts are taken before SetUpPrepare moves cards out of the decks,
                         // so the counter tweens below run from the old count to the new one.
-                        int restNum = this.m_PlayPlayer.Deck.GetRestNum(false);
-                        int restNum2 = this.m_EnemyPlayer.Deck.GetRestNum(false);
+                        int playRestNum = this.m_PlayPlayer.Deck.GetRestNum(false);
+                        int enemyRestNum = this.m_EnemyPlayer.Deck.GetRestNum(false);
                         Field.Instance.m_ThinkingRoutineManager.SetUpPrepare(this.m_PlayPlayer);
                         Field.Instance.m_ThinkingRoutineManager.SetUpPrepare(this.m_EnemyPlayer);
-                        int restNum3 = this.m_PlayPlayer.Deck.GetRestNum(false);
+                        int playRestNumAfterSetUp = this.m_PlayPlayer.Deck.GetRestNum(false);
                         // The deck counter tween lasts 0.2s per life card. For example, 8 life
                         // cards give 1.6s.
-                        LTDescr lTDescr = LeanTween.value(this.m_Root, restNum, this.m_PlayPlayer.Deck.GetRestNum(true), 0.2f * this.m_PlayPlayer.LifeCard.Count);
-                        lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
-                        lTDescr.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
-                        LTDescr lTDescr2 = LeanTween.value(this.m_Root, restNum2, this.m_EnemyPlayer.Deck.GetRestNum(true), 0.2f * this.m_EnemyPlayer.LifeCard.Count);
-                        lTDescr2.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
-                        lTDescr2.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
+                        LTDescr playDeckTween = LeanTween.value(this.m_Root, playRestNum, this.m_PlayPlayer.Deck.GetRestNum(true), 0.2f * this.m_PlayPlayer.LifeCard.Count);
+                        playDeckTween.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
+                        playDeckTween.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
+                        LTDescr enemyDeckTween = LeanTween.value(this.m_Root, enemyRestNum, this.m_EnemyPlayer.Deck.GetRestNum(true), 0.2f * this.m_EnemyPlayer.LifeCard.Count);
+                        enemyDeckTween.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
+                        enemyDeckTween.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
                         // The life counters count up at 0.14s per card. For example, 8 cards take
                         // 1.12s.
                         LeanTween.value(this.m_Root, 0f, this.m_PlayPlayer.LifeCard.Count, this.m_PlayPlayer.LifeCard.Count * 0.14f).setOnUpdate(delegate (float param)
@@ -373,7 +373,7 @@ namespace Battle
                         this.m_FieldUI.SetFadeActive(true);
                         this.m_FieldUI.SetFadeAlpha(0f);
                         LeanTween.value(this.m_Root, 0f, 0.7f, 0.4f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha));
-                        int restNum4 = this.m_PlayPlayer.Deck.GetRestNum(false);
+                        int playRestNum = this.m_PlayPlayer.Deck.GetRestNum(false);
                         // Draw adds cards to HandCard. The loop reads the resulting Count, so a
                         // deck with fewer cards yields a smaller hand.
                         this.m_PlayPlayer.Deck.Draw(this.m_PlayPlayer.HandCard, this.m_FirstDrawNum);
@@ -414,14 +414,14 @@ namespace Battle
                                 Field.Instance.m_CanvasCardDetail.Open();
                                 PhaseBase.m_CommonState = PhaseBase.COMMON_STATE.DETAIL_VIEW;
                             });
-                        string text = StringTable.Instance.GetText("Phase_Charge_00");
+                        string confirmFormat = StringTable.Instance.GetText("Phase_Charge_00");
                         // The prompt text differs depending on whether the local player goes first
                         // or second.
-                        string text2 = StringTable.Instance.GetText((!this.m_StateInfo.IsPlayFirst()) ? "Phase_Replace_draw" : "Phase_Replace_first");
-                        string text3 = text.Replace("<Replace>", text2);
+                        string orderText = StringTable.Instance.GetText((!this.m_StateInfo.IsPlayFirst()) ? "Phase_Replace_draw" : "Phase_Replace_first");
+                        string confirmText = confirmFormat.Replace("<Replace>", orderText);
                         this.m_FieldUI.SetConfirmWindowPos(200f);
-                        this.m_FieldUI.SetConfirmText(text3);
-                        int restNum5 = this.m_EnemyPlayer.Deck.GetRestNum(false);
+                        this.m_FieldUI.SetConfirmText(confirmText);
+                        int enemyRestNum = this.m_EnemyPlayer.Deck.GetRestNum(false);
                         this.m_EnemyPlayer.Deck.Draw(this.m_EnemyPlayer.HandCard, this.m_FirstDrawNum);
                         for (int j = 0; j < this.m_EnemyPlayer.HandCard.Count; j++)
                         {
@@ -486,13 +486,13 @@ namespace Battle
                         }
                         // Input ends either through the next/decide button or when the chess clock
                         // runs out.
-                        bool flag = SingletonMonoBehaviour<ChessClock>.Instance.IsTimeOut(this.m_PlayHeroCard.Info.PlayerType);
-                        if (next || flag)
+                        bool isTimeOut = SingletonMonoBehaviour<ChessClock>.Instance.IsTimeOut(this.m_PlayHeroCard.Info.PlayerType);
+                        if (next || isTimeOut)
                         {
                             this.SetActiveChoice(false);
                             // On timeout, every pending selection is dropped and the frames are
                             // detached, so the whole hand is kept.
-                            if (flag)
+                            if (isTimeOut)
                             {
                                 for (int l = 0; l < this.m_PlayPlayer.HandCard.Count; l++)
                                 {
@@ -578,16 +578,16 @@ namespace Battle
                                 PlayLog.Instance.AddLog(enemyLog);
                             }
                         }
-                        PlayLogInfo log2 = PlayLog.Instance.GetLog();
-                        if (log2 != null)
+                        PlayLogInfo log = PlayLog.Instance.GetLog();
+                        if (log != null)
                         {
-                            if (log2.LogType == PlayLogInfo.TYPE.MULLIGAN)
+                            if (log.LogType == PlayLogInfo.TYPE.MULLIGAN)
                             {
                                 // Each flag marks an enemy hand card to return to the deck. The
                                 // flags are applied before REDRAW_MOVE reads SELECT.
                                 for (int i = 0; i < this.m_EnemyPlayer.HandCard.Count; i++)
                                 {
-                                    this.m_EnemyPlayer.HandCard[i].SetState(CardInfo.STATE.SELECT, log2.IsFlag(i), false);
+                                    this.m_EnemyPlayer.HandCard[i].SetState(CardInfo.STATE.SELECT, log.IsFlag(i), false);
                                 }
                             }
                             this.m_FieldUI.SetConfirmWindowActive(false, null);
@@ -634,8 +634,8 @@ namespace Battle
                     {
                         // Each life card flies to its player's life counter position and shrinks
                         // to zero scale there.
-                        Vector3 lifePos = this.m_FieldUI.GetLifePos(this.m_PlayPlayer.HeroCard.PlayerType);
-                        int restNum6 = this.m_PlayPlayer.Deck.GetRestNum(false);
+                        Vector3 playLifePos = this.m_FieldUI.GetLifePos(this.m_PlayPlayer.HeroCard.PlayerType);
+                        int playRestNum = this.m_PlayPlayer.Deck.GetRestNum(false);
                         this.m_PlayPlayer.Deck.Draw(this.m_PlayPlayer.LifeCard, this.m_StartLifeNum);
                         for (int k = 0; k < this.m_PlayPlayer.LifeCard.Count; k++)
                         {
@@ -644,18 +644,18 @@ namespace Battle
                             this.m_PlayPlayer.LifeCard[k].PosNum = this.m_PlayPlayer.LifeCard.Count;
                             // Cards are staggered by 0.1s. With 8 cards, the last one starts at
                             // 0.7s and finishes its scale at 0.7 + 0.2 + 0.2 = 1.1s.
-                            float num3 = k * 0.1f;
+                            float delay = k * 0.1f;
                             this.m_PlayPlayer.LifeCard[k].SetState(CardInfo.STATE.CONTROL, true);
                             // The index is passed through setOnCompleteParam rather than captured
                             // by the lambda. A C# for-loop variable is shared across iterations,
                             // so a captured k would already hold its final value when the callback
                             // runs.
-                            LeanTween.value(this.m_PlayPlayer.LifeCard[k].Card.gameObject, 0f, 1f, 0.1f).setDelay(num3).setOnCompleteParam(k).setOnComplete(delegate (object index)
+                            LeanTween.value(this.m_PlayPlayer.LifeCard[k].Card.gameObject, 0f, 1f, 0.1f).setDelay(delay).setOnCompleteParam(k).setOnComplete(delegate (object index)
                                 {
                                     this.m_PlayPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("BattleTop"));
                                 });
-                            LeanTween.move(this.m_PlayPlayer.LifeCard[k].Card.gameObject, new Vector3(lifePos.x, lifePos.y, 0f), 0.3f).setDelay(num3).setEase(LeanTweenType.easeOutQuad);
-                            LeanTween.scale(this.m_PlayPlayer.LifeCard[k].Card.gameObject, new Vector3(0f, 0f, 0f), 0.2f).setDelay(0.2f + num3).setEase(LeanTweenType.easeOutQuad).setOnCompleteParam(k).setOnComplete(delegate (object index)
+                            LeanTween.move(this.m_PlayPlayer.LifeCard[k].Card.gameObject, new Vector3(playLifePos.x, playLifePos.y, 0f), 0.3f).setDelay(delay).setEase(LeanTweenType.easeOutQuad);
+                            LeanTween.scale(this.m_PlayPlayer.LifeCard[k].Card.gameObject, new Vector3(0f, 0f, 0f), 0.2f).setDelay(0.2f + delay).setEase(LeanTweenType.easeOutQuad).setOnCompleteParam(k).setOnComplete(delegate (object index)
                                 {
                                     // Once shrunk, the card is hidden and released from CONTROL.
                                     // The life area shows only the counter.
@@ -666,52 +666,52 @@ namespace Battle
                         }
                         // The remaining deck cards are reindexed to close the gaps left by the
                         // drawn life cards.
-                        List<CardInfo> card = this.m_PlayPlayer.Deck.GetCard(CardInfo.POSITION.DECK);
-                        for (int l = 0; l < card.Count; l++)
+                        List<CardInfo> playDeckCard = this.m_PlayPlayer.Deck.GetCard(CardInfo.POSITION.DECK);
+                        for (int l = 0; l < playDeckCard.Count; l++)
                         {
-                            card[l].PosIndex = l;
-                            card[l].PosNum = card.Count;
-                            card[l].SetState(CardInfo.STATE.MOVE, true);
-                            card[l].SetState(CardInfo.STATE.CONTROL, false);
+                            playDeckCard[l].PosIndex = l;
+                            playDeckCard[l].PosNum = playDeckCard.Count;
+                            playDeckCard[l].SetState(CardInfo.STATE.MOVE, true);
+                            playDeckCard[l].SetState(CardInfo.STATE.CONTROL, false);
                         }
                         // The deck counter tween lasts 0.2s per life card. For example, 8 cards
                         // take 1.6s.
-                        LTDescr lTDescr = LeanTween.value(this.m_Root, restNum6, this.m_PlayPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
-                        lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
-                        lTDescr.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
-                        Vector3 lifePos2 = this.m_FieldUI.GetLifePos(this.m_EnemyPlayer.HeroCard.PlayerType);
-                        int restNum7 = this.m_EnemyPlayer.Deck.GetRestNum(false);
+                        LTDescr deckTween = LeanTween.value(this.m_Root, playRestNum, this.m_PlayPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
+                        deckTween.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
+                        deckTween.setOnUpdateParam(this.m_PlayPlayer.HeroCard.PlayerType);
+                        Vector3 enemyLifePos = this.m_FieldUI.GetLifePos(this.m_EnemyPlayer.HeroCard.PlayerType);
+                        int enemyRestNum = this.m_EnemyPlayer.Deck.GetRestNum(false);
                         this.m_EnemyPlayer.Deck.Draw(this.m_EnemyPlayer.LifeCard, this.m_StartLifeNum);
                         for (int m = 0; m < this.m_EnemyPlayer.LifeCard.Count; m++)
                         {
                             this.m_EnemyPlayer.LifeCard[m].Position = CardInfo.POSITION.LIFE;
                             this.m_EnemyPlayer.LifeCard[m].PosIndex = m;
                             this.m_EnemyPlayer.LifeCard[m].PosNum = this.m_EnemyPlayer.LifeCard.Count;
-                            float num4 = m * 0.1f;
+                            float delay = m * 0.1f;
                             this.m_EnemyPlayer.LifeCard[m].SetState(CardInfo.STATE.CONTROL, true);
-                            LeanTween.value(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, 0f, 1f, 0.1f).setDelay(num4).setOnCompleteParam(m).setOnComplete(delegate (object index)
+                            LeanTween.value(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, 0f, 1f, 0.1f).setDelay(delay).setOnCompleteParam(m).setOnComplete(delegate (object index)
                                 {
                                     this.m_EnemyPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("BattleTop"));
                                 });
-                            LeanTween.move(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(lifePos2.x, lifePos2.y, 0f), 0.3f).setDelay(num4).setEase(LeanTweenType.easeOutQuad);
-                            LeanTween.scale(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(0f, 0f, 0f), 0.2f).setDelay(0.2f + num4).setEase(LeanTweenType.easeOutQuad).setOnCompleteParam(m).setOnComplete(delegate (object index)
+                            LeanTween.move(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(enemyLifePos.x, enemyLifePos.y, 0f), 0.3f).setDelay(delay).setEase(LeanTweenType.easeOutQuad);
+                            LeanTween.scale(this.m_EnemyPlayer.LifeCard[m].Card.gameObject, new Vector3(0f, 0f, 0f), 0.2f).setDelay(0.2f + delay).setEase(LeanTweenType.easeOutQuad).setOnCompleteParam(m).setOnComplete(delegate (object index)
                                 {
                                     this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.HIDE, true);
                                     this.m_EnemyPlayer.LifeCard[(int)index].SetState(CardInfo.STATE.CONTROL, false);
                                     this.m_EnemyPlayer.LifeCard[(int)index].Card.SetLayer(LayerMask.NameToLayer("Default"));
                                 });
                         }
-                        List<CardInfo> card2 = this.m_EnemyPlayer.Deck.GetCard(CardInfo.POSITION.DECK);
-                        for (int n = 0; n < card2.Count; n++)
+                        List<CardInfo> enemyDeckCard = this.m_EnemyPlayer.Deck.GetCard(CardInfo.POSITION.DECK);
+                        for (int n = 0; n < enemyDeckCard.Count; n++)
                         {
-                            card2[n].PosIndex = n;
-                            card2[n].PosNum = card2.Count;
-                            card2[n].SetState(CardInfo.STATE.MOVE, true);
-                            card2[n].SetState(CardInfo.STATE.CONTROL, false);
+                            enemyDeckCard[n].PosIndex = n;
+                            enemyDeckCard[n].PosNum = enemyDeckCard.Count;
+                            enemyDeckCard[n].SetState(CardInfo.STATE.MOVE, true);
+                            enemyDeckCard[n].SetState(CardInfo.STATE.CONTROL, false);
                         }
-                        lTDescr = LeanTween.value(this.m_Root, restNum7, this.m_EnemyPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
-                        lTDescr.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
-                        lTDescr.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
+                        deckTween = LeanTween.value(this.m_Root, enemyRestNum, this.m_EnemyPlayer.Deck.GetRestNum(false), 0.2f * this.m_StartLifeNum);
+                        deckTween.setOnUpdate(new System.Action<float, object>(Field.Instance.DeckParamUpdate), null);
+                        deckTween.setOnUpdateParam(this.m_EnemyPlayer.HeroCard.PlayerType);
                         // One shared counter tween (8 cards at 0.14s each, 1.12s in total) drives
                         // both life displays. Its completion is the only path from LIFE_ANIM to
                         // END, because LIFE_ANIM has no case.
@@ -750,19 +750,19 @@ namespace Battle
                     {
                         // Each card is released from CONTROL as soon as its own tween ends. The
                         // step advances only after all of them have ended.
-                        bool flag2 = false;
+                        bool isTweening = false;
                         for (int n = 0; n < this.m_PlayPlayer.HandCard.Count; n++)
                         {
                             if (LeanTween.isTweening(this.m_PlayPlayer.HandCard[n].Card.gameObject))
                             {
-                                flag2 = true;
+                                isTweening = true;
                             }
                             else
                             {
                                 this.m_PlayPlayer.HandCard[n].SetState(CardInfo.STATE.CONTROL, false);
                             }
                         }
-                        if (!flag2)
+                        if (!isTweening)
                         {
                             this.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
                             // Beginner3 disables the decide button again, so the tutorial controls
@@ -865,7 +865,7 @@ namespace Battle
         /// </summary>
         private void RedrawMove(Player player)
         {
-            int num = 0;
+            int handIndex = 0;
             for (int i = 0; i < player.HandCard.Count; i++)
             {
                 player.HandCard[i].SetState(CardInfo.STATE.CONTROL, false);
@@ -877,7 +877,7 @@ namespace Battle
                 }
                 else
                 {
-                    player.HandCard[i].PosIndex = num++;
+                    player.HandCard[i].PosIndex = handIndex++;
                 }
                 player.HandCard[i].SetState(CardInfo.STATE.MOVE, true);
             }
@@ -913,20 +913,20 @@ namespace Battle
                     }
                 }
             }
-            int num = 0;
+            int handNum = 0;
             for (int k = 0; k < player.HandCard.Count; k++)
             {
                 if (player.HandCard[k] != null)
                 {
-                    num++;
+                    handNum++;
                 }
             }
-            if (num < this.m_FirstDrawNum)
+            if (handNum < this.m_FirstDrawNum)
             {
                 // The deck is shuffled after the returned cards were appended, so a returned card
                 // can be drawn again.
                 player.Deck.Shuffle();
-                player.Deck.Draw(player.HandCard, this.m_FirstDrawNum - num);
+                player.Deck.Draw(player.HandCard, this.m_FirstDrawNum - handNum);
                 // Every card is reindexed after the refill so the layout matches the new order.
                 for (int l = 0; l < player.HandCard.Count; l++)
                 {
@@ -1010,9 +1010,9 @@ namespace Battle
         /// With win true, this returns the hand that beats the given one. With win false, it
         /// returns the hand that loses to it. Any other input returns NONE.
         /// </summary>
-        private Defines.ORDER_DECIDE GetOrderDecide(Defines.ORDER_DECIDE oederdecide, bool win)
+        private Defines.ORDER_DECIDE GetOrderDecide(Defines.ORDER_DECIDE order_decide, bool win)
         {
-            switch (oederdecide)
+            switch (order_decide)
             {
                 case Defines.ORDER_DECIDE.ROCK:
                     return (!win) ? Defines.ORDER_DECIDE.SCISSORS : Defines.ORDER_DECIDE.PAPER;
