@@ -394,24 +394,24 @@ namespace Battle
 				{
 					path = StringTable.Instance.GetBuiltInFilePath( "prefab/battle/Card" );
 					
-					GameObject no = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( path ) );
-					Card num = no.GetComponent<Card>();
+					GameObject deck_obj = (GameObject)UnityEngine.Object.Instantiate( Resources.Load( path ) );
+					Card deck_card = deck_obj.GetComponent<Card>();
 					
-					num.SetCard( deckInfo[j], fog_mat_array[i] );
-					num.transform.parent = m_PlayerRoot[i].transform;
-					num.SetPosition();
+					deck_card.SetCard( deckInfo[j], fog_mat_array[i] );
+					deck_card.transform.parent = m_PlayerRoot[i].transform;
+					deck_card.SetPosition();
 					
 					// Deck cards start off-screen on their owner's side until dealt.
-					if( num.GetCardInfo().PlayerType == Defines.PLAYER.PLAYER )
+					if( deck_card.GetCardInfo().PlayerType == Defines.PLAYER.PLAYER )
 					{
-						num.transform.localPosition = new Vector3( 810f, -5f, -60f );
+						deck_card.transform.localPosition = new Vector3( 810f, -5f, -60f );
 					}
 					else
 					{
-						num.transform.localPosition = new Vector3( -800f, 110f, -10f );
+						deck_card.transform.localPosition = new Vector3( -800f, 110f, -10f );
 					}
 					
-					m_CardList.Add( num );
+					m_CardList.Add( deck_card );
 				}
 			}
 			
