@@ -16,12 +16,13 @@ namespace Battle
         public ThinkingRoutineTutorial_Additional_Mission2() : base()
         {
             {
-                List<string> sysIdList = new List<string>();
-                sysIdList.Add("162");
-                sysIdList.Add("163");
-                sysIdList.Add("154");
-                sysIdList.Add("157");
-                SpecialCardSysIDList = sysIdList;
+                SpecialCardSysIDList = new List<string>()
+                {
+                    "162",
+                    "163",
+                    "154",
+                    "157"
+                };
             }
         }
         protected override void Init()
@@ -314,9 +315,8 @@ namespace Battle
                                  this.GetCardScoreForAttack(y));
                               }
                            );
-                foreach (CardInfo current in cardListByAttackable)
+                foreach (CardInfo attack_card_info in cardListByAttackable)
                 {
-                    CardInfo attack_card_info = current;
                     List<CardInfo> cardListByTargetable =
                               this.GetCardListByTargetable(targetCharacterList, attack_card_info);
                     cardListByTargetable.Sort(
@@ -805,7 +805,6 @@ namespace Battle
         protected override bool JudgeUseSkillUnion(PlayLogInfo log, SkillFlow skill_flow)
         {
             CardInfo cardInfo = null;
-            CardInfo cardInfo2 = null;
             DefaultUnion defaultUnion = null;
             List<CardInfo> cardListByExecutableSkillType =
                        this.GetCardListByExecutableSkillType(
@@ -886,9 +885,8 @@ namespace Battle
             // and the lookup throws.
             int lastIndex =
                   this.m_TargetPlayer.CharacterCard.Count - 1;
-            string sysId = this.m_TargetPlayer.CharacterCard[lastIndex].SysID;
             // The counter skill is only used when that last character is one of these cards.
-            switch (sysId)
+            switch (this.m_TargetPlayer.CharacterCard[lastIndex].SysID)
             {
                 case "50":
                 case "52":
@@ -995,13 +993,11 @@ namespace Battle
         }
         protected override int GetCardScore(CardInfo card_info)
         {
-            int cardScore = base.GetCardScore(card_info);
-            return cardScore;
+            return base.GetCardScore(card_info);
         }
         protected override int GetCardScoreForMulligan(CardInfo card_info)
         {
-            int cardScoreForMulligan = base.GetCardScoreForMulligan(card_info);
-            return cardScoreForMulligan;
+            return base.GetCardScoreForMulligan(card_info);
         }
         protected override int GetCardScoreForCharge(CardInfo card_info)
         {
@@ -1016,8 +1012,7 @@ namespace Battle
             {
                 cardScoreForCharge = 0;
             }
-            string sysId = card_info.SysID;
-            switch (sysId)
+            switch (card_info.SysID)
             {
                 case "164":
                 case "165":
@@ -1050,8 +1045,7 @@ namespace Battle
                 // below sets the score to zero.
                 cardScoreForMain += 100000;
             }
-            string sysId = card_info.SysID;
-            switch (sysId)
+            switch (card_info.SysID)
             {
                 case "156":
                 case "159":
@@ -1130,8 +1124,7 @@ namespace Battle
             int score = 0;
             CardInfo attackCard = this.m_AIPlayer.AttackCard;
             score = this.GetCardScore(card_info);
-            string sysId = card_info.SysID;
-            switch (sysId)
+            switch (card_info.SysID)
             {
                 case "147":
                     {
@@ -1210,8 +1203,7 @@ namespace Battle
             {
                 score = 0;
             }
-            string sysId = card_info.SysID;
-            switch (sysId)
+            switch (card_info.SysID)
             {
                 case "160":
                 case "161":
@@ -1357,8 +1349,7 @@ namespace Battle
             {
                 return -1;
             }
-            int result = 1000;
-            return result;
+            return 1000;
         }
         protected virtual int GetCardScoreForUnionSkill(CardInfo card_info, SkillFlow skill_flow)
         {
@@ -1468,32 +1459,27 @@ namespace Battle
         protected int IsExecuteActivatedMainSkill_0154_Activated(
                    Battle.Skill_NA_0154.Activated skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedMainSkill_0155_Activated(
                    Battle.Skill_NA_0155.Activated skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedMainSkill_0157_Activated(
                    Battle.Skill_NA_0157.Activated skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedMainSkill_0157_Activated2(
                    Battle.Skill_NA_0157.Activated_2 skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedMainSkill_0158_Activated(
                    Battle.Skill_NA_0158.Activated skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedMainSkill_0160_Activated(
                    Battle.Skill_NA_0160.Activated skill)
@@ -1627,8 +1613,7 @@ namespace Battle
         protected int IsExecuteActivatedMainSkill_0165_Activated(
                    Battle.Skill_NA_0165.Activated skill)
         {
-            int result = 10000;
-            return result;
+            return 10000;
         }
         protected int IsExecuteActivatedBulletSkill_0153_Activated(
                    Battle.Skill_NA_0153.Activated skill)
