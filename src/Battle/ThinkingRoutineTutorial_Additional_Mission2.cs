@@ -172,8 +172,8 @@ namespace Battle
             if (cardInfo != null)
             {
                 log.LogType = PlayLogInfo.TYPE.MAIN_SELECT;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 cardInfo.SetState(CardInfo.STATE.SELECT, true);
                 // When the cost cannot be paid, the log is reset so no half-filled selection is
                 // submitted; the SELECT state set on the card is not cleared here.
@@ -229,8 +229,8 @@ namespace Battle
             if (cardInfo != null)
             {
                 log.LogType = PlayLogInfo.TYPE.MAIN_SELECT;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 cardInfo.SetState(CardInfo.STATE.SELECT, true);
                 if (!this.PayCardCost(log, cardInfo))
                 {
@@ -430,10 +430,10 @@ namespace Battle
                 target_info.IsAbleAttackTarget(this.m_AIPlayer, this.m_TargetPlayer, attack_info))
             {
                 log.LogType = PlayLogInfo.TYPE.BATTLE_SELECT;
-                log.Param[0] = (int)attack_info.Position;
-                log.Param[1] = attack_info.PosIndex;
-                log.Param[2] = (int)target_info.Position;
-                log.Param[3] = target_info.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.ATTACK_SELECT_POSITION] = (int)attack_info.Position;
+                log.Param[(int)PlayLogInfo.PARAM.ATTACK_SELECT_INDEX] = attack_info.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.TARGET_SELECT_POSITION] = (int)target_info.Position;
+                log.Param[(int)PlayLogInfo.PARAM.TARGET_SELECT_INDEX] = target_info.PosIndex;
                 return true;
             }
             return false;
@@ -539,8 +539,8 @@ namespace Battle
             if (cardInfo != null)
             {
                 log.LogType = PlayLogInfo.TYPE.BATTLE_BULLET;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 if (!this.PayComboCost(log, cardInfo))
                 {
                     log.LogType = PlayLogInfo.TYPE.NONE;
@@ -678,8 +678,8 @@ namespace Battle
             if (cardInfo != null)
             {
                 log.LogType = PlayLogInfo.TYPE.DEFENSE_BULLET;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 if (!this.PayComboCost(log, cardInfo))
                 {
                     log.LogType = PlayLogInfo.TYPE.NONE;
@@ -842,8 +842,8 @@ namespace Battle
                 // The drop list must be built before the cost is paid and the log is submitted.
                 defaultUnion.SetDropCardList();
                 log.LogType = PlayLogInfo.TYPE.UNION;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 if (!this.PayUnionCost(log, defaultUnion))
                 {
                     log.LogType = PlayLogInfo.TYPE.NONE;
@@ -916,9 +916,9 @@ namespace Battle
                 log.LogType = PlayLogInfo.TYPE.COUNTER_EXEC;
                 // Param 2 marks the counter execution; it is set before the position fields in the
                 // same log.
-                log.Param[2] = 1;
-                log.Param[0] = (int)cardInfo.Position;
-                log.Param[1] = cardInfo.PosIndex;
+                log.Param[(int)PhaseBase.CounterSkillFlow.LOG_SKILL_EXEC.EXEC] = 1;
+                log.Param[(int)PlayLogInfo.PARAM.POSITION] = (int)cardInfo.Position;
+                log.Param[(int)PlayLogInfo.PARAM.INDEX] = cardInfo.PosIndex;
                 if (!this.PayCardCost(log, cardInfo))
                 {
                     log.LogType = PlayLogInfo.TYPE.NONE;
