@@ -1465,9 +1465,9 @@ namespace Battle
 			// Only player index 0 gets the sub line and its background. For the enemy the sub text
 			// is forced empty, so the sprite choice on the next line only ever picks the player
 			// sprite here.
-			if( sub_text != string.Empty && player_type == 0 )
+			if( sub_text != string.Empty && player_type == Defines.PLAYER.PLAY )
 			{
-				m_PhaseCutInSubImage.sprite = BattleResource.Instance.GetSprite(player_type == 0 ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
+				m_PhaseCutInSubImage.sprite = BattleResource.Instance.GetSprite(player_type == Defines.PLAYER.PLAY ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
 				m_PhaseCutInSubImage.gameObject.SetActive(true);
 				m_PhaseCutInSubImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 				
@@ -1495,7 +1495,7 @@ namespace Battle
 			m_SkillCutInAnim[(int)player_type].SetRenderEnable(true,false);
 			m_SkillCutInAnim[(int)player_type].LoopPlay(0,20,9);
 
-			m_CutInSubImage.sprite = BattleResource.Instance.GetSprite(player_type == 0 ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
+			m_CutInSubImage.sprite = BattleResource.Instance.GetSprite(player_type == Defines.PLAYER.PLAY ? SPRITE_NAME.Texbox_BLUE : SPRITE_NAME.Texbox_RED);
 			m_CutInSubImage.gameObject.SetActive(true);
 			m_CutInSubImage.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 			

@@ -983,7 +983,7 @@ namespace Battle
         {
             PlayLogInfo playLogInfo = new PlayLogInfo(this.m_StateInfo.Clone());
             playLogInfo.LogType = PlayLogInfo.TYPE.ORDERDECIDE;
-            playLogInfo.Param[0] = (int)select_type;
+            playLogInfo.Param[(int)PhasePrepare.ORDER_DECIDE_PARAM.ORDER_DECIDE_TYPE] = (int)select_type;
             return playLogInfo;
         }
 
