@@ -356,7 +356,7 @@ namespace Battle
 				return	false;
 			}
 
-			bool	isNotBattle = false;
+			bool	isAttackSelected = false;
 
 			CardInfo attackSelectCardInfo = null;
 			CardInfo targetSelectCardInfo = null;
@@ -412,7 +412,7 @@ namespace Battle
 					{
 						attackSelectCardInfo = info;
 						targetSelectCardInfo = target_card_info;
-						isNotBattle = true;
+						isAttackSelected = true;
 						break;
 					}
 				}
@@ -528,14 +528,14 @@ namespace Battle
 							{
 								attackSelectCardInfo = attack_card_info;
 								targetSelectCardInfo = target_card_info;
-								isNotBattle = true;
+								isAttackSelected = true;
 								break;
 							}
 						}
 
 						// Leaves the attacker loop as soon as any attacker has a valid target, so
 						// later attackers are never checked.
-						if (isNotBattle)
+						if (isAttackSelected)
 						{
 							break;
 						}
