@@ -9,7 +9,7 @@ namespace Battle
     /// </summary>
     public class PhaseJudge : PhaseBase
     {
-        enum VIEW_OEDER
+        enum VIEW_ORDER
         {
             TEXT = 0,   // 表示読み込みが終ってたら表示する
             BACK,       // 黒背景
