@@ -87,23 +87,23 @@ class DigitalItemBattleEffectManager : ParamSaveLoad
 
             if (json_data.GetField("battle_effect_id") != null)
             {
-                digital_item_id = ((LitJson.JsonData)(json_data.GetField("battle_effect_id"))).ToString();
+                digital_item_id = json_data.GetField("battle_effect_id").ToString();
             }
             if (json_data.GetField("is_shown") != null)
             {
-                is_shown = ((LitJson.JsonData)(json_data.GetField("is_shown"))).ToString();
+                is_shown = json_data.GetField("is_shown").ToString();
             }
             if (json_data.GetField("is_buyable") != null)
             {
-                is_buyable = ((LitJson.JsonData)(json_data.GetField("is_buyable"))).ToString();
+                is_buyable = json_data.GetField("is_buyable").ToString();
             }
             if (json_data.GetField("is_owned") != null)
             {
-                is_owned = ((LitJson.JsonData)(json_data.GetField("is_owned"))).ToString();
+                is_owned = json_data.GetField("is_owned").ToString();
             }
             if (json_data.GetField("is_unlocked") != null)
             {
-                is_unlocked = ((LitJson.JsonData)(json_data.GetField("is_unlocked"))).ToString();
+                is_unlocked = json_data.GetField("is_unlocked").ToString();
             }
 
             // Only the first entry per id is kept, and later duplicates are dropped. Entries with
@@ -288,23 +288,23 @@ class DigitalItemCardSleeveManager : ParamSaveLoad
 
             if (json_data.GetField("card_sleeve_id") != null)
             {
-                digital_item_id = ((LitJson.JsonData)(json_data.GetField("card_sleeve_id"))).ToString();
+                digital_item_id = json_data.GetField("card_sleeve_id").ToString();
             }
             if (json_data.GetField("is_shown") != null)
             {
-                is_shown = ((LitJson.JsonData)(json_data.GetField("is_shown"))).ToString();
+                is_shown = json_data.GetField("is_shown").ToString();
             }
             if (json_data.GetField("is_buyable") != null)
             {
-                is_buyable = ((LitJson.JsonData)(json_data.GetField("is_buyable"))).ToString();
+                is_buyable = json_data.GetField("is_buyable").ToString();
             }
             if (json_data.GetField("is_owned") != null)
             {
-                is_owned = ((LitJson.JsonData)(json_data.GetField("is_owned"))).ToString();
+                is_owned = json_data.GetField("is_owned").ToString();
             }
             if (json_data.GetField("is_unlocked") != null)
             {
-                is_unlocked = ((LitJson.JsonData)(json_data.GetField("is_unlocked"))).ToString();
+                is_unlocked = json_data.GetField("is_unlocked").ToString();
             }
 
             bool find = false;
@@ -485,23 +485,23 @@ class DigitalItemDeckSlotManager : ParamSaveLoad
 
             if (json_data.GetField("deck_slot_id") != null)
             {
-                digital_item_id = ((LitJson.JsonData)(json_data.GetField("deck_slot_id"))).ToString();
+                digital_item_id = json_data.GetField("deck_slot_id").ToString();
             }
             if (json_data.GetField("is_shown") != null)
             {
-                is_shown = ((LitJson.JsonData)(json_data.GetField("is_shown"))).ToString();
+                is_shown = json_data.GetField("is_shown").ToString();
             }
             if (json_data.GetField("is_buyable") != null)
             {
-                is_buyable = ((LitJson.JsonData)(json_data.GetField("is_buyable"))).ToString();
+                is_buyable = json_data.GetField("is_buyable").ToString();
             }
             if (json_data.GetField("is_owned") != null)
             {
-                is_owned = ((LitJson.JsonData)(json_data.GetField("is_owned"))).ToString();
+                is_owned = json_data.GetField("is_owned").ToString();
             }
             if (json_data.GetField("is_unlocked") != null)
             {
-                is_unlocked = ((LitJson.JsonData)(json_data.GetField("is_unlocked"))).ToString();
+                is_unlocked = json_data.GetField("is_unlocked").ToString();
             }
 
             bool find = false;
@@ -656,23 +656,23 @@ class DigitalItemMatchingMessageManager : ParamSaveLoad
 
             if (json_data.GetField("matching_message_id") != null)
             {
-                digital_item_id = ((LitJson.JsonData)(json_data.GetField("matching_message_id"))).ToString();
+                digital_item_id = json_data.GetField("matching_message_id").ToString();
             }
             if (json_data.GetField("is_shown") != null)
             {
-                is_shown = ((LitJson.JsonData)(json_data.GetField("is_shown"))).ToString();
+                is_shown = json_data.GetField("is_shown").ToString();
             }
             if (json_data.GetField("is_buyable") != null)
             {
-                is_buyable = ((LitJson.JsonData)(json_data.GetField("is_buyable"))).ToString();
+                is_buyable = json_data.GetField("is_buyable").ToString();
             }
             if (json_data.GetField("is_owned") != null)
             {
-                is_owned = ((LitJson.JsonData)(json_data.GetField("is_owned"))).ToString();
+                is_owned = json_data.GetField("is_owned").ToString();
             }
             if (json_data.GetField("is_unlocked") != null)
             {
-                is_unlocked = ((LitJson.JsonData)(json_data.GetField("is_unlocked"))).ToString();
+                is_unlocked = json_data.GetField("is_unlocked").ToString();
             }
 
             bool find = false;
@@ -827,27 +827,27 @@ class DigitalItemMenuCharManager : ParamSaveLoad
 
             if (json_data.GetField("menu_char_id") != null)
             {
-                digital_item_id = ((LitJson.JsonData)(json_data.GetField("menu_char_id"))).ToString();
+                digital_item_id = json_data.GetField("menu_char_id").ToString();
             }
             if (json_data.GetField("is_shown") != null)
             {
-                is_shown = ((LitJson.JsonData)(json_data.GetField("is_shown"))).ToString();
+                is_shown = json_data.GetField("is_shown").ToString();
             }
             if (json_data.GetField("is_buyable") != null)
             {
-                is_buyable = ((LitJson.JsonData)(json_data.GetField("is_buyable"))).ToString();
+                is_buyable = json_data.GetField("is_buyable").ToString();
             }
             if (json_data.GetField("is_owned") != null)
             {
-                is_owned = ((LitJson.JsonData)(json_data.GetField("is_owned"))).ToString();
+                is_owned = json_data.GetField("is_owned").ToString();
             }
             if (json_data.GetField("is_unlocked") != null)
             {
-                is_unlocked = ((LitJson.JsonData)(json_data.GetField("is_unlocked"))).ToString();
+                is_unlocked = json_data.GetField("is_unlocked").ToString();
             }
             if (json_data.GetField("clear_value") != null)
             {
-                clear_value = ((LitJson.JsonData)(json_data.GetField("clear_value"))).ToString();
+                clear_value = json_data.GetField("clear_value").ToString();
             }
 
             bool find = false;
@@ -1101,11 +1101,11 @@ class DragonBallManager
 
             if (json_data.GetField("dragon_ball_id") != null)
             {
-                dragon_ball_id = ((LitJson.JsonData)(json_data.GetField("dragon_ball_id"))).ToString();
+                dragon_ball_id = json_data.GetField("dragon_ball_id").ToString();
             }
             if (json_data.GetField("quantity") != null)
             {
-                quantity = ((LitJson.JsonData)(json_data.GetField("quantity"))).ToString();
+                quantity = json_data.GetField("quantity").ToString();
             }
 
             // int.Parse throws when quantity is missing, because the value is still string.Empty.
@@ -1165,11 +1165,11 @@ class DragonRadarManager
             string card_id = string.Empty;
             if (json_data.GetField("dragon_ball_id") != null)
             {
-                dragon_ball_id = ((LitJson.JsonData)(json_data.GetField("dragon_ball_id"))).ToString();
+                dragon_ball_id = json_data.GetField("dragon_ball_id").ToString();
             }
             if (json_data.GetField("card_id") != null)
             {
-                card_id = ((LitJson.JsonData)(json_data.GetField("card_id"))).ToString();
+                card_id = json_data.GetField("card_id").ToString();
             }
             // Every entry is kept, duplicates included. GetFromDragonBallId returns only the first
             // match.
