@@ -31,13 +31,13 @@ class RankingTenkaitiLeagueItem : MonoBehaviour
     if (m_StarNum != null)
       m_StarNum.text = StringTable.Instance.GetFormat("format_star_num", new object[1]
       {
-        (object) Mathf.Max(0, Mathf.Min(9999, rank.m_Star))
+        Mathf.Max(0, Mathf.Min(9999, rank.m_Star))
       });
   }
 
   private void Awake()
   {
-    GameObject tenkaiti = Instantiate(m_TenkaitiRankPrefab) as GameObject;
+    GameObject tenkaiti = Instantiate(m_TenkaitiRankPrefab);
     tenkaiti.transform.SetParent(transform, false);
     RectTransform tenkaitiRect = tenkaiti.GetComponent<RectTransform>();
     // Places the badge at a fixed offset from the row's anchor; it is parented with

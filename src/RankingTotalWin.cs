@@ -62,7 +62,7 @@ class RankingTotalWin : MonoBehaviour
     if (this.m_IsInitilized)
       return;
     this.m_IsInitilized = true;
-    ((Component) this).gameObject.SetActive(true);
+    this.gameObject.SetActive(true);
     this.m_ViewTabName = tab_name;
     this.m_InfiniteScroll.onSetupItem.AddListener(new UnityAction(this.OnSetupItem));
     this.m_InfiniteScroll.onUpdateItem.AddListener(new UnityAction<int, GameObject>(this.OnUpdateItem));
@@ -78,14 +78,14 @@ class RankingTotalWin : MonoBehaviour
       int idx = index;
       btn.m_Btn.SetText(instance.GetFormat("menu_battle_ranking_total_win_view_rank_button_format", new object[2]
       {
-        (object) btn.m_Start,
-        (object) btn.m_End
+        btn.m_Start,
+        btn.m_End
       }), false);
-      ((Graphic) btn.m_Btn.m_BtnImage).color = this.BTN_COLOR_INACTIVE;
-      btn.m_Btn.m_EventBtn.SetPointerClickProc((UnityAction) (() =>
+      btn.m_Btn.m_BtnImage.color = this.BTN_COLOR_INACTIVE;
+      btn.m_Btn.m_EventBtn.SetPointerClickProc(() =>
       {
         this.SetViewRank(this.m_ViewTabName, this.m_RankSelectBtns[idx], true);
-      }));
+      });
     }
   }
 
@@ -103,16 +103,16 @@ class RankingTotalWin : MonoBehaviour
     this.m_ViewDataEndIdx = -1;
     bool flag = this.m_Data.ContainsKey(tab_name);
     if (!flag)
-      tab_name = ((IEnumerable<KeyValuePair<string, RankingTotalWin.Data>>) this.m_Data).First<KeyValuePair<string, RankingTotalWin.Data>>().Key;
+      tab_name = this.m_Data.First<KeyValuePair<string, RankingTotalWin.Data>>().Key;
     this.m_ViewTabName = tab_name;
     this.m_MyRankItem.SetData(this.m_Data[tab_name].m_MyRank);
     int index1 = 0;
     for (int length = this.m_RankSelectBtns.Length; index1 < length; ++index1)
     {
       if (btn == this.m_RankSelectBtns[index1])
-        ((Graphic) this.m_RankSelectBtns[index1].m_Btn.m_BtnImage).color = this.BTN_COLOR_ACTIVE;
+        this.m_RankSelectBtns[index1].m_Btn.m_BtnImage.color = this.BTN_COLOR_ACTIVE;
       else
-        ((Graphic) this.m_RankSelectBtns[index1].m_Btn.m_BtnImage).color = this.BTN_COLOR_INACTIVE;
+        this.m_RankSelectBtns[index1].m_Btn.m_BtnImage.color = this.BTN_COLOR_INACTIVE;
     }
     // Rows are assumed sorted by rank order; the range becomes a contiguous index slice, e.g.
     // ranks 1,2,5,9 with range 2..5 give indices 1..2.
@@ -167,7 +167,7 @@ class RankingTotalWin : MonoBehaviour
       RankingTotalWin.Data data1 = new RankingTotalWin.Data();
       JsonData field1 = JsonDataExtensions.GetField(obj2, "tab_name");
       if (field1 != null)
-        data1.m_TabName = ConnectBase.ReplaceUTF16(((object) field1).ToString());
+        data1.m_TabName = ConnectBase.ReplaceUTF16(field1.ToString());
       JsonData field2 = JsonDataExtensions.GetField(obj2, "ranking_data");
       if (field2 != null)
       {
@@ -216,7 +216,7 @@ class RankingTotalWin : MonoBehaviour
   {
     Vector2 sizeDelta = this.m_ContentRect.sizeDelta;
     // Height is item size times slice length; an empty slice (end below start) is clamped to zero.
-    sizeDelta.y = Mathf.Max(0.0f, this.m_InfiniteScroll.ItemScale * (float) (this.m_ViewDataEndIdx - this.m_ViewDataStartIdx + 1));
+    sizeDelta.y = Mathf.Max(0.0f, this.m_InfiniteScroll.ItemScale * (this.m_ViewDataEndIdx - this.m_ViewDataStartIdx + 1));
     this.m_ContentRect.sizeDelta = sizeDelta;
   }
 
@@ -245,14 +245,14 @@ class RankingTotalWin : MonoBehaviour
     {
       // A missing field keeps its default, so an absent rank stays 0 and displays as outside the
       // ranking.
-      if ((JsonData) null == json)
+      if (null == json)
         return;
       JsonData field1 = JsonDataExtensions.GetField(json, "rank");
       if (field1 != null)
-        this.m_RankOrder = int.Parse(((object) field1).ToString());
+        this.m_RankOrder = int.Parse(field1.ToString());
       JsonData field2 = JsonDataExtensions.GetField(json, "name");
       if (field2 != null)
-        this.m_PlayerName = ConnectBase.ReplaceUTF16(((object) field2).ToString());
+        this.m_PlayerName = ConnectBase.ReplaceUTF16(field2.ToString());
       JsonData field3 = JsonDataExtensions.GetField(json, "win_count");
       if (field3 == null)
         return;

@@ -26,7 +26,7 @@ class RankingTotalWinItem : MonoBehaviour
     if (m_WinNumText != null)
       m_WinNumText.text = instance.GetFormat("format_win_num", new object[1]
       {
-        (object) Mathf.Max(0, rank.m_Win)
+        Mathf.Max(0, rank.m_Win)
       });
   }
 }

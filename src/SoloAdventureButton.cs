@@ -32,16 +32,16 @@ class SoloAdventureButton : MonoBehaviour
     // for end.
     this.m_ShowingPeriodText.text = StringTable.Instance.GetFormat("menu_battle_mission_opening_date", new object[10]
     {
-      (object) start.Year,
-      (object) start.Month,
-      (object) start.Day,
-      (object) start.Hour,
-      (object) start.Minute,
-      (object) end.Year,
-      (object) end.Month,
-      (object) end.Day,
-      (object) end.Hour,
-      (object) end.Minute
+      start.Year,
+      start.Month,
+      start.Day,
+      start.Hour,
+      start.Minute,
+      end.Year,
+      end.Month,
+      end.Day,
+      end.Hour,
+      end.Minute
     });
   }
 
@@ -62,7 +62,7 @@ class SoloAdventureButton : MonoBehaviour
     if (max < count)
     {
       for (int index = max; index < count; ++index)
-        ((Behaviour) this.m_StarDic[index].m_CustomImage).enabled = false;
+        this.m_StarDic[index].m_CustomImage.enabled = false;
     }
     // The reward button is clickable only when the adventure has any stars.
     bool interactable = max > 0;
@@ -77,7 +77,7 @@ class SoloAdventureButton : MonoBehaviour
   /// </summary>
   private SoloAdventureButton.Star CreateStar(int idx, bool active)
   {
-    SoloAdventureButton.Star star = (SoloAdventureButton.Star) null;
+    SoloAdventureButton.Star star = null;
     if (!this.m_StarDic.ContainsKey(idx))
     {
       GameObject gameObject = new GameObject();
@@ -88,10 +88,10 @@ class SoloAdventureButton : MonoBehaviour
       };
       this.m_StarDic[idx].m_Rect.sizeDelta = Vector2.one * 26f;
       this.m_StarDic[idx].m_CustomImage = gameObject.AddComponent<CustomImage>();
-      ((Transform) gameObject.GetComponent<RectTransform>()).SetParent((Transform) this.m_StarBgRect, false);
+      gameObject.GetComponent<RectTransform>().SetParent(this.m_StarBgRect, false);
     }
     star = this.m_StarDic[idx];
-    ((Behaviour) star.m_CustomImage).enabled = true;
+    star.m_CustomImage.enabled = true;
     star.m_CustomImage.sprite = active ? this.m_StarSprite : this.m_StarShadowSprite;
     return star;
   }
