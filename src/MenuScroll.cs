@@ -153,7 +153,7 @@ public class MenuScroll : MonoBehaviour {
 		float sizeY = size.y;
 		
 		float AspectRate = 0.5625f;
-		float ScreenAspectRate = (float)Screen.height/(float)Screen.width;
+		float ScreenAspectRate = (float)Screen.height/Screen.width;
 
 		Rect CamRect = camera.rect;
 		float ofsWidth = offsetX / 1136.0f;

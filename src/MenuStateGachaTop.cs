@@ -89,7 +89,7 @@ public class MenuStateGachaTop : MenuStateBase
 				bool isIgnoreLoad = true; // 現在はリソースにあるのを読み込むようにしているため、ロード処理は無視する
 				CustomScrollRect scrollRect = this.GetComponent<CustomScrollRect>();
 				for (int cnt = 0; cnt < count; cnt++) {//新しいガチャを配列の先頭におきたいので、数お反転させて上から置かれていくように調整
-					int banner_index = (int)count - 1 - cnt;
+					int banner_index = count - 1 - cnt;
 					T_gasha_data gashaData = GashaListDataManager.GetFromIdx (banner_index);
 
 					float scroll_pos_offset = (float)((count - 1) / -2.0f) + cnt;
@@ -186,7 +186,7 @@ public class MenuStateGachaTop : MenuStateBase
 				bool isIgnoreLoad = false;
 				CustomScrollRect scrollRect = this.GetComponent<CustomScrollRect>();
 				for (int cnt = 0; cnt < count; cnt++) {
-					int banner_index = (int)count - 1 - cnt;
+					int banner_index = count - 1 - cnt;
 					T_gasha_data gashaData = GashaListDataManager.GetFromIdx (banner_index);
 
 					float scroll_pos_offset = (float)((count - 1) / -2.0f) + cnt;

@@ -768,9 +768,9 @@ class MenuStateTitle : MenuStateBase
 
 		if( GameDefine.STRETCH_VERTICAL_UI )
 		{
-			float scaleRatio = (float)Screen.width / 1136.0f;
-			float screenTop = (float)639 * scaleRatio;
-			float extendHeight = (float)(Screen.height) - screenTop;	// 伸びた領域の高さ
+			float scaleRatio = Screen.width / 1136.0f;
+			float screenTop = 639 * scaleRatio;
+			float extendHeight = Screen.height - screenTop;	// 伸びた領域の高さ
 			float extendRatio = extendHeight / Screen.height * 0.5f;
 
 			Vector2 offset = new Vector2( 0.0f, -extendRatio );

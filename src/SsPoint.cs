@@ -68,8 +68,8 @@ public class SsPoint : SsInterpolatable
 	public void Scale(float s)
 	{
 		// The cast truncates toward zero: X = 5 with s = 0.5 gives 2, and X = -5 gives -2.
-		X = (int)((float)X * s);
-		Y = (int)((float)Y * s);
+		X = (int)(X * s);
+		Y = (int)(Y * s);
 	}
 
 } // class SsPoint

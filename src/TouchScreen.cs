@@ -207,20 +207,20 @@ public class TouchScreen : MonoBehaviour
 
 		// 外部環境(ブラウザ)から座標を取得する場合は調整が必要
 		if( doCalib ) {
-			float w = (float)Screen.width;
-			float h = (float)Screen.height;
+			float w = Screen.width;
+			float h = Screen.height;
 			
 			float local_rect_x = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置X
 			float local_rect_y = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置Y
 			// Despite the name, this is height over width (639/1136 = 0.5625). On a 1024x768
 			// screen, ratio 0.75 is larger, so y is multiplied by about 1.33.
-			float aspect_w = (float)SCREEN_BASE_HEIGHT/(float)SCREEN_BASE_WIDTH;
+			float aspect_w = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
 			float ratio = (float)h/(float)w;
 			for( int i = 0; i < TOUCH_COUNT_MAX; i++ ) {
 				if( TouchState.None != m_TouchInfo[i].state ) {
 					// 変換
-					m_TouchInfo[i].pos.x = m_TouchInfo[i].pos.x	/ (float)w * (float)SCREEN_BASE_WIDTH;
-					m_TouchInfo[i].pos.y = m_TouchInfo[i].pos.y / (float)h * (float)SCREEN_BASE_HEIGHT;
+					m_TouchInfo[i].pos.x = m_TouchInfo[i].pos.x	/ (float)w * SCREEN_BASE_WIDTH;
+					m_TouchInfo[i].pos.y = m_TouchInfo[i].pos.y / (float)h * SCREEN_BASE_HEIGHT;
 					
 					// Integer division: 639/2 is 319, so y spans -319 to 320.
 					m_TouchInfo[i].pos.x += (-(SCREEN_BASE_WIDTH/2)) + local_rect_x;
@@ -302,16 +302,16 @@ public class TouchScreen : MonoBehaviour
 	/// </summary>
 	public static Vector2 ConverTouchPos(Vector2 pos)
 	{
-		float w = (float)Screen.width;
-		float h = (float)Screen.height;
+		float w = Screen.width;
+		float h = Screen.height;
 		
 		float local_rect_x = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置X
 		float local_rect_y = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置Y
-		float aspect_w = (float)SCREEN_BASE_HEIGHT/(float)SCREEN_BASE_WIDTH;
+		float aspect_w = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
 		float ratio = (float)h/(float)w;
 		// 変換
-		pos.x = pos.x / (float)w * (float)SCREEN_BASE_WIDTH;
-		pos.y = pos.y / (float)h * (float)SCREEN_BASE_HEIGHT;
+		pos.x = pos.x / (float)w * SCREEN_BASE_WIDTH;
+		pos.y = pos.y / (float)h * SCREEN_BASE_HEIGHT;
 
 		pos.x += (-(SCREEN_BASE_WIDTH/2)) + local_rect_x;
 		pos.y += (-(SCREEN_BASE_HEIGHT/2) + local_rect_y);

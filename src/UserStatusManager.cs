@@ -412,7 +412,7 @@ internal class UserStatusManager : ParamSaveLoad
     {
         // The prefab field is set through the inspector, so it is only present on an instance
         // configured there.
-        GameObject status_view = Object.Instantiate(m_UserStatusPrefab) as GameObject;
+        GameObject status_view = Object.Instantiate(m_UserStatusPrefab);
 
 
         // Passing false keeps the prefab's local layout under the new parent. With no parent, the
@@ -458,7 +458,7 @@ internal class UserStatusManager : ParamSaveLoad
         else
         {
             // For example, 3 wins and 1 loss gives 3 / 4 = 0.75.
-            percent = (float)data.win_count / (float)(data.win_count + data.lose_count);
+            percent = (float)data.win_count / (data.win_count + data.lose_count);
         }
         
         return percent;

@@ -51,13 +51,13 @@ public class UserStatusView : MonoBehaviour
 		//----------------------------------------
 		if(GameDefine.STRETCH_VERTICAL_UI) {
 			// 画面サイズ適合率
-			float	aspect		= (float)Screen.width / 1136f;
+			float	aspect		= Screen.width / 1136f;
 			// 解像度の高さ
 			float	base_height	= 639f * aspect;
 			// 画面の高さ
-			float	dif_height	= (float)Screen.height - base_height;
+			float	dif_height	= Screen.height - base_height;
 			// アスペクト比を考慮した画面ズレ分
-			float	offset		= dif_height / (float)Screen.height * 0.5f;
+			float	offset		= dif_height / Screen.height * 0.5f;
 			// ズレ分を加えて座標を調整
 			m_Rect.anchorMin		+= new Vector2(0f, offset);
 			// Example: a 1136x800 screen gives base_height 639, dif_height 161 and offset about

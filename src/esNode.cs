@@ -127,10 +127,10 @@ public partial class esNode : ScriptableObject
 			switch(num_type)
 			{
 				// Unlike CheckAndProcNum, code 0 reads as signed and code 1 as unsigned here.
-				case 0: value[i]=(float)GetDataAndMovePtr<sbyte>(ref ptr); break;
-				case 1: value[i]=(float)GetDataAndMovePtr<byte>(ref ptr); break;
-				case 4: value[i]=(float)GetDataAndMovePtr<int>(ref ptr); break;
-				case 5: value[i]=(float)GetDataAndMovePtr<uint>(ref ptr); break;
+				case 0: value[i]=GetDataAndMovePtr<sbyte>(ref ptr); break;
+				case 1: value[i]=GetDataAndMovePtr<byte>(ref ptr); break;
+				case 4: value[i]=GetDataAndMovePtr<int>(ref ptr); break;
+				case 5: value[i]=GetDataAndMovePtr<uint>(ref ptr); break;
 				case 6: value[i]=GetDataAndMovePtr<float>(ref ptr); break;
 				default: return false;
 			}
@@ -167,10 +167,10 @@ public partial class esNode : ScriptableObject
 		{
 			switch(num_type)
 			{
-				case 0: value[i]=(float)GetDataAndMovePtr<sbyte>(ref ptr); break;
-				case 1: value[i]=(float)GetDataAndMovePtr<byte>(ref ptr); break;
-				case 4: value[i]=(float)GetDataAndMovePtr<int>(ref ptr); break;
-				case 5: value[i]=(float)GetDataAndMovePtr<uint>(ref ptr); break;
+				case 0: value[i]=GetDataAndMovePtr<sbyte>(ref ptr); break;
+				case 1: value[i]=GetDataAndMovePtr<byte>(ref ptr); break;
+				case 4: value[i]=GetDataAndMovePtr<int>(ref ptr); break;
+				case 5: value[i]=GetDataAndMovePtr<uint>(ref ptr); break;
 				case 6: value[i]=GetDataAndMovePtr<float>(ref ptr); break;
 				default: return false;
 			}

@@ -92,7 +92,7 @@ public class esTexture
 				// The width counts as 1/i within 0.01. For example 0.25 gives divX 4. The loop
 				// keeps the i that matches most closely, and a width that matches nothing leaves divX
 				// unchanged.
-				float diffX = Mathf.Abs( cropping_w - ( 1.0f/(float)i ) );
+				float diffX = Mathf.Abs( cropping_w - ( 1.0f/i ) );
 				if( diffX < bestX )
 				{
 					bestX = diffX;
@@ -102,7 +102,7 @@ public class esTexture
 			float bestY = 0.01f;
 			for( int i = 2; i < 16; i++ )
 			{
-				float diffY = Mathf.Abs( cropping_h - ( 1.0f/(float)i ) );
+				float diffY = Mathf.Abs( cropping_h - ( 1.0f/i ) );
 				if( diffY < bestY )
 				{
 					bestY = diffY;
@@ -136,7 +136,7 @@ public class esTexture
 				// Only the nearest tile count matches, so a width of 1/12 is not also taken for 1/11 or 1/13.
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( width - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/width + 0.5f ) )
+					if( Mathf.Abs( width - ( 1.0f/i ) ) < 0.01f && i == (int)( 1.0f/width + 0.5f ) )
 					{
 						// The first matching key sets the division. A later key with a different
 						// tile size adds a warning and keeps the first division.
@@ -152,7 +152,7 @@ public class esTexture
 				}
 				for( int i = 2; i < 16; i++ )
 				{
-					if( Mathf.Abs( height - ( 1.0f/(float)i ) ) < 0.01f && i == (int)( 1.0f/height + 0.5f ) )
+					if( Mathf.Abs( height - ( 1.0f/i ) ) < 0.01f && i == (int)( 1.0f/height + 0.5f ) )
 					{
 						if( divY != 1 && divY != i )
 						{
