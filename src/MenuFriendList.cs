@@ -115,7 +115,7 @@ IEndDragHandler      // ドラッグが終わったときに伝わる
 
 			// Squared distance avoids a square root; 800 is about a 28.3-unit radius in
 			// virtual-screen space, so a finger moving more than that cancels the tap.
-			if( ( (Vector2)m_DragStartPos - end_pos ).sqrMagnitude > PRESS_MOVE_SQR_RADIUS )
+			if( ( m_DragStartPos - end_pos ).sqrMagnitude > PRESS_MOVE_SQR_RADIUS )
 			{
 				m_MoveInput = true ;
 			}

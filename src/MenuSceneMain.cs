@@ -322,7 +322,7 @@ public class MenuSceneMain : MonoBehaviour
 			m_MainCanvas.planeDistance = -m_Camera.transform.position.z;
 			m_MainCanvasTrans = m_MainCanvas.transform;
 
-			m_MainBoundsPanel = (GameObject)Instantiate(m_BoundsPanelPrefab);
+			m_MainBoundsPanel = Instantiate(m_BoundsPanelPrefab);
 			m_MainBoundsPanelTrans = m_MainBoundsPanel.transform;
 			m_MainBoundsPanelRectTrans = m_MainBoundsPanel.GetComponent<RectTransform>();
 			m_MainBoundsPanelTrans.SetParent(m_MainCanvasTrans, false);
@@ -348,7 +348,7 @@ public class MenuSceneMain : MonoBehaviour
 			fills = new BackgroungFill[3];
 			for (int i = 0, max = fills.Length; i < max; i++)
 			{
-				var fill = ((GameObject)Instantiate(m_BgFillPrefab)).GetComponent<BackgroungFill>();
+				var fill = Instantiate(m_BgFillPrefab).GetComponent<BackgroungFill>();
 				fill.transform.SetParent(m_BgCanvasTrans, false);
 				fills[i] = fill;
 			}
@@ -413,7 +413,7 @@ public class MenuSceneMain : MonoBehaviour
 			bg_deck_select.transform.localPosition = new Vector3(bg_deck_select.transform.localPosition.x,
 				bg_deck_select.transform.localPosition.y - 40, bg_deck_select.transform.localPosition.z);
 
-			var text_obj = (GameObject)Instantiate(m_BgDeckSelectText);
+			var text_obj = Instantiate(m_BgDeckSelectText);
 			text_obj.name = "DeckSelectText";
 			text_obj.transform.SetParent(bg_deck_select.transform, false);
 			var text = text_obj.GetComponent<Text>();
@@ -603,7 +603,7 @@ public class MenuSceneMain : MonoBehaviour
 	}
 	private void InitUserStatus()
 	{
-		GameObject ins_obj = (GameObject)Instantiate(m_UserStatusViewPrefab);
+		GameObject ins_obj = Instantiate(m_UserStatusViewPrefab);
 		ins_obj.transform.SetParent(m_MainBoundsPanelTrans, false);
 		m_UserStatusView = ins_obj.GetComponent<UserStatusView>();
 		SetUserStatusVisible(false);
@@ -668,7 +668,7 @@ public class MenuSceneMain : MonoBehaviour
 
 	private void InitReturnBtn()
 	{
-		m_ReturnBtnObj = (GameObject)Instantiate(m_ReturnBtnPrefab);
+		m_ReturnBtnObj = Instantiate(m_ReturnBtnPrefab);
 		m_ReturnBtnObj.transform.SetParent(m_MainBoundsPanelTrans, false);
 		m_ReturnBtnEvent = m_ReturnBtnObj.GetComponentInChildren<EventButtonScale>();
 		m_ReturnBtnEvent.SetPointerClickProc((GameObject obj, UnityEngine.EventSystems.PointerEventData event_data) =>
@@ -695,7 +695,7 @@ public class MenuSceneMain : MonoBehaviour
 
 	private void InitStateChangeBtn()
 	{
-		var ins_obj = (GameObject)Instantiate(m_StateChangeButtonPrefab);
+		var ins_obj = Instantiate(m_StateChangeButtonPrefab);
 		ins_obj.transform.SetParent(m_MainBoundsPanelTrans, false);
 		m_StateChangeBtn = ins_obj.GetComponent<StateChangeButton>();
 		m_StateChangeBtn.SetVisible(false);
@@ -899,7 +899,7 @@ public class MenuSceneMain : MonoBehaviour
 		{
 			// The saved login time is a Unix time in seconds, shifted by the UTC offset so it can
 			// be compared with the local now time as a calendar day.
-			System.DateTime login_date = UtilityFunc.ConvertUnixTimeToDateTime(long.Parse(login_time)).AddSeconds((double)UtilityFunc.GetUtcOffset());
+			System.DateTime login_date = UtilityFunc.ConvertUnixTimeToDateTime(long.Parse(login_time)).AddSeconds(UtilityFunc.GetUtcOffset());
 			System.DateTime now_date = UtilityFunc.ConvertUnixTimeToDateTime(GameTimer.GetNowTimeLocal());
 			string login_day = login_date.ToString("yyyy/MM/dd");
 			string now_day = now_date.ToString("yyyy/MM/dd");
@@ -1055,7 +1055,7 @@ public class MenuSceneMain : MonoBehaviour
 		// Mainカメラは横1136、縦639になるように設定
 		var width = 1136; 
 		var height = 639;
-		var aspect = (float)Screen.height / (float)Screen.width;
+		var aspect = (float)Screen.height / Screen.width;
 
 		Debug.Log("aspect = " + aspect);
         float wRatio = (float)Screen.width/ Screen.height;
@@ -1071,8 +1071,8 @@ public class MenuSceneMain : MonoBehaviour
 			width = Screen.width;
 		}
 		CCameraControl.Instance.SearchCamera();
-		CCameraControl.Instance.SetCameraAspect("MainCamera", (float)width, (float)height);
-		CCameraControl.Instance.SetCameraAspect("BGCamera", (float)Screen.width , (float)Screen.height );
+		CCameraControl.Instance.SetCameraAspect("MainCamera", width, height);
+		CCameraControl.Instance.SetCameraAspect("BGCamera", Screen.width , Screen.height );
 
 		if (m_Camera == null)
 		{
@@ -1146,7 +1146,7 @@ public class MenuSceneMain : MonoBehaviour
 					// Moving to ChangeDate first makes this block run only once, since the
 					// ChangeDate handler is empty.
 					ChangeMenuSceneProc(MenuSceneProc.ChangeDate);
-					GameObject ins_obj = (GameObject)Instantiate(m_CanvasDialogPrefab);
+					GameObject ins_obj = Instantiate(m_CanvasDialogPrefab);
 					ins_obj.transform.SetParent(m_MainBoundsPanelTrans, false);
 					var dialog = ins_obj.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");

@@ -117,7 +117,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         SlideInReady();
 
         //ダイアログ(ローディング係数)の表示
-        var dialog_go = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+        var dialog_go = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
         dialog_go.transform.SetParent(transform, false);
         m_CanvasDialog = dialog_go.GetComponent<CanvasDialog>();
 
@@ -229,7 +229,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
                 {
                     if (IsPhaseInit())
                     {
-                        var dialog_go = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+                        var dialog_go = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
                         dialog_go.transform.SetParent(transform, false);
                         var dialog = dialog_go.GetComponent<CanvasDialog>();
                         dialog.SetSortingLayer("Top");
@@ -449,7 +449,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
             // The detail dialog is created once and reused by later taps and long presses.
             if (m_CanvasCardDetail == null)
             {
-                var go = (GameObject)Instantiate(m_CanvasCardDetailPrefab);
+                var go = Instantiate(m_CanvasCardDetailPrefab);
                 go.transform.SetParent(transform, false);
                 m_CanvasCardDetail = go.GetComponent<CanvasCardDetail>();
                 m_CanvasCardDetail.SetSortingLayerName("GUI");
@@ -479,7 +479,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         {
             if (m_CanvasCardDetail == null)
             {
-                var go = (GameObject)Instantiate(m_CanvasCardDetailPrefab);
+                var go = Instantiate(m_CanvasCardDetailPrefab);
                 go.transform.SetParent(transform, false);
                 m_CanvasCardDetail = go.GetComponent<CanvasCardDetail>();
                 m_CanvasCardDetail.SetSortingLayerName("GUI");
@@ -561,7 +561,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         // they are not rebuilt afterwards.
         if (m_CardSearch == null)
         {
-            var go = (GameObject)Instantiate(m_CardSearchPrefab);
+            var go = Instantiate(m_CardSearchPrefab);
             go.transform.SetParent(transform, false);
             m_CardSearch = go.GetComponent<CardSearch>();
 
@@ -678,7 +678,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
 
         // 並び替えパネル生成
         {
-            var go = (GameObject)Instantiate(m_CardSortPrefab);
+            var go = Instantiate(m_CardSortPrefab);
             go.transform.SetParent(transform, false);
             m_CardSort = go.GetComponent<CardSort>();
             m_CardSort.Init();
@@ -692,7 +692,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
 
         // カードリスト生成
         {
-            var go = (GameObject)Instantiate(m_CardListPrefab);
+            var go = Instantiate(m_CardListPrefab);
             // The local position is set before SetParent(…, false), so it stays as a local offset
             // under this object.
             go.transform.localPosition = new Vector3(0, 24);
@@ -738,7 +738,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
 
         //デッキのリーダーカードの差し込み
         {
-            var go = (GameObject)Instantiate(m_MenuCardPrefab);
+            var go = Instantiate(m_MenuCardPrefab);
             go.transform.SetParent(transform, false);
             m_DeckLeaderCardEvent = go.GetComponent<CanvasCardEvent>();
             m_DeckLeaderCardEvent.SetCardSize(CanvasCard.SIZE_TYPE.LEADER);
@@ -766,7 +766,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
 
         // カードリスト詳細ダイアログ作成
         {
-            var go = (GameObject)Instantiate(m_CardItemizeDialogPrefab);
+            var go = Instantiate(m_CardItemizeDialogPrefab);
             go.transform.SetParent(transform, false);
             m_CardItemizeDialog = go.GetComponent<CardItemizeDialog>();
             m_CardItemizeDialog.SetCardList(m_DeckCardList);
@@ -950,7 +950,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
         // its scroll state, and they need that first call to have been made.
         if (first)
         {
-            var go = (GameObject)Instantiate(m_CanvasTabListPrefab);
+            var go = Instantiate(m_CanvasTabListPrefab);
             go.transform.SetParent(transform, false);
             m_DeckTabList = go.GetComponent<CanvasTabList>();
             m_DeckTabList.SetTabClickEvent(OnPointerClickDeckTab);

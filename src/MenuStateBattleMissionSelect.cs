@@ -198,7 +198,7 @@ public class MenuStateBattleMissionSelect : MenuStateBase
                     //このState内でボタンを押して遷移する可能性があるのでCancelSlideInReady()しておく
                     CancelSlideInReady();
 
-                    GameObject instance = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+                    GameObject instance = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
                     instance.transform.SetParent(transform, false);
                     CanvasDialog canvas_dialog = instance.GetComponent<CanvasDialog>();
                     canvas_dialog.SetSortingLayer("GUI");
@@ -331,7 +331,7 @@ public class MenuStateBattleMissionSelect : MenuStateBase
         m_IsEnableScroll = m_ButtonNames.Count > 2;
 
         //　ボタンリスト生成
-        GameObject button_list = (GameObject)Instantiate(m_BattleButtonListPrefab);
+        GameObject button_list = Instantiate(m_BattleButtonListPrefab);
         button_list.transform.SetParent(transform, false);
 
         m_BattleButtonList = button_list.GetComponent<CanvasButtonList>();
@@ -424,7 +424,7 @@ public class MenuStateBattleMissionSelect : MenuStateBase
         // back to UPDATE.
         SetPhase(PHASE.SHOW_OUTLINE);
 
-        GameObject outline_dialog = (GameObject)Instantiate(m_CanvasModeOutlineDialogPrefab);
+        GameObject outline_dialog = Instantiate(m_CanvasModeOutlineDialogPrefab);
         outline_dialog.transform.SetParent(transform, false);
 
         CanvasModeOutlinePopup outline = outline_dialog.GetComponent<CanvasModeOutlinePopup>();
@@ -469,7 +469,7 @@ public class MenuStateBattleMissionSelect : MenuStateBase
                 text += "\n" + reward_data.GetReceiveText(true);
             }
 
-            GameObject instance = (GameObject)Instantiate(m_CanvasDialogScrollPrefab);
+            GameObject instance = Instantiate(m_CanvasDialogScrollPrefab);
             instance.transform.SetParent(transform, false);
             CanvasDialogScroll canvas_dialog = instance.GetComponent<CanvasDialogScroll>();
             canvas_dialog.SetSortingLayer("GUI");

@@ -70,7 +70,7 @@ public class MenuStateBattleRankTop : MenuStateBase {
 		m_EnableScroll = (button_name_list.Count > 4);
 
 		//勝負ボタンリスト生成
-		GameObject battle_button_list_obj = UnityEngine.Object.Instantiate(m_BattleButtonListPrefab) as GameObject;
+		GameObject battle_button_list_obj = UnityEngine.Object.Instantiate(m_BattleButtonListPrefab);
 		battle_button_list_obj.transform.SetParent(this.transform, false);
 
 		m_BattleButtonList = battle_button_list_obj.GetComponent<CanvasButtonList>();
@@ -149,7 +149,7 @@ public class MenuStateBattleRankTop : MenuStateBase {
 		case PHASE.TENKAITI_AGREEMENT:
 			if (IsPhaseInit()) {
 				//ダイアログ生成
-				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiAgreementPrefab) as GameObject;
+				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiAgreementPrefab);
 				dialog_obj.transform.SetParent(this.transform, false);
 				CanvasAgreementDialog dialog = dialog_obj.GetComponent<CanvasAgreementDialog>();
 				dialog.SetAgreementType(CanvasAgreementDialog.AGREEMENT_TYPE.TENKAITI);
@@ -173,7 +173,7 @@ public class MenuStateBattleRankTop : MenuStateBase {
 		case PHASE.TENKAITI_POPUP:
 			if (IsPhaseInit()) {
 				//ダイアログ生成
-				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiPopupPrefab) as GameObject;
+				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiPopupPrefab);
 				dialog_obj.transform.SetParent(this.transform, false);
 				CanvasModeOutlinePopup dialog = dialog_obj.GetComponent<CanvasModeOutlinePopup>();
 				dialog.SetOutlineType(CanvasModeOutlinePopup.OUTLINE_TYPE.TENKAITI);
@@ -189,7 +189,7 @@ public class MenuStateBattleRankTop : MenuStateBase {
 		case PHASE.TENKAITI_NOT_HELD:
 			if (IsPhaseInit()) {
 				//ダイアログ生成
-				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiPopupPrefab) as GameObject;
+				GameObject dialog_obj = UnityEngine.Object.Instantiate(m_TenkaitiPopupPrefab);
 				dialog_obj.transform.SetParent(this.transform, false);
 				CanvasModeOutlinePopup dialog = dialog_obj.GetComponent<CanvasModeOutlinePopup>();
 				dialog.SetOutlineType(CanvasModeOutlinePopup.OUTLINE_TYPE.TENKAITI_NOT_HELD);
@@ -251,7 +251,7 @@ public class MenuStateBattleRankTop : MenuStateBase {
 		// Tips are created once per button index and then reused. A later call only updates the
 		// text, so the tip stays parented to the first item object it was attached to.
 		if (!m_ButtonTipsDic.ContainsKey(btn_idx)) {
-			GameObject obj = UnityEngine.Object.Instantiate(m_MenuButtonTipsPrefab) as GameObject;
+			GameObject obj = UnityEngine.Object.Instantiate(m_MenuButtonTipsPrefab);
 			button_tips = obj.GetComponent<MenuButtonTips>();
 			button_tips.m_BgRect.SetParent(go.transform, false);
 			button_tips.SetOffset(MenuButtonTips.OFFSET_TYPE.DEFAULT);

@@ -74,7 +74,7 @@ public class MenuStateBattleRanking : MenuStateBase {
 		}
 
 		// ダイアログの生成
-		GameObject dialog = Instantiate (m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+		GameObject dialog = Instantiate (m_ParentScene.m_CanvasDialogPrefab);
 		dialog.transform.SetParent (this.transform, false);
 		m_CanvasDialog = dialog.GetComponent<CanvasDialog> ();
 		m_CanvasDialog.SetSortingLayer ("GUI");

@@ -117,7 +117,7 @@ public class MenuStateBattleResult : MenuStateBase
 		m_BtnGroup.interactable = false;
 
 		// ダイアログ生成
-		GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+		GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 		dialog.transform.SetParent(transform, false);
 		m_CanvasDialog = dialog.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("GUI");
@@ -846,7 +846,7 @@ public class MenuStateBattleResult : MenuStateBase
 					T_solo_adventure_data soloData = SoloAdventureManager.Get(Battle.Setting.Instance.m_MissionID);
 					if (!SoloAdventureManager.IsOpenAdventure(soloData))
 					{
-						GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+						GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 						dialog.transform.SetParent(transform, false);
 
 						CanvasDialog closeDialog = dialog.GetComponent<CanvasDialog>();
@@ -927,7 +927,7 @@ public class MenuStateBattleResult : MenuStateBase
 	private CanvasDialog disposableDialog(string dialog_message, CanvasDialog.BTN_TYPE btn_type = CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE size_type = CanvasDialog.SIZE_TYPE.MIDIUM)
 	{
 		// ダイアログ生成
-		GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+		GameObject dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 		dialog.transform.SetParent(transform, false);
 		CanvasDialog canvas_dialog = dialog.GetComponent<CanvasDialog>();
 		canvas_dialog.SetSortingLayer("GUI");
@@ -1003,7 +1003,7 @@ public class MenuStateBattleResult : MenuStateBase
 
 	private void instantiateRankerClass()
 	{
-		GameObject rankerClass = Instantiate(m_RankerClassPrefab) as GameObject;
+		GameObject rankerClass = Instantiate(m_RankerClassPrefab);
 		rankerClass.transform.SetParent(transform, false);
 		m_RankerClass = rankerClass.GetComponent<RankerClass>();
 		RectTransform rt = m_RankerClass.GetComponent<RectTransform>();

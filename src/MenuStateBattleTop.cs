@@ -140,7 +140,7 @@ public class MenuStateBattleTop : MenuStateBase
 
 
 		// 初期化
-		GameObject list_go = GameObject.Instantiate(m_BattleButtonListPrefab) as GameObject;
+		GameObject list_go = GameObject.Instantiate(m_BattleButtonListPrefab);
 		list_go.transform.SetParent(this.transform, false);
 
 		m_BattleButtonList = list_go.GetComponent<CanvasButtonList>();
@@ -245,7 +245,7 @@ public class MenuStateBattleTop : MenuStateBase
 			if(IsPhaseInit())
 			{
 				// OPEN POPUP.
-				GameObject obj = GameObject.Instantiate(m_CanvasModeOutlineDialogPrefab) as GameObject;
+				GameObject obj = GameObject.Instantiate(m_CanvasModeOutlineDialogPrefab);
 				obj.transform.SetParent(this.transform, false);
 				CanvasModeOutlinePopup popup = obj.GetComponent<CanvasModeOutlinePopup>();
 				popup.SetOutlineType(CanvasModeOutlinePopup.OUTLINE_TYPE.SOLO_ADVENTURE);
@@ -261,7 +261,7 @@ public class MenuStateBattleTop : MenuStateBase
 			if(IsPhaseInit())
 			{
 				// OPEN POPUP.
-				GameObject obj = GameObject.Instantiate(m_CanvasModeOutlineDialogPrefab) as GameObject;
+				GameObject obj = GameObject.Instantiate(m_CanvasModeOutlineDialogPrefab);
 				obj.transform.SetParent(this.transform, false);
 				CanvasModeOutlinePopup popup = obj.GetComponent<CanvasModeOutlinePopup>();
 				popup.SetOutlineType(CanvasModeOutlinePopup.OUTLINE_TYPE.TAIKAI);
@@ -299,7 +299,7 @@ public class MenuStateBattleTop : MenuStateBase
 				if(IsPhaseInit())
 				{
 					// Show Warning Text.
-					GameObject dialog_go = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+					GameObject dialog_go = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 					dialog_go.transform.SetParent(this.transform, false);
 					CanvasDialog dialog = dialog_go.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");
@@ -346,7 +346,7 @@ public class MenuStateBattleTop : MenuStateBase
 				if(IsPhaseInit())
 				{
 					// Show Warning Text.
-					GameObject dialog_go = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+					GameObject dialog_go = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 					dialog_go.transform.SetParent(this.transform, false);
 					CanvasDialog dialog = dialog_go.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");
@@ -458,7 +458,7 @@ public class MenuStateBattleTop : MenuStateBase
 			b_obj.m_Obj = go;
 
 			// 説明ウインドウ
-			GameObject tips_window_go = GameObject.Instantiate(m_CanvasTextWindowPrefab) as GameObject;
+			GameObject tips_window_go = GameObject.Instantiate(m_CanvasTextWindowPrefab);
 			b_obj.m_CanvasTextWindow = tips_window_go.GetComponent<CanvasTextWindow>();
 			b_obj.m_CanvasTextWindow.m_BgRect.SetParent(b_obj.m_Obj.transform, false);
 			b_obj.m_CanvasTextWindow.m_BgRect.anchoredPosition = new Vector2(0, 171.0f);
@@ -470,7 +470,7 @@ public class MenuStateBattleTop : MenuStateBase
 			b_obj.m_CanvasButton = go.GetComponent<CanvasButton>();
 
 			// Select Tips.
-			GameObject select_tips_go = GameObject.Instantiate(m_MenuButtonTipsPrefab) as GameObject;
+			GameObject select_tips_go = GameObject.Instantiate(m_MenuButtonTipsPrefab);
 			b_obj.m_ButtonTips = select_tips_go.GetComponent<MenuButtonTips>();
 			b_obj.m_ButtonTips.m_BgRect.SetParent(b_obj.m_Obj.transform, false);
 			b_obj.m_ButtonTips.SetOffset(MenuButtonTips.OFFSET_TYPE.FAR);

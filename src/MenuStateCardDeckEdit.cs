@@ -151,7 +151,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 		m_ParentScene.SetUserStatusVisible(false);
 		m_ParentScene.SetStateChangeButtonVisible(false);
 
-		GameObject obj = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+		GameObject obj = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 		obj.transform.SetParent(transform, false);
 		m_CanvasDialog = obj.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("Top");
@@ -371,7 +371,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 		if (m_CanvasCardDetail == null)
 		{
-			GameObject obj = (GameObject)Instantiate(m_CanvasCardDetailPrefab);
+			GameObject obj = Instantiate(m_CanvasCardDetailPrefab);
 			obj.transform.SetParent(transform, false);
 
 			m_CanvasCardDetail = obj.GetComponent<CanvasCardDetail>();
@@ -627,7 +627,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 		}
 		// The dragged visual is a clone of the list card. The original stays in the scroll and
 		// only has its count or visibility changed.
-		m_DragCardRoot = (GameObject)GameObject.Instantiate(m_DragBaseCard.gameObject);
+		m_DragCardRoot = GameObject.Instantiate(m_DragBaseCard.gameObject);
 		m_DragCardRoot.transform.SetParent(m_MyRect, false);
 		m_DragCardEvent = m_DragCardRoot.GetComponent<CanvasCardEvent>();
 		RectTransform drag_rect = m_DragCardRoot.GetComponent<RectTransform>();
@@ -1007,14 +1007,14 @@ public class MenuStateCardDeckEdit : MenuStateBase
 			m_DeckLeaderDropRoot = null;
 		}
 
-		m_DeckLeaderDropRoot = (GameObject)GameObject.Instantiate(m_DeckLeaderCardEvent.gameObject);
+		m_DeckLeaderDropRoot = GameObject.Instantiate(m_DeckLeaderCardEvent.gameObject);
 		m_DeckLeaderDropRoot.transform.SetParent(m_MyRect, false);
 
 		// The old leader clone falls to the bag row's y at its own x and is destroyed when the
 		// tween ends.
 		Vector2 drop_pos = new Vector2(m_DeckLeaderDropRoot.transform.position.x, m_BagCardScroll.m_MyRect.position.y);
 
-		LeanTween.move(m_DeckLeaderDropRoot, (Vector2)drop_pos, CARD_MOVE_TWEEN_TIME).setEase(LeanTweenType.easeOutExpo).setOnComplete(()=>
+		LeanTween.move(m_DeckLeaderDropRoot, drop_pos, CARD_MOVE_TWEEN_TIME).setEase(LeanTweenType.easeOutExpo).setOnComplete(()=>
 		{
 			Destroy(m_DeckLeaderDropRoot);
 			m_DeckLeaderDropRoot = null;
@@ -1139,7 +1139,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 		if (m_CardSearch == null)
 		{
-			GameObject obj = (GameObject)Instantiate(m_CardSearchPrefab);
+			GameObject obj = Instantiate(m_CardSearchPrefab);
 			obj.transform.SetParent(transform, false);
 			m_CardSearch = obj.GetComponent<CardSearch>();
 			List<CardSystemInfo> search_list = CardSystemInfo.GetSumEachCardList();
@@ -1217,7 +1217,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 	private void Init()
 	{
-		GameObject obj = (GameObject)Instantiate(m_CardSortPrefab);
+		GameObject obj = Instantiate(m_CardSortPrefab);
 		obj.transform.SetParent(transform, false);
 		m_CardSort = obj.GetComponent<CardSort>();
 		m_CardSort.Init();
@@ -1257,7 +1257,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 	private void CreateCardScroll(bool deck)
 	{
-		GameObject card_list_root = (GameObject)Instantiate(m_CardListPrefab);
+		GameObject card_list_root = Instantiate(m_CardListPrefab);
 
 		CardScroll card_scroll = card_list_root.GetComponent<CardScroll>();
 
@@ -1332,7 +1332,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 			begin_drag_proc = DeckCardBeginDrag;
 
 			// デッキリーダー配置
-			GameObject leader_obj = (GameObject)GameObject.Instantiate(m_MenuCardPrefab);
+			GameObject leader_obj = GameObject.Instantiate(m_MenuCardPrefab);
 			leader_obj.transform.SetParent(transform, false);
 			m_DeckLeaderCardEvent = leader_obj.GetComponent<CanvasCardEvent>();
 			m_DeckLeaderCardEvent.SetCardSize(CanvasCard.SIZE_TYPE.LIST_SINGLE);
@@ -1413,7 +1413,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 		if(deck)
 		{
-			GameObject itemize_obj = (GameObject)Instantiate(m_CardItemizeDialogPrefab);
+			GameObject itemize_obj = Instantiate(m_CardItemizeDialogPrefab);
 			itemize_obj.transform.SetParent(transform, false);
 			m_CardItemizeDialog = itemize_obj.GetComponent<CardItemizeDialog>();
 

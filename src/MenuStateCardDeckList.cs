@@ -96,7 +96,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		}
 
 		{
-			GameObject obj = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 			obj.transform.SetParent(this.transform, false);
 			
 			m_CanvasDialog = obj.GetComponent<CanvasDialog>();
@@ -452,7 +452,7 @@ public class MenuStateCardDeckList : MenuStateBase
 	
 		// カード詳細がNULLなら作る
 		if (m_CanvasCardDetail == null) {
-			GameObject prefab = GameObject.Instantiate(m_CanvasCardDetailPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CanvasCardDetailPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_CanvasCardDetail = prefab.GetComponent<CanvasCardDetail>();
@@ -491,7 +491,7 @@ public class MenuStateCardDeckList : MenuStateBase
 	
 		// カード詳細がNULLなら作る
 		if (m_CanvasCardDetail == null) {
-			GameObject prefab = GameObject.Instantiate(m_CanvasCardDetailPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CanvasCardDetailPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_CanvasCardDetail = prefab.GetComponent<CanvasCardDetail>();
@@ -583,7 +583,7 @@ public class MenuStateCardDeckList : MenuStateBase
 
 		// インスタンスがなければ作る
 		if (m_CardSearch == null) {
-			GameObject prefab = GameObject.Instantiate(m_CardSearchPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CardSearchPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_CardSearch = prefab.GetComponent<CardSearch>();
@@ -732,7 +732,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		// カードの並び替え
 		//-----------------
 		{
-			GameObject prefab = GameObject.Instantiate(m_CardSortPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CardSortPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_CardSort = prefab.GetComponent<CardSort>();
@@ -753,7 +753,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		// カードのスクロール
 		//-----------------
 		{
-			GameObject prefab = GameObject.Instantiate(m_CardListPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CardListPrefab);
 			// The position is set before the parent is assigned, and SetParent is called with
 			// worldPositionStays false.
 			prefab.transform.localPosition = new Vector3(0, 24);
@@ -813,7 +813,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		// リーダーカード
 		//-------------------
 		{
-			GameObject prefab = GameObject.Instantiate(m_MenuCardPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_MenuCardPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_DeckLeaderCardEvent = prefab.GetComponent<CanvasCardEvent>();
@@ -851,7 +851,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		// カードアイテマイズのダイアログ
 		//-------------------
 		{
-			GameObject prefab = GameObject.Instantiate(m_CardItemizeDialogPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CardItemizeDialogPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_CardItemizeDialog = prefab.GetComponent<CardItemizeDialog>();
@@ -1056,7 +1056,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		// タブの作成
 		//------------------------
 		if (first) {
-			GameObject prefab = GameObject.Instantiate(m_CanvasTabListPrefab) as GameObject;
+			GameObject prefab = GameObject.Instantiate(m_CanvasTabListPrefab);
 			prefab.transform.SetParent(this.transform, false);
 			
 			m_DeckTabList = prefab.GetComponent<CanvasTabList>();

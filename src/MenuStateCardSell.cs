@@ -552,7 +552,7 @@ public class MenuStateCardSell : MenuStateBase
 			Destroy(m_DragCardRoot);
 			m_DragCardRoot = null;
 		}
-		m_DragCardRoot = GameObject.Instantiate(m_DragBaseCard.gameObject) as GameObject;
+		m_DragCardRoot = GameObject.Instantiate(m_DragBaseCard.gameObject);
 		m_DragCardRoot.transform.SetParent(m_MyRect, false);
 		m_DragCardEvent = m_DragCardRoot.GetComponent<CanvasCardEvent>();
 		RectTransform card_rect = m_DragCardRoot.GetComponent<RectTransform>();

@@ -205,7 +205,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 		// The detail view is created lazily on first use and then reused.
 		if (m_CanvasCardDetail == null)
 		{
-			GameObject obj = GameObject.Instantiate(m_CanvasCardDetailPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_CanvasCardDetailPrefab);
 			obj.transform.SetParent(transform, false);
 
 			m_CanvasCardDetail = obj.GetComponent<CanvasCardDetail>();
@@ -235,7 +235,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 		if (m_CanvasCardDetail == null)
 		{
-			GameObject obj = GameObject.Instantiate(m_CanvasCardDetailPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_CanvasCardDetailPrefab);
 			obj.transform.SetParent(transform, false);
 
 			m_CanvasCardDetail = obj.GetComponent<CanvasCardDetail>();
@@ -337,7 +337,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 			m_DragCardRoot = null;
 		}
 
-		m_DragCardRoot = GameObject.Instantiate(m_DragBaseCard.gameObject) as GameObject;
+		m_DragCardRoot = GameObject.Instantiate(m_DragBaseCard.gameObject);
 		m_DragCardRoot.transform.SetParent(m_MyRect, false);
 		m_DragCardEvent = m_DragCardRoot.GetComponent<CanvasCardEvent>();
 
@@ -612,7 +612,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 		// A copy of the card now leaving the slot flies down to the bag row's height, so the swap
 		// is visible before the slot takes the new card.
-		m_RentalCardDropRoot = GameObject.Instantiate(rental.m_CanvasCardEvent.gameObject) as GameObject;
+		m_RentalCardDropRoot = GameObject.Instantiate(rental.m_CanvasCardEvent.gameObject);
 		m_RentalCardDropRoot.transform.SetParent(m_MyRect, false);
 		m_RentalCardDropRoot.transform.position = rental.m_CanvasCardEvent.m_CardRect.position;
 		Vector2 target = new Vector2(m_RentalCardDropRoot.transform.position.x, m_BagCardScroll.m_MyRect.position.y);
@@ -697,7 +697,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 		if (m_CardSearch == null)
 		{
-			GameObject obj = GameObject.Instantiate(m_CardSearchPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_CardSearchPrefab);
 			obj.transform.SetParent(transform,false);
 			m_CardSearch = obj.GetComponent<CardSearch>();
 
@@ -763,14 +763,14 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 	private void Init()
 	{
-		GameObject dialogObj = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab) as GameObject;
+		GameObject dialogObj = GameObject.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 		dialogObj.transform.SetParent(transform, false);
 		m_CanvasDialog = dialogObj.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("GUI");
 		m_CanvasDialog.SetOrderInLayer(25);
 		m_CanvasDialog.AddFade();
 
-		GameObject cardSortObj = GameObject.Instantiate(m_CardSortPrefab) as GameObject;
+		GameObject cardSortObj = GameObject.Instantiate(m_CardSortPrefab);
 		cardSortObj.transform.SetParent(transform, false);
 		m_CardSort = cardSortObj.GetComponent<CardSort>();
 		m_CardSort.Init();
@@ -783,7 +783,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 		CardSystemInfo.DeepCopyList(out m_AllCardList, CardSystemInfo.GetSumEachBattleCardList());
 		m_AllCardList = m_AllCardList.FindAll((CardSystemInfo _card) => {return !_card.m_IsTimeLimited;});
 
-		GameObject ownCardNumObj = GameObject.Instantiate(m_OwnCardNumPrefab) as GameObject;
+		GameObject ownCardNumObj = GameObject.Instantiate(m_OwnCardNumPrefab);
 		ownCardNumObj.transform.SetParent(transform, false);
 		OwnCardNum ownCardNum = ownCardNumObj.GetComponent<OwnCardNum>();
 		ownCardNum.SetOwnNum(UserCardDataManager.GetNumHasCard(), false);	// GetNumHasCard は、期間限定カードも数に含んでいます
@@ -798,7 +798,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 		// spaced 250 apart.
 		for (int i = 0, end = RENTAL_CARD_NUM_MAX; i < end; ++i)
 		{
-			GameObject obj = GameObject.Instantiate(m_RentalCardSettingPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(m_RentalCardSettingPrefab);
 			RentalCardSetting rental = obj.GetComponent<RentalCardSetting>();
 			rental.m_Rect.SetParent(transform, false);
 			rental.m_Rect.anchoredPosition = new Vector2(localPosX + i * 250.0F, 100.0F);
@@ -844,7 +844,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 	private void CreateCardScroll()
 	{
-		GameObject cardScrollObj = GameObject.Instantiate(m_CardListPrefab) as GameObject;
+		GameObject cardScrollObj = GameObject.Instantiate(m_CardListPrefab);
 		CardScroll cardScroll = cardScrollObj.GetComponent<CardScroll>();
 		m_BagCardScroll = cardScroll;
 		m_BagCardScroll.m_MyRect.anchoredPosition3D = new Vector3(0.0F, -134.0F, -5.0F);		// デザインResのオリジナル座標値

@@ -88,7 +88,7 @@ public class MenuStateHome : MenuStateBase
 
 		m_CharBgCanvas.sortingLayerName = "GUI";
 
-		GameObject banner = GameObject.Instantiate(m_HomeBannerPrefab) as GameObject;
+		GameObject banner = GameObject.Instantiate(m_HomeBannerPrefab);
 		banner.transform.SetParent(this.transform, false);
 		m_HomeBanner = banner.GetComponent<HomeBanner>();
 
@@ -459,7 +459,7 @@ public class MenuStateHome : MenuStateBase
 		// The dialog is created once and reused. After its object is destroyed, the Unity null
 		// check makes the next call create a new one.
 		if( m_Dialog == null ) {
-			GameObject obj = GameObject.Instantiate( m_ParentScene.m_CanvasDialogPrefab ) as GameObject;
+			GameObject obj = GameObject.Instantiate( m_ParentScene.m_CanvasDialogPrefab );
 			obj.transform.SetParent( this.transform , false );
 
 			m_Dialog = obj.GetComponent<CanvasDialog>();

@@ -361,7 +361,7 @@ public class MenuStateInfomation : MenuStateBase
 			{
 				// The error dialog is created fresh each time and destroyed on close. It is not
 				// reused like the notice dialog.
-				GameObject target = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+				GameObject target = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 				target.transform.SetParent(transform, false);
 
 				CanvasDialog canvas_dialog = target.GetComponent<CanvasDialog>();
@@ -522,7 +522,7 @@ public class MenuStateInfomation : MenuStateBase
 			{
 				if(m_CanvasFriendNoticeDialog == null)
 				{
-					GameObject notice_canvas = (GameObject)Instantiate (m_CanvasFriendNoticeDialogPrefab);
+					GameObject notice_canvas = Instantiate (m_CanvasFriendNoticeDialogPrefab);
 					notice_canvas.transform.SetParent(transform, false);
 					
 					m_CanvasFriendNoticeDialog = notice_canvas.GetComponent<CanvasNoticeDialog>();
@@ -563,7 +563,7 @@ public class MenuStateInfomation : MenuStateBase
 			{
 				if(m_CanvasFriendNoticeDialog == null)
 				{
-					GameObject notice_canvas = (GameObject)Instantiate (m_CanvasFriendNoticeDialogPrefab);
+					GameObject notice_canvas = Instantiate (m_CanvasFriendNoticeDialogPrefab);
 					notice_canvas.transform.SetParent(transform, false);
 					
 					m_CanvasFriendNoticeDialog = notice_canvas.GetComponent<CanvasNoticeDialog>();
@@ -681,7 +681,7 @@ public class MenuStateInfomation : MenuStateBase
 
 		// 通知があったら
 		if(list.Count > 0){
-			GameObject go = (GameObject)Instantiate(m_NoticeListPrefab);
+			GameObject go = Instantiate(m_NoticeListPrefab);
 			go.transform.localPosition = new Vector3(0,25);
 			go.transform.SetParent(transform, false);
 			go.transform.SetAsFirstSibling();
@@ -733,7 +733,7 @@ public class MenuStateInfomation : MenuStateBase
 	//--------------------------------------------------------------
 	//管理者メッセージダイアログを生成
 	private CanvasDialogScroll CreateCanvasDialog(){
-		GameObject notice_canvas = (GameObject)Instantiate(m_CanvasNoticeDialogPrefab);
+		GameObject notice_canvas = Instantiate(m_CanvasNoticeDialogPrefab);
 		notice_canvas.transform.SetParent(transform, false);
 		CanvasDialogScroll canvas_dialog = notice_canvas.GetComponent<CanvasDialogScroll>();
 		canvas_dialog.SetSortingLayer("GUI");

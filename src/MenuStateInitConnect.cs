@@ -20,7 +20,7 @@ class MenuStateInitConnect : MenuStateBase {
 	void Start()
 	{
 		//	ダイアログ作成
-		var dialog = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+		var dialog = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 		dialog.transform.SetParent(this.transform, false);
 		m_CanvasDialog = dialog.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("Top");

@@ -209,7 +209,7 @@ public class MenuStateLotteryTicket : MenuStateBase
 	{
 		if(m_CanvasDialog == null)
 		{
-			GameObject target = (GameObject)Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+			GameObject target = Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 			target.transform.SetParent(transform, false);
 			m_CanvasDialog = target.GetComponent<CanvasDialog>();
 		}

@@ -40,7 +40,7 @@ class MenuStateNameEdit : MenuStateBase {
 	void Start()
 	{
 		// フェード作成
-		m_FadeGUI = ((GameObject)Instantiate(m_ParentScene.m_FadeGUIPrefab)).GetComponent<FadeGUI>();
+		m_FadeGUI = Instantiate(m_ParentScene.m_FadeGUIPrefab).GetComponent<FadeGUI>();
 		m_FadeGUI.SetParent(this.transform);
 		m_FadeGUI.SetVisible(false);
 

@@ -84,7 +84,7 @@ class MenuStatePasswordHelp : MenuStateBase {
 		}
 
 		//	ダイアログ作成
-		var dialog = ( GameObject )Instantiate( m_ParentScene.m_CanvasDialogPrefab );
+		var dialog = Instantiate( m_ParentScene.m_CanvasDialogPrefab );
 		dialog.transform.SetParent( this.transform,false );
 		m_CanvasDialog = dialog.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer(DIALOG_SORTING_LAYER_DEFAULT);

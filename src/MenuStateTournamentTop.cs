@@ -157,7 +157,7 @@ public class MenuStateTournamentTop : MenuStateBase {
 			m_IssueArray[ i ] = -1;
 		}
 
-		GameObject cd_obj = (GameObject)Instantiate( m_ParentScene.m_CanvasDialogPrefab );
+		GameObject cd_obj = Instantiate( m_ParentScene.m_CanvasDialogPrefab );
 		cd_obj.transform.SetParent( transform, false );
 		m_CanvasDialog = cd_obj.GetComponent< CanvasDialog >();
 		m_CanvasDialog.SetSortingLayer( "GUI" );
@@ -353,7 +353,7 @@ public class MenuStateTournamentTop : MenuStateBase {
 					if( m_NoticeBody != string.Empty &&		//お知らせ情報が登録されていて
 						m_ParentScene.GetPrevState() == MenuSceneMain.MenuState.BattleTop ) {	//前の状態がバトルTOPの状態ならお知らせ情報を表示する
 
-						GameObject dialog = (GameObject)Instantiate( m_CanvasModeOutlineDialogPrefab );
+						GameObject dialog = Instantiate( m_CanvasModeOutlineDialogPrefab );
 						dialog.transform.SetParent( transform, false );
 						m_CanvasModeOutlinePopup = dialog.GetComponent< CanvasModeOutlinePopup >();
 						m_CanvasModeOutlinePopup.SetOutlineType( CanvasModeOutlinePopup.OUTLINE_TYPE.TAIKAI_NOTICE );
@@ -1225,7 +1225,7 @@ public class MenuStateTournamentTop : MenuStateBase {
 			case BTN.RuleButton:
 			{
 				
-				GameObject dialog = (GameObject)Instantiate( m_CanvasModeOutlineDialogPrefab );
+				GameObject dialog = Instantiate( m_CanvasModeOutlineDialogPrefab );
 				dialog.transform.SetParent( transform, false );
 				m_CanvasModeOutlinePopup = dialog.GetComponent< CanvasModeOutlinePopup >();
 				m_CanvasModeOutlinePopup.SetOutlineType( CanvasModeOutlinePopup.OUTLINE_TYPE.TAIKAI );

@@ -41,7 +41,7 @@ public class MenuTabList : MonoBehaviour
 		for( int i = 0, num = tab_names.Count ; i < num ; ++i )
 		{
 			// タブの生成.
-			GameObject tab_obj = GameObject.Instantiate( m_MenuTabPrefab ) as GameObject;
+			GameObject tab_obj = GameObject.Instantiate( m_MenuTabPrefab );
 			tab_obj.transform.SetParent( parent, false );
 			// Tabs sit 150 apart starting at x -430; y is later replaced by SetActiveTab.
 			tab_obj.transform.localPosition = new Vector3( -430.0f + i * 150 , 0.0f );

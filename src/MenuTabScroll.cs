@@ -19,7 +19,7 @@ public class MenuTabScroll : MonoBehaviour
 		RectTransform content = GetContentRect();
 		for( int i = 0; i < tab_names.Count; i++ )
 		{
-			GameObject obj = (GameObject)Instantiate( m_TabPrefab );
+			GameObject obj = Instantiate( m_TabPrefab );
 			obj.transform.SetParent( content, false );
 			RectTransform rect = obj.GetComponent<RectTransform>();
 			rect.anchoredPosition = new Vector2( m_TabWidth * i, 0.0f );

@@ -51,7 +51,7 @@ public class ProcessOnAwakeBase : MonoBehaviour {
 			Debug.LogWarning( "Failed InstantiateOnAwakeBase.InstantiateProc !!!!! prefab is null" );
 			return;
 		}
-		m_PrefabInstance = GameObject.Instantiate( m_Prefab ) as GameObject;
+		m_PrefabInstance = GameObject.Instantiate( m_Prefab );
 		// SetParent with false keeps the prefab's local position instead of its world position.
 		if( m_SetMyChild ) {
 			m_PrefabInstance.transform.SetParent( this.transform, false );

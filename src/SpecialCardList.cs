@@ -27,7 +27,7 @@ class SpecialCardList : MonoBehaviour
 		RectTransform content = m_CustomScrollRect.content;
 		for (int i = 0; i < data.Count; ++i)
 		{
-			GameObject obj = (GameObject)Instantiate(m_SpecialCardPrefab);
+			GameObject obj = Instantiate(m_SpecialCardPrefab);
 			obj.transform.SetParent(content, false);
 			obj.GetComponent<RectTransform>().anchoredPosition = new Vector2(m_CardWidth * i, 0.0f);
 

@@ -82,7 +82,7 @@ public class Webview : MonoBehaviour {
 			{
 				GameObject obj = new GameObject("WebViewObject");
 				obj.transform.parent = instanceObj.transform;
-				m_WebviewObject = (WebViewObject)obj.AddComponent<WebViewObject>();
+				m_WebviewObject = obj.AddComponent<WebViewObject>();
 				
 				m_WebviewObject.Init(
 					(ms) =>
