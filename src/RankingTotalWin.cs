@@ -101,35 +101,35 @@ class RankingTotalWin : MonoBehaviour
     // skip and the end fall back to the last row.
     this.m_ViewDataStartIdx = 999999;
     this.m_ViewDataEndIdx = -1;
-    bool flag = this.m_Data.ContainsKey(tab_name);
-    if (!flag)
+    bool tabFound = this.m_Data.ContainsKey(tab_name);
+    if (!tabFound)
       tab_name = this.m_Data.First<KeyValuePair<string, RankingTotalWin.Data>>().Key;
     this.m_ViewTabName = tab_name;
     this.m_MyRankItem.SetData(this.m_Data[tab_name].m_MyRank);
-    int index1 = 0;
-    for (int length = this.m_RankSelectBtns.Length; index1 < length; ++index1)
+    int btnIdx = 0;
+    for (int length = this.m_RankSelectBtns.Length; btnIdx < length; ++btnIdx)
     {
-      if (btn == this.m_RankSelectBtns[index1])
-        this.m_RankSelectBtns[index1].m_Btn.m_BtnImage.color = this.BTN_COLOR_ACTIVE;
+      if (btn == this.m_RankSelectBtns[btnIdx])
+        this.m_RankSelectBtns[btnIdx].m_Btn.m_BtnImage.color = this.BTN_COLOR_ACTIVE;
       else
-        this.m_RankSelectBtns[index1].m_Btn.m_BtnImage.color = this.BTN_COLOR_INACTIVE;
+        this.m_RankSelectBtns[btnIdx].m_Btn.m_BtnImage.color = this.BTN_COLOR_INACTIVE;
     }
     // Rows are assumed sorted by rank order; the range becomes a contiguous index slice, e.g.
     // ranks 1,2,5,9 with range 2..5 give indices 1..2.
     int count = this.m_Data[tab_name].m_Rank.Count;
-    for (int index2 = 0; index2 < count; ++index2)
+    for (int rowIdx = 0; rowIdx < count; ++rowIdx)
     {
-      if (this.m_Data[tab_name].m_Rank[index2].m_RankOrder >= this.m_ViewRankOrderStart)
+      if (this.m_Data[tab_name].m_Rank[rowIdx].m_RankOrder >= this.m_ViewRankOrderStart)
       {
-        this.m_ViewDataStartIdx = index2;
+        this.m_ViewDataStartIdx = rowIdx;
         break;
       }
     }
-    for (int index2 = this.m_ViewDataStartIdx; index2 < count; ++index2)
+    for (int rowIdx = this.m_ViewDataStartIdx; rowIdx < count; ++rowIdx)
     {
-      if (this.m_Data[tab_name].m_Rank[index2].m_RankOrder > this.m_ViewRankOrderEnd)
+      if (this.m_Data[tab_name].m_Rank[rowIdx].m_RankOrder > this.m_ViewRankOrderEnd)
       {
-        this.m_ViewDataEndIdx = index2 - 1;
+        this.m_ViewDataEndIdx = rowIdx - 1;
         break;
       }
     }
@@ -145,7 +145,7 @@ class RankingTotalWin : MonoBehaviour
       this.m_ContentRect.anchoredPosition = Vector2.zero;
       this.m_CustomScrollRect.velocity = Vector2.zero;
     }
-    return flag;
+    return tabFound;
   }
 
   public void SetMyRankData(RankingTotalWin.Rank rank)
@@ -159,31 +159,31 @@ class RankingTotalWin : MonoBehaviour
   public void ParseJson(JsonData data)
   {
     this.m_Data.Clear();
-    JsonData obj1 = JsonDataExtensions.GetField(data, "WinCountTotalRankingData");
-    int index1 = 0;
-    for (int count = obj1.Count; index1 < count; ++index1)
+    JsonData tabList = JsonDataExtensions.GetField(data, "WinCountTotalRankingData");
+    int tabIdx = 0;
+    for (int count = tabList.Count; tabIdx < count; ++tabIdx)
     {
-      JsonData obj2 = obj1[index1];
-      RankingTotalWin.Data data1 = new RankingTotalWin.Data();
-      JsonData field1 = JsonDataExtensions.GetField(obj2, "tab_name");
-      if (field1 != null)
-        data1.m_TabName = ConnectBase.ReplaceUTF16(field1.ToString());
-      JsonData field2 = JsonDataExtensions.GetField(obj2, "ranking_data");
-      if (field2 != null)
+      JsonData tabJson = tabList[tabIdx];
+      RankingTotalWin.Data tabData = new RankingTotalWin.Data();
+      JsonData tabNameField = JsonDataExtensions.GetField(tabJson, "tab_name");
+      if (tabNameField != null)
+        tabData.m_TabName = ConnectBase.ReplaceUTF16(tabNameField.ToString());
+      JsonData rankingField = JsonDataExtensions.GetField(tabJson, "ranking_data");
+      if (rankingField != null)
       {
-        data1.m_Rank = new List<RankingTotalWin.Rank>();
-        int index2 = 0;
-        for (int count1 = field2.Count; index2 < count1; ++index2)
+        tabData.m_Rank = new List<RankingTotalWin.Rank>();
+        int rankIdx = 0;
+        for (int rankCount = rankingField.Count; rankIdx < rankCount; ++rankIdx)
         {
           RankingTotalWin.Rank rank = new RankingTotalWin.Rank();
-          rank.ParseJson(field2[index2]);
-          data1.m_Rank.Add(rank);
+          rank.ParseJson(rankingField[rankIdx]);
+          tabData.m_Rank.Add(rank);
         }
       }
-      JsonData field3 = JsonDataExtensions.GetField(obj2, "user_ranking_data");
-      if (field3 != null)
-        data1.m_MyRank.ParseJson(field3);
-      this.m_Data[data1.m_TabName] = data1;
+      JsonData myRankField = JsonDataExtensions.GetField(tabJson, "user_ranking_data");
+      if (myRankField != null)
+        tabData.m_MyRank.ParseJson(myRankField);
+      this.m_Data[tabData.m_TabName] = tabData;
     }
   }
 
@@ -247,16 +247,16 @@ class RankingTotalWin : MonoBehaviour
       // ranking.
       if (null == json)
         return;
-      JsonData field1 = JsonDataExtensions.GetField(json, "rank");
-      if (field1 != null)
-        this.m_RankOrder = int.Parse(field1.ToString());
-      JsonData field2 = JsonDataExtensions.GetField(json, "name");
-      if (field2 != null)
-        this.m_PlayerName = ConnectBase.ReplaceUTF16(field2.ToString());
-      JsonData field3 = JsonDataExtensions.GetField(json, "win_count");
-      if (field3 == null)
+      JsonData rankField = JsonDataExtensions.GetField(json, "rank");
+      if (rankField != null)
+        this.m_RankOrder = int.Parse(rankField.ToString());
+      JsonData nameField = JsonDataExtensions.GetField(json, "name");
+      if (nameField != null)
+        this.m_PlayerName = ConnectBase.ReplaceUTF16(nameField.ToString());
+      JsonData winField = JsonDataExtensions.GetField(json, "win_count");
+      if (winField == null)
         return;
-      this.m_Win = (int) field3;
+      this.m_Win = (int) winField;
     }
   }
 

@@ -51,11 +51,11 @@ class SoloAdventureButton : MonoBehaviour
     this.m_StarNumMax = max;
     // Centres the row on a 32 step, star size 26 plus gap 6; for 3 stars positions are -32, 0 and
     // 32.
-    float num1 = -((max - 1) * 0.5f) * 32f;
+    float firstX = -((max - 1) * 0.5f) * 32f;
     for (int index = 0; index < max; ++index)
     {
       SoloAdventureButton.Star star = this.CreateStar(index, index < now);
-      star.m_Rect.anchoredPosition = new Vector2(num1 + index * 32f, 0.0f);
+      star.m_Rect.anchoredPosition = new Vector2(firstX + index * 32f, 0.0f);
     }
     int count = this.m_StarDic.Values.Count;
     // Stars left over from a larger earlier max are hidden, not destroyed, so they can be reused.
