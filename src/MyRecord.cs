@@ -188,46 +188,46 @@ class MyRecord : MonoBehaviour
 	{
 		this.m_Data.Clear();
 
-		var _p000 = data.GetField("BattleUserResultData");
-		for (int i0 = 0, i0_max = _p000.Count; i0 < i0_max; ++i0)
+		var record_list = data.GetField("BattleUserResultData");
+		for (int i = 0, count = record_list.Count; i < count; ++i)
 		{
-			var _p001 = _p000[i0];
+			var record = record_list[i];
 			Data value = new Data();
 
-			var _p002 = _p001.GetField("tab_name");
-			if (_p002 != null)
+			var field = record.GetField("tab_name");
+			if (field != null)
 			{
-				value.m_TabName = ConnectBase.ReplaceUTF16(_p002.ToString());
+				value.m_TabName = ConnectBase.ReplaceUTF16(field.ToString());
 			}
-			_p002 = _p001.GetField("win_rank");
-			if (_p002 != null)
+			field = record.GetField("win_rank");
+			if (field != null)
 			{
-				value.m_TotalWinRankOrder = int.Parse(_p002.ToString());
+				value.m_TotalWinRankOrder = int.Parse(field.ToString());
 			}
-			_p002 = _p001.GetField("rank");
-			if (_p002 != null)
+			field = record.GetField("rank");
+			if (field != null)
 			{
-				value.m_TenkaitiRankOrder = int.Parse(_p002.ToString());
+				value.m_TenkaitiRankOrder = int.Parse(field.ToString());
 			}
-			_p002 = _p001.GetField("best_battle_rank_id");
-			if (_p002 != null)
+			field = record.GetField("best_battle_rank_id");
+			if (field != null)
 			{
-				value.m_BestClassId = _p002.ToString();
+				value.m_BestClassId = field.ToString();
 			}
-			_p002 = _p001.GetField("battle_rank_id");
-			if (_p002 != null)
+			field = record.GetField("battle_rank_id");
+			if (field != null)
 			{
-				value.m_ClassId = _p002.ToString();
+				value.m_ClassId = field.ToString();
 			}
-			_p002 = _p001.GetField("star");
-			if (_p002 != null)
+			field = record.GetField("star");
+			if (field != null)
 			{
-				value.m_Star = (int)_p002;
+				value.m_Star = (int)field;
 			}
-			_p002 = _p001.GetField("win_count");
-			if (_p002 != null)
+			field = record.GetField("win_count");
+			if (field != null)
 			{
-				value.m_WinCount = (int)_p002;
+				value.m_WinCount = (int)field;
 			}
 
 			this.m_Data[value.m_TabName] = value;

@@ -253,21 +253,21 @@ class RankingBonusConfirm : MonoBehaviour
 	{
 		this.m_Data.Clear();
 
-		var _p000 = data.GetField("BattleRankUpRewardList");
-		for (int i0 = 0, i0_max = _p000.Count; i0 < i0_max; ++i0)
+		var reward_list = data.GetField("BattleRankUpRewardList");
+		for (int i = 0, count = reward_list.Count; i < count; ++i)
 		{
-			var _p001 = _p000[i0];
+			var reward = reward_list[i];
 			Rank value = new Rank();
 
-			var _p002 = _p001.GetField("rank");
-			if (_p002 != null)
+			var field = reward.GetField("rank");
+			if (field != null)
 			{
-				value.m_ClassId = _p002.ToString();
+				value.m_ClassId = field.ToString();
 			}
-			_p002 = _p001.GetField("disp_reward");
-			if (_p002 != null)
+			field = reward.GetField("disp_reward");
+			if (field != null)
 			{
-				value.m_BonusText = ConnectBase.ReplaceUTF16(_p002.ToString());
+				value.m_BonusText = ConnectBase.ReplaceUTF16(field.ToString());
 			}
 
 			this.m_Data.m_Rank.Add(value);

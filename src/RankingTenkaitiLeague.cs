@@ -321,32 +321,32 @@ class RankingTenkaitiLeague : MonoBehaviour
 	{
 		this.m_Data.Clear();
 
-		var _p000 = data.GetField("StarCountRankingData");
-		for (int i0 = 0, i0_max = _p000.Count; i0 < i0_max; ++i0)
+		var tab_list = data.GetField("StarCountRankingData");
+		for (int i = 0, count = tab_list.Count; i < count; ++i)
 		{
-			var _p001 = _p000[i0];
+			var tab = tab_list[i];
 			Data value = new Data();
 
-			var _p002 = _p001.GetField("tab_name");
-			if (_p002 != null)
+			var field = tab.GetField("tab_name");
+			if (field != null)
 			{
-				value.m_TabName = ConnectBase.ReplaceUTF16(_p002.ToString());
+				value.m_TabName = ConnectBase.ReplaceUTF16(field.ToString());
 			}
-			_p002 = _p001.GetField("ranking_data");
-			if (_p002 != null)
+			field = tab.GetField("ranking_data");
+			if (field != null)
 			{
 				value.m_Rank = new List<Rank>();
-				for (int i1 = 0, i1_max = _p002.Count; i1 < i1_max; ++i1)
+				for (int j = 0, rank_count = field.Count; j < rank_count; ++j)
 				{
 					Rank item = new Rank();
-					item.ParseJson(_p002[i1]);
+					item.ParseJson(field[j]);
 					value.m_Rank.Add(item);
 				}
 			}
-			_p002 = _p001.GetField("user_ranking_data");
-			if (_p002 != null)
+			field = tab.GetField("user_ranking_data");
+			if (field != null)
 			{
-				value.m_MyRank.ParseJson(_p002);
+				value.m_MyRank.ParseJson(field);
 			}
 
 			this.m_Data[value.m_TabName] = value;
