@@ -481,7 +481,7 @@ public class MenuScroll : MonoBehaviour {
 									break;
 								}
 								
-								bool flag = false;
+								bool isChildTouched = false;
 
 								foreach (Transform chchild in child.transform)
 								{
@@ -498,12 +498,12 @@ public class MenuScroll : MonoBehaviour {
 										{
 											m_TouchItemIdx = idx;
 											m_TouchSprite = sort_list;
-											flag = true;
+											isChildTouched = true;
 											break;
 										}
 									}
 								}
-								if( flag ){
+								if( isChildTouched ){
 									break;
 								}	
 								

@@ -127,12 +127,12 @@ public class MenuScrollBar : MenuPlaneBase
 		}
 
 		// バー.
-		GameObject obj2 = transform.Find( "Bar" ).gameObject;
-		if( obj2 == null ) {
+		GameObject bar_obj = transform.Find( "Bar" ).gameObject;
+		if( bar_obj == null ) {
 			Debug.Log( name + ".FindChild ('Bar') Not Found !!" );
 		} else {
-			m_Bar = obj2;
-			SsceManager.Instance.SetUV( obj2, SSCE_XML, BAR_CELL );
+			m_Bar = bar_obj;
+			SsceManager.Instance.SetUV( bar_obj, SSCE_XML, BAR_CELL );
 
 			m_BarUp = transform.Find( "Bar_up" ).gameObject;
 			SsceManager.Instance.SetUV( m_BarUp, SSCE_XML, BAR_UP_CELL );
