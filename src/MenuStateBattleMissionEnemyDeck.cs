@@ -108,25 +108,25 @@ public class MenuStateBattleMissionEnemyDeck : MenuStateBase
 		case PHASE.DECK_SETUP:
 		{
 			m_DeckNameText.text = SoloAdventureTable.GetEnemyDeckName(m_ParentScene.m_SoloAdventureId);
-			Dictionary<int, AICardScoreData> dictionary = new Dictionary<int, AICardScoreData>();
+			Dictionary<int, AICardScoreData> scoreByViewId = new Dictionary<int, AICardScoreData>();
 			// Entries with view_id 0 or below are not featured; a repeated positive view_id makes
 			// Dictionary.Add throw.
-			foreach (AICardScoreData aI_CardScoreData in m_MissionData.AI_CardScoreDataList)
+			foreach (AICardScoreData scoreData in m_MissionData.AI_CardScoreDataList)
 			{
-				if (aI_CardScoreData.view_id > 0)
+				if (scoreData.view_id > 0)
 				{
-					dictionary.Add(aI_CardScoreData.view_id, aI_CardScoreData);
+					scoreByViewId.Add(scoreData.view_id, scoreData);
 				}
 			}
 			// Only view ids 1 to 5 are shown and gaps are skipped; id 1 is the leader slot and ids
 			// 2 to 5 go in the sub row.
 			for (int i = 1; i <= 5; i++)
 			{
-				if (!dictionary.ContainsKey(i))
+				if (!scoreByViewId.ContainsKey(i))
 				{
 					continue;
 				}
-				CardSystemInfo info = ConvertBtlToMenu(dictionary[i]);
+				CardSystemInfo info = ConvertBtlToMenu(scoreByViewId[i]);
 				CanvasCard canvasCard;
 				if (i == 1)
 				{
@@ -151,14 +151,14 @@ public class MenuStateBattleMissionEnemyDeck : MenuStateBase
 		case PHASE.IN:
 			if (IsPhaseInit())
 			{
-				foreach (CanvasCard item2 in m_DeckCard)
+				foreach (CanvasCard deckCard in m_DeckCard)
 				{
 					// For each card whose type id is not "1", spacing becomes its width plus 20
 					// percent, floored; a width of 100 gives 120. The last such card decides the
 					// value.
-					if (item2.m_CardInfo.m_Card.card_type_id != "1")
+					if (deckCard.m_CardInfo.m_Card.card_type_id != "1")
 					{
-						float x = item2.m_CardRect.sizeDelta.x;
+						float x = deckCard.m_CardRect.sizeDelta.x;
 						m_DeckCardSubLayout.spacing = Mathf.FloorToInt(x + x * 0.2f);
 					}
 				}
@@ -255,13 +255,13 @@ public class MenuStateBattleMissionEnemyDeck : MenuStateBase
 
 	private CanvasCard CreateCard(Transform parent, string name = "")
 	{
-		GameObject gameObject = Object.Instantiate(m_MenuCardPrefab);
-		gameObject.transform.SetParent(parent, worldPositionStays: false);
+		GameObject cardObj = Object.Instantiate(m_MenuCardPrefab);
+		cardObj.transform.SetParent(parent, worldPositionStays: false);
 		if (name != string.Empty)
 		{
-			gameObject.name = name;
+			cardObj.name = name;
 		}
-		return gameObject.GetComponent<CanvasCard>();
+		return cardObj.GetComponent<CanvasCard>();
 	}
 
 	private IEnumerator SetCard(CanvasCard card, CardSystemInfo info)
@@ -294,9 +294,9 @@ public class MenuStateBattleMissionEnemyDeck : MenuStateBase
 		// state's slide, and is reused on later calls.
 		if (m_Dialog == null)
 		{
-			GameObject gameObject = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
-			gameObject.transform.SetParent(base.transform.parent, worldPositionStays: false);
-			m_Dialog = gameObject.GetComponent<CanvasDialog>();
+			GameObject dialogObj = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+			dialogObj.transform.SetParent(base.transform.parent, worldPositionStays: false);
+			m_Dialog = dialogObj.GetComponent<CanvasDialog>();
 			m_Dialog.SetSortingLayer("GUI");
 			m_Dialog.SetOrderInLayer(25);
 		}

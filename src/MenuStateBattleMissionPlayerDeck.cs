@@ -90,34 +90,34 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 		case PHASE.DECK_SETUP:
 		{
 			m_DeckNameText.text = SoloAdventureTable.GetPlayerDeckName(m_ParentScene.m_SoloAdventureId);
-			Dictionary<string, CardSystemInfo> dictionary = new Dictionary<string, CardSystemInfo>();
-			foreach (PlayerCardScoreData player_CardScoreData in m_MissionData.Player_CardScoreDataList)
+			Dictionary<string, CardSystemInfo> cardBySysId = new Dictionary<string, CardSystemInfo>();
+			foreach (PlayerCardScoreData scoreData in m_MissionData.Player_CardScoreDataList)
 			{
 				// Repeated sys_id entries combine into one card entry, each copy adding a
 				// placeholder unique id "-1"; the total copy count sets the displayed card number.
-				for (int i = 0; i < player_CardScoreData.num; i++)
+				for (int i = 0; i < scoreData.num; i++)
 				{
-					if (dictionary.ContainsKey(player_CardScoreData.sys_id))
+					if (cardBySysId.ContainsKey(scoreData.sys_id))
 					{
-						dictionary[player_CardScoreData.sys_id].m_UniqueData.Insert(0, new CardSystemInfo.UniqueData(player_CardScoreData.sys_id, "-1"));
+						cardBySysId[scoreData.sys_id].m_UniqueData.Insert(0, new CardSystemInfo.UniqueData(scoreData.sys_id, "-1"));
 						continue;
 					}
-					CardSystemInfo cardSystemInfo = new CardSystemInfo(player_CardScoreData.sys_id);
-					cardSystemInfo.m_UniqueData.Add(new CardSystemInfo.UniqueData(player_CardScoreData.sys_id, "-1"));
+					CardSystemInfo cardSystemInfo = new CardSystemInfo(scoreData.sys_id);
+					cardSystemInfo.m_UniqueData.Add(new CardSystemInfo.UniqueData(scoreData.sys_id, "-1"));
 					cardSystemInfo.m_IsFriendCard = false;
 					cardSystemInfo.m_IsScanedCard = false;
-					dictionary[player_CardScoreData.sys_id] = cardSystemInfo;
+					cardBySysId[scoreData.sys_id] = cardSystemInfo;
 				}
 			}
-			List<CardSystemInfo> list = new List<CardSystemInfo>();
-			foreach (KeyValuePair<string, CardSystemInfo> item in dictionary)
+			List<CardSystemInfo> cardList = new List<CardSystemInfo>();
+			foreach (KeyValuePair<string, CardSystemInfo> item in cardBySysId)
 			{
 				// Copies are passed to the deck list so the dictionary entries are not shared with
 				// it.
-				list.Add(new CardSystemInfo(item.Value));
+				cardList.Add(new CardSystemInfo(item.Value));
 			}
 			m_DeckCardObject.m_CardScroll.SetDecorationVisible(CardScroll.DECOLATION.CARD_NUM_ONLY);
-			m_DeckCardObject.SetDeckData(list, true);
+			m_DeckCardObject.SetDeckData(cardList, true);
 			SlideIn();
 			SetPhase(PHASE.IN);
 			break;
@@ -187,9 +187,9 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 	{
 		if (m_Dialog == null)
 		{
-			GameObject gameObject = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
-			gameObject.transform.SetParent(base.transform.parent, worldPositionStays: false);
-			m_Dialog = gameObject.GetComponent<CanvasDialog>();
+			GameObject dialogObj = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+			dialogObj.transform.SetParent(base.transform.parent, worldPositionStays: false);
+			m_Dialog = dialogObj.GetComponent<CanvasDialog>();
 			m_Dialog.SetSortingLayer("GUI");
 			m_Dialog.SetOrderInLayer(25);
 		}
@@ -214,11 +214,11 @@ public class MenuStateBattleMissionPlayerDeck : MenuStateBase
 				// The DIALOG phase leaves UPDATE, so further OK or return presses are ignored
 				// while the closed-mission notice is shown.
 				SetPhase(PHASE.DIALOG);
-				GameObject gameObject = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+				GameObject dialogObj = Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
 				// Parented to this state, so the dialog goes away when the state's object is
 				// destroyed.
-				gameObject.transform.SetParent(base.transform, worldPositionStays: false);
-				CanvasDialog dialog_script = gameObject.GetComponent<CanvasDialog>();
+				dialogObj.transform.SetParent(base.transform, worldPositionStays: false);
+				CanvasDialog dialog_script = dialogObj.GetComponent<CanvasDialog>();
 				dialog_script.SetSortingLayer("GUI");
 				dialog_script.SetOrderInLayer(25);
 				dialog_script.Init(StringTable.Instance.GetText("menu_battle_mission_is_closed"), CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
