@@ -34,9 +34,9 @@ public class MenuStateBattleMissionMatching : MenuStateBase
 		m_ParentScene.SetUIBtnEnable(enable: false);
 		m_ParentScene.SetStateChangeButtonVisible(visible: false);
 		m_ParentScene.SetUserStatusVisible(visible: false);
-		GameObject gameObject = UnityEngine.Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
-		gameObject.transform.SetParent(base.transform, worldPositionStays: false);
-		m_CanvasDialog = gameObject.GetComponent<CanvasDialog>();
+		GameObject dialogObj = UnityEngine.Object.Instantiate(m_ParentScene.m_CanvasDialogPrefab);
+		dialogObj.transform.SetParent(base.transform, worldPositionStays: false);
+		m_CanvasDialog = dialogObj.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("GUI");
 		m_CanvasDialog.SetOrderInLayer(25);
 		m_CanvasDialog.AddFade();
@@ -100,18 +100,18 @@ public class MenuStateBattleMissionMatching : MenuStateBase
 				Battle.Setting.Instance.m_SleeveID[0] = UserStatusManager.data.card_sleeve_id;
 			}
 			Battle.Setting.Instance.m_IsTimeLimitless = true;
-			M_solo_adventure m_solo_adventure = SoloAdventureTable.Get(Battle.Setting.Instance.m_MissionID);
+			M_solo_adventure soloAdventure = SoloAdventureTable.Get(Battle.Setting.Instance.m_MissionID);
 			// Index 0 holds the player's cosmetics and index 1 the enemy's.
-			Battle.Setting.Instance.m_EffectID[1] = m_solo_adventure.enemy_effect_id;
-			MatchingAnimation.Info info = new MatchingAnimation.Info();
-			info.name = UserStatusManager.data.name;
-			info.menuCharaID = UserStatusManager.data.menu_char_id;
-			info.message = UserStatusManager.data.matching_message_id;
-			MatchingAnimation.Info info2 = new MatchingAnimation.Info();
-			info2.name = SoloAdventureTable.GetEnemyUserName(m_solo_adventure);
-			info2.menuCharaID = m_solo_adventure.enemy_menu_char_id;
-			info2.message = m_solo_adventure.enemy_matching_message_id;
-			m_AnimObject.SetupUserInfo(info, info2);
+			Battle.Setting.Instance.m_EffectID[1] = soloAdventure.enemy_effect_id;
+			MatchingAnimation.Info playerInfo = new MatchingAnimation.Info();
+			playerInfo.name = UserStatusManager.data.name;
+			playerInfo.menuCharaID = UserStatusManager.data.menu_char_id;
+			playerInfo.message = UserStatusManager.data.matching_message_id;
+			MatchingAnimation.Info enemyInfo = new MatchingAnimation.Info();
+			enemyInfo.name = SoloAdventureTable.GetEnemyUserName(soloAdventure);
+			enemyInfo.menuCharaID = soloAdventure.enemy_menu_char_id;
+			enemyInfo.message = soloAdventure.enemy_matching_message_id;
+			m_AnimObject.SetupUserInfo(playerInfo, enemyInfo);
 			m_AnimObject.SetupBattleInfo(Battle.Setting.Instance.m_BattleType, false);
 			m_AnimObject.AnimationStart();
 			SetPhase(PHASE.UPDATE);

@@ -80,15 +80,15 @@ class SoloAdventureButton : MonoBehaviour
     SoloAdventureButton.Star star = null;
     if (!this.m_StarDic.ContainsKey(idx))
     {
-      GameObject gameObject = new GameObject();
-      gameObject.name = idx.ToString();
+      GameObject starObj = new GameObject();
+      starObj.name = idx.ToString();
       this.m_StarDic[idx] = new SoloAdventureButton.Star()
       {
-        m_Rect = gameObject.AddComponent<RectTransform>()
+        m_Rect = starObj.AddComponent<RectTransform>()
       };
       this.m_StarDic[idx].m_Rect.sizeDelta = Vector2.one * 26f;
-      this.m_StarDic[idx].m_CustomImage = gameObject.AddComponent<CustomImage>();
-      gameObject.GetComponent<RectTransform>().SetParent(this.m_StarBgRect, false);
+      this.m_StarDic[idx].m_CustomImage = starObj.AddComponent<CustomImage>();
+      starObj.GetComponent<RectTransform>().SetParent(this.m_StarBgRect, false);
     }
     star = this.m_StarDic[idx];
     star.m_CustomImage.enabled = true;
