@@ -120,7 +120,7 @@ public class MenuStateBattleMissionEnemyDeck : MenuStateBase
 			}
 			// Only view ids 1 to 5 are shown and gaps are skipped; id 1 is the leader slot and ids
 			// 2 to 5 go in the sub row.
-			for (int i = 1; i <= 5; i++)
+			for (int i = 1; i <= DECK_VIEW_ID_MAX; i++)
 			{
 				if (!scoreByViewId.ContainsKey(i))
 				{
