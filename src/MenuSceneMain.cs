@@ -1053,8 +1053,8 @@ public class MenuSceneMain : MonoBehaviour
 	private void InitCamera()
 	{
 		// Mainカメラは横1136、縦639になるように設定
-		var width = 1136; 
-		var height = 639;
+		var width = GameDefine.SCREEN_W; 
+		var height = GameDefine.SCREEN_H;
 		var aspect = (float)Screen.height / Screen.width;
 
 		Debug.Log("aspect = " + aspect);
