@@ -297,7 +297,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
     /// </summary>
     public override void StateOut()
     {
-        //FIx: #2673: ギルド申請後の一時画面に遷移する場合のためメインの遷移条件を追加
+        // ギルド申請後の一時画面に遷移する場合のためメインの遷移条件を追加
         if (IsReqChangeState() && GetChangeState() != MenuSceneMain.MenuState.ChallengeList)
         {
             /* NOP */
