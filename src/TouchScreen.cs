@@ -212,9 +212,9 @@ public class TouchScreen : MonoBehaviour
 			
 			float local_rect_x = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置X
 			float local_rect_y = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置Y
-			// Despite the name, this is height over width (639/1136 = 0.5625). On a 1024x768
+			// The base screen's height over width (639/1136 = 0.5625). On a 1024x768
 			// screen, ratio 0.75 is larger, so y is multiplied by about 1.33.
-			float aspect_w = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
+			float base_ratio = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
 			float ratio = (float)h/(float)w;
 			for( int i = 0; i < TOUCH_COUNT_MAX; i++ ) {
 				if( TouchState.None != m_TouchInfo[i].state ) {
@@ -225,11 +225,11 @@ public class TouchScreen : MonoBehaviour
 					// Integer division: 639/2 is 319, so y spans -319 to 320.
 					m_TouchInfo[i].pos.x += (-(SCREEN_BASE_WIDTH/2)) + local_rect_x;
 					m_TouchInfo[i].pos.y += (-(SCREEN_BASE_HEIGHT/2) + local_rect_y);
-					if( ratio > aspect_w ) {
-						m_TouchInfo[i].pos.y *= ratio/aspect_w;
+					if( ratio > base_ratio ) {
+						m_TouchInfo[i].pos.y *= ratio/base_ratio;
 					}
-					else if( ratio < aspect_w ) {
-						m_TouchInfo[i].pos.x *= aspect_w/ratio;
+					else if( ratio < base_ratio ) {
+						m_TouchInfo[i].pos.x *= base_ratio/ratio;
 					}
 				}
 			}
@@ -307,7 +307,7 @@ public class TouchScreen : MonoBehaviour
 		
 		float local_rect_x = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置X
 		float local_rect_y = 0.0f;	// ウィンドウ座標系内のオブジェクトの位置Y
-		float aspect_w = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
+		float base_ratio = (float)SCREEN_BASE_HEIGHT/SCREEN_BASE_WIDTH;
 		float ratio = (float)h/(float)w;
 		// 変換
 		pos.x = pos.x / (float)w * SCREEN_BASE_WIDTH;
@@ -315,11 +315,11 @@ public class TouchScreen : MonoBehaviour
 
 		pos.x += (-(SCREEN_BASE_WIDTH/2)) + local_rect_x;
 		pos.y += (-(SCREEN_BASE_HEIGHT/2) + local_rect_y);
-		if( ratio > aspect_w ) {
-			pos.y *= ratio/aspect_w;
+		if( ratio > base_ratio ) {
+			pos.y *= ratio/base_ratio;
 		}
-		else if( ratio < aspect_w ) {
-			pos.x *= aspect_w/ratio;
+		else if( ratio < base_ratio ) {
+			pos.x *= base_ratio/ratio;
 		}
 		return pos;
 	}
