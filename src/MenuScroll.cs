@@ -153,7 +153,7 @@ public class MenuScroll : MonoBehaviour {
 		float sizeY = size.y;
 		
 		float AspectRate = 0.5625f;
-		float ScreenAspectRate = (float)Screen.height/(float)Screen.width;
+		float ScreenAspectRate = (float)Screen.height/Screen.width;
 
 		Rect CamRect = camera.rect;
 		float ofsWidth = offsetX / 1136.0f;
@@ -481,7 +481,7 @@ public class MenuScroll : MonoBehaviour {
 									break;
 								}
 								
-								bool flag = false;
+								bool isChildTouched = false;
 
 								foreach (Transform chchild in child.transform)
 								{
@@ -498,12 +498,12 @@ public class MenuScroll : MonoBehaviour {
 										{
 											m_TouchItemIdx = idx;
 											m_TouchSprite = sort_list;
-											flag = true;
+											isChildTouched = true;
 											break;
 										}
 									}
 								}
-								if( flag ){
+								if( isChildTouched ){
 									break;
 								}	
 								

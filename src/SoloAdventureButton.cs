@@ -32,16 +32,16 @@ class SoloAdventureButton : MonoBehaviour
     // for end.
     this.m_ShowingPeriodText.text = StringTable.Instance.GetFormat("menu_battle_mission_opening_date", new object[10]
     {
-      (object) start.Year,
-      (object) start.Month,
-      (object) start.Day,
-      (object) start.Hour,
-      (object) start.Minute,
-      (object) end.Year,
-      (object) end.Month,
-      (object) end.Day,
-      (object) end.Hour,
-      (object) end.Minute
+      start.Year,
+      start.Month,
+      start.Day,
+      start.Hour,
+      start.Minute,
+      end.Year,
+      end.Month,
+      end.Day,
+      end.Hour,
+      end.Minute
     });
   }
 
@@ -51,18 +51,18 @@ class SoloAdventureButton : MonoBehaviour
     this.m_StarNumMax = max;
     // Centres the row on a 32 step, star size 26 plus gap 6; for 3 stars positions are -32, 0 and
     // 32.
-    float num1 = -((max - 1) * 0.5f) * 32f;
+    float firstX = -((max - 1) * 0.5f) * 32f;
     for (int index = 0; index < max; ++index)
     {
       SoloAdventureButton.Star star = this.CreateStar(index, index < now);
-      star.m_Rect.anchoredPosition = new Vector2(num1 + index * 32f, 0.0f);
+      star.m_Rect.anchoredPosition = new Vector2(firstX + index * 32f, 0.0f);
     }
     int count = this.m_StarDic.Values.Count;
     // Stars left over from a larger earlier max are hidden, not destroyed, so they can be reused.
     if (max < count)
     {
       for (int index = max; index < count; ++index)
-        ((Behaviour) this.m_StarDic[index].m_CustomImage).enabled = false;
+        this.m_StarDic[index].m_CustomImage.enabled = false;
     }
     // The reward button is clickable only when the adventure has any stars.
     bool interactable = max > 0;
@@ -77,21 +77,21 @@ class SoloAdventureButton : MonoBehaviour
   /// </summary>
   private SoloAdventureButton.Star CreateStar(int idx, bool active)
   {
-    SoloAdventureButton.Star star = (SoloAdventureButton.Star) null;
+    SoloAdventureButton.Star star = null;
     if (!this.m_StarDic.ContainsKey(idx))
     {
-      GameObject gameObject = new GameObject();
-      gameObject.name = idx.ToString();
+      GameObject starObj = new GameObject();
+      starObj.name = idx.ToString();
       this.m_StarDic[idx] = new SoloAdventureButton.Star()
       {
-        m_Rect = gameObject.AddComponent<RectTransform>()
+        m_Rect = starObj.AddComponent<RectTransform>()
       };
       this.m_StarDic[idx].m_Rect.sizeDelta = Vector2.one * 26f;
-      this.m_StarDic[idx].m_CustomImage = gameObject.AddComponent<CustomImage>();
-      ((Transform) gameObject.GetComponent<RectTransform>()).SetParent((Transform) this.m_StarBgRect, false);
+      this.m_StarDic[idx].m_CustomImage = starObj.AddComponent<CustomImage>();
+      starObj.GetComponent<RectTransform>().SetParent(this.m_StarBgRect, false);
     }
     star = this.m_StarDic[idx];
-    ((Behaviour) star.m_CustomImage).enabled = true;
+    star.m_CustomImage.enabled = true;
     star.m_CustomImage.sprite = active ? this.m_StarSprite : this.m_StarShadowSprite;
     return star;
   }
