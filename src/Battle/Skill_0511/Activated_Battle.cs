@@ -270,7 +270,7 @@ namespace Battle.Skill_0511
 				int move_num			= current_player.AppendList( current_player.DropCard, current_player.EnergyCard, CardInfo.POSITION.DROP );
 				int	num					= current_player.TrimList(  current_player.EnergyCard, CardInfo.POSITION.ENERGY );
 
-				Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, Info.PlayerType );
+				Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, Info.PlayerType );
 				Field.Instance.DropParamUpdate( current_player.DropCard.Count, Info.PlayerType );
 
 				m_State					= STATE.UP_PARAM;

@@ -264,7 +264,7 @@ namespace Battle.Skill_0522
 					// cards before they could be appended.
 					current_player.AppendList( current_player.DropCard, current_player.EnergyCard, CardInfo.POSITION.DROP );
 					current_player.TrimList( current_player.EnergyCard, CardInfo.POSITION.ENERGY );
-					Field.Instance.m_FieldUI.SetEnergyNumber( (float)current_player.EnergyCard.Count, Info.PlayerType );
+					Field.Instance.m_FieldUI.SetEnergyNumber( current_player.EnergyCard.Count, Info.PlayerType );
 					Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);
 
 					// Without a hero of color "4", the deck search is skipped. In that case the
@@ -429,7 +429,7 @@ namespace Battle.Skill_0522
 						m_SelectCard[i].Info.PosNum		= current_player.CharacterCard.Count + m_SelectNum;
 
 						// Each card starts its move 0.5 seconds after the previous one.
-						float delay = (float)i * 0.5f;
+						float delay = i * 0.5f;
 						m_SelectCard[i].SetDelay(delay);
 
 						current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info );

@@ -403,7 +403,7 @@ namespace Battle
                             m_SelectCard[i].Info.PosNum = chara_count + m_SelectNum;
 
                             // ばらばら出していく.
-                            float delay = ((float)i * 0.5f);
+                            float delay = (i * 0.5f);
                             m_SelectCard[i].SetDelay(delay);
                             current_player.AppendList(current_player.CharacterCard, m_SelectCard[i].Info);
                         }
