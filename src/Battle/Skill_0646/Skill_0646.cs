@@ -67,11 +67,11 @@ namespace Battle
 				/// and INDEX_3 and INDEX_4 hold the cards sent to the bottom. INDEX_1 + i relies on
 				/// these values being consecutive.
 				/// </summary>
-				SELECT_DECK_NUM = (int)PlayLogInfo.SKILL_PARAM.NUM,				// 手札に加えた枚数
-				SELECT_DECK_INDEX_1 = (int)PlayLogInfo.SKILL_PARAM.INDEX_1,		// デッキから選択したカード番号
-				SELECT_DECK_INDEX_2 = (int)PlayLogInfo.SKILL_PARAM.INDEX_2,		// デッキから選択したカード番号
-				SELECT_OTHER_INDEX_1 = (int)PlayLogInfo.SKILL_PARAM.INDEX_3,	// 山札の下に置いたカード番号
-				SELECT_OTHER_INDEX_2 = (int)PlayLogInfo.SKILL_PARAM.INDEX_4,	// 山札の下に置いたカード番号
+				SELECT_DECK_NUM = PlayLogInfo.SKILL_PARAM.NUM,				// 手札に加えた枚数
+				SELECT_DECK_INDEX_1 = PlayLogInfo.SKILL_PARAM.INDEX_1,		// デッキから選択したカード番号
+				SELECT_DECK_INDEX_2 = PlayLogInfo.SKILL_PARAM.INDEX_2,		// デッキから選択したカード番号
+				SELECT_OTHER_INDEX_1 = PlayLogInfo.SKILL_PARAM.INDEX_3,	// 山札の下に置いたカード番号
+				SELECT_OTHER_INDEX_2 = PlayLogInfo.SKILL_PARAM.INDEX_4,	// 山札の下に置いたカード番号
 			};
 
 			// フロー系

@@ -26,7 +26,7 @@ namespace Battle
 
 			public enum SKILL_PARAM_0647
 			{
-				SELECT_HAND_INDEX	= (int)PlayLogInfo.SKILL_PARAM.NUM,	// 選択した手札
+				SELECT_HAND_INDEX	= PlayLogInfo.SKILL_PARAM.NUM,	// 選択した手札
 			}
 
 			private const string TARGET_CARD_CHARAID = "ベジータ";
