@@ -493,7 +493,7 @@ namespace Battle.Skill_0666
                         // The logged position, index and choice are exactly what CONNECT_WAITING
                         // reads back to rebuild the target on the other side.
                         PlayLogInfo.Param[(int)SKILL_PARAM_0666.SELECT_POSITION] = (int)m_TargetCard.Info.Position;
-                        PlayLogInfo.Param[(int)SKILL_PARAM_0666.SELECT_INDEX] = (int)m_TargetCard.Info.PosIndex;
+                        PlayLogInfo.Param[(int)SKILL_PARAM_0666.SELECT_INDEX] = m_TargetCard.Info.PosIndex;
                         PlayLogInfo.Param[(int)SKILL_PARAM_0666.SELECT_SKILL_EXEC] = (int)m_SkillExec;
                         PlayLog.Instance.AddLog(PlayLogInfo);
                     }

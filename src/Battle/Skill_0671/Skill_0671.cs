@@ -250,7 +250,7 @@ namespace Battle.Skill_0671
 						PlayLogInfo playlogInfo = new PlayLogInfo(StateInfo.Clone());
 						playlogInfo.LogStateInfo.PlayPlayerID = target_player.Info.ID;
 						playlogInfo.LogType = PlayLogInfo.TYPE.SKILL;
-						playlogInfo.Param[(int)SKILL_PARAM_0671.SELECT_ENERGY_NUM] = (int)0;
+						playlogInfo.Param[(int)SKILL_PARAM_0671.SELECT_ENERGY_NUM] = 0;
 						PlayLog.Instance.AddLog(playlogInfo);
 					}
 
@@ -631,7 +631,7 @@ namespace Battle.Skill_0671
 						PlayLogInfo playlogInfo = new PlayLogInfo(StateInfo.Clone());
 						playlogInfo.LogStateInfo.PlayPlayerID = target_player.Info.ID;
 						playlogInfo.LogType = PlayLogInfo.TYPE.SKILL;
-						playlogInfo.Param[(int)SKILL_PARAM_0671.SELECT_ENERGY_NUM] = (int)0;
+						playlogInfo.Param[(int)SKILL_PARAM_0671.SELECT_ENERGY_NUM] = 0;
 						PlayLog.Instance.AddLog(playlogInfo);
 					}
 
