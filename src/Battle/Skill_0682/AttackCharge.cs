@@ -15,7 +15,7 @@ namespace Battle.Skill_0682
 		{
 			AttackCharge entity = new AttackCharge();
 			entity.SetParam( DRAW_PARAM );
-			return (SkillBase)entity;
+			return entity;
 		}
 
 	}

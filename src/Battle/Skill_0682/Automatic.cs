@@ -25,7 +25,7 @@ namespace Battle.Skill_0682
 		public static SkillBase Create()
 		{
 			Automatic entity = new Automatic();
-			return (SkillBase)entity;
+			return entity;
 		}
 
 		public override SKILL_TYPE GetSkillType()

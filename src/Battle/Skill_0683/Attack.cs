@@ -17,7 +17,7 @@ namespace Battle.Skill_0683
 		{
 			Attack entity = new Attack();
 			entity.SetParam( DRAW_PARAM, POWER_UP_PARAM, TARGET_TYPE.NONE, 0, DRAW_TYPE.HAND );
-			return (SkillBase)entity;
+			return entity;
 		}
 		
 		//====================================================================================

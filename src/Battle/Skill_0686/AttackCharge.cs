@@ -15,7 +15,7 @@ namespace Battle.Skill_0686
 		{
 			AttackCharge entity = new AttackCharge();
 			entity.SetParam( DRAW_PARAM );
-			return (SkillBase)entity;
+			return entity;
 		}
 
 	}

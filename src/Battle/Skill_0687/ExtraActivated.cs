@@ -58,7 +58,7 @@ namespace Battle.Skill_0687
 		public static SkillBase Create()
 		{
 			ExtraActivated entity = new ExtraActivated();
-			return (SkillBase)entity;
+			return entity;
 		}
 		
 		public override SKILL_TYPE GetSkillType()

@@ -18,7 +18,7 @@ namespace Battle.Skill_0688
 		public static SkillBase Create()
 		{
 			ExtraActivated entity = new ExtraActivated();
-			return (SkillBase)entity;
+			return entity;
 		}
 		
 		public override SKILL_TYPE GetSkillType()

@@ -65,7 +65,7 @@ namespace Battle.Skill_0689
 		public static SkillBase Create()
 		{
 			ExtraActivated entity = new ExtraActivated();
-			return (SkillBase)entity;
+			return entity;
 		}
 		
 		public override SKILL_TYPE GetSkillType()
