@@ -395,9 +395,8 @@ namespace Battle.Skill_0572	// 得点減済
 				// re-evaluation until the end or Stop.
 				m_IsAttackDone	= true;
 
-				// The literal 3 mirrors ENERGY_BORDER. With 4 or more opponent energy cards, the
-				// skill does not activate.
-				if (target_player.EnergyCard.Count > 3)
+				// With more than ENERGY_BORDER opponent energy cards, the skill does not activate.
+				if (target_player.EnergyCard.Count > ENERGY_BORDER)
 				{//発動条件ではないので、終了
 					return false;
 				}

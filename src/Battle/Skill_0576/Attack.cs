@@ -59,9 +59,9 @@ namespace Battle.Skill_0576	//得点減済み
 		public static SkillBase Create()
 		{
 			Attack skill = new Attack();
-			// The 3 here appears to be the energy border that UP compares against as
+			// ENERGY_BORDER is the energy border that UP compares against as
 			// m_EnergyBorder. The other slots follow DefaultAttack.SetParam.
-			skill.SetParam( 0, POWER_UP_PARAM, TARGET_TYPE.NONE, 3, DRAW_TYPE.HAND );
+			skill.SetParam( 0, POWER_UP_PARAM, TARGET_TYPE.NONE, ENERGY_BORDER, DRAW_TYPE.HAND );
 			return skill;
 		}
 

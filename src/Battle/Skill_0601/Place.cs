@@ -152,7 +152,7 @@ namespace Battle.Skill_0601
 				for ( int i = 0; i < target_player.CharacterCard.Count; ++i )
 				{
 					//コストが３以下なら、対象になる
-					if ( target_player.CharacterCard[ i ].Cost <= 3 )
+					if ( target_player.CharacterCard[ i ].Cost <= LEVEL_BORDER )
 					{
 						//フェードアウト対象の場合はタッチ可能にしてフェードイン
 						target_player.CharacterCard[ i ].Card.SetLayer( LayerMask.NameToLayer( "BattleTop" ) );

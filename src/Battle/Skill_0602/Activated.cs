@@ -108,7 +108,7 @@ namespace Battle.Skill_0602
 				}
 
 				//エナジーが２個以上必要
-				if ( current_player.EnergyCard.Count < 2 )
+				if ( current_player.EnergyCard.Count < SELECT_ENERGY_NUM )
 				{
 					return SetReady( false );
 				}

@@ -29,7 +29,7 @@ namespace Battle.Skill_0681
     public class Automatic : SkillBase
     {
         /// <summary>
-        /// This constant is not used in the cost check below, which compares against 3 directly.
+        /// Total cost of the drawn cards at or above which this card stands up again.
         /// </summary>
         private const int BORDER_LEVEL = 3;
 
@@ -110,7 +110,7 @@ namespace Battle.Skill_0681
                             cost += attack_charge.GetDrawCard(i).Cost;
                         }
 
-                        if (cost >= 3)
+                        if (cost >= BORDER_LEVEL)
                         {
                             return true;
                         }
