@@ -6,9 +6,6 @@ namespace Battle.Skill_0591
 	//ッ「[ONE'sTwilight]ＮＡＮＡ　ＬＶ６-３」
 	public class Attack : DefaultAttack
 	{
-		/// <summary>
-		/// Not passed to SetParam, which receives the literal 1 directly.
-		/// </summary>
 		readonly int DRAW_PARAM = 1;
 
 		//攻撃上昇値
@@ -21,7 +18,7 @@ namespace Battle.Skill_0591
 
 			skill.SetParam
 			(
-				1,
+				skill.DRAW_PARAM,
 				skill.POWER_UP_PARAM,
 				DefaultAttack.TARGET_TYPE.LEADER,
 				0,
