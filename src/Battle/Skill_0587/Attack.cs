@@ -6,9 +6,6 @@ namespace Battle.Skill_0587
 	//「速水 奏 LV4-2」
 	public class Attack : DefaultAttack
 	{
-		/// <summary>
-		/// Not passed to SetParam, which receives the draw count 0 directly.
-		/// </summary>
 		readonly int DRAW_PARAM = 0;
 		
 		//攻撃上昇値
@@ -21,7 +18,7 @@ namespace Battle.Skill_0587
 
 			skill.SetParam
 			(
-				0,
+				skill.DRAW_PARAM,
 				skill.POWER_UP_PARAM,
 				DefaultAttack.TARGET_TYPE.NONE,
 				0,
