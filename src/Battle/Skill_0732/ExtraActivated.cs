@@ -292,7 +292,7 @@ public class ExtraActivated : SkillBase
 
 			case STATE.CONNECT_WAITING:
 				{
-					// Outside PvP a stand-in log is added here for the wait below.
+					// Outside PvP a placeholder log is added here for the wait below.
 					if( !Setting.Instance.m_IsPvp )
 					{
 						PlayLogInfo info_log = new PlayLogInfo( StateInfo.Clone() );
