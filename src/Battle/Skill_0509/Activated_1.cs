@@ -634,7 +634,7 @@ namespace Battle.Skill_0509
             //レストしているカードの枚数
             int rest_num = 0;
             //キャラ置き場の最大パワー
-            int max_cahra_power = 0;
+            int max_chara_power = 0;
             //壊されてないカード中で最低パワー
             int min_power = 0;
             for( int i = 0; i < target_player.CharacterCard.Count; ++i )
@@ -648,9 +648,9 @@ namespace Battle.Skill_0509
                 if (! target_player.CharacterCard[i].IsState( CardInfo.STATE.BREAK_DONE ))
                 {
                     //最大パワー計算
-                    if (max_cahra_power == 0 || max_cahra_power < target_player.CharacterCard[i].Power)
+                    if (max_chara_power == 0 || max_chara_power < target_player.CharacterCard[i].Power)
                     {
-                        max_cahra_power = target_player.CharacterCard[i].Power;
+                        max_chara_power = target_player.CharacterCard[i].Power;
                     }
                     //コスト2以下がいるか
                     if( target_player.CharacterCard[i].Cost <= 2 )
@@ -698,7 +698,7 @@ namespace Battle.Skill_0509
 				for (int i = 0; i < battle_list.Count; ++i)
 				{
 					//オーディン
-					if (battle_list[i].SysID == "515" && max_cahra_power != 0)
+					if (battle_list[i].SysID == "515" && max_chara_power != 0)
 					{
 						m_SelectIndex = battle_list[i].PosIndex;
 						m_SelectCost = battle_list[i].Cost;
@@ -740,7 +740,7 @@ namespace Battle.Skill_0509
 			for( int i = 0; i < battle_list.Count; ++i )
 			{
 				if( ( battle_list[i].SysID == "535")  && 
-					(max_cahra_power <= battle_list[i].Power))
+					(max_chara_power <= battle_list[i].Power))
 				{
 					m_SelectIndex = battle_list[i].PosIndex;
 					m_SelectCost = battle_list[i].Cost;

@@ -44,7 +44,7 @@ namespace Battle.Skill_0520
 		};
 		private STATE m_State;
 		private Player m_CurrentPlayer;
-		private int m_ExecTUrn = 0;
+		private int m_ExecTurn = 0;
 		private bool m_IsAILogAdded = false;
 		//==============================
 		TargetCharaToRest m_TargetCharaToRest = new TargetCharaToRest();
@@ -64,7 +64,7 @@ namespace Battle.Skill_0520
 					m_State = STATE.END;
 					return false;
 				}
-				m_ExecTUrn = state_info.Turn;
+				m_ExecTurn = state_info.Turn;
 				m_State = STATE.PLACE_EXEC;
 				return true;
 			}

@@ -294,11 +294,11 @@ namespace Battle.Skill_0610
 
 				if( m_BulletToBreak.UpdateFlow( pahse, StateInfo, Info ) )
 				{
-					int	brake_num	= m_BulletToBreak.m_SelectNum;
+					int	break_num	= m_BulletToBreak.m_SelectNum;
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 					{
-						PlayLogInfo.Param[ ( int )SKILL_PARAM_0610.SELECT_BULLET_NUM ]		= brake_num;
-						for( int i = 0; i < brake_num; ++ i )
+						PlayLogInfo.Param[ ( int )SKILL_PARAM_0610.SELECT_BULLET_NUM ]		= break_num;
+						for( int i = 0; i < break_num; ++ i )
 						{
 							PlayLogInfo.Param[ ( int )SKILL_PARAM_0610.SELECT_BULLET_INDEX_1 + i ] = m_BulletToBreak.m_SelectIndex[ i ];
 						}
@@ -311,7 +311,7 @@ namespace Battle.Skill_0610
 
 					// E.g. 2 skill cards broken leaves 0, so the log is sent at once and no
 					// character step follows.
-					m_CharaBreakNum -= brake_num;
+					m_CharaBreakNum -= break_num;
 					if( m_CharaBreakNum > 0 )
 					{
 						m_State = STATE.CHARA_BREAK_IN;

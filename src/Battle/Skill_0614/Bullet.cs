@@ -42,7 +42,7 @@ namespace Battle.Skill_0614
 		private STATE		m_State			= STATE.NONE;
 		private STATE		m_NextState		= STATE.NONE;
 
-		private Player		m_CurrentPlyaer;
+		private Player		m_CurrentPlayer;
 		private Player		m_SelectPlayer;
 
 	 	/// <summary>
@@ -69,7 +69,7 @@ namespace Battle.Skill_0614
 			if( IsBulletSkill( StateInfo ) == false )	return false;
 
 			// 対象のリーダーにチェンジしている。
-			if( m_CurrentPlyaer.HeroCard.SysID != TARGET_LEADER_SYSID )	return false;
+			if( m_CurrentPlayer.HeroCard.SysID != TARGET_LEADER_SYSID )	return false;
 
 			return true;
 		}
@@ -98,7 +98,7 @@ namespace Battle.Skill_0614
 
 		public override bool Start( Player current_player, Player target_player, PlayLogInfo log )
 		{
-			m_CurrentPlyaer = current_player;
+			m_CurrentPlayer = current_player;
 			if( m_State == STATE.BULLET_EXEC )
 			{
 				m_State	= STATE.IN;

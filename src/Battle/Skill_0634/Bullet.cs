@@ -237,14 +237,14 @@ namespace Battle
                             bool is_exec_player = IsActiveTurnPlayer(StateInfo, current_player);
                             if (is_exec_player)
                             {
-                                PhaseBase.SelectCardListFlow select_card_lise_flow = m_DeckToBattle.SelectCardListFlow;
+                                PhaseBase.SelectCardListFlow select_card_list_flow = m_DeckToBattle.SelectCardListFlow;
                                 // Both TYPE flags are applied: a count from 0 to SELECT_NUM,
                                 // limited to TARGET_SYS_ID, so choosing no card is allowed.
-                                select_card_lise_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
-                                select_card_lise_flow.SetSelectType(SelectCardList.TYPE.TARGET_ID);
-                                select_card_lise_flow.MinNum = 0;
-                                select_card_lise_flow.MaxNum = SELECT_NUM;
-                                select_card_lise_flow.AddTargetID(TARGET_SYS_ID);
+                                select_card_list_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
+                                select_card_list_flow.SetSelectType(SelectCardList.TYPE.TARGET_ID);
+                                select_card_list_flow.MinNum = 0;
+                                select_card_list_flow.MaxNum = SELECT_NUM;
+                                select_card_list_flow.AddTargetID(TARGET_SYS_ID);
                             }
                             else
                             {

@@ -274,19 +274,19 @@ namespace Battle
                             bool is_play_player = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                             if(is_play_player == true)
                             {
-                                PhaseBase.SelectCardListFlow select_card_lise_flow = m_DropToBattle.SelectCardListFlow;
-                                select_card_lise_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
-                                select_card_lise_flow.SetSelectType(SelectCardList.TYPE.TARGET_CHARA);
+                                PhaseBase.SelectCardListFlow select_card_list_flow = m_DropToBattle.SelectCardListFlow;
+                                select_card_list_flow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
+                                select_card_list_flow.SetSelectType(SelectCardList.TYPE.TARGET_CHARA);
                                 // Three filters are combined: a count from 0 to SELECT_NUM, the
                                 // allowed character IDs and the total cost cap.
-                                select_card_lise_flow.SetSelectType(SelectCardList.TYPE.TARGET_TOTAL_COST);
-                                select_card_lise_flow.MinNum = 0;
-                                select_card_lise_flow.MaxNum  = SELECT_NUM;
+                                select_card_list_flow.SetSelectType(SelectCardList.TYPE.TARGET_TOTAL_COST);
+                                select_card_list_flow.MinNum = 0;
+                                select_card_list_flow.MaxNum  = SELECT_NUM;
                                 for (int i = 0; i < TARGET_CARD_CHARAID.Length; i++)
                                 {
-                                    select_card_lise_flow.AddTargetCharaID(TARGET_CARD_CHARAID[i], 1);
+                                    select_card_list_flow.AddTargetCharaID(TARGET_CARD_CHARAID[i], 1);
                                 }
-                                select_card_lise_flow.TotalCost = SELECT_TOTAL_COST;
+                                select_card_list_flow.TotalCost = SELECT_TOTAL_COST;
                             }
                             else
                             {

@@ -26,7 +26,7 @@ namespace Battle.Skill_0710
 		/// Every activation deepens the reduction by this amount. Two uses in one turn make
 		/// m_CostDownParam 4.
 		/// </summary>
-		private const int COST_DWON_PARAM = 2;
+		private const int COST_DOWN_PARAM = 2;
 
 		private STATE					m_State				= STATE.NONE;
 		
@@ -186,7 +186,7 @@ namespace Battle.Skill_0710
 			case STATE.COST_DOWN:
 				// Adding to the total before the loop means new cards get the full total. Cards
 				// already listed only get the extra 2, so both end up with the same reduction.
-				this.m_CostDownParam += COST_DWON_PARAM;
+				this.m_CostDownParam += COST_DOWN_PARAM;
 
 				//手札のブロリーカードのコストを下げて、実行リストに登録する
 				for (int i = 0; i < current_player.HandCard.Count; ++i)
@@ -212,7 +212,7 @@ namespace Battle.Skill_0710
 
 					if (is_executed)
 					{
-						current_player.HandCard[i].Cost -= COST_DWON_PARAM;
+						current_player.HandCard[i].Cost -= COST_DOWN_PARAM;
 						current_player.HandCard[i].IsUpdateParam = true;
 					}
 					//実行していない場合はコストを下げて実行リストに登録
