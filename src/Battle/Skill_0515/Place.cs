@@ -134,8 +134,8 @@ namespace Battle.Skill_0515
                 case STATE.FADE:
                     {
                         // 疲労してないCARDを切替用レイヤーに上げる
-                        int rest_count = 0;
-                        // Despite its name, rest_count counts the characters that are not rested,
+                        int unrested_count = 0;
+                        // unrested_count counts the characters that are not rested,
                         // which are the ones that can be chosen. Those are raised to the top layer
                         // and the already rested ones are dimmed.
                         for (int i = 0; i < target_player.CharacterCard.Count; i++)
@@ -143,7 +143,7 @@ namespace Battle.Skill_0515
                             if (!target_player.CharacterCard[i].IsState(CardInfo.STATE.REST))
                             {
                                 target_player.CharacterCard[i].Card.SetLayer(LayerMask.NameToLayer("BattleTop"));
-                                rest_count++;
+                                unrested_count++;
                             }
                             else
                             {
@@ -161,7 +161,7 @@ namespace Battle.Skill_0515
 
                         // With no unrested target there is nothing to choose, so selection is
                         // skipped, but the draw check still runs.
-                        if (rest_count > 0)
+                        if (unrested_count > 0)
                         {
                             if (StateInfo.PlayPlayerID == current_player.Info.ID)
                             {
