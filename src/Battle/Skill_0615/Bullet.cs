@@ -228,9 +228,8 @@ namespace Battle.Skill_0615
 							if( log.LogType == PlayLogInfo.TYPE.SKILL )
 							{
 								PlayLogInfo = log;
-								// Param[3] is SELECT_CHARACTER_INDEX; the writer below uses the
-								// same slot.
-								m_TargetCharaToBreak.m_SelectCharaIndex[ 0 ] = PlayLogInfo.Param[ 3 ];
+								// The writer below uses the same slot.
+								m_TargetCharaToBreak.m_SelectCharaIndex[ 0 ] = PlayLogInfo.Param[ (int)SKILL_PARAM_0615.SELECT_CHARACTER_INDEX ];
 
 								//	疲弊フローを開始.
 								m_TargetCharaToBreak.StartFlow( false, BREAK_NUM, false, StateInfo.IsBattleChange, -1, CardInfo.POSITION.ENERGY );
@@ -251,7 +250,7 @@ namespace Battle.Skill_0615
 							// does not log it a second time.
 							if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 							{
-								PlayLogInfo.Param[ 3 ] = m_TargetCharaToBreak.m_SelectCharaIndex[ 0 ];
+								PlayLogInfo.Param[ (int)SKILL_PARAM_0615.SELECT_CHARACTER_INDEX ] = m_TargetCharaToBreak.m_SelectCharaIndex[ 0 ];
 								PlayLog.Instance.AddLog( PlayLogInfo );
 							}
 
