@@ -52,7 +52,7 @@ namespace Battle
 			m_IsDeckOut = false;
 		}
 		
-		public bool UpdateFlow( PhaseBase pahse, Player current_player, Player target_player )
+		public bool UpdateFlow( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			
@@ -107,7 +107,7 @@ namespace Battle
 					m_State = STATE.END;
 					
 					// 山札切れ判定
-					if( pahse.CheckDeckOut( current_player, target_player ) )
+					if( phase.CheckDeckOut( current_player, target_player ) )
 					{
 						m_IsDeckOut = true;
 						return true;

@@ -55,7 +55,7 @@ namespace Battle
 		/// Call once per frame; returns true when all draws finish or the deck runs out, so callers
 		/// should read IsDeckOut to tell the two apart.
 		/// </summary>
-		public bool UpdateFlow( PhaseBase pahse, Player current_player, Player target_player )
+		public bool UpdateFlow( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			
@@ -116,7 +116,7 @@ namespace Battle
 					} );
 					
 					// 山札切れ判定
-					if( pahse.CheckDeckOut( current_player, target_player ) )
+					if( phase.CheckDeckOut( current_player, target_player ) )
 					{
 						m_IsDeckOut = true;
 						return true;

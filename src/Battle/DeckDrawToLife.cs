@@ -53,7 +53,7 @@ namespace Battle
 		/// <summary>
 		/// Call once per frame; returns true on completion or deck-out, and IsDeckOut tells which.
 		/// </summary>
-		public bool UpdateFlow( PhaseBase pahse, Player current_player, Player target_player )
+		public bool UpdateFlow( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			
@@ -103,7 +103,7 @@ namespace Battle
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 					
 					// 山札切れ判定
-					if( pahse.CheckDeckOut( current_player, target_player ) )
+					if( phase.CheckDeckOut( current_player, target_player ) )
 					{
 						m_IsDeckOut = true;
 						return true;

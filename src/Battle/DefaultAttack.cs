@@ -311,7 +311,7 @@ namespace Battle
 		/// スキル効果更新
 		/// </summary>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool b_end = false;
 			switch( m_DefState )
@@ -398,7 +398,7 @@ namespace Battle
 					}
 
 					// デッキ切れゲーム終了判定
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 				}
 				else
 				{
@@ -409,7 +409,7 @@ namespace Battle
 
 			// エナジーへドロー
 			case DEF_STATE.DRAW_ENERGY:
-				if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+				if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
 				{
 					m_DefState = DEF_STATE.MOVE_WAIT;
 				}

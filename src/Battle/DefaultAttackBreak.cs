@@ -89,7 +89,7 @@ namespace Battle
 		/// スキル効果更新
 		/// </summary>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool b_end = false;
 
@@ -99,7 +99,7 @@ namespace Battle
 			case BREAK_STATE.CHARA_BREAK_IN:
 				// The inherited draw and boost sequence runs first; target selection starts only
 				// once the base has reached UP or UP_WAITING.
-				base.Update( pahse , current_player , target_player );
+				base.Update( phase , current_player , target_player );
 				if( !IsBaseUpdateState() )
 				{
 					int n_break_count = 0;
@@ -186,7 +186,7 @@ namespace Battle
 					{
 						// Logs of any other type are handed to the phase for normal handling, and
 						// waiting continues until a SKILL log arrives.
-						pahse.CommonPlayLogSetting( get_log );	// ログ内容によってチャットやシンキンググラフ通知を行う
+						phase.CommonPlayLogSetting( get_log );	// ログ内容によってチャットやシンキンググラフ通知を行う
 					}
 				}
 				break;

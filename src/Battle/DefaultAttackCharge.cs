@@ -168,7 +168,7 @@ namespace Battle
 		/// スキル効果更新
 		/// </summary>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool b_end = false;
 
@@ -176,7 +176,7 @@ namespace Battle
 			{
 			// エナジーに送る
 			case STATE.DRAW_TO_ENERGY:
-				if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+				if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
 				{ 
 					m_State = STATE.END;
 				}

@@ -162,7 +162,7 @@ namespace Battle
 		/// スキル効果更新
 		/// </summary>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			// All the work happens in Start, so the effect reports completion on the first update.
 			return true;

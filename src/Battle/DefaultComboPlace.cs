@@ -104,7 +104,7 @@ namespace Battle {
         }
 
 		/// <summary>スキル処理の更新</summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			bool ret = false;
 			switch( m_DefState ) {
 
@@ -184,7 +184,7 @@ namespace Battle {
 					}
 					break;
 				case DEF_STATE.BATTLE_SET:
-					if( m_AddCardToBattle.UpdateFlow( pahse, StateInfo, m_SelectCard.Info, current_player, target_player ) ){
+					if( m_AddCardToBattle.UpdateFlow( phase, StateInfo, m_SelectCard.Info, current_player, target_player ) ){
 						if(PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ){
 							// -1 is written first so a placement with no drop still records a
 							// defined value.
@@ -223,7 +223,7 @@ namespace Battle {
 							PlayLogInfo = select_log;
 							m_DefState = DEF_STATE.DRAW;
 						}else{//相手
-							pahse.CommonPlayLogSetting( select_log );
+							phase.CommonPlayLogSetting( select_log );
 						}
 					}
 					break;

@@ -128,7 +128,7 @@ namespace Battle {
 		}
 
 		/// <summary>スキル処理の更新</summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			bool ret = false;
 
 			switch( m_State ) {
@@ -137,7 +137,7 @@ namespace Battle {
 						m_DrawParam = m_DrawParamQueue.Dequeue();
 					}
 
-					pahse.SetActiveChoice( false );
+					phase.SetActiveChoice( false );
 					// A zero or negative count skips the draw and goes straight to waiting and
 					// evolution.
 					if( m_DrawParam.m_Card > 0 ) {
@@ -176,7 +176,7 @@ namespace Battle {
 
 						// On a deck-out the log is added here, since the battle may end before the
 						// flow reaches EVOLUTION_WAIT.
-						if( pahse.CheckDeckOut( current_player, target_player ) ) {
+						if( phase.CheckDeckOut( current_player, target_player ) ) {
 							if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ) {
 								PlayLog.Instance.AddLog( PlayLogInfo );
 							}
@@ -186,7 +186,7 @@ namespace Battle {
 					}
 					break;
 				case STATE.DRAW_ENERGY:
-					if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) ) {
+					if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) ) {
 						if( m_DeckDrawToEnergy.IsDeckOut ) {
 							if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ) {
 								PlayLog.Instance.AddLog( PlayLogInfo );

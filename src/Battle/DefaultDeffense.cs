@@ -91,7 +91,7 @@ namespace Battle {
 		}
 
 		/// <summary>スキル処理の更新</summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			return true;
 		}
 

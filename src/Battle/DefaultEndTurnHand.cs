@@ -118,13 +118,13 @@ namespace Battle
 
 		/**
 		 * @brief 効果の更新
-		 * @param pahse          フェイズのインスタンス
+		 * @param phase          フェイズのインスタンス
 		 * @param current_player 実行スキルのプレイヤー
 		 * @param target_player  現在のプレイヤーのターゲット
 		 * @retval true……処理終了
 		 * @retval false…処理継続
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 

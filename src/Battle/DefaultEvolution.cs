@@ -189,7 +189,7 @@ namespace Battle
 		 * @retval	true……処理終了
 		 * @retval	false…処理継続
 		 */
-		public override bool	Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool	Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 
@@ -202,7 +202,7 @@ namespace Battle
 						m_DrawParam	= m_DrawParamQueue.Dequeue();
 					}
 
-					pahse.SetActiveChoice( false );
+					phase.SetActiveChoice( false );
 
 					// A draw count of zero or less skips straight to waiting and then to
 					// evolution.
@@ -244,7 +244,7 @@ namespace Battle
 						//	ドロー発生後デッキアウトしたのなら敗北が確定する
 						//	他のスキルの影響でデッキアウトを迎えた場合、即座に勝者を決めるのは危険である
 						//	そのため、「進化」スキルが発動しているなら、このスキルが終わる時点でゲームを終了させる
-						if ( pahse.CheckDeckOut( current_player, target_player ) )
+						if ( phase.CheckDeckOut( current_player, target_player ) )
 						{
 							//	最後演出の再生ログ保存
 							if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) == true )
@@ -261,7 +261,7 @@ namespace Battle
 				}
 				case STATE.DRAW_ENERGY:
 				{
-					if( m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player) )
+					if( m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player) )
 					{
 						//	ドロー発生後デッキアウトしたのなら敗北が確定する
 						//	他のスキルの影響でデッキアウトを迎えた場合、即座に勝者を決めるのは危険である

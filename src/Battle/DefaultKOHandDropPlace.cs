@@ -218,7 +218,7 @@ namespace Battle
 		/// 更新
 		/// true:終了
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool result = false;
 
@@ -409,7 +409,7 @@ namespace Battle
 						{
 							if( m_SkillFlow.CheckInterruptSkill( StateInfo, current_player, target_player ) == true )
 							{
-								m_SkillFlow.StartAppearCounter( pahse, StateInfo, current_player, target_player );
+								m_SkillFlow.StartAppearCounter( phase, StateInfo, current_player, target_player );
 								m_State = STATE.SKILL_UPDATE;
 							}
 							else

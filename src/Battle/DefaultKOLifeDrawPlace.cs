@@ -223,7 +223,7 @@ namespace Battle
 		/// 更新
 		/// true:終了
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool result = false;
 
@@ -231,7 +231,7 @@ namespace Battle
 			{
 				case STATE.SELECT:
 					{
-						if( m_LifeToHand.UpdateFlow( pahse, StateInfo, Info ) == true )
+						if( m_LifeToHand.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							bool is_operation = IsOperationPlayer( StateInfo, current_player );
 
@@ -247,7 +247,7 @@ namespace Battle
 
 				case STATE.LIFE_TO_DRAW:
 					{
-						if( m_LifeDrawToHand.UpdateFlow( pahse, current_player, target_player ) == true )
+						if( m_LifeDrawToHand.UpdateFlow( phase, current_player, target_player ) == true )
 						{
 							OpponentSelectEnd( current_player, target_player );
 
@@ -350,7 +350,7 @@ namespace Battle
 						{
 							if( m_SkillFlow.CheckInterruptSkill( StateInfo, current_player, target_player ) == true )
 							{
-								m_SkillFlow.StartAppearCounter( pahse, StateInfo, current_player, target_player );
+								m_SkillFlow.StartAppearCounter( phase, StateInfo, current_player, target_player );
 								m_State = STATE.SKILL_UPDATE;
 							}
 							else

@@ -164,7 +164,7 @@ namespace Battle
 		/// <summary>
 		/// スキル更新
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool result = false;
 

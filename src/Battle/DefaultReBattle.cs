@@ -90,7 +90,7 @@ namespace Battle
 		//----------------------------------------
 		// 更新処理
 		//----------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool	complete = false;
 
@@ -130,7 +130,7 @@ namespace Battle
 					}
 				case DEF_STATE.BATTLE_SET:
 					{
-						if( m_AddCardToBattle.UpdateFlow( pahse, StateInfo, this.Card.Info, current_player, target_player ) )
+						if( m_AddCardToBattle.UpdateFlow( phase, StateInfo, this.Card.Info, current_player, target_player ) )
 						{
 							// FieldのActiveを元に戻す
 							if( m_IsFieldUIActiveChange )
@@ -218,7 +218,7 @@ namespace Battle
 							}
 							else
 							{
-								pahse.CommonPlayLogSetting( log );
+								phase.CommonPlayLogSetting( log );
 							}
 						}
 						break;

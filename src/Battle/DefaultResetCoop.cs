@@ -74,7 +74,7 @@ namespace Battle {
 
 		protected EvertHeroCard	m_EvertHeroCard = new EvertHeroCard();
 		/// <summary>スキル処理の更新</summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			bool ret = false;
 			switch( m_State ) {
 				case STATE.UP_PARAM:

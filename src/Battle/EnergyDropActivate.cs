@@ -237,13 +237,13 @@ namespace Battle
 
 		/**
 		 * @brief 効果の更新
-		 * @param pahse          フェイズのインスタンス
+		 * @param phase          フェイズのインスタンス
 		 * @param current_player 実行スキルのプレイヤー
 		 * @param target_player  現在のプレイヤーのターゲット
 		 * @retval true……処理終了
 		 * @retval false…処理継続
 		 */
-		public override bool	Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool	Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 
@@ -295,7 +295,7 @@ namespace Battle
 					Field.Instance.m_SelectCardListFlow.TypeClear();
 					Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
 					Field.Instance.m_SelectCardListFlow.NeedNum	= m_DropNum;
-					Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+					Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 					Field.Instance.m_HandScrollList.End();
 
 					m_State		= STATE.SELECT;

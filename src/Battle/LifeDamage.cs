@@ -43,7 +43,7 @@ namespace Battle
 		/// <summary>
 		/// システム
 		/// </summary>
-		public bool UpdateFlow(PhaseBase pahse, CardInfo info, Player current_player, Player target_player)
+		public bool UpdateFlow(PhaseBase phase, CardInfo info, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -114,7 +114,7 @@ namespace Battle
 							}
 						}
 						Field.Instance.m_FieldUI.SetEnergyNumber(target_player.EnergyCard, target_player.HeroCard.PlayerType);
-						pahse.CheckLifeLess(target_player, current_player);
+						phase.CheckLifeLess(target_player, current_player);
 
 						m_State = STATE.END;
 					});

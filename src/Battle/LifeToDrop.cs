@@ -35,7 +35,7 @@ namespace Battle
 		/// <summary>
 		/// システム
 		/// </summary>
-		public bool UpdateFlow(PhaseBase pahse, Player current_player, Player target_player)
+		public bool UpdateFlow(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -57,7 +57,7 @@ namespace Battle
 					current_player.DropCard[i].SetState(CardInfo.STATE.MOVE);
 				}
 
-				pahse.CheckLifeLess(current_player, target_player);
+				phase.CheckLifeLess(current_player, target_player);
 
 				m_State = STATE.LIFE_DRAW_MOVE;
 				break;

@@ -60,7 +60,7 @@ namespace Battle
 		//----------------------------------------
 		// 更新処理
 		//----------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool	complete = false;
 			switch( m_State )

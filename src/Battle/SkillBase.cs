@@ -126,19 +126,19 @@ namespace Battle
             return false;
         }
 
-        public bool BaseUpdate(PhaseBase pahse, Player current_player, Player target_player)
+        public bool BaseUpdate(PhaseBase phase, Player current_player, Player target_player)
         {
-            return Update(pahse, current_player, target_player);
+            return Update(phase, current_player, target_player);
         }
 
         /// <summary>
         /// スキル発動更新
         /// </summary>
-        /// <param name="pahse">フェーズ</param>
+        /// <param name="phase">フェーズ</param>
         /// <param name="current_player">起動プレイヤー</param>
         /// <param name="target_player">対象プレイヤー</param>
         /// <returns>スキルの終了フラグ</returns>
-        public virtual bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public virtual bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             return false;
         }
@@ -1171,7 +1171,7 @@ namespace Battle
         /// <summary>
         /// デッキからのドロー
         /// </summary>
-        protected void CommonDeckDraw( PhaseBase pahse, Player current_player, Player target_player, int draw_num=1)
+        protected void CommonDeckDraw( PhaseBase phase, Player current_player, Player target_player, int draw_num=1)
         {
             //デッキからカードを引く
             current_player.Deck.Draw(current_player.HandCard, draw_num);
@@ -1189,7 +1189,7 @@ namespace Battle
             Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
             // The deck-out check comes after the draw and the counter update, so an empty deck is
             // caught in the same step.
-            pahse.CheckDeckOut(current_player, target_player);
+            phase.CheckDeckOut(current_player, target_player);
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace Battle
 				return false;
 			}
 			
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool bEnd = false;
 				switch ( m_State )
@@ -360,7 +360,7 @@ namespace Battle
 						Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType );
 						
 						// Drawing may empty the deck, so deck-out is checked right after the draw.
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 						
 						m_State = STATE.EXEC;
 						break;

@@ -157,10 +157,10 @@ namespace Battle.Skill_0003
 		/// <summary>
 		/// 更新.
 		/// </summary>
-		/// <param name="pahse">Pahse.</param>
+		/// <param name="phase">Pahse.</param>
 		/// <param name="current_player">更新プレイヤー.</param>
 		/// <param name="target_player">相手プレイヤー視点用.</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool b_ret = false;
 			switch( m_State )
@@ -187,7 +187,7 @@ namespace Battle.Skill_0003
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum( false ), current_player.HeroCard.PlayerType );
 
 					//デッキアウトチェック.
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 
 					// The deck count and deck-out check run before waiting so an empty deck is
 					// caught this frame.

@@ -128,10 +128,10 @@ namespace Battle.Skill_0008
 		/// <summary>
 		/// 更新.
 		/// </summary>
-		/// <param name="pahse">Pahse.</param>
+		/// <param name="phase">Pahse.</param>
 		/// <param name="current_player">更新プレイヤー.</param>
 		/// <param name="target_player">相手プレイヤー視点用.</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool b_ret = false;
 			switch( m_State )
@@ -139,7 +139,7 @@ namespace Battle.Skill_0008
 			case STATE.DRAW:
 				{
 					// Draws one card through the shared helper, which also handles deck counts.
-					CommonDeckDraw( pahse, current_player, target_player, 1 );
+					CommonDeckDraw( phase, current_player, target_player, 1 );
 					// END reports done on the next Update, so finishing takes one more frame.
 					m_State = STATE.END;
 				}

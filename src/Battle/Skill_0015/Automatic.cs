@@ -160,10 +160,10 @@ namespace Battle.Skill_0015
 		/// <summary>
 		/// 更新.
 		/// </summary>
-		/// <param name="pahse">Pahse.</param>
+		/// <param name="phase">Pahse.</param>
 		/// <param name="current_player">更新プレイヤー.</param>
 		/// <param name="target_player">相手プレイヤー視点用.</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool b_ret = false;
 			switch( m_State )

@@ -127,7 +127,7 @@ namespace Battle.Skill_0021
 		}
 
 		//更新
-		public override bool Update(PhaseBase pahse,Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase,Player current_player, Player target_player)
 		{
 			bool is_next = false;
 			switch(m_State)
@@ -356,7 +356,7 @@ namespace Battle.Skill_0021
 								m_State = STATE.END;
 							}
 						}
-						else{ pahse.CommonPlayLogSetting(log); }
+						else{ phase.CommonPlayLogSetting(log); }
 					}
 					break;
 				case STATE.BATTLE_DROP:

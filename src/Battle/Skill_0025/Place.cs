@@ -86,7 +86,7 @@ namespace Battle.Skill_0025
 		}
 
 		//更新
-		public override bool Update(PhaseBase pahse,Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase,Player current_player, Player target_player)
 		{
 			bool is_next = false;
 			switch(m_State)
@@ -147,7 +147,7 @@ namespace Battle.Skill_0025
 					break;
 
 				case STATE.UP_PARAM:
-					if(m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player))
+					if(m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player))
 					{
 						//ストライク値
 						Info.Strike += STRIKE_UP_PARAM;
@@ -191,7 +191,7 @@ namespace Battle.Skill_0025
 							}
 							else{ m_State = STATE.END; }
 						}
-						else{ pahse.CommonPlayLogSetting(log); }
+						else{ phase.CommonPlayLogSetting(log); }
 					}
 					break;
 

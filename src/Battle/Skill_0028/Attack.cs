@@ -103,13 +103,13 @@ namespace Battle.Skill_0028
 		}
 
 		//更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_next = false;
 			switch(m_State)
 			{
 				case STATE.DRAW_ENERGY:
-					if(m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+					if(m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
 					{
 						m_State = STATE.END;
 					}

@@ -80,7 +80,7 @@ namespace Battle.Skill_0029
 		}
 
 		//更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_next = false;
 			switch(m_State)
@@ -99,7 +99,7 @@ namespace Battle.Skill_0029
 					//再描画
 					Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
 					//カードが増えた後に山札切れのチェック
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 					m_State = STATE.DRAW_WAIT;
 					break;
 					
@@ -127,7 +127,7 @@ namespace Battle.Skill_0029
 					break;
 
 				case STATE.DRAW_ENERGY:
-					if(m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+					if(m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
 					{
 						m_State = STATE.END;
 					}

@@ -100,7 +100,7 @@ public class LeaderBluePlace : DefaultPlace
 	//--------------------------------------------------------------------------------------
 	// 実質的な処理
 	//--------------------------------------------------------------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{
 		bool	is_end = false;
 
@@ -108,7 +108,7 @@ public class LeaderBluePlace : DefaultPlace
 			case STATE.DRAW_ENERGY:
 				// The flow is polled each frame until it reports completion; the END state then
 				// returns true on the following call.
-				if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) ){
+				if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) ){
 					m_State = STATE.END;
 				}break;
 			case STATE.END:

@@ -122,7 +122,7 @@ public class Activated : SkillBase
 	//--------------------------------------------------------------------------------------
 	// 実質的な処理
 	//--------------------------------------------------------------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{	
 		bool	is_end = false;
 

@@ -151,13 +151,13 @@ public class Activated : SkillBase
 	//--------------------------------------------------------------------------------------
 	// 実質的な処理
 	//--------------------------------------------------------------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{	
 		bool	is_end = false;
 
 		switch( m_State ){
 			case STATE.LIFE_DROP:
-				if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) ){
+				if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) ){
 					m_State = STATE.FADE;
 				}
 				break;
@@ -193,7 +193,7 @@ public class Activated : SkillBase
 						Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_CHARA_ID_2, 1 );						
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 						m_State = STATE.DECK_SELECT;
 					}
 					else{
@@ -317,7 +317,7 @@ public class Activated : SkillBase
 				}
 				if( m_SelectNum > 0 ){
 					// The deck-out check runs only when cards actually left the deck.
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 				}
 				// 山札を戻す
 				current_player.Deck.Shuffle();

@@ -139,7 +139,7 @@ namespace Battle.Skill_0048
         /// <summary>
         /// 更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -173,13 +173,13 @@ namespace Battle.Skill_0048
                         this.PlayLogInfo = new PlayLogInfo(m_StateInfo);
                         this.PlayLogInfo.LogType = PlayLogInfo.TYPE.SKILL;
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-				        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+				        Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                     }
                     else
                     {
                         Field.Instance.m_SelectCardListFlow.LogStartIndex = (int)SKILL_PARAM_0048.SELECT_DECK_NUM;
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID);
-                        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK, this.PlayLogInfo);
+                        Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK, this.PlayLogInfo);
                     }
 
                     m_State = STATE.DECK_SELECT;
@@ -258,7 +258,7 @@ namespace Battle.Skill_0048
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(data);
+                            phase.CommonPlayLogSetting(data);
                         }
                     }
                     break;
@@ -285,7 +285,7 @@ namespace Battle.Skill_0048
                     if ( m_SelectNum > 0 )
                     {
                         // Deckが0なら特別フローに入る
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
                     }
 
                     // デッキシャッフル

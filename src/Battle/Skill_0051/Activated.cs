@@ -144,7 +144,7 @@ namespace Battle.Skill_0051
         /// <summary>
         /// 更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 

@@ -49,7 +49,7 @@ namespace Battle.Skill_0052
 		/// <summary>
         /// 更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -73,7 +73,7 @@ namespace Battle.Skill_0052
                         Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
 
                         // Deckが0なら特別フローに入る
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
 
                         // Every enemy character is counted and raised, with no level filter, so
                         // targetcharacter equals the character count.
@@ -139,7 +139,7 @@ namespace Battle.Skill_0052
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(data);
+                            phase.CommonPlayLogSetting(data);
                         }
                     }
                     break;

@@ -144,7 +144,7 @@ namespace Battle.Skill_0053
         /// <summary>
         /// 更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -170,7 +170,7 @@ namespace Battle.Skill_0053
                         Field.Instance.m_SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID[i], 1);
                     }
                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                     m_State = STATE.DECK_SELECT;
                     break;
 
@@ -250,7 +250,7 @@ namespace Battle.Skill_0053
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(data);
+                            phase.CommonPlayLogSetting(data);
                         }
                     }
                     break;
@@ -312,7 +312,7 @@ namespace Battle.Skill_0053
                     Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);
 
                     // Deckが0なら特別フローに入る
-                    pahse.CheckDeckOut(current_player, target_player);
+                    phase.CheckDeckOut(current_player, target_player);
 
                     // Loops back to DECK_FOCUS until each picked card has been moved.
                     ++m_MoveIndex;

@@ -207,7 +207,7 @@ namespace Battle.Skill_0054
     }
     
     // スキルフロー中
-    public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase, Player current_player, Player target_player )
     {
       bool is_step_end = false;
 
@@ -530,7 +530,7 @@ namespace Battle.Skill_0054
     }
     
     // スキルフロー中
-    public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase, Player current_player, Player target_player )
     {
       bool is_step_end = false;
 

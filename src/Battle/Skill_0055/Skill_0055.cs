@@ -170,14 +170,14 @@ namespace Battle.Skill_0055
     }
     
     // スキルフロー中
-    public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase, Player current_player, Player target_player )
     {
       bool is_step_end = false;
 
       switch( m_State )
       {
         case STATE.LIFE_DRAW:
-          if( m_LifeDrawToHand.UpdateFlow( pahse, current_player, target_player ) )
+          if( m_LifeDrawToHand.UpdateFlow( phase, current_player, target_player ) )
           {
             int op_chara_num = 0;
             for( int i = 0; i < target_player.CharacterCard.Count; ++i )

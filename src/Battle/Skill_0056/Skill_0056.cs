@@ -114,7 +114,7 @@ namespace Battle.Skill_0056
     }
     
     // スキルフロー中
-    public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase, Player current_player, Player target_player )
     {
       bool is_step_end = false;
       
@@ -201,7 +201,7 @@ namespace Battle.Skill_0056
             else
             {
               // ここに入ったらやばい
-              pahse.CommonPlayLogSetting( play_log );
+              phase.CommonPlayLogSetting( play_log );
             }
           }
         break;

@@ -136,7 +136,7 @@ namespace Battle.Skill_0059
 		}
 
 		public override bool Update(
-			PhaseBase	pahse,
+			PhaseBase	phase,
 			Player		current_player,
 			Player		target_player
 		)
@@ -240,7 +240,7 @@ namespace Battle.Skill_0059
 							m_State = STATE.CHARA_DROP;
 						}else
 						{
-							pahse.CommonPlayLogSetting( selectEndPlayLog );
+							phase.CommonPlayLogSetting( selectEndPlayLog );
 						}
 					}
 

@@ -184,7 +184,7 @@ namespace Battle.Skill_0060
 		}
 
 		public override bool Update(
-			PhaseBase	pahse,
+			PhaseBase	phase,
 			Player		current_player,
 			Player		target_player
 		)
@@ -196,7 +196,7 @@ namespace Battle.Skill_0060
 				case STATE.LIFE_DROP :
 
 					if(m_LifeToDrop.UpdateFlow(
-						pahse,
+						phase,
 						current_player,
 						target_player
 						) == true
@@ -229,7 +229,7 @@ namespace Battle.Skill_0060
 					Field.Instance.m_HandScrollList.End();
 					Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
 
-					Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
+					Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
 					
 					m_State = STATE.DECK_SELECT;
 
@@ -385,7 +385,7 @@ namespace Battle.Skill_0060
 					Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);					
 
 					// ゲームオーバー
-					pahse.CheckDeckOut( current_player, target_player);
+					phase.CheckDeckOut( current_player, target_player);
 
 					m_MoveIndex ++;
 

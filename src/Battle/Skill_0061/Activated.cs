@@ -174,7 +174,7 @@ namespace Battle.Skill_0061
 		}
 
 		public override bool Update(
-			PhaseBase	pahse,
+			PhaseBase	phase,
 			Player		current_player,
 			Player		target_player
 		)

@@ -282,7 +282,7 @@ namespace Battle.Skill_0063
 		}
 
 		public override bool Update(
-			PhaseBase	pahse,
+			PhaseBase	phase,
 			Player		current_player,
 			Player		target_player
 		)

@@ -170,7 +170,7 @@ namespace Battle.Skill_0093
 			return false;
 		}
 		// 更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 

@@ -138,7 +138,7 @@ namespace Battle.Skill_0096
             return false;
         }
         // 更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -323,7 +323,7 @@ namespace Battle.Skill_0096
 						// then goes down the DECK_INDEX = -1 path.
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
-						Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+						Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 						Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);
 						Field.Instance.m_FieldUI.FadeOut(null,0);
 						m_State = STATE.DECK_SELECT;
@@ -362,7 +362,7 @@ namespace Battle.Skill_0096
 									// ログ登録
 									PlayLogInfo.Param[(int)SKILL_PARAM_0096.DECK_INDEX] = m_SelectCard.Info.PosIndex;
 									PlayLog.Instance.AddLog(PlayLogInfo);
-									pahse.CheckDeckOut(current_player, target_player);
+									phase.CheckDeckOut(current_player, target_player);
 									m_State = STATE.DECK_SELECT_FOCUS;
 								}
 								else
@@ -455,7 +455,7 @@ namespace Battle.Skill_0096
 							}
 							else
 							{
-								pahse.CommonPlayLogSetting(pli2);
+								phase.CommonPlayLogSetting(pli2);
 							}
 						}
 					}
@@ -487,7 +487,7 @@ namespace Battle.Skill_0096
                             m_SelectCard.SetRotateTween(new Vector3(0f, 0f, 0f), 0.5f);
                             m_SelectCard.SetScaleTween(new Vector3(1f, 1f, 1f), 0.5f);
                             m_WaitTime = Time.time;
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                             m_State = STATE.DECK_SELECT_FOCUS;
                         }
                         else

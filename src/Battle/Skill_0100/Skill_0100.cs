@@ -139,7 +139,7 @@ namespace Battle.Skill_0100 {
 			}
 			return false;
 		}
-		public override bool Update( PhaseBase pahse, Player current_player , Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player , Player target_player ) {
 			bool result = false;
 			switch( m_State ) {
 			case STATE.FADE:
@@ -237,7 +237,7 @@ namespace Battle.Skill_0100 {
 						}
 					} 
 					else {
-						pahse.CommonPlayLogSetting( LogInfo );
+						phase.CommonPlayLogSetting( LogInfo );
 					}
 				}
 				break;

@@ -78,7 +78,7 @@ namespace Battle.Skill_0101 {
 			Stop();
 			return false;
 		}
-		public override bool Update( PhaseBase pahse, Player current_player , Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player , Player target_player ) {
 			bool result = false;
 			switch( m_State ) {
 			case STATE.ACTIVE:

@@ -103,12 +103,12 @@ namespace Battle.Skill_0107 {
 			Stop();
 			return false;
 		}
-		public override bool Update( PhaseBase pahse, Player current_player , Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player , Player target_player ) {
 			bool result = false;
 			switch( m_State ) {
 			case STATE.DRAW:
 				// One card is drawn from the deck.
-				CommonDeckDraw( pahse , current_player , target_player , DRAW_CARD_NUM );
+				CommonDeckDraw( phase , current_player , target_player , DRAW_CARD_NUM );
 				m_State = STATE.END;
 				break;
 			case STATE.END:

@@ -233,7 +233,7 @@ namespace Battle
 
 				return (m_State == STATE.CHECK);
 			}
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 

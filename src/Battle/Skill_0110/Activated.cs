@@ -129,7 +129,7 @@ namespace Battle
 
 				return false;
 			}
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
@@ -197,7 +197,7 @@ namespace Battle
 						Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
 
 						// Drawing can empty the deck, so deck-out is checked right away.
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 
 						m_State = STATE.END;
 						break;

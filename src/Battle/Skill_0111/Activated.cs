@@ -115,7 +115,7 @@ namespace Battle
 
 				return false;
 			}
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
@@ -171,7 +171,7 @@ namespace Battle
 						Field.Instance.m_SelectCardListFlow.TypeClear ();
 						Field.Instance.m_SelectCardListFlow.SetSelectType (SelectCardList.TYPE.NUM_NEED);
 						Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
-						Field.Instance.m_SelectCardListFlow.In (pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+						Field.Instance.m_SelectCardListFlow.In (phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
 
 						Field.Instance.m_HandScrollList.End ();
 						

@@ -44,7 +44,7 @@ namespace Battle
 			private STATE m_State;
 			
 			//---------------------------------------------------------------
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 				switch (m_State)
@@ -68,7 +68,7 @@ namespace Battle
 						
 						Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
 						
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 
 						int hit = 0;
 						for(int ii = 0; ii < target_player.CharacterCard.Count; ++ii) {
@@ -146,7 +146,7 @@ namespace Battle
 						{
 							// Logs of other types go to the phase's shared handling, and the wait
 							// continues.
-							pahse.CommonPlayLogSetting (log);
+							phase.CommonPlayLogSetting (log);
 						}					
 					}
 					break;

@@ -78,7 +78,7 @@ namespace Battle
                 return true;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = true;
 

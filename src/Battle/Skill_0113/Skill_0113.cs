@@ -123,7 +123,7 @@ namespace Battle
                 return false;
             }
         
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -259,7 +259,7 @@ namespace Battle
                 return skill;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
                 
@@ -275,7 +275,7 @@ namespace Battle
                             }
                             Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType);
 
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
 
                             int target_chara_num = 0;
 
@@ -349,7 +349,7 @@ namespace Battle
                                 m_State = STATE.CHARA_BREAK;
                             }
                             else
-                                pahse.CommonPlayLogSetting(enemy_log);
+                                phase.CommonPlayLogSetting(enemy_log);
                         }
                         break;
 
@@ -454,7 +454,7 @@ namespace Battle
                 return true;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = true;
 

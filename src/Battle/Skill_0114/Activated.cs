@@ -147,7 +147,7 @@ namespace Battle
                 return false;
             }
         
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -328,7 +328,7 @@ namespace Battle
                         }
                         Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType);
 
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
 
                         m_State = STATE.MOVE_WAIT;
                         break;

@@ -171,7 +171,7 @@ namespace Battle.Skill_0115
 		/// <summary>
 		/// 更新処理
 		/// </summary>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
             const float FADE_TIME = 0.4f;
 
@@ -208,7 +208,7 @@ namespace Battle.Skill_0115
                         Field.Instance.m_SelectCardListFlow.TypeClear();
                         Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                         Field.Instance.m_SelectCardListFlow.NeedNum = 3;
-                        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                        Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                         
                         //ハンドロックを解除
                         Field.Instance.m_HandScrollList.End();
@@ -305,7 +305,7 @@ namespace Battle.Skill_0115
                         Field.Instance.m_SelectCardListFlow.MinNum = 0;
                         Field.Instance.m_SelectCardListFlow.AddTargetFeatureID("サイヤ人");
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                        Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 
                         m_State = STATE.DECK_SELECT;
                     }
@@ -434,7 +434,7 @@ namespace Battle.Skill_0115
                 // Checked only when a card actually left the deck.
                 if (m_SelectNum > 0)
                 {
-                    pahse.CheckDeckOut(current_player, target_player);
+                    phase.CheckDeckOut(current_player, target_player);
                 }
 
                 // The deck is always shuffled, even when nothing was picked, so the three revealed

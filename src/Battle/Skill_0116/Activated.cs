@@ -192,7 +192,7 @@ namespace Battle.Skill_0116
 		//========================================================================
 		// 更新
 		//========================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool			is_end			= false;
 			switch( m_State )
@@ -213,7 +213,7 @@ namespace Battle.Skill_0116
 						// NUM_NEED forces exactly NEED_ENERGY_NUM picks, so the replay loop later
 						// reads three index slots.
 						Field.Instance.m_SelectCardListFlow.NeedNum		= NEED_ENERGY_NUM;
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 						Field.Instance.m_HandScrollList.End();
 						m_State = STATE.ENERGY_SELECT;
 					}
@@ -307,7 +307,7 @@ namespace Battle.Skill_0116
 						Field.Instance.m_SelectCardListFlow.MinNum			= 0;
 						Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "サイヤ人" );
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 						m_State = STATE.DECK_SELECT;
 					}
 					else
@@ -451,7 +451,7 @@ namespace Battle.Skill_0116
 					if( m_SelectNum > 0 )
 					{
 						// Only checked when a card actually left the deck.
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					// After the shuffle the deck is renumbered so PosIndex again matches list

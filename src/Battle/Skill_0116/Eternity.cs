@@ -92,7 +92,7 @@ namespace Battle.Skill_0116
         /// <summary>
         /// 更新処理
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 			bool is_result					= true;
 

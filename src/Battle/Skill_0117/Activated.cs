@@ -167,7 +167,7 @@ namespace Battle.Skill_0117
 		//========================================================================
 		// 更新
 		//========================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool			is_end			= false;
 			switch( m_State )
@@ -218,7 +218,7 @@ namespace Battle.Skill_0117
 								Field.Instance.m_SelectCardListFlow.AddTargetLevel( 1 );
 								Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "サイヤ人" );
 								Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-								Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+								Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 								m_State = STATE.DECK_SELECT;
 							}
 							else
@@ -364,7 +364,7 @@ namespace Battle.Skill_0117
 					
 					if( m_SelectNum > 0 )
 					{
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					// The deck is shuffled and renumbered so PosIndex matches list order again.

@@ -110,7 +110,7 @@ namespace Battle.Skill_0118
 		//========================================================================
 		// 更新
 		//========================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool			is_end			= false;
 			switch( m_State )
@@ -118,7 +118,7 @@ namespace Battle.Skill_0118
 				// Draws once, then one more update reports the end.
 				case STATE.DRAW:
 				{
-					CommonDeckDraw( pahse, current_player, target_player, 1 );
+					CommonDeckDraw( phase, current_player, target_player, 1 );
 					m_State	= STATE.END;
 				}break;
 

@@ -202,11 +202,11 @@ namespace Battle.Skill_0125 {
 		/// <summary>
 		/// スキル実行中処理
 		/// </summary>
-		/// <param name="pahse">フェーズ管理クラス</param>
+		/// <param name="phase">フェーズ管理クラス</param>
 		/// <param name="current_player">現プレイヤー</param>
 		/// <param name="target_player">対象プレイヤー</param>
 		/// <returns>trueの場合処理終了</returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			//返す値
 			bool	return_flag = false;
@@ -259,7 +259,7 @@ namespace Battle.Skill_0125 {
 						// NUM_NEED with NeedNum = DROP_NUM makes the list complete only when
 						// exactly two energy cards are chosen.
 						Field.Instance.m_SelectCardListFlow.NeedNum = DROP_NUM;
-						Field.Instance.m_SelectCardListFlow.In(pahse,current_player,Info.PlayerType,CardInfo.POSITION.ENERGY);
+						Field.Instance.m_SelectCardListFlow.In(phase,current_player,Info.PlayerType,CardInfo.POSITION.ENERGY);
 					
 						Field.Instance.m_HandScrollList.End();
 						m_State = STATE.ENERGY_SELECT;	//ドロップするエナジーを選択へ

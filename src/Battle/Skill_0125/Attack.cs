@@ -29,11 +29,11 @@ namespace Battle.Skill_0125 {
 		/// <summary>
 		/// 更新処理
 		/// </summary>
-		/// <param name="pahse">フェーズ管理クラス</param>
+		/// <param name="phase">フェーズ管理クラス</param>
 		/// <param name="current_player">現プレイヤー</param>
 		/// <param name="target_player">対象プレイヤー</param>
 		/// <returns>終了したらtrue</returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			//返す値
 			bool	return_flag = false;
 			
@@ -56,7 +56,7 @@ namespace Battle.Skill_0125 {
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 			
 					//デッキから無くなったら負けフラグ立てておく
-					pahse.CheckDeckOut(current_player,target_player);
+					phase.CheckDeckOut(current_player,target_player);
 		
 					m_DefState = DEF_STATE.MOVE_WAIT;
 					break;

@@ -169,11 +169,11 @@ namespace Battle.Skill_0128 {
 		/// <summary>
 		/// スキル実行中処理
 		/// </summary>
-		/// <param name="pahse">フェーズ管理クラス</param>
+		/// <param name="phase">フェーズ管理クラス</param>
 		/// <param name="current_player">現プレイヤー</param>
 		/// <param name="target_player">対象プレイヤー</param>
 		/// <returns>trueの場合処理終了</returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			//返す値
 			bool	return_flag = false;

@@ -171,11 +171,11 @@ namespace Battle.Skill_0129 {
 		/// <summary>
 		/// スキル実行中処理
 		/// </summary>
-		/// <param name="pahse">フェーズ管理クラス</param>
+		/// <param name="phase">フェーズ管理クラス</param>
 		/// <param name="current_player">現プレイヤー</param>
 		/// <param name="target_player">対象プレイヤー</param>
 		/// <returns>trueの場合処理終了</returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			//返す値
 			bool	return_flag = false;
@@ -230,7 +230,7 @@ namespace Battle.Skill_0129 {
 				Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
 				// The selection completes only when exactly ENERGY_NUM (2) cards are picked.
 				Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
-				Field.Instance.m_SelectCardListFlow.In(pahse,current_player,Info.PlayerType,CardInfo.POSITION.ENERGY);
+				Field.Instance.m_SelectCardListFlow.In(phase,current_player,Info.PlayerType,CardInfo.POSITION.ENERGY);
 					
 				Field.Instance.m_HandScrollList.End();
 				m_State = STATE.SELECT;	//ドロップ先を選択へ

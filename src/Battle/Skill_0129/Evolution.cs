@@ -180,11 +180,11 @@ namespace Battle
             /// <summary>
             /// スキル の更新
             /// </summary>
-            /// <param name="pahse">フェーズ</param>
+            /// <param name="phase">フェーズ</param>
             /// <param name="currentPlayer">更新するプレイヤー</param>
             /// <param name="targetPlayer">相手</param>
             /// <returns>スキル終了したら true </returns>
-            public override bool Update(PhaseBase pahse, Player currentPlayer, Player targetPlayer)
+            public override bool Update(PhaseBase phase, Player currentPlayer, Player targetPlayer)
             {
                 bool result = false;
 
@@ -194,7 +194,7 @@ namespace Battle
                     case SUB_STATE.FADE:
                         {
                             // 選択肢を下げる
-                            pahse.SetActiveChoice(false);
+                            phase.SetActiveChoice(false);
 
                             // ドロップのカードがあるなら
                             if (0 < currentPlayer.DropCard.Count)
@@ -215,7 +215,7 @@ namespace Battle
                                 Field.Instance.m_SelectCardListFlow.AddTargetCharaID("ヴァドス");
                                 // The hand scroll list is closed before the drop list opens.
                                 Field.Instance.m_HandScrollList.End();
-                                Field.Instance.m_SelectCardListFlow.In(pahse, currentPlayer, Info.PlayerType, CardInfo.POSITION.DROP);
+                                Field.Instance.m_SelectCardListFlow.In(phase, currentPlayer, Info.PlayerType, CardInfo.POSITION.DROP);
 
                                 // 選択にする
                                 m_SubState = SUB_STATE.SELECT;
@@ -291,7 +291,7 @@ namespace Battle
                     case SUB_STATE.CONNECT_WAITING:
                         {
                             // 選択肢を下げる
-                            pahse.SetActiveChoice(false);
+                            phase.SetActiveChoice(false);
 
                             // 選んだ数が0でない場合
                             m_SelectNum = PlayLogInfo.Param[(int)SKILL_PARAM_0480.SELECT_CHARACTER_NUM];

@@ -206,11 +206,11 @@ namespace Battle
             /// <summary>
             /// スキル の更新
             /// </summary>
-            /// <param name="pahse">フェーズ</param>
+            /// <param name="phase">フェーズ</param>
             /// <param name="currentPlayer">更新する更新するプレイヤー</param>
             /// <param name="targetPlayer">相手</param>
             /// <returns>スキル終了したら true </returns>
-            public override bool Update(PhaseBase pahse, Player currentPlayer, Player targetPlayer)
+            public override bool Update(PhaseBase phase, Player currentPlayer, Player targetPlayer)
             {
                 bool result = false;
 
@@ -296,7 +296,7 @@ namespace Battle
                             // The player must pick 2 or 3 energy cards; the number picked sets how
                             // strong the effect is.
                             Field.Instance.m_SelectCardListFlow.MinNum = ENERGY_MIN_NUM;
-                            Field.Instance.m_SelectCardListFlow.In(pahse, currentPlayer, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                            Field.Instance.m_SelectCardListFlow.In(phase, currentPlayer, Info.PlayerType, CardInfo.POSITION.ENERGY);
                             Field.Instance.m_HandScrollList.End();
 
                             m_State = STATE.SELECT;
@@ -594,11 +594,11 @@ namespace Battle
             /// <summary>
             /// 独自の更新
             /// </summary>
-            /// <param name="pahse">フェーズ</param>
+            /// <param name="phase">フェーズ</param>
             /// <param name="currentPlayer">自プレイヤー</param>
             /// <param name="targetPlayer">対戦相手のプレイヤー</param>
             /// <returns>終了したらtrue</returns>
-            public override bool Update(PhaseBase pahse, Player currentPlayer, Player targetPlayer)
+            public override bool Update(PhaseBase phase, Player currentPlayer, Player targetPlayer)
             {
                 bool isEnd = false;
 
@@ -622,7 +622,7 @@ namespace Battle
                             Field.Instance.DeckParamUpdate(currentPlayer.Deck.GetRestNum(), currentPlayer.HeroCard.PlayerType);
 
                             // デッキアウトのチェック
-                            pahse.CheckDeckOut(currentPlayer, targetPlayer);
+                            phase.CheckDeckOut(currentPlayer, targetPlayer);
 
                             m_DefState = DEF_STATE.MOVE_WAIT;
                             break;

@@ -273,11 +273,11 @@ namespace Battle
             /// <summary>
             /// スキル の更新
             /// </summary>
-            /// <param name="pahse">フェーズ</param>
+            /// <param name="phase">フェーズ</param>
             /// <param name="currentPlayer">更新する更新するプレイヤー</param>
             /// <param name="targetPlayer">相手</param>
             /// <returns>スキル終了したら true </returns>
-            public override bool Update(PhaseBase pahse, Player currentPlayer, Player targetPlayer)
+            public override bool Update(PhaseBase phase, Player currentPlayer, Player targetPlayer)
             {
                 bool isEnd = true;
 

@@ -160,7 +160,7 @@ namespace Battle.Skill_0132
 		}
 		
 		//発動中
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			
@@ -218,7 +218,7 @@ namespace Battle.Skill_0132
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
 				Field.Instance.m_SelectCardListFlow.NeedNum = E2D_SELECT_NUM;
-				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
+				Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 				
 				//手札操作停止
 				Field.Instance.m_HandScrollList.End();
@@ -281,7 +281,7 @@ namespace Battle.Skill_0132
 						// revealed card is discarded.
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						Field.Instance.m_SelectCardListFlow.HeadDrawNum = m_HeadDrawNum;
-						Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK, null);
+						Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK, null);
 						
 						m_State = STATE.DECK_SELECT;
 					}
@@ -408,7 +408,7 @@ namespace Battle.Skill_0132
 				}
 
 				//デッキ切れ
-				pahse.CheckDeckOut(current_player, target_player);
+				phase.CheckDeckOut(current_player, target_player);
 				
 				//残りのデッキ位置を移動
 				List<CardInfo> deck_card = current_player.Deck.GetCard(CardInfo.POSITION.DECK);

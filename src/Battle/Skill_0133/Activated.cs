@@ -115,7 +115,7 @@ namespace Battle.Skill_0133
 		}
 		
 		//発動中
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			
@@ -123,7 +123,7 @@ namespace Battle.Skill_0133
 			{
 			case STATE.DECK_TO_DROP:
 				//デッキがドロップへ
-				if(m_DeckDrawToDrop.UpdateFlow(pahse, current_player, target_player))
+				if(m_DeckDrawToDrop.UpdateFlow(phase, current_player, target_player))
 				{
 					m_State = STATE.UP_PARAM;
 				}

@@ -129,7 +129,7 @@ namespace Battle.Skill_0133
 		}
 		
 		//発動中
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			switch(m_State)
@@ -153,7 +153,7 @@ namespace Battle.Skill_0133
 					Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 					Field.Instance.m_SelectCardListFlow.MinNum = 0;
 					Field.Instance.m_SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID, SELECT_NUM);
-					Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null);
+					Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null);
 					
 					m_State = STATE.DECK_SELECT;
 				}
@@ -309,7 +309,7 @@ namespace Battle.Skill_0133
 					{
 						//カードアニメ待ちなどをするためここで
 						//ログ取得処理
-						pahse.CommonPlayLogSetting(log2);
+						phase.CommonPlayLogSetting(log2);
 					}
 				}
 				break;

@@ -21,7 +21,7 @@ namespace Battle.Skill_0134
 		
 
 		//専用スキル稼働
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			

@@ -123,7 +123,7 @@ namespace Battle.Skill_0149
             }
         }
 
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool    result  = false;
             switch( m_State )
@@ -152,7 +152,7 @@ namespace Battle.Skill_0149
                     break;
 
                 case STATE.ENERGY_TO_DROP:
-                    if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) == true )
+                    if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
                     {
                         bool log_play  = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                         if( log_play == true )

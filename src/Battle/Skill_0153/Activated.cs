@@ -151,7 +151,7 @@ namespace Battle.Skill_0153
 			}
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool    result  = false;
 			switch( m_State )

@@ -88,13 +88,13 @@ namespace Battle.Skill_0154
             return false;
         }
 
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool    result = false;
             switch( m_State )
             {
                 case STATE.DECK_DRAW:
-                    if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) == true )
+                    if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) == true )
                     {
                         m_State = STATE.END;
                     }

@@ -102,7 +102,7 @@ namespace Battle.Skill_0155
         //-----------------------------------------------------------------------
         // 更新
         //-----------------------------------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 
             bool is_end = false;
@@ -114,7 +114,7 @@ namespace Battle.Skill_0155
 
                         // Update advances to END only after the draw flow reports completion. The
                         // next Update call then returns true, so completion lags by one frame.
-                        if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                        if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                         {
                             m_State = STATE.END;
                         }

@@ -162,7 +162,7 @@ namespace Battle.Skill_0156
         //-----------------------------------------------------------------------
         // 更新
         //-----------------------------------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 
             bool is_end = false;
@@ -261,7 +261,7 @@ namespace Battle.Skill_0156
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
 
@@ -274,7 +274,7 @@ namespace Battle.Skill_0156
                     {
 
 
-                        if (m_DeckToEnergy.UpdateFlow(pahse, StateInfo, Info))
+                        if (m_DeckToEnergy.UpdateFlow(phase, StateInfo, Info))
                         {
                             // Only the side that owns the log writes the selection back and sends
                             // it. The replaying side does not send it again.

@@ -132,7 +132,7 @@ namespace Battle.Skill_0157
         //-----------------------------------------------------------------------
         // 更新
         //-----------------------------------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 
             bool is_end = false;
@@ -238,7 +238,7 @@ namespace Battle.Skill_0157
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
 
@@ -251,7 +251,7 @@ namespace Battle.Skill_0157
                     {
                         // When the flow finishes, the owning side writes the count and indices
                         // into its log and sends them. Both sides then restore the bullet layers.
-                        if (m_BulletToBreak.UpdateFlow(pahse, StateInfo, Info))
+                        if (m_BulletToBreak.UpdateFlow(phase, StateInfo, Info))
                         {
                             int select_num = m_BulletToBreak.m_SelectNum;
 

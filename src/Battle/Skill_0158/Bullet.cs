@@ -127,7 +127,7 @@ namespace Battle.Skill_0158
         //-----------------------------------------------------------------------
         // 更新
         //-----------------------------------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 
             bool is_end = false;
@@ -230,7 +230,7 @@ namespace Battle.Skill_0158
                             {
                                 // Logs that are not SKILL logs go to the phase's common handler
                                 // while this side keeps waiting.
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
 
@@ -240,7 +240,7 @@ namespace Battle.Skill_0158
                 case STATE.DROP_TO_HAND:
                     {
 
-                        if (m_DropToHand.UpdateFlow(pahse, StateInfo, Info))
+                        if (m_DropToHand.UpdateFlow(phase, StateInfo, Info))
                         {
                             int select_num = m_DropToHand.m_SelectNum;
 

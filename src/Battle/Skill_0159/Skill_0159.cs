@@ -351,7 +351,7 @@ namespace Battle.Skill_0159
         //-----------------------------------------------------------------------
         // 更新
         //-----------------------------------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 
             bool is_end = false;
@@ -398,7 +398,7 @@ namespace Battle.Skill_0159
 
 
                         // The trailing false is passed into the drop-to-deck flow update.
-                        if (m_DropToDeck.UpdateFlow(pahse, StateInfo, Info,false))
+                        if (m_DropToDeck.UpdateFlow(phase, StateInfo, Info,false))
                         {
                             bool is_second = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                             //ドロップ処理の処理

@@ -153,7 +153,7 @@ namespace Battle.Skill_0160
 		//=========================================================================
 		// スキル発動中
 		//-------------------------------------------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -251,14 +251,14 @@ namespace Battle.Skill_0160
 					else
 					{
 						//--------------------------------------------------
-						pahse.CommonPlayLogSetting(log_recv); // 共通のログ処理
+						phase.CommonPlayLogSetting(log_recv); // 共通のログ処理
 					}
 				}
 				break;
 			//--------------------------------------------------------------
 			case STATE.DROP_TO_BATTLE:
 				//-----------------------------------------------------------------
-				if (m_DropEnergyPayToBattle.UpdateFlow(pahse, StateInfo, Info, PlayLogInfo))
+				if (m_DropEnergyPayToBattle.UpdateFlow(phase, StateInfo, Info, PlayLogInfo))
 				{
 					// ログを残す
 					if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))

@@ -258,7 +258,7 @@ namespace Battle.Skill_0203
 		//=========================================================================
 		// スキル発動中
 		//-------------------------------------------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 

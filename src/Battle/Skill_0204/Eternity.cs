@@ -257,11 +257,11 @@ namespace Battle.Skill_0204
         /// <summary>
         /// スキルの更新.
         /// </summary>
-        /// <param name="pahse">ベース.</param>
+        /// <param name="phase">ベース.</param>
         /// <param name="current_player">カレントプレイヤー.</param>
         /// <param name="target_player">ターゲットプレイヤー.</param>
         /// <returns>処理が実行中なら true を返す.</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool isEnd = false;
 

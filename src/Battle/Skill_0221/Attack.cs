@@ -89,7 +89,7 @@ namespace Battle.Skill_0221
         /// <summary>
         /// スキルの更新.
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             switch (m_DefState)
             {
@@ -100,7 +100,7 @@ namespace Battle.Skill_0221
                     Info.IsUpdateParam = true;
                     break;
             }
-            return base.Update(pahse, current_player, target_player);
+            return base.Update(phase, current_player, target_player);
         }
 
         private bool IsDropFeatureBorder(Player current_player, int border)

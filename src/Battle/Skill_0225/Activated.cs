@@ -191,7 +191,7 @@ namespace Battle
             /// スキル処理の更新.
             /// </summary>
             /// <returns>true : 更新完了</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 
@@ -199,7 +199,7 @@ namespace Battle
                 {
                     case STATE.LIFE_DROP:
                         {
-                            if ( m_LifeToDrop.UpdateFlow(pahse, current_player, target_player) )
+                            if ( m_LifeToDrop.UpdateFlow(phase, current_player, target_player) )
                             {
                                 // The acting player picks a card from the deck; the other side
                                 // waits and reads the choice from the log.
@@ -224,7 +224,7 @@ namespace Battle
                             Field.Instance.m_SelectCardListFlow.AddTargetFeatureID("大猿");
                             Field.Instance.m_HandScrollList.End();
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                             m_State = STATE.DECK_SELECT;
                         }
                         break;
@@ -361,7 +361,7 @@ namespace Battle
 
                             // Taking a card from the deck can leave it empty, so deck-out is
                             // checked after each move.
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
 
                             m_MoveIndex++;
                             if (m_MoveIndex >= m_SelectNum)

@@ -262,7 +262,7 @@ namespace Battle {
             /// スキル処理の更新.
             /// </summary>
             /// <returns>true : 更新完了</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 

@@ -153,7 +153,7 @@ public class Activated : SkillBase
         return false;
     }
 
-    public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+    public override bool Update(PhaseBase phase, Player current_player, Player target_player)
     {
         bool active_end = false;
         switch( m_State )
@@ -198,7 +198,7 @@ public class Activated : SkillBase
                 // Exactly one energy card must be chosen.
                 Field.Instance.m_SelectCardListFlow.NeedNum = 1;    
                 
-                Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
+                Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
                 // The hand scroll list is closed so it does not compete with the selection list.
                 Field.Instance.m_HandScrollList.End();
                 

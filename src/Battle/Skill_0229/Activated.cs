@@ -142,7 +142,7 @@ public class Activated : SkillBase
     }
     
 
-    public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+    public override bool Update(PhaseBase phase, Player current_player, Player target_player)
     {
         bool active_end = false;
         
@@ -190,7 +190,7 @@ public class Activated : SkillBase
                 
                 Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false),current_player.HeroCard.PlayerType);
                 // Drawing the last card can trigger a deck-out loss.
-                pahse.CheckDeckOut( current_player, target_player );
+                phase.CheckDeckOut( current_player, target_player );
                 // With the deck empty the rest step is skipped, but the log is still written so
                 // the remote side stays in step.
                 if( current_player.Deck.GetRestNum(false) <= 0 )

@@ -99,7 +99,7 @@ public class Automatic : SkillBase
         return false;
     }
 
-    public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+    public override bool Update(PhaseBase phase, Player current_player, Player target_player)
     {
         bool active_end = false;
         
@@ -107,7 +107,7 @@ public class Automatic : SkillBase
         {
         case STATE.DRAW_ENERGY:
             {
-                if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) )
+                if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) )
                 {
                     m_State = STATE.END;
                 }

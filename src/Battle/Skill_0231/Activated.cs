@@ -214,11 +214,11 @@ namespace Battle.Skill_0231
         /// <summary>
         /// スキル効果の更新.
         /// </summary>
-        /// <param name="pahse">フェイズ情報.</param>
+        /// <param name="phase">フェイズ情報.</param>
         /// <param name="current_player">カード保持者プレイヤー.</param>
         /// <param name="target_player">対戦プレイヤー.</param>
         /// <returns>スキル効果が完了した場合trueを返します.</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -281,7 +281,7 @@ namespace Battle.Skill_0231
                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
                     // First selection: exactly ENERGY_NUM cards from the owner's energy area, as
                     // the cost.
-                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                     Field.Instance.m_HandScrollList.End();
 
                     // 選択終了に移行.
@@ -360,7 +360,7 @@ namespace Battle.Skill_0231
                                 Field.Instance.m_SelectCardListFlow.AddTargetCharaID(TARGET_CARD_CHARID[i], SELECT_NUM);
                             }
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                             Field.Instance.m_HandScrollList.End();
                             m_State = STATE.ENERGY_SELECT_WAIT;
                         }

@@ -297,11 +297,11 @@ namespace Battle.Skill_0233
         /// <summary>
         /// スキル効果の更新.
         /// </summary>
-        /// <param name="pahse">フェイズ情報.</param>
+        /// <param name="phase">フェイズ情報.</param>
         /// <param name="current_player">カード保持者プレイヤー.</param>
         /// <param name="target_player">対戦プレイヤー.</param>
         /// <returns>スキル効果が完了した場合trueを返します.</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -313,7 +313,7 @@ namespace Battle.Skill_0233
                     m_State = STATE.DRAW_WAIT;
                     break;
                 case STATE.DRAW_WAIT:
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         ret = true;
                     }

@@ -137,11 +137,11 @@ namespace Battle.Skill_0235
         /// <summary>
         /// スキル効果の更新.
         /// </summary>
-        /// <param name="pahse">フェイズ情報.</param>
+        /// <param name="phase">フェイズ情報.</param>
         /// <param name="current_player">カード保持者プレイヤー.</param>
         /// <param name="target_player">対戦プレイヤー.</param>
         /// <returns>スキル効果が完了した場合trueを返します.</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -191,7 +191,7 @@ namespace Battle.Skill_0235
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(log);
+                            phase.CommonPlayLogSetting(log);
                         }
                     }
                     break;

@@ -118,7 +118,7 @@ namespace Battle.Skill_0236
 		}
 
 		// 更新.
-		public override bool Update( PhaseBase pahse , Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase , Player current_player, Player target_player )
 		{
 			bool result = false;
 
@@ -155,7 +155,7 @@ namespace Battle.Skill_0236
 					break;
 				// ドローしてエネルギーへ終了待ち
 				case STATE.DRAW_ENERGY_WAIT:
-					if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) ){
+					if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) ){
 						m_State = STATE.EXEC;
 					}
 					break;

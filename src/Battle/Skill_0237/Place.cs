@@ -116,7 +116,7 @@ namespace Battle.Skill_0237
 		}
 
 		// 更新.
-		public override bool Update( PhaseBase pahse , Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase , Player current_player, Player target_player )
 		{
 			bool result = false;
 
@@ -211,7 +211,7 @@ namespace Battle.Skill_0237
 						else{
 							// Logs that are not SKILL logs are handed to the phase, so this state
 							// keeps polling for the skill's own log.
-							pahse.CommonPlayLogSetting( connect_log );
+							phase.CommonPlayLogSetting( connect_log );
 						}
 					}
 					break;

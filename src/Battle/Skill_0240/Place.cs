@@ -106,7 +106,7 @@ namespace Battle.Skill_0240
 		}
 
 		// 更新.
-		public override bool Update( PhaseBase pahse , Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase , Player current_player, Player target_player )
 		{
 			bool result = false;
 
@@ -276,7 +276,7 @@ namespace Battle.Skill_0240
 						// A minimum of 0 lets the player take no card from the deck.
 						Field.Instance.m_SelectCardListFlow.MinNum = 0;
 						Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_NAME );
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player , Info.PlayerType , CardInfo.POSITION.DECK ,null );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player , Info.PlayerType , CardInfo.POSITION.DECK ,null );
 
 						Field.Instance.DropParamUpdate( current_player.DropCard.Count , Info.PlayerType );
 
@@ -340,7 +340,7 @@ namespace Battle.Skill_0240
 									
 									PlayLog.Instance.AddLog( this.PlayLogInfo );
 
-									pahse.CheckDeckOut( current_player , target_player);
+									phase.CheckDeckOut( current_player , target_player);
 
 									m_State = STATE.DECK_SELECT_FOCUS;
 
@@ -423,7 +423,7 @@ namespace Battle.Skill_0240
 							}
 						}
 						else{
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 					break;
@@ -470,7 +470,7 @@ namespace Battle.Skill_0240
 							);
 							m_WaitTime = Time.time;
 
-							pahse.CheckDeckOut( current_player , target_player);
+							phase.CheckDeckOut( current_player , target_player);
 
 							m_State = STATE.DECK_SELECT_FOCUS;
 						}

@@ -167,7 +167,7 @@ namespace Battle.Skill_0247
 		}
 		
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -213,7 +213,7 @@ namespace Battle.Skill_0247
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 
 					//デッキアウトチェック
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 
 					//デッキ枚数が0枚オーバなら処理を抜ける
 					if( current_player.Deck.GetRestNum() <= 0 ) {

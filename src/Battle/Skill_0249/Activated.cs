@@ -149,14 +149,14 @@ namespace Battle.Skill_0249
 		}
 		
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
 			switch( m_State ) {
 				
 				case STATE.LIFE_DROP:
-					if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) == true ) {
+					if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) == true ) {
 						
 						bool is_play_player_log = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 						
@@ -201,7 +201,7 @@ namespace Battle.Skill_0249
 					
 					Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
-					global::Battle.Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP );
+					global::Battle.Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP );
 
 					m_State = STATE.DROP_SELECT;
 				break;

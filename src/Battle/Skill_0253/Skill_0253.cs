@@ -136,7 +136,7 @@ namespace Battle.Skill_0253
 		}
 		
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -158,7 +158,7 @@ namespace Battle.Skill_0253
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 					
 					//デッキアウトチェック
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 					
 					m_State = STATE.MOVE_WAIT;
 				break;

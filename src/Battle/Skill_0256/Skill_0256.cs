@@ -136,7 +136,7 @@ namespace Battle.Skill_0256
 			return false;
 		}
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -196,7 +196,7 @@ namespace Battle.Skill_0256
 					Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
 					
 					Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
-					global::Battle.Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+					global::Battle.Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 					
 					Field.Instance.m_HandScrollList.End();
 					

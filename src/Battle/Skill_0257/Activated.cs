@@ -158,7 +158,7 @@ namespace Battle.Skill_0257
 		 * アップデート
 		 * 戻り値：処理完了ならtrue
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_finish = false;
 			switch( m_State )
@@ -212,7 +212,7 @@ namespace Battle.Skill_0257
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
 				Field.Instance.m_SelectCardListFlow.NeedNum = DROP_NUM;
-				Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+				Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 				Field.Instance.m_HandScrollList.End();
 
 				m_State = STATE.ENERGY_SELECT;

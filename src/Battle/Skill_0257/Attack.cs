@@ -33,7 +33,7 @@ namespace Battle.Skill_0257
 		 * アップデート
 		 * 戻り値：処理完了ならtrue
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_finish = false;
 
@@ -54,7 +54,7 @@ namespace Battle.Skill_0257
 				Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 
 				// デッキアウトチェック
-				pahse.CheckDeckOut( current_player, target_player );
+				phase.CheckDeckOut( current_player, target_player );
 
 				m_DefState = DEF_STATE.MOVE_WAIT;
 				break;

@@ -144,7 +144,7 @@ namespace Battle.Skill_0258
 		 * アップデート
 		 * 戻り値：処理完了ならtrue
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_finish = false;
 
@@ -165,7 +165,7 @@ namespace Battle.Skill_0258
 				Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 
 				// デッキアウトチェック
-				pahse.CheckDeckOut( current_player, target_player );
+				phase.CheckDeckOut( current_player, target_player );
 
 				m_State = STATE.MOVE_WAIT;
 				break;
@@ -487,7 +487,7 @@ namespace Battle.Skill_0258
 		 * アップデート
 		 * 戻り値：処理完了ならtrue
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_finish = true;
 			// Update powers up once and finishes at once; Stop takes off the same 5000.

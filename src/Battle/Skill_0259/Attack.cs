@@ -141,7 +141,7 @@ namespace Battle.Skill_0259
 		 * アップデート
 		 * 戻り値：処理完了ならtrue
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_finish = false;
 
@@ -162,7 +162,7 @@ namespace Battle.Skill_0259
 				Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 
 				// デッキアウトチェック
-				pahse.CheckDeckOut( current_player, target_player );
+				phase.CheckDeckOut( current_player, target_player );
 
 				m_State = STATE.MOVE_WAIT;
 				break;

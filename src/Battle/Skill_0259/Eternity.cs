@@ -116,7 +116,7 @@ namespace Battle
 			 * スキル解決
 			 * スキルデッキに登録されたもの
 			 */
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool result = true;
 

@@ -166,7 +166,7 @@ namespace Battle
 			}
 
 			//更新
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool result = false;
 
@@ -229,7 +229,7 @@ namespace Battle
 							Field.Instance.m_SelectCardListFlow.NeedNum = System.Math.Min (target_card_num, SELECT_NUM);
 							Field.Instance.m_HandScrollList.End ();
 							Field.Instance.m_FieldUI.SetNextButtonType (FieldUI.NEXT_TYPE.DECIDE);
-							Field.Instance.m_SelectCardListFlow.In (pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
+							Field.Instance.m_SelectCardListFlow.In (phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
 							m_State = STATE.SELECT;
 						} else {
 							// The other side waits for the logged selection instead of showing the
@@ -501,7 +501,7 @@ namespace Battle
 			}
 
 			//更新
-			public override bool Update (PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update (PhaseBase phase, Player current_player, Player target_player)
 			{
 				switch(m_SubState){
 				case SUB_STATE.DRAW:
@@ -513,7 +513,7 @@ namespace Battle
 						}
 
 						//強制ドロー
-						pahse.SetActiveChoice(false);
+						phase.SetActiveChoice(false);
 
 						//ドロー枚数0なら行わない
 						if(m_DrawParam.m_Card > 0){
@@ -530,7 +530,7 @@ namespace Battle
 									Field.Instance.m_SelectCardListFlow.MinNum = 0;
 									Field.Instance.m_HandScrollList.End ();
 									Field.Instance.m_FieldUI.SetNextButtonType (FieldUI.NEXT_TYPE.DECIDE);
-									Field.Instance.m_SelectCardListFlow.In (pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
+									Field.Instance.m_SelectCardListFlow.In (phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
 									//選択中
 									m_SubState = SUB_STATE.SELECT_DROP;
 								}else{
@@ -667,7 +667,7 @@ namespace Battle
 
 				// The base update always runs after the sub-state step and performs the real
 				// evolution once m_State is EVOLUTION.
-				return base.Update (pahse, current_player, target_player);
+				return base.Update (phase, current_player, target_player);
 			}
 		}
 	}

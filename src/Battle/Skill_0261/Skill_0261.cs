@@ -182,7 +182,7 @@ namespace Battle
 			}
 
 			//更新
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool result = false;
 
@@ -271,7 +271,7 @@ namespace Battle
 								m_State = STATE.CHARA_BREAK;
 							} else {
 								//通信スキップ
-								pahse.CommonPlayLogSetting (log2);
+								phase.CommonPlayLogSetting (log2);
 							}
 						}
 					}

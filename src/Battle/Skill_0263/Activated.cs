@@ -85,13 +85,13 @@ namespace Battle
 				return false;
 			}
 
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) 
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player ) 
 			{
 				bool result = false;
 				switch( m_State )
 				{
 					case STATE.LIFE_DROP:
-						if(m_LifeToDrop.UpdateFlow( pahse, current_player, target_player )) {
+						if(m_LifeToDrop.UpdateFlow( phase, current_player, target_player )) {
             				m_State = STATE.FADE;
 						}
 						break;

@@ -85,7 +85,7 @@ namespace Battle
 				return false;
 			}
 
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool result = false;
 				switch( m_State )
@@ -107,7 +107,7 @@ namespace Battle
 
 					// A deck-out check runs right after the draw, because the draw may have
 					// emptied the deck.
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 
 						m_State = STATE.MOVE_WAIT;
 					break;

@@ -98,7 +98,7 @@ namespace Battle
 				return false;
 			}
 
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool result = false;
 				switch( m_State )
@@ -166,7 +166,7 @@ namespace Battle
 							}
 							else
 							{
-								pahse.CommonPlayLogSetting( log );
+								phase.CommonPlayLogSetting( log );
 							}
 						}
 		                break;

@@ -121,7 +121,7 @@ namespace Battle.Skill_0280
 				///  状態の更新
 				/// </summary>
 				/// <returns></returns>
-				public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+				public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 				{
 					bool is_end = false;
 					switch (m_State)
@@ -148,7 +148,7 @@ namespace Battle.Skill_0280
 								}
 								Field.Instance.m_HandScrollList.End();
 								Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-								Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null);
+								Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null);
 								m_State = STATE.SELECT;
 							}
 							break;
@@ -255,7 +255,7 @@ namespace Battle.Skill_0280
 									{
 										// Logs that are not this skill's are handed to the phase,
 										// and the wait goes on.
-										pahse.CommonPlayLogSetting(get_log);
+										phase.CommonPlayLogSetting(get_log);
 									}
 								}
 							}

@@ -161,7 +161,7 @@ namespace Battle.Skill_0281
 	/// 状態の更新
 	/// </summary>
 	/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 	{
 		bool is_end = false;
 		switch (m_State)
@@ -238,7 +238,7 @@ namespace Battle.Skill_0281
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
 				Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
-				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
+				Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 				Field.Instance.m_HandScrollList.End();
 				m_State = STATE.ENERGY_SELECT;
 				break;
@@ -287,7 +287,7 @@ namespace Battle.Skill_0281
 							Field.Instance.m_SelectCardListFlow.MinNum = 0;
 							Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
 							Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-							Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK, null);
+							Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK, null);
 							m_State = STATE.DECK_SELECT;
 						}
 						else
@@ -475,7 +475,7 @@ namespace Battle.Skill_0281
 				if (m_SelectNum > 0)
 				{
 					// The deck-out check runs only when a card actually left the deck.
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 				}
 
 				// シャッフル

@@ -186,10 +186,10 @@ namespace Battle.Skill_0282
 		/// <summary>
 		/// 起動メイン：更新
 		/// </summary>
-		/// <param name="pahse">局面・ステップ</param>
+		/// <param name="phase">局面・ステップ</param>
 		/// <param name="current_player">自分のデータ</param>
 		/// <param name="target_player">相手のデータ</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -264,7 +264,7 @@ namespace Battle.Skill_0282
           Field.Instance.m_SelectCardListFlow.TypeClear();
           Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
           Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
-          Field.Instance.m_SelectCardListFlow.In( pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY );
+          Field.Instance.m_SelectCardListFlow.In( phase, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY );
 					Field.Instance.m_HandScrollList.End();
 
 					m_State = STATE.ENERGY_SELECT;
@@ -319,7 +319,7 @@ namespace Battle.Skill_0282
 		         	Field.Instance.m_SelectCardListFlow.MinNum = 0;
 		          Field.Instance.m_SelectCardListFlow.AddTargetID( TARGET_SYS_ID );
 		          Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
-		          Field.Instance.m_SelectCardListFlow.In( pahse, current_player, this.Info.PlayerType,  CardInfo.POSITION.DECK );
+		          Field.Instance.m_SelectCardListFlow.In( phase, current_player, this.Info.PlayerType,  CardInfo.POSITION.DECK );
 
 		          m_State = STATE.DECK_SELECT;
 						}
@@ -499,7 +499,7 @@ namespace Battle.Skill_0282
 					// 山札から場に出した時の処理を追加
 					if ( m_SelectNum > 0 )
 					{
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					// The shuffle comes after the picked card has left the deck; the remaining

@@ -176,10 +176,10 @@ namespace Battle.Skill_0283
 		/// <summary>
 		/// 起動メイン：更新
 		/// </summary>
-		/// <param name="pahse">局面・ステップ</param>
+		/// <param name="phase">局面・ステップ</param>
 		/// <param name="current_player">自分のデータ</param>
 		/// <param name="target_player">相手のデータ</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -219,7 +219,7 @@ namespace Battle.Skill_0283
 				break;
 				case STATE.LIFE_DROW: // ライフドロー
 				{
-					if ( m_LifeDrowToHand.UpdateFlow( pahse, current_player, target_player ) )
+					if ( m_LifeDrowToHand.UpdateFlow( phase, current_player, target_player ) )
 					{
 	          // The deck pick is offered only when the hero card's Color is "3"; otherwise an
 	          // empty pick is logged and sent here, because this path skips DECK_MOVE.
@@ -237,7 +237,7 @@ namespace Battle.Skill_0283
 			         	Field.Instance.m_SelectCardListFlow.MinNum = 0;
 			          Field.Instance.m_SelectCardListFlow.AddTargetID( TARGET_SYS_ID );
 			          Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
-			          Field.Instance.m_SelectCardListFlow.In( pahse, current_player, this.Info.PlayerType,  CardInfo.POSITION.DECK );
+			          Field.Instance.m_SelectCardListFlow.In( phase, current_player, this.Info.PlayerType,  CardInfo.POSITION.DECK );
 
 			          m_State = STATE.DECK_SELECT;
 							}
@@ -402,7 +402,7 @@ namespace Battle.Skill_0283
 					// 山札から場に出した時の処理を追加
 					if ( m_SelectNum > 0 )
 					{
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					// The remaining deck is shuffled after the pick, then re-indexed from 0 to

@@ -132,7 +132,7 @@ namespace Battle.Skill_0285
 			}
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool result = false;
 			
@@ -143,7 +143,7 @@ namespace Battle.Skill_0285
 					break;
 					
 				case STATE.LIFE_DROP:
-					if ( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) )
+					if ( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) )
 					{
 						int target_num = 0;
 

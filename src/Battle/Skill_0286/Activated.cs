@@ -153,7 +153,7 @@ namespace Battle.Skill_0286
 			}
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool result = false;
 			switch ( m_State )
@@ -199,7 +199,7 @@ namespace Battle.Skill_0286
 							Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( TARGET_FEATURE_ID );
 
 							Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-							Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+							Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 							m_State = STATE.DECK_SELECT;
 						}
 						else
@@ -351,7 +351,7 @@ namespace Battle.Skill_0286
 					if ( m_SelectNum > 0 )
 					{
 					//キャラ使用後
-						pahse.CheckDeckOut( current_player, target_player);
+						phase.CheckDeckOut( current_player, target_player);
 					}
 					// デッキ位置修正
 					current_player.Deck.Shuffle();

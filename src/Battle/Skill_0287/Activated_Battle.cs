@@ -196,7 +196,7 @@ namespace Battle.Skill_0287
 		//  【引　数】Player      target_player(対戦相手プレイヤ)
 		//  【戻り値】bool        処理結果(true=動作終了, false=動作中)
 		//--------------------------------------------------------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			//  更新処理
 			bool is_fin = false;
@@ -358,7 +358,7 @@ namespace Battle.Skill_0287
 
 					// Drawing more cards than the deck holds is resolved by the phase's deck-out
 					// check.
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 
 					m_State = STATE.HAND_MOVE;
 					break;

@@ -211,7 +211,7 @@ namespace Battle.Skill_0287
 		//  【引　数】Player      target_player(対戦相手プレイヤ)
 		//  【戻り値】bool        処理結果(true=動作終了, false=動作中)
 		//--------------------------------------------------------------------------------------
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			//  更新処理
 			bool is_fin = false;
@@ -336,7 +336,7 @@ namespace Battle.Skill_0287
 					Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "フリーザ軍" );
 					Field.Instance.m_SelectCardListFlow.TargetLevelBorder = LEVEL_BORDER;
 					//  選択イン
-					Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
+					Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
 
 					m_State = STATE.DROP_SELECT;
 					break;
@@ -415,7 +415,7 @@ namespace Battle.Skill_0287
 					//  選択枚数
 					Field.Instance.m_SelectCardListFlow.NeedNum = DROP_NUM;
 					//  選択イン
-					Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
+					Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
 
 					// Closes the hand list so it cannot be used while an energy card is being
 					// chosen.

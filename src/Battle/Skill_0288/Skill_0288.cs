@@ -190,7 +190,7 @@ namespace Battle.Skill_0288
         //----------------------------------------------
         // 更新
         //----------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -253,7 +253,7 @@ namespace Battle.Skill_0288
                 Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                 Field.Instance.m_SelectCardListFlow.NeedNum = SELECT_NUM;
                 Field.Instance.m_SelectCardListFlow.In(
-                    pahse,
+                    phase,
                     current_player,
                     Info.PlayerType,
                     CardInfo.POSITION.ENERGY
@@ -356,7 +356,7 @@ namespace Battle.Skill_0288
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(log);
+                            phase.CommonPlayLogSetting(log);
                         }
                     }
                 }
@@ -416,7 +416,7 @@ namespace Battle.Skill_0288
                 Field.Instance.m_SelectCardListFlow.AddTargetFeatureID(TARGET_FEATURE_ID);
                 Field.Instance.m_SelectCardListFlow.TargetLevelBorder = TARGET_LEVEL_BORDER;
                 Field.Instance.m_SelectCardListFlow.In(
-                    pahse,
+                    phase,
                     current_player,
                     Info.PlayerType,
                     CardInfo.POSITION.DECK
@@ -579,7 +579,7 @@ namespace Battle.Skill_0288
 
                 if (m_SelectNum > 0)
                 {
-                    pahse.CheckDeckOut(current_player, target_player);
+                    phase.CheckDeckOut(current_player, target_player);
                 }
 
                 // The deck is shuffled after the top cards are looked at, even when none was

@@ -37,7 +37,7 @@ namespace Battle.Skill_0289
         //----------------------------------------------
         // 更新
         //----------------------------------------------
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -73,7 +73,7 @@ namespace Battle.Skill_0289
                         m_DefState = DEF_STATE.MOVE_WAIT;
                         // Deck-out is checked after the draw, because drawing may have emptied the
                         // deck.
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
                     }
                     else
                     {

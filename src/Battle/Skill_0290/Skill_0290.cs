@@ -155,7 +155,7 @@ namespace Battle.Skill_0290
 		}
 		
 		// 更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool end = false;
 			
@@ -190,7 +190,7 @@ namespace Battle.Skill_0290
 				// characters costing 3 or less can be picked, matching GetSelectAbleNum.
 				Field.Instance.m_SelectCardListFlow.TargetLevelBorder = current_player.EnergyCard.Count;
 
-				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP);
+				Field.Instance.m_SelectCardListFlow.In(phase, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP);
 
 				m_State = STATE.TARGET_SELECT;
 				break;
@@ -301,7 +301,7 @@ namespace Battle.Skill_0290
 					{
 						// Logs of other types are handed back to the phase. This state keeps
 						// polling until a SKILL log arrives.
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;
@@ -357,13 +357,13 @@ namespace Battle.Skill_0290
 					Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
 					Field.Instance.m_FieldUI.SetConfirmButtonActive(false);
 
-					m_EnergyPayFlow.Init(pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true);
+					m_EnergyPayFlow.Init(phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true);
 				}
 				else
 				{// 相手なら
 					// The opponent's flow gets the log so it can replay which energy cards were
 					// paid, using the flags set below.
-					m_EnergyPayFlow.Init(pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo);
+					m_EnergyPayFlow.Init(phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo);
 				}
 
 				m_State = STATE.ENERGY_SELECT;

@@ -200,7 +200,7 @@ namespace Battle.Skill_0291
 		/*------------------------------------------------------------------------*/
 		// 更新
 		/*------------------------------------------------------------------------*/
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_ret = false;
 
@@ -231,7 +231,7 @@ namespace Battle.Skill_0291
 				// Only cards at or under the current energy count are offered, matching the cost
 				// filter in GetSelectAbleNum.
 				Field.Instance.m_SelectCardListFlow.TargetLevelBorder = current_player.EnergyCard.Count;
-				Field.Instance.m_SelectCardListFlow.In( pahse, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP );
+				Field.Instance.m_SelectCardListFlow.In( phase, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP );
 
 				m_State = STATE.TARGET_SELECT;
 				break;
@@ -324,7 +324,7 @@ namespace Battle.Skill_0291
 					}
 					// その他共通処理
 					else {
-						pahse.CommonPlayLogSetting( connectLog );
+						phase.CommonPlayLogSetting( connectLog );
 					}
 				}
 				break;
@@ -374,11 +374,11 @@ namespace Battle.Skill_0291
 					Field.Instance.m_FieldUI.SetConfirmWindowActive( false );
 					Field.Instance.m_FieldUI.SetConfirmButtonActive( false );
 
-					m_EnergyPayFlow.Init( pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true );
+					m_EnergyPayFlow.Init( phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true );
 				} else {
 					// The non-acting side passes the received log, so payment replays the acting
 					// side's energy choices.
-					m_EnergyPayFlow.Init( pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo );
+					m_EnergyPayFlow.Init( phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo );
 				}
 				m_State = STATE.ENERGY_SELECT;
 				break;

@@ -182,7 +182,7 @@ namespace Battle.Skill_0291
 		/*------------------------------------------------------------------------*/
 		// 更新
 		/*------------------------------------------------------------------------*/
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			// パワーダウンはスキルによって加減する場合もあるので、動的に変更するように変更
 			int uppower = System.Math.Abs( m_DiffPowerDownParam );

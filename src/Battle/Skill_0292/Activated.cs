@@ -174,14 +174,14 @@ namespace Battle
 
 			//	更新
 			//	戻り値		true:終了		false:更新中
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
 				switch( m_State )
 				{
 				case STATE.LIFE_DROP:
-					if (m_LifeToDrop.UpdateFlow(pahse, current_player, target_player))
+					if (m_LifeToDrop.UpdateFlow(phase, current_player, target_player))
 					{
                         // プレイヤーの行動ログなら
                         if( PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo) )
@@ -205,7 +205,7 @@ namespace Battle
                             Field.Instance.m_SelectCardListFlow.AddTargetFeatureID(TARGET_FEATURE_ID);
                             Field.Instance.m_HandScrollList.End();
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 
 							m_State = STATE.DECK_SELECT;
 						}
@@ -360,7 +360,7 @@ namespace Battle
 
                     if( m_SelectNum > 0 ){
                         // Deck-out is only checked when a card actually left the deck.
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
                     }
 
                     // デッキをシャッフル

@@ -153,7 +153,7 @@ namespace Battle
 
 			//	更新
 			//	戻り値		true:終了		false:更新中
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 

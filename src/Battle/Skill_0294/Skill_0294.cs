@@ -168,7 +168,7 @@ namespace Battle.Skill_0294
 		}
 
 		//! スキルの更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			// On the non-selecting side this is false, so drop indices and the hand index come
@@ -201,7 +201,7 @@ namespace Battle.Skill_0294
 					Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
 
 					// 選択開始
-					Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+					Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 					m_State = STATE.DECK_SELECT;
 					break;
 				}
@@ -287,7 +287,7 @@ namespace Battle.Skill_0294
 							m_State = STATE.CONNECT_SELECT;
 						} else {
 							// 共通の通信対応の必要な処理
-							pahse.CommonPlayLogSetting(playLog);
+							phase.CommonPlayLogSetting(playLog);
 						}
 					}
 					break;
@@ -391,7 +391,7 @@ namespace Battle.Skill_0294
 							PlayLog.Instance.AddLog(PlayLogInfo);
 						}
 
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 					}
 
 					// Shuffling and renumbering happen even with no selection, and positions are

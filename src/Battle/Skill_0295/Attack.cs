@@ -149,7 +149,7 @@ namespace Battle.Skill_0295
 		}
 
 		//! スキルの更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			bool isSelectPlayer = m_StateInfo.PlayPlayerID == current_player.Info.ID;
@@ -199,7 +199,7 @@ namespace Battle.Skill_0295
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
 
 						// 選択開始
-						Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
+						Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
 						m_State = STATE.DECK_SELECT;
 					} else {
 						// ログ保存用データ初期化
@@ -291,7 +291,7 @@ namespace Battle.Skill_0295
 							m_State = STATE.CONNECT_SELECT;
 						} else {
 							// 共通の通信対応の必要な処理
-							pahse.CommonPlayLogSetting(playLog);
+							phase.CommonPlayLogSetting(playLog);
 						}
 					}
 					break;

@@ -153,7 +153,7 @@ namespace Battle.Skill_0296
 		/*
 		 * スキル発動更新
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	ret				= false;
 
@@ -203,7 +203,7 @@ namespace Battle.Skill_0296
 							Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_NAME, 1 );
 
 							Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
-							Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+							Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 
 							m_State				= STATE.DECK_SELECT;
 						}
@@ -362,7 +362,7 @@ namespace Battle.Skill_0296
 					{
 						// Pulling cards out of the deck may empty it, so the deck-out check runs
 						// only when a card was taken.
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					//山札にあるカードの情報を更新する

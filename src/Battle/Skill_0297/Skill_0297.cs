@@ -115,7 +115,7 @@ namespace Battle.Skill_0297
 		/*
 		 * スキル発動更新
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	ret				= true;
 

@@ -181,13 +181,13 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
                 switch (m_State)
                 {
                     case STATE.LIFE_DROP:
-                        if (m_LifeToDrop.UpdateFlow(pahse, current_player, target_player))
+                        if (m_LifeToDrop.UpdateFlow(phase, current_player, target_player))
                         {
                             m_State = STATE.FADE;
                         }
@@ -243,7 +243,7 @@ namespace Battle
                                     Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_1);
                                     Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_2);
                                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                                     m_State = STATE.DECK_SELECT;
                                 }
                                 else
@@ -397,7 +397,7 @@ namespace Battle
                             {
                                 // Taking cards out of the deck can empty it, so the deck-out check
                                 // runs only when something was taken.
-                                pahse.CheckDeckOut(current_player, target_player);
+                                phase.CheckDeckOut(current_player, target_player);
                             }
                         }
 

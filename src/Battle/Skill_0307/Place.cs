@@ -158,7 +158,7 @@ namespace Battle.Skill_0307
         //----------------
         //	更新
         //----------------
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool	is_end		= false;
             // 実行プレイヤーの取得
@@ -192,7 +192,7 @@ namespace Battle.Skill_0307
                     Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
                     // フローのインを呼ぶ
-                    Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+                    Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
                     m_State	= STATE.DECK_SELECT;
                 }
                 else
@@ -320,7 +320,7 @@ namespace Battle.Skill_0307
                         else
                         {
                             // 共通ログ設定へ
-                            pahse.CommonPlayLogSetting( log );
+                            phase.CommonPlayLogSetting( log );
                         }
                     }
                 }
@@ -396,7 +396,7 @@ namespace Battle.Skill_0307
 
                     if ( m_SelectNum > 0 )
                     {
-                        pahse.CheckDeckOut( current_player, target_player );
+                        phase.CheckDeckOut( current_player, target_player );
                     }
 
                     // 配置して山札のカウントを減らすのはここで行う

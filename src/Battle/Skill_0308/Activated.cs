@@ -184,7 +184,7 @@ namespace Battle.Skill_0308
         //---------------
         //	更新
         //---------------
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool	is_end	= false;
             switch ( m_State )
@@ -262,7 +262,7 @@ namespace Battle.Skill_0308
                             Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
                         
                             // フローのインを呼ぶ
-                            Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, Battle.CardInfo.POSITION.DROP );
+                            Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, Battle.CardInfo.POSITION.DROP );
                             m_State		= STATE.DECK_SELECT;
                         }
                         else

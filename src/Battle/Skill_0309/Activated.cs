@@ -217,7 +217,7 @@ namespace Battle
             /// 更新処理
             /// </summary>
             /// <returns>スキル処理の完全終了で true</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bRet = false;
 
@@ -264,7 +264,7 @@ namespace Battle
                                         Field.Instance.m_SelectCardListFlow.MinNum = 0;
                                         Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
                                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                                        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
+                                        Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
                                         m_State = STATE.DECK_SELECT;
                                     }
                                     else
@@ -429,7 +429,7 @@ namespace Battle
                             // Deck-out is checked only when a card actually left the deck.
                             if(m_SelectNum > 0)
                             {
-                                pahse.CheckDeckOut(current_player, target_player);
+                                phase.CheckDeckOut(current_player, target_player);
                             }
 
                             // 選択が残ったのでシャッフルを行う

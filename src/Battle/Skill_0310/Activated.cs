@@ -198,7 +198,7 @@ namespace Battle
             /// 更新処理
             /// </summary>
             /// <returns>スキル処理の完全終了で true</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bRet = false;
 
@@ -268,7 +268,7 @@ namespace Battle
                             // Exactly one energy card must be chosen before the list can be
                             // decided.
                             Field.Instance.m_SelectCardListFlow.NeedNum = 1;
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY);
                             Field.Instance.m_HandScrollList.End();
                             m_State = STATE.E2D_SELECT;
                         }
@@ -332,7 +332,7 @@ namespace Battle
                                     Field.Instance.m_SelectCardListFlow.MinNum = 0;
                                     Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
                                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-                                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
+                                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
                                     m_State = STATE.DECK_SELECT;
                                 }
                                 else
@@ -481,7 +481,7 @@ namespace Battle
                             }
                             if (m_SelectNum > 0)
                             {
-                                pahse.CheckDeckOut(current_player, target_player);
+                                phase.CheckDeckOut(current_player, target_player);
                             }
 
                             // 選択が残ったのでシャッフルを行う

@@ -157,7 +157,7 @@ namespace Battle.Skill_0311
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool bell_ret = false;
 
@@ -273,7 +273,7 @@ namespace Battle.Skill_0311
 					Field.Instance.m_SelectCardListFlow.MinNum = 0;
 					Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
 					Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-					Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+					Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 
 					m_State = STATE.DECK_SELECT;
 				}
@@ -420,7 +420,7 @@ namespace Battle.Skill_0311
 					if(m_SelectNum > 0)
 					{
 						// Deck-out is checked only when a card actually left the deck.
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 					}
 
 					// Shuffle runs even with no pick; every deck card then gets a new index and
@@ -477,7 +477,7 @@ namespace Battle.Skill_0311
 						{
 							// Logs of other types arriving during the wait are passed to the phase
 							// so they are not lost.
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 				}

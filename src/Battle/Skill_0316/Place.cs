@@ -127,7 +127,7 @@ namespace Battle.Skill_0316
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool bell_ret = false;
 
@@ -218,7 +218,7 @@ namespace Battle.Skill_0316
 							Field.Instance.m_SelectCardListFlow.TargetLevelBorder = levelBorder;
 							Field.Instance.m_SelectCardListFlow.AddTargetFeatureID("ギニュー特戦隊");
 							Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-							Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
+							Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
 
 							m_State = STATE.DECK_SELECT;
 						}
@@ -270,7 +270,7 @@ namespace Battle.Skill_0316
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 				}

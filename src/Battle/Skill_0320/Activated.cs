@@ -181,7 +181,7 @@ namespace Battle.Skill_0320
         //
         // return bool	完了したらtrue
         //----------------------------------
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool ret = false;
 

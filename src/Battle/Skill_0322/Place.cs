@@ -199,7 +199,7 @@ namespace Battle.Skill_0322
         /*	スキルを更新する.											*/
         /*	戻り値  ：完了したら true.									*/
         /************************************************************/
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool ret = false;
             
@@ -304,7 +304,7 @@ namespace Battle.Skill_0322
 
                             Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
 
-                            Field.Instance.m_SelectCardListFlow.In( pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK );
+                            Field.Instance.m_SelectCardListFlow.In( phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK );
 
                             m_State = STATE.DECK_SELECT;
                         }
@@ -364,7 +364,7 @@ namespace Battle.Skill_0322
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting( log_info );
+                            phase.CommonPlayLogSetting( log_info );
                         }
                     }
 
@@ -548,7 +548,7 @@ namespace Battle.Skill_0322
                         if ( m_SelectNum > 0 )
                         {
                             // Deck-out is checked only when a card actually left the deck.
-                            pahse.CheckDeckOut( current_player, target_player );
+                            phase.CheckDeckOut( current_player, target_player );
                         }
 
                         // シャッフルしてIndex更新

@@ -153,13 +153,13 @@ namespace Battle
                 return true;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool isEnd = false;
                 switch (this.m_State)
                 {
                     case STATE.LIFE_DROP:
-                        if (this.m_LifeToDrop.UpdateFlow(pahse, current_player, target_player))
+                        if (this.m_LifeToDrop.UpdateFlow(phase, current_player, target_player))
                         {
                             // The deck pick only happens for a hero with this feature. Otherwise
                             // the log is closed here and the skill goes straight to EXEC, where
@@ -183,7 +183,7 @@ namespace Battle
                                     Field.Instance.m_SelectCardListFlow.AddTargetFeatureID(this.TARGET_FEATURE_ID);
                                     Field.Instance.m_HandScrollList.End();
                                     Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-                                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK, null);
+                                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK, null);
                                     this.m_State = STATE.DECK_SELECT;
                                 }
                                 else
@@ -334,7 +334,7 @@ namespace Battle
                         if (this.m_SelectNum > 0)
                         {
                             // Checked only when a card actually left the deck.
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                         }
                         // The deck is shuffled after every use, even when nothing was taken, and
                         // its positions are renumbered to match.

@@ -82,7 +82,7 @@ namespace Battle
                 return true;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool isEnd = false;
                 switch (m_State)
@@ -101,7 +101,7 @@ namespace Battle
                         // Refreshes the deck count before the deck-out check, which may end the
                         // match on an empty deck.
                         Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
                         this.m_State = STATE.MOVE_WAIT;
                         break;
 

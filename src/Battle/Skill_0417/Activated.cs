@@ -132,7 +132,7 @@ namespace Battle
                 return true;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool isEnd = false;
                 switch (this.m_State)

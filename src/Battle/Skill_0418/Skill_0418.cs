@@ -216,7 +216,7 @@ namespace Battle.Skill_0418
             return m_State == STATE.UP_PARAM;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 

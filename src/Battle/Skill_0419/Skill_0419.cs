@@ -98,14 +98,14 @@ namespace Battle.Skill_0419
             }
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
             switch (m_State)
             {
                 case STATE.DRAW:
-                    if(m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if(m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.ONE_MORE_DRAW;
                     }
@@ -160,7 +160,7 @@ namespace Battle.Skill_0419
                             Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);
                             // The deck-out check runs only on the path that removed a card from
                             // the deck.
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                         }
                         else
                         {
@@ -322,7 +322,7 @@ namespace Battle.Skill_0419
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 

@@ -113,7 +113,7 @@ namespace Battle.Skill_0420
             }
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -131,7 +131,7 @@ namespace Battle.Skill_0420
                         current_player.HandCard[idx].SetState(CardInfo.STATE.MOVE, true);
                     }
                     Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
-                    pahse.CheckDeckOut(current_player, target_player);
+                    phase.CheckDeckOut(current_player, target_player);
 
                     m_State = STATE.MOVE_WAIT;
                     break;
@@ -188,7 +188,7 @@ namespace Battle.Skill_0420
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(recieveLog);
+                            phase.CommonPlayLogSetting(recieveLog);
                         }
                     }
                     break;

@@ -198,7 +198,7 @@ namespace Battle.Skill_0422
             return m_State == STATE.CHECK;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool isEnd = false;
 

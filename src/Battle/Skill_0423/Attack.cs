@@ -179,13 +179,13 @@ namespace Battle.Skill_0423
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (m_State)
 			{
 				case STATE.DRAW:
-				if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+				if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
 				{
 					// m_CheckBattleArea separates the first draw from the bonus draw: the first
 					// completion counts characters, the second moves on to the power raise.

@@ -75,7 +75,7 @@ namespace Battle.Skill_0424
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (m_State)
@@ -95,7 +95,7 @@ namespace Battle.Skill_0424
 						Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
 						// Deck-out is checked right after drawing, since the draw may have emptied
 						// the deck.
-						pahse.CheckDeckOut(current_player, target_player);
+						phase.CheckDeckOut(current_player, target_player);
 						m_State = STATE.MOVE_WAIT;
 						break;
 					}
@@ -294,7 +294,7 @@ namespace Battle.Skill_0424
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (m_State)
@@ -450,7 +450,7 @@ namespace Battle.Skill_0424
 						{
 							// A log of another type is handed to the phase, and the skill keeps
 							// waiting.
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;

@@ -69,7 +69,7 @@ namespace Battle.Skill_0425
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (m_State)
@@ -116,7 +116,7 @@ namespace Battle.Skill_0425
 								deck[i].SetState(CardInfo.STATE.MOVE, true);
 							}
 							Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);
-							pahse.CheckDeckOut(current_player, target_player);
+							phase.CheckDeckOut(current_player, target_player);
 						}
 						else
 						{

@@ -162,7 +162,7 @@ namespace Battle.Skill_0427
 		}
 		//---------------------------------------------------
 		//---------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end = false;
 

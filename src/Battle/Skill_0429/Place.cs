@@ -124,7 +124,7 @@ namespace Battle.Skill_0429
 		//---------------------------------------------------
 		// 更新
 		//---------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			// Every state returns true, so the boost is applied in one pass.
 			bool end = true;

@@ -118,7 +118,7 @@ namespace Battle.Skill_0430
 		}
 		//---------------------------------------------------
 		//---------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end = false;
 
@@ -126,7 +126,7 @@ namespace Battle.Skill_0430
 			{
 				case STATE.DRAW:
 				{
-					if( m_DeckDrawToHand.UpdateFlow( pahse , current_player, target_player ) )
+					if( m_DeckDrawToHand.UpdateFlow( phase , current_player, target_player ) )
 					{
 						m_State = STATE.EXEC;
 					}

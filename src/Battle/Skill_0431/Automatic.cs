@@ -129,7 +129,7 @@ namespace Battle.Skill_0431
 		}
 		//---------------------------------------------------
 		//---------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end = false;
 
@@ -137,7 +137,7 @@ namespace Battle.Skill_0431
 			{
 				case STATE.DRAW:
 				{
-					if( m_DeckDrawToHand.UpdateFlow( pahse , current_player, target_player ) )
+					if( m_DeckDrawToHand.UpdateFlow( phase , current_player, target_player ) )
 					{
 						m_State = STATE.END;
 					}

@@ -113,7 +113,7 @@ namespace Battle.Skill_0433
 		//---------------------------------------------------
 		// 更新
 		//---------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end = false;
 
@@ -123,7 +123,7 @@ namespace Battle.Skill_0433
 				case STATE.DRAW:
 				{
 					// UpdateFlow returns true once the drawn card has reached the hand.
-					if( m_DeckDrawToHand.UpdateFlow( pahse , current_player, target_player ) )
+					if( m_DeckDrawToHand.UpdateFlow( phase , current_player, target_player ) )
 					{
 						m_State = STATE.EXEC;
 					}

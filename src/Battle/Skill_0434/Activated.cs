@@ -209,7 +209,7 @@ namespace Battle
                 }
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 

@@ -116,7 +116,7 @@ namespace Battle
                 }
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 
@@ -162,7 +162,7 @@ namespace Battle
                     Field.Instance.m_SelectCardListFlow.TypeClear();
                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                     Field.Instance.m_SelectCardListFlow.NeedNum = m_DropNum;
-                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY);
+                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.ENERGY);
 
                     Field.Instance.m_HandScrollList.End();
 

@@ -181,7 +181,7 @@ namespace Battle.Skill_0441
         /// <summary>
         /// スキルのメイン処理更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
             switch (m_State)
@@ -229,7 +229,7 @@ namespace Battle.Skill_0441
                     break;
                 case STATE.LIFE_DROP:
                     {
-            		    if (m_LifeToDrop.UpdateFlow(pahse, current_player, target_player))
+            		    if (m_LifeToDrop.UpdateFlow(phase, current_player, target_player))
                         {
     		                if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                             {
@@ -259,7 +259,7 @@ namespace Battle.Skill_0441
                                 Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
 
                                 // リストを閲覧
-                                Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                                Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 
                                 // デッキ閲覧開始
                                 m_State = STATE.DECK_SELECT;
@@ -386,7 +386,7 @@ namespace Battle.Skill_0441
         
         		        Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);
                         // A deck-out check follows, because pulling cards can empty the deck.
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
 
                         m_State = STATE.DECK_MOVE_WAIT;
                     }

@@ -171,7 +171,7 @@ namespace Battle.Skill_0446
         /// <summary>
         /// スキルのメイン処理更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
             switch (m_State)
@@ -223,7 +223,7 @@ namespace Battle.Skill_0446
                                 Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
 
                                 // リストを閲覧
-                                Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                                Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
 
                                 // デッキ閲覧開始
                                 m_State = STATE.DECK_SELECT;
@@ -366,7 +366,7 @@ namespace Battle.Skill_0446
         		        // 移動させたらシャッフルしてあげる
         		        if (m_SelectNum > 0)
         		        {
-        			        pahse.CheckDeckOut(current_player, target_player);
+        			        phase.CheckDeckOut(current_player, target_player);
         		        }
         		        // The deck is shuffled even when nothing was taken, and its positions are
         		        // then reindexed.
@@ -431,7 +431,7 @@ namespace Battle.Skill_0446
 		                }
                         
 		                Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
 
                         m_State = STATE.DRAW_WAIT;
                     }

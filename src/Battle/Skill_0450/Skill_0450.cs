@@ -154,7 +154,7 @@ namespace Battle.Skill_0450 {
 		}
 		
 		// 起動型処理実行
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
 			bool ret = false;
 
 			switch (m_State) {

@@ -76,7 +76,7 @@ namespace Battle.Skill_0451 {
 		}
 
 		// 常駐型処理実行
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
 			bool ret = false;
 
 			switch(m_State) {
@@ -146,7 +146,7 @@ namespace Battle.Skill_0451 {
 		private CardInfo m_DrawCardInfo;
 
 		// 常駐型処理実行
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
 			bool ret = false;
 			// Draw entries are used in order: draw to hand first, then deck to energy. The card
 			// that lands in energy decides the power-up.
@@ -177,7 +177,7 @@ namespace Battle.Skill_0451 {
 						m_DefState = DEF_STATE.DRAW_ENERGY;
 						break;
 					}
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 				} else {
 					m_DefState = (m_DrawParamQueue.Count > 0) ? DEF_STATE.DRAW : DEF_STATE.UP;
 				}
@@ -186,7 +186,7 @@ namespace Battle.Skill_0451 {
 
 			// デッキからドロー＝>エナジー
 			case DEF_STATE.DRAW_ENERGY: {
-				if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player)) {
+				if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player)) {
 					// The card just placed in energy is taken to be the last entry of EnergyCard.
 					m_DrawCardInfo = current_player.EnergyCard[current_player.EnergyCard.Count - 1];
 					m_DefState = DEF_STATE.MOVE_WAIT;

@@ -74,12 +74,12 @@ namespace Battle.Skill_0453 {
 		}
 
 		// 常駐型処理実行
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
 			bool ret = false;
 			switch (m_State) {
 			// ライフにカードを加える
 			case STATE.DRAW_LIFE: {
-				if (m_DeckDrawToLife.UpdateFlow(pahse, current_player, target_player)) {
+				if (m_DeckDrawToLife.UpdateFlow(phase, current_player, target_player)) {
 					m_State = STATE.SHUFFLE_LIFE;
 				}
 				break;
@@ -211,7 +211,7 @@ namespace Battle.Skill_0453 {
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
 			bool ret = false;
 
 			switch (m_State) {
@@ -253,7 +253,7 @@ namespace Battle.Skill_0453 {
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
 				Field.Instance.m_SelectCardListFlow.NeedNum = ENERGY_NUM;
-				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
+				Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 				Field.Instance.m_HandScrollList.End();
 				m_State = STATE.SELECT;
 				break;

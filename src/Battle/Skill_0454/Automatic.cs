@@ -273,7 +273,7 @@ namespace Battle.Skill_0454
         }
 
         // スキル実行更新 このスキルが終了したらreturn true
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -284,7 +284,7 @@ namespace Battle.Skill_0454
                     break;
 
                 case STATE.DRAW_WAIT:
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         result = true;
                     }

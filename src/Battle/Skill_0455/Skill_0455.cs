@@ -256,7 +256,7 @@ namespace Battle.Skill_0455
         }
 
         // スキル実行更新 このスキルが終了したらreturn true
-        public override bool Update(PhaseBase pahse, Player current_player , Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player , Player target_player)
         {
             bool bRet = false;
             switch (m_State)
@@ -277,14 +277,14 @@ namespace Battle.Skill_0455
                     Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(false), current_player.HeroCard.PlayerType);
                     // The deck-out check runs right after the draw, because the draw may have
                     // emptied the deck.
-                    pahse.CheckDeckOut(current_player, target_player);
+                    phase.CheckDeckOut(current_player, target_player);
 
                     // ハングしないようにドローしたら移動待ちへ
                     m_State = STATE.MOVE_WAIT;
                     break;
 
                 case STATE.DRAW_ENERGY:
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         // ハングしないように飛ばす
                         m_State = STATE.MOVE_WAIT;
@@ -625,7 +625,7 @@ namespace Battle.Skill_0455
         }
 
         // スキル実行更新 このスキルが終了したらreturn true
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -636,7 +636,7 @@ namespace Battle.Skill_0455
                     break;
 
                 case STATE.DRAW_WAIT:
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         result = true;
                     }
@@ -748,7 +748,7 @@ namespace Battle.Skill_0455
         }
 
         // スキル実行更新 このスキルが終了したらreturn true
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             CommonFieldPowerUp(m_CurrentPlayer, POWER_UP_PARAM, null);
             return true;

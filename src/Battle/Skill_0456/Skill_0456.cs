@@ -102,13 +102,13 @@ namespace Battle.Skill_0456
         }
 
         // スキル実行更新 このスキルが終了したらreturn true
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
             {
                 case STATE.DECK_TO_ENERGY:
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.UP_PARAM;
                     }

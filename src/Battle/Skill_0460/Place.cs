@@ -134,7 +134,7 @@ namespace Battle
 				return false;
 			}
 		
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool				ret	= false;
 				bool				l_stateinfo_is_play_player = m_StateInfo.IsPlayPlayer();
@@ -167,7 +167,7 @@ namespace Battle
 						Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "大猿" );
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
 						Field.Instance.m_HandScrollList.End();
 
 						m_State = STATE.ENERGY_SELECT_WAIT;
@@ -316,7 +316,7 @@ namespace Battle
 						{
 							// A log of another type is handed to the phase, and this state keeps
 							// polling for the SKILL log.
-							pahse.CommonPlayLogSetting( get_log );
+							phase.CommonPlayLogSetting( get_log );
 						}
 					}
 					break;

@@ -152,14 +152,14 @@ namespace Battle
 				return false;
 			}
 		
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool				ret	= false;
 
 				switch( m_State )
 				{
 				case STATE.LIFE_DROP:
-					if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) )
+					if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) )
 					{
 						m_State						= STATE.SELECT_IN;
 
@@ -189,7 +189,7 @@ namespace Battle
 
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
 						
 						m_State						= STATE.DROP_SELECT;
 					}
@@ -360,7 +360,7 @@ namespace Battle
 							Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType );
 
 							// デッキチェック
-							pahse.CheckDeckOut( current_player, target_player );
+							phase.CheckDeckOut( current_player, target_player );
 
 							m_State			= STATE.DRAW_WAIT;
 						}

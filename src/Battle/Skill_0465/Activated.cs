@@ -184,7 +184,7 @@ namespace Battle.Skill_0465
 		//-----------------------------------------
 		// スキル実行中の状態遷移処理
 		//-----------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 

@@ -197,7 +197,7 @@ namespace Battle.Skill_0469
 		//-----------------------------------------
 		// スキル実行中の状態遷移処理
 		//-----------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -251,7 +251,7 @@ namespace Battle.Skill_0469
 					else{
 						// A log of another type is handed to the phase, and the skill keeps
 						// waiting.
-						pahse.CommonPlayLogSetting( log );
+						phase.CommonPlayLogSetting( log );
 					}
 				}
 				break;
@@ -314,7 +314,7 @@ namespace Battle.Skill_0469
 							Field.Instance.m_SelectCardListFlow.AddTargetCharaID( TARGET_CARD_CHARID[i], 1 );
 						}
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 						// スクロールリストを禁止
 						Field.Instance.m_HandScrollList.End();
 						m_State = STATE.ENERGY_SELECT_WAIT;

@@ -179,7 +179,7 @@ namespace Battle.Skill_0471
 		//-----------------------------------------
 		// バトルスキル実行中の状態遷移処理
 		//-----------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			switch( m_State ){
@@ -210,7 +210,7 @@ namespace Battle.Skill_0471
 				}
 				// 山札からの選択肢を表示
 				Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-				Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+				Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 				m_State = STATE.DECK_SELECT;
 				break;
 
@@ -298,7 +298,7 @@ namespace Battle.Skill_0471
 						m_State = STATE.DECK_FOCUS;
 					}
 					else{
-						pahse.CommonPlayLogSetting( log );
+						phase.CommonPlayLogSetting( log );
 					}
 				}
 				break;
@@ -356,7 +356,7 @@ namespace Battle.Skill_0471
 				Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum( true ), Info.PlayerType );
 
 				// Checked after each card is taken, because taking a card can empty the deck.
-				pahse.CheckDeckOut( current_player, target_player );
+				phase.CheckDeckOut( current_player, target_player );
 
 				m_MoveIndex++;
 

@@ -85,7 +85,7 @@ namespace Battle.Skill_0475 {
       }
       return false;
     }
-    public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+    public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
       bool is_finish = false;
       switch(this.m_State) {
       case STATE.SELECT_IN:
@@ -106,7 +106,7 @@ namespace Battle.Skill_0475 {
           Field.Instance.m_SelectCardListFlow.AddTargetCharaID(TARGET_CHARA_ID[char_index], SELECT_NUM);
         }
         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
+        Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DECK);
         this.m_State = STATE.DECK_SELECT;
         break;
       case STATE.DECK_SELECT:
@@ -180,7 +180,7 @@ namespace Battle.Skill_0475 {
           else {
             // Logs of other types are passed to the phase so they are not lost while this skill
             // waits.
-            pahse.CommonPlayLogSetting(log);
+            phase.CommonPlayLogSetting(log);
           }
         }
         break;
@@ -224,7 +224,7 @@ namespace Battle.Skill_0475 {
         Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), this.Info.PlayerType);
 
         // Taking a card can empty the deck, so deck-out is checked after each move.
-        pahse.CheckDeckOut(current_player, target_player);
+        phase.CheckDeckOut(current_player, target_player);
         this.m_MoveIndex++;
         if(this.m_MoveIndex >= this.m_SelectNum) {
           this.m_State = STATE.EXEC;

@@ -79,13 +79,13 @@ namespace Battle.Skill_0479 {
       }
       return false;
     }
-    public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+    public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
       switch(this.m_SubState) {
       case SUB_STATE.FADE:
         // The base state is kept at NONE until the return steps finish, so base.Update does not
         // evolve early.
         this.m_State = STATE.NONE;
-        pahse.SetActiveChoice(false);
+        phase.SetActiveChoice(false);
         // With an empty drop pile there is nothing to pick, so a zero-count log is written and the
         // skill goes straight to evolution.
         if(current_player.DropCard.Count > 0) {
@@ -101,7 +101,7 @@ namespace Battle.Skill_0479 {
             Field.Instance.m_SelectCardListFlow.AddTargetCharaID("メタルクウラ", SELECT_NUM);
             Field.Instance.m_HandScrollList.End();
             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP);
+            Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP);
             this.m_SubState = SUB_STATE.SELECT;
           }
           else {
@@ -143,7 +143,7 @@ namespace Battle.Skill_0479 {
         }
         break;
       case SUB_STATE.CONNECT_WAITING:
-        pahse.SetActiveChoice(false);
+        phase.SetActiveChoice(false);
         // Clamped to 0..SELECT_NUM, and any out-of-range index cuts the count at that point, as in
         // the deck version.
         this.m_SelectNum = Mathf.Clamp(this.PlayLogInfo.Param[(int)SKILL_PARAM_0479.SELECT_CHARACTER_NUM], 0, SELECT_NUM);
@@ -222,7 +222,7 @@ namespace Battle.Skill_0479 {
       }
       // base.Update runs every frame so the inherited evolution flow advances once m_State becomes
       // EVOLUTION.
-      return base.Update(pahse, current_player, target_player);
+      return base.Update(phase, current_player, target_player);
     }
     /// <summary>
     /// AI score for using this skill; it starts at -4.5 and needs bonuses to become worth playing.

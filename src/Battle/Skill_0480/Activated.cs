@@ -186,7 +186,7 @@ namespace Battle.Skill_0480
             return false;
         }
         // フェード更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -233,7 +233,7 @@ namespace Battle.Skill_0480
                     Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(), current_player.HeroCard.PlayerType);
 
                     //ドローして山札が切れたら反則
-                    if (pahse.CheckDeckOut(current_player, target_player))
+                    if (phase.CheckDeckOut(current_player, target_player))
                     {
                         // On a deck-out the log is still sent, with -1 as the character index, so
                         // the other side does not wait for a selection that never comes.

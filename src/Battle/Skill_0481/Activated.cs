@@ -195,7 +195,7 @@ namespace Battle.Skill_0481
          * @param       [in]相手のプレイヤー情報
          * @retval      true:終了	false:継続
          */
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -273,7 +273,7 @@ namespace Battle.Skill_0481
                             Field.Instance.m_HandScrollList.End();
 
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP, null);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP, null);
 
                             m_State = STATE.SELECT;
                         }

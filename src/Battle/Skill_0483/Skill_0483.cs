@@ -304,7 +304,7 @@ namespace Battle.Skill_0483
 			return (m_State == STATE.UP_PARAM);
 		}
 
-		public override bool Update (PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update (PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -394,7 +394,7 @@ namespace Battle.Skill_0483
 						{
 							// A log that is not for this skill is passed to the phase to handle,
 							// and this state keeps waiting.
-							pahse.CommonPlayLogSetting(wait_log);
+							phase.CommonPlayLogSetting(wait_log);
 						}
 					}
 					break;

@@ -178,7 +178,7 @@ namespace Battle.Skill_0484
 			return false;
 		}
 
-		public override bool Update (PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update (PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -258,7 +258,7 @@ namespace Battle.Skill_0484
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(wait_log);
+							phase.CommonPlayLogSetting(wait_log);
 						}
 					}
 					break;

@@ -102,7 +102,7 @@ namespace Battle
 				Stop();
 				return false;
 			}
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool result		= false;
 
@@ -173,7 +173,7 @@ namespace Battle
 						else {
 							// Logs that are not skill logs are handed back to the phase, so they
 							// are still processed instead of being dropped.
-							pahse.CommonPlayLogSetting(log_info);
+							phase.CommonPlayLogSetting(log_info);
 						}
 					}
 					break;

@@ -139,7 +139,7 @@ namespace Battle
 				Stop();
 				return false;
 			}
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool is_fin				= false;
 				
@@ -256,7 +256,7 @@ namespace Battle
 						Field.Instance.m_HandScrollList.End();
 
 						Field.Instance.m_FieldUI.SetNextButtonType (FieldUI.NEXT_TYPE.DECIDE, false);
-						Field.Instance.m_SelectCardListFlow.In (pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
+						Field.Instance.m_SelectCardListFlow.In (phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP);
 
 						m_State = STATE.DROP_SELECT;
 					}

@@ -140,7 +140,7 @@ namespace Battle
 
 				return false;
 			}
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool is_fin						= false;
 				

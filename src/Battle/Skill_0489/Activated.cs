@@ -218,7 +218,7 @@ namespace Battle
 			/// <summary>
 			/// 更新処理
 			/// </summary>
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{		
 				bool is_end = false;
 
@@ -227,7 +227,7 @@ namespace Battle
 				//ライフドロップ
 				case STATE.LIFE_DROP:
 					//起動スキル成立
-					if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) )
+					if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) )
 					{
 						//リーダーが起動スキル持ち(起動1)ではない
 						if( !IsTargetLeader( current_player.HeroCard, TARGET_LEADER_CHARA ) )
@@ -267,7 +267,7 @@ namespace Battle
 							Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 							
 							//デッキポジションのカード一覧
-							Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+							Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 							
 							m_State = STATE.DECK_SELECT;
 						}
@@ -388,7 +388,7 @@ namespace Battle
 					Field.Instance.DeckParamUpdate( current_player.Deck.GetRestNum( true ), Info.PlayerType );
 
 					// A deck emptied by the search is checked for deck-out right away.
-					pahse.CheckDeckOut( current_player, target_player );
+					phase.CheckDeckOut( current_player, target_player );
 
 					m_State = STATE.DECK_MOVE_WAIT;
 					break;

@@ -152,7 +152,7 @@ namespace Battle
 			/// <summary>
 			/// 更新処理
 			/// </summary>
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{		
 				bool is_end = false;
 
@@ -288,7 +288,7 @@ namespace Battle
 						{
 							// Logs that are not skill logs are passed on for common handling, and
 							// this state keeps waiting.
-							pahse.CommonPlayLogSetting( log_get );
+							phase.CommonPlayLogSetting( log_get );
 						}
 					}
 					break;

@@ -121,7 +121,7 @@ namespace Battle
 			/// <summary>
 			/// 更新処理
 			/// </summary>
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{		
 				// The boost is applied in a single update; m_IsExecute stays true until Stop
 				// undoes it.

@@ -151,7 +151,7 @@ namespace Battle
             }
 
             // ==================================================
-            public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+            public override bool Update( PhaseBase phase, Player current_player, Player target_player )
             {
                 bool ret = false;
 
@@ -192,7 +192,7 @@ namespace Battle
                             Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "チルド軍" );
                             Field.Instance.m_SelectCardListFlow.AddIgnoreID( IGNORE_SYS_ID );
                             
-                            Field.Instance.m_SelectCardListFlow.In( pahse,
+                            Field.Instance.m_SelectCardListFlow.In( phase,
                                 current_player, Info.PlayerType, CardInfo.POSITION.DROP );
                             
                             m_State = STATE.SELECT;
@@ -316,7 +316,7 @@ namespace Battle
                         else
                         {
                             // 通信の再接続
-                            pahse.CommonPlayLogSetting( returnlog );
+                            phase.CommonPlayLogSetting( returnlog );
                         }
                     }
                     break;

@@ -179,7 +179,7 @@ namespace Battle
             }
 
             //============================================================
-            public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+            public override bool Update( PhaseBase phase, Player current_player, Player target_player )
             {
                 bool ret = false;
 
@@ -241,7 +241,7 @@ namespace Battle
                         Field.Instance.m_SelectCardListFlow.AddTargetFeatureID( "ボージャック一味" );
                         Field.Instance.m_SelectCardListFlow.TargetLevelBorder = LEVEL_BORDER;
                         
-                        Field.Instance.m_SelectCardListFlow.In( pahse,
+                        Field.Instance.m_SelectCardListFlow.In( phase,
                             current_player,
                             current_player.HeroCard.PlayerType, CardInfo.POSITION.DECK );
             
@@ -406,7 +406,7 @@ namespace Battle
                         if( m_SelectNum > 0 )
                         {
                             // デッキのカードがリーダーだったら確認
-                            pahse.CheckDeckOut( current_player, target_player );
+                            phase.CheckDeckOut( current_player, target_player );
                         }
 
                         // デッキシャッフル

@@ -183,7 +183,7 @@ namespace Battle.Skill_0509
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_end		= false;
 
@@ -208,7 +208,7 @@ namespace Battle.Skill_0509
 					// The level border is the energy count, so the list offers only cards the
 					// player can pay for. This mirrors the cost check in IsExecute.
 					Field.Instance.m_SelectCardListFlow.TargetLevelBorder = energy_count;
-					Field.Instance.m_SelectCardListFlow.In( pahse, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP );
+					Field.Instance.m_SelectCardListFlow.In( phase, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DROP );
 
 					m_State = STATE.TARGET_SELECT;
 					break;
@@ -281,11 +281,11 @@ namespace Battle.Skill_0509
 					{
 						// Only a non-local player's flow gets the log. Its energy choice is
 						// replayed from the flags set by SetAILog or the local player.
-						m_EnergyPayFlow.Init( pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true );
+						m_EnergyPayFlow.Init( phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true );
 					}
 					else
 					{
-						m_EnergyPayFlow.Init( pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo );
+						m_EnergyPayFlow.Init( phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, PlayLogInfo );
 					}
 					m_State = STATE.ENERGY_SELECT;
 					break;

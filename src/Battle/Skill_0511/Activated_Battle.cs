@@ -188,7 +188,7 @@ namespace Battle.Skill_0511
 		}
 		
 		// スキル更新
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool			is_end			= false;
 			switch( m_State )
@@ -235,7 +235,7 @@ namespace Battle.Skill_0511
 				Field.Instance.m_SelectCardListFlow.TypeClear();
 				Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
 				Field.Instance.m_SelectCardListFlow.NeedNum			= SELECT_NUM;
-				Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
+				Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
 				Field.Instance.m_HandScrollList.End();
 
 				m_State				= STATE.SELECT;

@@ -177,7 +177,7 @@ namespace Battle.Skill_0511
 		}
 		
 		// スキル更新
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool				is_end = false;
 
@@ -225,7 +225,7 @@ namespace Battle.Skill_0511
 						Field.Instance.m_SelectCardListFlow.MinNum			= 0;
 						Field.Instance.m_SelectCardListFlow.AddTargetColor( "4" );
 						Field.Instance.m_SelectCardListFlow.TargetLevelBorder	= LEVEL_BORDER;
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DROP, null );
 						Field.Instance.m_HandScrollList.End();
 
 						m_State				= STATE.SELECT;

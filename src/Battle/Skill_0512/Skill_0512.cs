@@ -201,7 +201,7 @@ namespace Battle.Skill_0512
         }
         // ロジック更新
         public override bool Update(
-            PhaseBase pahse, Player current_player, Player target_player)
+            PhaseBase phase, Player current_player, Player target_player)
         {
             bool isStop = false;
 
@@ -273,7 +273,7 @@ namespace Battle.Skill_0512
                     Field.Instance.m_SelectCardListFlow.TypeClear();
                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                     Field.Instance.m_SelectCardListFlow.NeedNum = DROP_NUM;
-                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player,
+                    Field.Instance.m_SelectCardListFlow.In(phase, current_player,
                         Info.PlayerType, CardInfo.POSITION.ENERGY,
                         null);
 
@@ -362,7 +362,7 @@ namespace Battle.Skill_0512
                             Field.Instance.m_SelectCardListFlow.TargetPowerBorder = POWER_BORDER;
 
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player,
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player,
                                 Info.PlayerType, CardInfo.POSITION.DECK,
                                 null);
 
@@ -466,7 +466,7 @@ namespace Battle.Skill_0512
                     if (m_SelectNum > 0)
                     {
                         // Deck-out is checked only when a card actually left the deck.
-                        pahse.CheckDeckOut(
+                        phase.CheckDeckOut(
                             current_player, target_player);
                     }
 

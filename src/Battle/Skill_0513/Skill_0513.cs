@@ -193,7 +193,7 @@ namespace Battle.Skill_0513
         }
         // ロジック更新
         public override bool Update(
-            PhaseBase pahse, Player current_player, Player target_player)
+            PhaseBase phase, Player current_player, Player target_player)
         {
 			bool isStop = false;
             switch (m_State)

@@ -124,7 +124,7 @@ namespace Battle.Skill_0514
 
         // ロジック更新
         public override bool Update(
-            PhaseBase pahse, Player current_player, Player target_player)
+            PhaseBase phase, Player current_player, Player target_player)
         {
             bool isStop = false;
 
@@ -220,7 +220,7 @@ namespace Battle.Skill_0514
 						else
 						{
 							// 他のゲームログ処理を行う
-							pahse.CommonPlayLogSetting(get_log);
+							phase.CommonPlayLogSetting(get_log);
 						}
     				}
                     break;

@@ -125,7 +125,7 @@ namespace Battle.Skill_0515
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -224,7 +224,7 @@ namespace Battle.Skill_0515
                             else
                             {
                                 // スキルログでないため、ログを積んでおく
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
                     }
@@ -304,7 +304,7 @@ namespace Battle.Skill_0515
 
                         // The deck-out check runs right after the draw, because the draw may have
                         // emptied the deck.
-                        pahse.CheckDeckOut(current_player, target_player);
+                        phase.CheckDeckOut(current_player, target_player);
 
                         m_State = STATE.DRAW_MOVE;
                     }

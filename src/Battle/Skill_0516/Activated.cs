@@ -186,7 +186,7 @@ namespace Battle.Skill_0516
         }
 
         // 更新 //
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -230,7 +230,7 @@ namespace Battle.Skill_0516
 
                 case STATE.LIFE_DROP:
                     {
-                        if (m_LifeToDrop.UpdateFlow(pahse, current_player, target_player))
+                        if (m_LifeToDrop.UpdateFlow(phase, current_player, target_player))
                         {
                             if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
                             {
@@ -257,7 +257,7 @@ namespace Battle.Skill_0516
                                 Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_IS_NOSKILL);	// スキル無し
                                 Field.Instance.m_SelectCardListFlow.NeedNum = System.Math.Min(drop_num, SELECT_NUM);		// Lvは低くて出せないなら出せない分を残す
                                 Field.Instance.m_SelectCardListFlow.TargetLevelBorder = CHARA_LEVEL_BORDER;
-                                Field.Instance.m_SelectCardListFlow.In(pahse, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP);
+                                Field.Instance.m_SelectCardListFlow.In(phase, current_player, this.Info.PlayerType, CardInfo.POSITION.DROP);
                                 Field.Instance.m_HandScrollList.End();
 
                                 m_State = STATE.SELECT;

@@ -200,12 +200,12 @@ namespace Battle.Skill_0517 {
 		/**
 		 * @brief スキル更新
 		 *
-		 * @param pahse フェイズ
+		 * @param phase フェイズ
 		 * @param current_player 現在のプレイヤー
 		 * @param target_player 対戦相手のプレイヤー
 		 * @return スキルを実行するかどうか（true:実行する false:実行しない）
 		 */
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ) {
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ) {
 			bool ret = false;
 
 			switch ( m_State ) {
@@ -293,7 +293,7 @@ namespace Battle.Skill_0517 {
 								}
 							} else {
 								// このスキルのログじゃなかった
-								pahse.CommonPlayLogSetting(log);
+								phase.CommonPlayLogSetting(log);
 							}
 						}
 					}break;

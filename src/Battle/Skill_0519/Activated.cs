@@ -200,7 +200,7 @@ namespace Battle
 			/// <summary>
 			/// スキルの更新
 			/// </summary>
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool _is_end = false;
 				switch( m_State )
@@ -208,7 +208,7 @@ namespace Battle
 					case STATE.LIFE_DROP:
 						{
 							LifeToDrop _ltd = m_LifeToDrop;
-							if(_ltd.UpdateFlow(pahse, current_player, target_player) == true)
+							if(_ltd.UpdateFlow(phase, current_player, target_player) == true)
 							{
 								// Only the playing side runs the UI flow. The other side replays
 								// the choices from the log in CONNECT_WAITING, so both sides must
@@ -248,7 +248,7 @@ namespace Battle
 								// energy.
 								Field.Instance.m_SelectCardListFlow.TargetLevelBorder = current_player.EnergyCard.Count;				//このエナジーカードの枚数以下まで
 								Field.Instance.m_SelectCardListFlow.AddIgnoreID(IGNORE_CARD_ID);	//このカードは除外
-								Field.Instance.m_SelectCardListFlow.In(pahse, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DECK,null);
+								Field.Instance.m_SelectCardListFlow.In(phase, current_player, current_player.HeroCard.PlayerType, CardInfo.POSITION.DECK,null);
 								m_State = STATE.TARGET_SELECT;
 							}
 							else
@@ -380,11 +380,11 @@ namespace Battle
 								Field.Instance.m_FieldUI.SetConfirmWindowActive(false, null);
 								Field.Instance.m_FieldUI.SetConfirmButtonActive(false);
 
-								m_EnergyPayFlow.Init(pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, null);
+								m_EnergyPayFlow.Init(phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, null);
 							}
 							else
 							{
-								m_EnergyPayFlow.Init(pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, this.PlayLogInfo);
+								m_EnergyPayFlow.Init(phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, this.PlayLogInfo);
 							}
 
 							m_State = STATE.ENERGY_SELECT;
@@ -634,7 +634,7 @@ namespace Battle
 							//デッキが空なら補完
 							if (m_SelectNum > 0)
 							{
-								pahse.CheckDeckOut( current_player, target_player );
+								phase.CheckDeckOut( current_player, target_player );
 							}
 
 							//デッキの再配布

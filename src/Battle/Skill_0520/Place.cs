@@ -95,7 +95,7 @@ namespace Battle.Skill_0520
 		//==============================
 		// 更新
 		//==============================
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_confirm = false;
 
@@ -194,7 +194,7 @@ namespace Battle.Skill_0520
 							{
 								// A log that is not a skill log is handed back to the phase so
 								// other actions are not lost while this skill waits.
-								pahse.CommonPlayLogSetting(log);
+								phase.CommonPlayLogSetting(log);
 							}
 						}
 					}

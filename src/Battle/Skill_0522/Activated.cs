@@ -160,7 +160,7 @@ namespace Battle.Skill_0522
 		//==============================
 		// 更新
 		//==============================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_confirm		= false;
 
@@ -231,7 +231,7 @@ namespace Battle.Skill_0522
 					Field.Instance.m_SelectCardListFlow.TypeClear();
 					Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
 					Field.Instance.m_SelectCardListFlow.NeedNum = SELECT_ENERGY_NUM;
-					Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );	// エネルギーのカードを対象とする
+					Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );	// エネルギーのカードを対象とする
 					Field.Instance.m_HandScrollList.End();
 					m_State = STATE.E2D_SELECT;
 					break;
@@ -291,7 +291,7 @@ namespace Battle.Skill_0522
 
 						Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
 
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 
 						m_State = STATE.DECK_SELECT;
 					}
@@ -437,7 +437,7 @@ namespace Battle.Skill_0522
 
 					if( m_SelectNum>0 )
 					{
-						pahse.CheckDeckOut( current_player, target_player );
+						phase.CheckDeckOut( current_player, target_player );
 					}
 
 					// After shuffling, the deck's positions are renumbered from 0 so that later

@@ -191,7 +191,7 @@ namespace Battle
             /// <param name="current_player">実行プレイヤー</param>
             /// <param name="target_player">相手プレイヤー</param>
             /// <returns>true : 完了.</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 
@@ -243,7 +243,7 @@ namespace Battle
                         Field.Instance.m_SelectCardListFlow.TypeClear();
                         Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                         Field.Instance.m_SelectCardListFlow.NeedNum = SELECT_ENERGY_NUM;
-                        Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                        Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                         Field.Instance.m_HandScrollList.End();
                         m_State = STATE.E2D_SELECT;
                         break;
@@ -301,7 +301,7 @@ namespace Battle
                                     Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
                                     Field.Instance.m_SelectCardListFlow.MinNum = 0;
                                     Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID);
-                                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                                     m_State = STATE.DECK_SELECT;
                                 }
                                 else
@@ -434,7 +434,7 @@ namespace Battle
                         // デッキアウトチェック.
                         if (m_SelectNum > 0)
                         {
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                         }
 
                         // シャッフル移動が終わっていればシャッフル.

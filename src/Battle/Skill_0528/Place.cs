@@ -170,7 +170,7 @@ namespace Battle
             /// <param name="current_player">実行プレイヤー</param>
             /// <param name="target_player">相手プレイヤー</param>
             /// <returns>true : 完了.</returns>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 
@@ -231,7 +231,7 @@ namespace Battle
                                 {
                                     Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_SYS_ID[i]);
                                 }
-                                Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                                Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                                 Field.Instance.m_HandScrollList.End();
                                 m_State = STATE.SELECT;
                             }
@@ -319,7 +319,7 @@ namespace Battle
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(recv_log);
+                                phase.CommonPlayLogSetting(recv_log);
                             }
                         }
                         break;
@@ -411,7 +411,7 @@ namespace Battle
                         // デッキアウトチェック.
                         if (m_SelectNum > 0)
                         {
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                         }
 
                         // シャッフル移動が終わっていればシャッフル.

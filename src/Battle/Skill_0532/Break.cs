@@ -167,7 +167,7 @@ namespace Battle.Skill_0532
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 
@@ -278,7 +278,7 @@ namespace Battle.Skill_0532
 				Field.Instance.m_SelectCardListFlow.AddTargetID( TARGET_CARD_ID );
 
 				Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-				Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
+				Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK );
 				m_State = STATE.DECK_SELECT;
 				break;
 
@@ -418,7 +418,7 @@ namespace Battle.Skill_0532
 					current_player.AppendList( current_player.CharacterCard, m_SelectCard[i].Info );
 				}
 				if ( m_SelectNum > 0 ) {
-					pahse.CheckDeckOut(current_player, target_player);
+					phase.CheckDeckOut(current_player, target_player);
 				}
 
 
@@ -476,7 +476,7 @@ namespace Battle.Skill_0532
 					else {
 						// Log entries that are not for this skill are handed back to the phase so
 						// they are still processed while this skill waits.
-						pahse.CommonPlayLogSetting( queue );
+						phase.CommonPlayLogSetting( queue );
 					}
 				}
 				break;

@@ -192,7 +192,7 @@ namespace Battle.Skill_0533
 		/// <param name="current_player">発動プレイヤー</param>
 		/// <param name="target_player">相手プレイヤー</param>
 		/// <returns>[true]終了した</returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = true;
 

@@ -146,7 +146,7 @@ namespace Battle.Skill_0534
         }
 
         // 実行更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -215,7 +215,7 @@ namespace Battle.Skill_0534
                     Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_NEED);
                     Field.Instance.m_SelectCardListFlow.NeedNum = E2D_SELECT_NUM;
 
-                    Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                    Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                     Field.Instance.m_HandScrollList.End();
 
                     m_State = STATE.E2D_SELECT;
@@ -271,7 +271,7 @@ namespace Battle.Skill_0534
                             Field.Instance.m_SelectCardListFlow.AddTargetID(TARGET_CARD_ID);
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
 
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.DECK);
                             m_State = STATE.DECK_SELECT;
                         }
                         else
@@ -442,7 +442,7 @@ namespace Battle.Skill_0534
  
 
                      //デッキアウトチェック
-                    if (m_SelectNum > 0) pahse.CheckDeckOut(current_player, target_player);
+                    if (m_SelectNum > 0) phase.CheckDeckOut(current_player, target_player);
 
                     // デッキをシャッフル
                     current_player.Deck.Shuffle();

@@ -133,7 +133,7 @@ namespace Battle.Skill_0537
         }
 
         // 実行更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -191,7 +191,7 @@ namespace Battle.Skill_0537
                     break;
 
                 case STATE.DRAW:
-                    if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.EXEC;
                     }

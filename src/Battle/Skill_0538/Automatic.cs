@@ -130,7 +130,7 @@ namespace Battle.Skill_0538
 			return false;
 		}
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool		ret = false;
 			bool		play_own = (StateInfo.PlayPlayerID == current_player.Info.ID);
@@ -210,7 +210,7 @@ namespace Battle.Skill_0538
 					{
 						// Logs of other types go to the phase so they are handled while this skill
 						// waits.
-						pahse.CommonPlayLogSetting( getlog );
+						phase.CommonPlayLogSetting( getlog );
 					}
 				}
 				break;
@@ -241,7 +241,7 @@ namespace Battle.Skill_0538
 				break;
 
 			case STATE.ENERGY_DROP:
-				if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					if( play_own )
 					{
@@ -260,7 +260,7 @@ namespace Battle.Skill_0538
 				break;
 
 			case STATE.LIFE_DAMAGE:
-				if( m_LifeDamage.UpdateFlow( pahse, Info, current_player, target_player ) )
+				if( m_LifeDamage.UpdateFlow( phase, Info, current_player, target_player ) )
 				{
 					m_DeckDrawToLife.StartFlow( DECK_TO_LIFE_NUM );
 					m_State = STATE.DECK_TO_LIFE;
@@ -268,7 +268,7 @@ namespace Battle.Skill_0538
 				break;
 
 			case STATE.DECK_TO_LIFE:
-				if( m_DeckDrawToLife.UpdateFlow( pahse, current_player, target_player ) )
+				if( m_DeckDrawToLife.UpdateFlow( phase, current_player, target_player ) )
 				{
 					// The life cards are shuffled after the deck card has been added.
 					LifeShuffle( current_player );

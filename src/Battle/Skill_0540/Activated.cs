@@ -137,7 +137,7 @@ namespace Battle.Skill_0540
 			return false;
 		}
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool		ret = false;
 			bool		play_own = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
@@ -169,7 +169,7 @@ namespace Battle.Skill_0540
 
 			case STATE.BULLET_TO_ENERGY:
 
-				if( m_BulletToEnergy.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_BulletToEnergy.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					if( play_own )
 					{

@@ -109,7 +109,7 @@ namespace Battle.Skill_0540
 			return false;
 		}
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			CommonFieldPowerUp( m_CurrentPlayer, POWER_UP_PARAM );		// 自分全体パワーアップ
 			return ( true );

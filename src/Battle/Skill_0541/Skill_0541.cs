@@ -156,7 +156,7 @@ namespace Battle.Skill_0541
             return (false);
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 

@@ -103,7 +103,7 @@ namespace Battle.Skill_0542
         /// <summary>
         /// SkillBaseのUpdate
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -111,7 +111,7 @@ namespace Battle.Skill_0542
             {
                 case STATE.DECK_DRAW:
                     {
-                        if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player) != false)
+                        if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player) != false)
                         {
                             m_State = STATE.EXEC;
                         }
@@ -300,7 +300,7 @@ namespace Battle.Skill_0542
             return (false);
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             // The player whose turn it is chooses; the other side replays the choice from the log.
@@ -341,7 +341,7 @@ namespace Battle.Skill_0542
 
                 case STATE.BULLET_TO_ENERGY:
                     {
-                        if (m_BulletToEnergy.UpdateFlow(pahse, StateInfo, Info) != false)
+                        if (m_BulletToEnergy.UpdateFlow(phase, StateInfo, Info) != false)
                         {
                             if (is_select != false)
                             {
@@ -391,7 +391,7 @@ namespace Battle.Skill_0542
 
                 case STATE.DECK_DRAW:
                     {
-                        if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player) != false)
+                        if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player) != false)
                         {
                             m_State = STATE.END;
                         }

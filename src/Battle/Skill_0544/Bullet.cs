@@ -117,7 +117,7 @@ namespace Battle.Skill_0544
         /// <summary>
         /// SkillBaseのUpdate
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -125,7 +125,7 @@ namespace Battle.Skill_0544
             {
                 case STATE.DECK_DRAW:
                     {
-                        if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player) != false)
+                        if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player) != false)
                         {
                             m_State = STATE.UP_PARAM;
                         }

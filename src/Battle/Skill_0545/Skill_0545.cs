@@ -119,7 +119,7 @@ namespace Battle.Skill_0545
         /// <summary>
         /// SkillBaseのUpdate
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -210,7 +210,7 @@ namespace Battle.Skill_0545
                             {
                                 // A log that is not a skill log is handed to the phase, and this
                                 // state keeps waiting for the skill log.
-                                pahse.CommonPlayLogSetting(play_log);
+                                phase.CommonPlayLogSetting(play_log);
                                 //UpdateはmodelのUpdate(スキルの実行)のあと
                             }
                         }
@@ -326,7 +326,7 @@ namespace Battle.Skill_0545
         /// <summary>
         /// SkillBaseのUpdate
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -402,7 +402,7 @@ namespace Battle.Skill_0545
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(play_log);
+                                phase.CommonPlayLogSetting(play_log);
                                 //UpdateはmodelのUpdate(スキルの実行)のあと
                             }
                         }
@@ -411,7 +411,7 @@ namespace Battle.Skill_0545
 
                 case STATE.DECK_TO_HAND:
                     {
-                        if (m_DeckToHand.UpdateFlow(pahse, StateInfo, Info) != false)
+                        if (m_DeckToHand.UpdateFlow(phase, StateInfo, Info) != false)
                         {
                             if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo) != false)
                             {

@@ -103,7 +103,7 @@ namespace Battle.Skill_0546
         }
 
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool  ret = false;
             
@@ -191,14 +191,14 @@ namespace Battle.Skill_0546
                         {
                             // A non-skill log is handed back to the phase rather than consumed as
                             // this skill's choice.
-                            pahse.CommonPlayLogSetting(get_log);
+                            phase.CommonPlayLogSetting(get_log);
                         }
                     }
                     break;
 
                 case STATE.DECK_TO_HAND:
 
-                    if (m_DeckToHand.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_DeckToHand.UpdateFlow(phase, StateInfo, Info))
                     {
                         // Only the player who made the choice writes the log, using the same
                         // layout the waiting side reads back.

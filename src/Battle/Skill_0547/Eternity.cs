@@ -186,7 +186,7 @@ namespace Battle.Skill_0547
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -237,7 +237,7 @@ namespace Battle.Skill_0547
                     break;
 
                 case STATE.LIFE_DAMAGE:
-                    if (m_LifeDamage.UpdateFlow(pahse, Info, current_player, target_player))
+                    if (m_LifeDamage.UpdateFlow(phase, Info, current_player, target_player))
                     {
                         m_State = STATE.EXEC;
                     }

@@ -110,14 +110,14 @@ namespace Battle.Skill_0553
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
             switch (m_State)
             {
                 case STATE.DECK_DRAW:
-                    if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.END;
                     }

@@ -100,7 +100,7 @@ namespace Battle.Skill_0558
             }
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -128,7 +128,7 @@ namespace Battle.Skill_0558
 
                 default:
                     {
-                        ret = base.Update(pahse, current_player, target_player);
+                        ret = base.Update(phase, current_player, target_player);
                     }
                     break;
             }
@@ -312,7 +312,7 @@ namespace Battle.Skill_0558
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 

@@ -137,12 +137,12 @@ namespace Battle.Skill_0559{
 		}
 		#endregion
 		#region IUpdate
-		public override bool Update ( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update ( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			switch(m_State){
 			case STATE.LIFE_DROP:
-				if(m_LifeToDrop.UpdateFlow(pahse, current_player, target_player)){
+				if(m_LifeToDrop.UpdateFlow(phase, current_player, target_player)){
 					m_State = STATE.FADE;
 				}
 				break;
@@ -202,7 +202,7 @@ namespace Battle.Skill_0559{
 				}
 				break;
 			case STATE.DECK_TO_HAND:
-				if(m_DeckToHand.UpdateFlow(pahse, StateInfo, Info)){
+				if(m_DeckToHand.UpdateFlow(phase, StateInfo, Info)){
 					// Only the acting client writes and sends the log, and only after the deck
 					// choice is done, so the replaying side gets every pick in one entry.
 					if(PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo)){

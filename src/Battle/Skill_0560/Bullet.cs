@@ -72,7 +72,7 @@ namespace Battle.Skill_0560{
 			}
 			return false;
 		}
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player){
 			bool ret = false;
 			switch(m_State){
 			case STATE.UP_PARAM:

@@ -83,7 +83,7 @@ namespace Battle.Skill_0561{
 			}
 			return false;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player){
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player){
 			bool ret = false;
 
 			switch(m_State){
@@ -132,12 +132,12 @@ namespace Battle.Skill_0561{
 					else{
 						// A log entry that is not a skill entry goes to the phase's common
 						// handling, and this skill keeps waiting.
-						pahse.CommonPlayLogSetting(this_log);
+						phase.CommonPlayLogSetting(this_log);
 					}
 				}
 				break;
 			case STATE.DECK_TO_HAND:
-				if(m_DeckToHand.UpdateFlow(pahse, StateInfo, Info)){
+				if(m_DeckToHand.UpdateFlow(phase, StateInfo, Info)){
 
 					if(PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo)){
 						int select_num = m_DeckToHand.m_SelectNum;

@@ -114,7 +114,7 @@ namespace Battle.Skill_0563{
 		}
 		#endregion
 		#region IUpdate
-		public override bool Update ( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update ( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			switch(m_State){
@@ -144,7 +144,7 @@ namespace Battle.Skill_0563{
 				}
 				break;
 			case STATE.ENERGY_TO_DROP:
-				if(m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info)){
+				if(m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info)){
 					// Energy picks go into the log before the feature branch, so both branches
 					// send them.
 					bool is_play_player =  PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
@@ -188,7 +188,7 @@ namespace Battle.Skill_0563{
 				}
 				break;
 			case STATE.DECK_TO_BATTLE:
-				if(m_DeckToBattle.UpdateFlow(pahse, StateInfo, Info)){
+				if(m_DeckToBattle.UpdateFlow(phase, StateInfo, Info)){
 					if(PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo)){
 						int select_num = m_DeckToBattle.m_SelectNum;
 						this.PlayLogInfo.Param[(int)SKILL_PARAM_0563.SELECT_DECK_NUM] = select_num;

@@ -120,7 +120,7 @@ namespace Battle.Skill_0565
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_exec	= false;
 
@@ -166,7 +166,7 @@ namespace Battle.Skill_0565
 				break;
 
 			case STATE.ENERGY_TO_DROP:
-				if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					bool	is_log_set	= PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 					if( is_log_set )
@@ -225,7 +225,7 @@ namespace Battle.Skill_0565
 				break;
 
 			case STATE.DECK_TO_BATTLE:
-				if( m_DeckToBattle.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_DeckToBattle.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					bool	is_log_set	= PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 					if( is_log_set )
@@ -255,7 +255,7 @@ namespace Battle.Skill_0565
 				break;
 
 			case STATE.DECK_DRAW:
-				if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) )
+				if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) )
 				{
 					m_State = STATE.EXEC;
 				}

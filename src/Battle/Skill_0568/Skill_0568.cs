@@ -100,7 +100,7 @@ namespace Battle.Skill_0568
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_exec	= false;
 
@@ -132,7 +132,7 @@ namespace Battle.Skill_0568
 				break;
 
 			case STATE.OWN_ENERGY_DROP:
-				if( m_OwnEnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_OwnEnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					bool	is_log_set	= PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 					if( is_log_set )
@@ -228,7 +228,7 @@ namespace Battle.Skill_0568
 					{
 						// Logs of other types are passed to the phase, and this state keeps
 						// waiting for the skill log.
-						pahse.CommonPlayLogSetting( play_log );
+						phase.CommonPlayLogSetting( play_log );
 					}
 				}
 				break;
@@ -251,7 +251,7 @@ namespace Battle.Skill_0568
 					m_State = STATE.TIME_OUT_AFTER;
 				}
 
-				if( m_EnemyEnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnemyEnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					// Ends the opponent's selection before the log is written.
 					OpponentSelectEnd( current_player, target_player );

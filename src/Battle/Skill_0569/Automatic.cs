@@ -60,14 +60,14 @@ namespace Battle.Skill_0569
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	is_exec	= false;
 
 			switch( m_State )
 			{
 			case STATE.DRAW_TO_ENRGY:
-				if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) )
+				if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) )
 				{
 					m_State = STATE.EXEC;
 				}

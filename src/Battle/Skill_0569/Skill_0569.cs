@@ -177,7 +177,7 @@ namespace Battle.Skill_0569
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -222,7 +222,7 @@ namespace Battle.Skill_0569
                     break;
 
                 case STATE.BULLET_TO_ENERGY:
-                    if (m_BulletToEnergy.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_BulletToEnergy.UpdateFlow(phase, StateInfo, Info))
                     {
                         bool is_play_player_controle = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                         if (is_play_player_controle)
@@ -309,7 +309,7 @@ namespace Battle.Skill_0569
                         m_State = STATE.TIME_OUT_AFTER;
                     }
 
-                    if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
                     {
                         OpponentSelectEnd(current_player, target_player);
 
@@ -386,7 +386,7 @@ namespace Battle.Skill_0569
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(log_info);
+                            phase.CommonPlayLogSetting(log_info);
                         }
                     }
                     break;

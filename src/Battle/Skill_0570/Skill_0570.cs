@@ -132,7 +132,7 @@ namespace Battle.Skill_0570
             Stop();
             return false;
         }
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             // 自分の操作だったら
             bool is_play_player_controle = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
@@ -177,7 +177,7 @@ namespace Battle.Skill_0570
                     break;
 
                 case STATE.ENERGY_TO_DROP:
-                    if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
                     {
                         // 動いていたら普通にやる
                         if (is_play_player_controle)
@@ -256,7 +256,7 @@ namespace Battle.Skill_0570
                     break;
 
                 case STATE.ENERGY_TO_BATTLE:
-                    if (m_EnergyToBattle.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_EnergyToBattle.UpdateFlow(phase, StateInfo, Info))
                     {
                         // 動いていたら普通にやる
                         if (is_play_player_controle)

@@ -83,7 +83,7 @@ namespace Battle.Skill_0571
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -92,7 +92,7 @@ namespace Battle.Skill_0571
                 // ドローしたエネルギーの数
                 case STATE.DRAW_TO_ENRGY:
 
-                    if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.EXEC;
                     }
@@ -334,7 +334,7 @@ namespace Battle.Skill_0571
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -379,7 +379,7 @@ namespace Battle.Skill_0571
                     break;
 
                 case STATE.BULLET_TO_ENERGY:
-                    if (m_BulletToEnergy.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_BulletToEnergy.UpdateFlow(phase, StateInfo, Info))
                     {
                         bool is_play_player_controle = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                         if (is_play_player_controle)

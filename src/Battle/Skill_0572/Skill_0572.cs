@@ -154,7 +154,7 @@ namespace Battle.Skill_0572	// 得点減済
 		//!@param[in] log				リプレイログ情報（参照渡し：入力）
 		//!@return 終了したかどうか
 		//---------------------------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool b = false;
 			switch( m_State )
@@ -220,7 +220,7 @@ namespace Battle.Skill_0572	// 得点減済
 					m_EnergyToDrop.SelectCardListFlow.RandomCardSetFinish();
 					m_State = STATE.TIME_OUT_AFTER;
 				}
-				if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					OpponentSelectEnd(current_player, target_player);
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
@@ -287,7 +287,7 @@ namespace Battle.Skill_0572	// 得点減済
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(pLog);
+						phase.CommonPlayLogSetting(pLog);
 					}
 				}
 				break;

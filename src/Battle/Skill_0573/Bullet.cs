@@ -156,7 +156,7 @@ namespace Battle.Skill_0573	// 得点減済
 		//!@param[in] log              リプレイログ情報（参照渡し：入力）
 		//!@return 終了したかどうか
 		//-----------------------------------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool			b		= false;
 			switch( m_State )
@@ -280,7 +280,7 @@ namespace Battle.Skill_0573	// 得点減済
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(pLog);
+							phase.CommonPlayLogSetting(pLog);
 						}
 					}
 				}
@@ -288,7 +288,7 @@ namespace Battle.Skill_0573	// 得点減済
 
 			case STATE.ENERGY_OWN_DROP:
 				// ドロップ終了
-				if( m_OwnEnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_OwnEnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 					{
@@ -359,7 +359,7 @@ namespace Battle.Skill_0573	// 得点減済
 					m_State = STATE.TIME_OUT_AFTER;
 				}
 				// ドロップ終了
-				if( m_EnemyEnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnemyEnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					OpponentSelectEnd(current_player, target_player);
 
@@ -420,7 +420,7 @@ namespace Battle.Skill_0573	// 得点減済
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(pLog);
+							phase.CommonPlayLogSetting(pLog);
 						}
 					}
 				}

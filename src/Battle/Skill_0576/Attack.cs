@@ -118,7 +118,7 @@ namespace Battle.Skill_0576	//得点減済み
 			return true;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool b = false;
 			switch (m_State)
@@ -174,7 +174,7 @@ namespace Battle.Skill_0576	//得点減済み
 					m_EnergyToDrop.SelectCardListFlow.RandomCardSetFinish();
 					m_State = STATE.TIME_OUT_AFTER;
 				}
-				if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					OpponentSelectEnd(current_player, target_player);
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
@@ -230,7 +230,7 @@ namespace Battle.Skill_0576	//得点減済み
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(pLog);
+						phase.CommonPlayLogSetting(pLog);
 					}
 				}
 				break;

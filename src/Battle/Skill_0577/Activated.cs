@@ -170,7 +170,7 @@ namespace Battle.Skill_0577
 		}
 		
 		//更新処理
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -179,7 +179,7 @@ namespace Battle.Skill_0577
 			case STATE.LIFE_DROP:
 				{
 					//ライフドロップ演出完了待ち.
-					if( m_LifeToDrop.UpdateFlow( pahse, current_player,target_player ) == true )
+					if( m_LifeToDrop.UpdateFlow( phase, current_player,target_player ) == true )
 					{
 						//ログを保存.
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) == true )
@@ -258,7 +258,7 @@ namespace Battle.Skill_0577
 						m_State = STATE.TIME_OUT_AFTER;
 					}
 					
-					if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) == true )
+					if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						//対象側の戦闘IN処理.
 						OpponentSelectEnd( current_player, target_player );
@@ -335,7 +335,7 @@ namespace Battle.Skill_0577
 						{
 							// A log of another type is passed to the phase's shared handling, and
 							// this skill keeps waiting.
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 				}

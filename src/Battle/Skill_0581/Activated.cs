@@ -171,7 +171,7 @@ namespace Battle.Skill_0581
 		}
 		
 		//更新処理.
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			// Evaluated each update. True on the client that makes the choices, false on the
 			// client that replays them from the log.
@@ -215,7 +215,7 @@ namespace Battle.Skill_0581
 			case STATE.ENERGY_TO_DROP:
 				{
 					// The chosen energy card goes to the deck through EnergyToDeck.
-					if( m_EnergyToDeck.UpdateFlow( pahse, StateInfo, Info, true ) == true )
+					if( m_EnergyToDeck.UpdateFlow( phase, StateInfo, Info, true ) == true )
 					{
 						//既にセレクト登録があるかチェック
 						if( is_play_player == true )
@@ -274,7 +274,7 @@ namespace Battle.Skill_0581
 				break;
 			case STATE.DROP_TO_ENERGY:
 				{
-					if( m_DropToEnergy.UpdateFlow( pahse, StateInfo, Info ) == true )
+					if( m_DropToEnergy.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						//プレイヤー側だったらセレクトの情報を保存
 						if( is_play_player == true )

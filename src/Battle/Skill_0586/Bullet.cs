@@ -110,7 +110,7 @@ namespace Battle.Skill_0586
 		}
 		
 		//更新処理
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -119,7 +119,7 @@ namespace Battle.Skill_0586
 			case STATE.DECK_DRAW:
 				{
 					//デッキドロー
-					if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) == true )
+					if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) == true )
 					{
 						m_DeckDrawToEnergy.StartFlow( DRAW_ENERGY_NUM );
 						m_State = STATE.DECK_DRAW_ENERGY;
@@ -129,7 +129,7 @@ namespace Battle.Skill_0586
 			case STATE.DECK_DRAW_ENERGY:
 				{
 					//デッキドローエナジー
-					if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) == true )
+					if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) == true )
 					{
 						m_State = STATE.END;
 					}

@@ -105,7 +105,7 @@ namespace Battle.Skill_0587
 		}
 		
 		//更新処理
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -114,7 +114,7 @@ namespace Battle.Skill_0587
 			case STATE.DRAW_ENERGY:
 				{
 					//デッキドロー
-					if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) == true )
+					if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) == true )
 					{
 						//２枚め行くか.
 						m_State = STATE.ONE_MORE_CHECK;

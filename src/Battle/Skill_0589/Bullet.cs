@@ -111,7 +111,7 @@ namespace Battle.Skill_0589
 		}
 
 		//更新処理
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -198,14 +198,14 @@ namespace Battle.Skill_0589
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 				}
 				break;
 			case STATE.ENERGY_TO_HAND:
 				{
-					if( m_EnergyToHand.UpdateFlow( pahse, StateInfo, Info ) == true )
+					if( m_EnergyToHand.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						// Only the choosing side saves its picks. The replaying side already holds
 						// the received log.

@@ -101,7 +101,7 @@ namespace Battle.Skill_0590
 		}
 		
 		//更新処理
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -135,7 +135,7 @@ namespace Battle.Skill_0590
 			case STATE.ENERGY_TO_DROP:
 				{
 					//ドロップしたエナジーの枚数分、デッキからドローする
-					if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) == true )
+					if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						// The number of cards drawn equals the number of energy cards dropped, for
 						// example 3 dropped gives 3 drawn.
@@ -147,7 +147,7 @@ namespace Battle.Skill_0590
 			case STATE.DECK_DRAW:
 				{
 					//デッキドロー
-					if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) == true )
+					if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) == true )
 					{
 						m_State = STATE.END;
 					}

@@ -127,7 +127,7 @@ namespace Battle.Skill_0592
         /// <summary>
         ///	フェーズ更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -233,7 +233,7 @@ namespace Battle.Skill_0592
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(connect_log);
+                                phase.CommonPlayLogSetting(connect_log);
                             }
                         }
                     }
@@ -241,7 +241,7 @@ namespace Battle.Skill_0592
 
                 case STATE.DROP_TO_HAND:
                     {
-                        if( m_DropToHand.UpdateFlow(pahse, StateInfo, Info) == true)
+                        if( m_DropToHand.UpdateFlow(phase, StateInfo, Info) == true)
                         {
                             // Only the player who made the choice writes it back to the log, so a
                             // replayed choice is not sent a second time.
@@ -463,7 +463,7 @@ namespace Battle.Skill_0592
         /// <summary>
         ///	フェーズ更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -503,7 +503,7 @@ namespace Battle.Skill_0592
                 //弾からエネルギーへ
                 case STATE.BULLET_TO_ENERGY:
                     {
-                        if (m_BulletToEnergy.UpdateFlow(pahse, StateInfo, Info) == true)
+                        if (m_BulletToEnergy.UpdateFlow(phase, StateInfo, Info) == true)
                         {
                             if (active_player == true)
                             {

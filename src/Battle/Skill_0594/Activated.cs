@@ -182,7 +182,7 @@ namespace Battle.Skill_0594
         /// them into PlayLogInfo; the other client replays the same choices from the received log,
         /// so the param slots must match on both sides.
         /// </summary>
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool result = false;
             bool isPlayer_0 = ( StateInfo.PlayPlayerID == current_player.Info.ID );
@@ -216,7 +216,7 @@ namespace Battle.Skill_0594
                 break;
 
             case STATE.BULLET_TO_ENERGY:
-                if( m_BulletToEnergy.UpdateFlow( pahse, StateInfo, Info ) )
+                if( m_BulletToEnergy.UpdateFlow( phase, StateInfo, Info ) )
                 {
                     if( isPlayer_0 )
                     {
@@ -401,7 +401,7 @@ namespace Battle.Skill_0594
                     {
                         // A log that is not a skill log is passed to the phase for normal
                         // handling, and waiting continues.
-                        pahse.CommonPlayLogSetting( playLog );
+                        phase.CommonPlayLogSetting( playLog );
                     }
                 }
 

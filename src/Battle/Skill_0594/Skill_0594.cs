@@ -198,7 +198,7 @@ namespace Battle.Skill_0594
         /// <summary>
         ///	フェーズ更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -313,7 +313,7 @@ namespace Battle.Skill_0594
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(connect_log);
+                                phase.CommonPlayLogSetting(connect_log);
                             }
                         }
                     }

@@ -154,7 +154,7 @@ namespace Battle.Skill_0596
             return false;
         }
 
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool result = false;
             bool isPlayer_0 = ( StateInfo.PlayPlayerID == current_player.Info.ID );
@@ -185,7 +185,7 @@ namespace Battle.Skill_0596
                 break;
 
             case STATE.BULLET_TO_ENERGY:
-                if( m_BulletToEnergy.UpdateFlow( pahse, StateInfo, Info ) )
+                if( m_BulletToEnergy.UpdateFlow( phase, StateInfo, Info ) )
                 {
                     if( isPlayer_0 )
                     {
@@ -262,7 +262,7 @@ namespace Battle.Skill_0596
 
             // デッキからドロー
             case STATE.DECK_DRAW:
-                if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) )
+                if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) )
                 {
                     m_State = STATE.END;
                 }

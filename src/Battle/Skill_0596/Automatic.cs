@@ -97,7 +97,7 @@ namespace Battle.Skill_0596
             return false;
         }
 
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player )
         {
             bool result = false ;
 
@@ -188,7 +188,7 @@ namespace Battle.Skill_0596
                     }
                     else
                     {
-                        pahse.CommonPlayLogSetting( playLog );
+                        phase.CommonPlayLogSetting( playLog );
                     }
                 }
 

@@ -137,12 +137,12 @@ namespace Battle.Skill_0597
         /// スキルの実行.
         ///   root from Field.ExecuteSkill()
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player){
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player){
             bool ret = false;
             switch( m_State ){
                 case STATE.LIFE_DRAW:
                     // フローを進める
-                    if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player )==true ){
+                    if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player )==true ){
                         // Only characters of cost LEVEL_BORDER or less are raised to the
                         // selectable layer; the rest are dimmed. For example, costs 1, 2 and 4
                         // give targetnum 2.

@@ -126,7 +126,7 @@ namespace Battle.Skill_0598
         /// スキルの実行.
         ///   root from Field.ExecuteSkill()
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player){
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player){
             bool ret = false;
             switch( m_State ){
                 case STATE.ENERGY_TO_DROP_IN:
@@ -158,7 +158,7 @@ namespace Battle.Skill_0598
                     break;
 
                 case STATE.ENERGY_TO_DROP:
-                    if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info )==true ){
+                    if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info )==true ){
 
                         // playlog is fetched again, as in the other branches, before the chosen
                         // energy is written back to the log.
@@ -281,7 +281,7 @@ namespace Battle.Skill_0598
             return skill;
 		}
 
-	    public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+	    public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 	    {
             bool ret = false;
 
@@ -343,7 +343,7 @@ namespace Battle.Skill_0598
                                 Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType );
 
                                 // デッキアウトチェック
-                                pahse.CheckDeckOut( current_player, target_player );
+                                phase.CheckDeckOut( current_player, target_player );
 
                             }else{
                                 m_DrawingCard.Info.SetState(CardInfo.STATE.CONTROL,false);

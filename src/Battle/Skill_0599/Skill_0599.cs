@@ -135,7 +135,7 @@ namespace Battle.Skill_0599
         /// スキルの実行.
         ///   root from Field.ExecuteSkill()
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player){
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player){
             bool ret = false;
             switch( m_State ){
                 case STATE.FADE:

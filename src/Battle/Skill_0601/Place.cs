@@ -138,7 +138,7 @@ namespace Battle.Skill_0601
 		}
 
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -233,7 +233,7 @@ namespace Battle.Skill_0601
 					else
 					{
 						//強制で次の入力へ送る
-						pahse.CommonPlayLogSetting( skillLog );
+						phase.CommonPlayLogSetting( skillLog );
 					}
 				}
 				break;

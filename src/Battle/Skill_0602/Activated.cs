@@ -148,7 +148,7 @@ namespace Battle.Skill_0602
 			}
 		}
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
@@ -192,7 +192,7 @@ namespace Battle.Skill_0602
 				break;
 
 			case STATE.ENERGY_TO_DROP:
-				if ( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) )
+				if ( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					bool isPlayerLog = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 
@@ -256,7 +256,7 @@ namespace Battle.Skill_0602
 				break;
 
 			case STATE.DECK_TO_BATTLE:
-				if ( m_DeckToBattle.UpdateFlow( pahse, StateInfo, Info ) )
+				if ( m_DeckToBattle.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					//プレイログ
 					if ( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )

@@ -136,7 +136,7 @@ namespace Battle.Skill_0603
 		}
 		
 		
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
@@ -288,7 +288,7 @@ namespace Battle.Skill_0603
 				break;
 
 			case STATE.DECK_TO_BATTLE:
-				if ( m_DeckToBattle.UpdateFlow( pahse, StateInfo, Info ) )
+				if ( m_DeckToBattle.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					//プレイログ
 					if ( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
@@ -349,7 +349,7 @@ namespace Battle.Skill_0603
 					else
 					{
 						//強制で次の入力へ送る
-						pahse.CommonPlayLogSetting( skillLog );
+						phase.CommonPlayLogSetting( skillLog );
 					}
 				}
 				break;

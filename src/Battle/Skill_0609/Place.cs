@@ -88,7 +88,7 @@ namespace Battle.Skill_0609
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	ret		= false;
 
@@ -171,7 +171,7 @@ namespace Battle.Skill_0609
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting( play_log );
+						phase.CommonPlayLogSetting( play_log );
 					}
 				}
 				break;

@@ -133,7 +133,7 @@ namespace Battle.Skill_0610
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	ret		= false;
 
@@ -284,7 +284,7 @@ namespace Battle.Skill_0610
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting( play_log );
+						phase.CommonPlayLogSetting( play_log );
 					}
 				}
 
@@ -292,7 +292,7 @@ namespace Battle.Skill_0610
 
 			case STATE.BULLET_BREAK:
 
-				if( m_BulletToBreak.UpdateFlow( pahse, StateInfo, Info ) )
+				if( m_BulletToBreak.UpdateFlow( phase, StateInfo, Info ) )
 				{
 					int	break_num	= m_BulletToBreak.m_SelectNum;
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )

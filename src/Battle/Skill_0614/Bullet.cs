@@ -108,7 +108,7 @@ namespace Battle.Skill_0614
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool	ret		= false;
 
@@ -236,7 +236,7 @@ namespace Battle.Skill_0614
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting( play_log );
+						phase.CommonPlayLogSetting( play_log );
 					}
 				}
 				break;

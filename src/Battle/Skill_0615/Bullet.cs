@@ -139,7 +139,7 @@ namespace Battle.Skill_0615
 		/// パートごとにコールされる処理
 		/// </summary>
 		/// <param name="phase">起動したフェイズ</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool isEnd = false;
 
@@ -236,7 +236,7 @@ namespace Battle.Skill_0615
 								m_State = STATE.CHARA_BREAK;
 							} else
 							{
-								pahse.CommonPlayLogSetting( log );
+								phase.CommonPlayLogSetting( log );
 							}
 						}
 					}

@@ -146,7 +146,7 @@ namespace Battle.Skill_0616
 		/// パートごとにコールされる処理
 		/// </summary>
 		/// <param name="phase">起動したフェイズ</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool isEnd = false;
 
@@ -238,7 +238,7 @@ namespace Battle.Skill_0616
 							}
 							else
 							{
-								pahse.CommonPlayLogSetting( log );
+								phase.CommonPlayLogSetting( log );
 							}
 						}
 					}
@@ -264,7 +264,7 @@ namespace Battle.Skill_0616
 
 				case STATE.DECK_DRAW:
 					{
-						if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) )
+						if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) )
 						{
 							m_State = STATE.END;
 						}

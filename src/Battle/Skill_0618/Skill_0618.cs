@@ -132,7 +132,7 @@ namespace Battle.Skill_0618
 		/// パートごとにコールされる処理
 		/// </summary>
 		/// <param name="phase">起動したフェイズ</param>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool isEnd = false;
 
@@ -232,7 +232,7 @@ namespace Battle.Skill_0618
 							}
 							else
 							{
-								pahse.CommonPlayLogSetting( log );
+								phase.CommonPlayLogSetting( log );
 							}
 						}
 					}
@@ -240,7 +240,7 @@ namespace Battle.Skill_0618
 
 				case STATE.DROP_TO_HAND:
 					{
-						if( m_DropToHand.UpdateFlow( pahse, StateInfo, Info ) )
+						if( m_DropToHand.UpdateFlow( phase, StateInfo, Info ) )
 						{
 							int selectNum			= m_DropToHand.m_SelectNum;
 
@@ -478,7 +478,7 @@ namespace Battle.Skill_0618
 		/// パートごとにコールされる処理
 		/// </summary>
 		/// <param name="phase">起動したフェイズ</param>
-		public override bool		Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool		Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool isEnd = false;
 

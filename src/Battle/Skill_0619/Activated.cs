@@ -180,7 +180,7 @@ namespace Battle.Skill_0619
 		/// パートごとにコールされる処理
 		/// </summary>
 		/// <param name="phase">起動したフェイズ</param>
-		public override bool		Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool		Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool isEnd = false;
 
@@ -289,7 +289,7 @@ namespace Battle.Skill_0619
 
 				case STATE.DROP_TO_HAND:
 					{
-						if ( m_DropToHand.UpdateFlow( pahse, StateInfo, Info ) )
+						if ( m_DropToHand.UpdateFlow( phase, StateInfo, Info ) )
 						{
 							//	ターンプレイヤーならログ記録
 							if ( isPlayerLog )

@@ -161,7 +161,7 @@ namespace Battle
 				return false;
 			}
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
@@ -200,7 +200,7 @@ namespace Battle
 
 					case STATE.ENERGY_TO_DROP:
 					{
-						if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) == true )
+						if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							// The energy picks are written now but the log is sent only after the
 							// deck step, so one entry carries both choices.
@@ -268,7 +268,7 @@ namespace Battle
 
 					case STATE.DECK_TO_BATTLE:
 					{
-						if( m_DeckToBattle.UpdateFlow( pahse, StateInfo, Info ) == true )
+						if( m_DeckToBattle.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							if( is_play_player_log )
 							{

@@ -159,7 +159,7 @@ namespace Battle
 				return false;
 			}
 			
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 			{
 				bool ret = false;
 
@@ -196,7 +196,7 @@ namespace Battle
 
 					case STATE.BULLET_TO_ENERGY:
 					{
-                        if( m_BulletToEnergy.UpdateFlow( pahse, StateInfo, Info ) == true )
+                        if( m_BulletToEnergy.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							if( is_play_player_log )
 							{

@@ -144,7 +144,7 @@ namespace Battle
 				return false;
 			}
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
@@ -181,7 +181,7 @@ namespace Battle
 
 					case STATE.ENERGY_TO_DROP:
 					{
-						if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) == true )
+						if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							if( is_play_player_log )
 							{
@@ -243,7 +243,7 @@ namespace Battle
 
 					case STATE.DECK_TO_BATTLE:
 					{
-						if( m_DeckToBattle.UpdateFlow( pahse, StateInfo, Info ) == true )
+						if( m_DeckToBattle.UpdateFlow( phase, StateInfo, Info ) == true )
 						{
 							if( is_play_player_log )
 							{

@@ -101,7 +101,7 @@ namespace Battle.Skill_0625 {
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
             bool isEnd = false;
             bool isPlayPlayerLog = (StateInfo.PlayPlayerID == current_player.Info.ID);
 
@@ -174,13 +174,13 @@ namespace Battle.Skill_0625 {
                         else {
                             // A log of another type is handed back to the phase for its usual
                             // handling.
-                            pahse.CommonPlayLogSetting(getlog);
+                            phase.CommonPlayLogSetting(getlog);
                         }
                     }
                     break;
 
                 case STATE.DROP_TO_BATTLE:
-                    if (m_DropToBattle.UpdateFlow(pahse, StateInfo, Info) == true) {
+                    if (m_DropToBattle.UpdateFlow(phase, StateInfo, Info) == true) {
                         // 保存していたログを保存する
                         if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo)) {
 
@@ -331,7 +331,7 @@ namespace Battle.Skill_0625 {
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
             bool isEnd = false;
             // ログを取っていいか
             bool isDrawLog = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
@@ -359,7 +359,7 @@ namespace Battle.Skill_0625 {
                     break;
 
                 case STATE.BULLET_TO_ENERGY:
-                    if (m_BulletToEnergy.UpdateFlow(pahse, StateInfo, Info) == true) {
+                    if (m_BulletToEnergy.UpdateFlow(phase, StateInfo, Info) == true) {
                         // 保存していたログを保存する
                         if (isDrawLog) {
 

@@ -123,7 +123,7 @@ namespace Battle.Skill_0627 {
         }
 
         public override bool Update(
-            PhaseBase pahse, Player current_player, Player target_player) {
+            PhaseBase phase, Player current_player, Player target_player) {
             bool isEnd = false;
 
             switch (m_State) {

@@ -175,7 +175,7 @@ namespace Battle.Skill_0628 {
             return (m_State == STATE.BREAK_IN);
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
             bool isEnd = false;
 
             switch (m_State) {
@@ -235,7 +235,7 @@ namespace Battle.Skill_0628 {
                             m_State = STATE.CHARA_BREAK;
                         }
                         else {
-                            pahse.CommonPlayLogSetting(getlog);
+                            phase.CommonPlayLogSetting(getlog);
                         }
                     }
                     break;

@@ -92,7 +92,7 @@ namespace Battle.Skill_0629
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -232,14 +232,14 @@ namespace Battle.Skill_0629
 						}
 						else
 						{
-                            pahse.CommonPlayLogSetting(play_log);
+                            phase.CommonPlayLogSetting(play_log);
 						}
 					}
 				}
 				break;
 
 				case STATE.TO_BULLET:
-					if (m_SelectCardToBullet.UpdateFlow(pahse, StateInfo, Info, current_player, target_player))
+					if (m_SelectCardToBullet.UpdateFlow(phase, StateInfo, Info, current_player, target_player))
 					{
 						m_State = STATE.END;
 					}

@@ -102,7 +102,7 @@ namespace Battle.Skill_0630
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -140,7 +140,7 @@ namespace Battle.Skill_0630
 				break;
 
 				case STATE.BULLET_REST:
-					if (m_BulletToRest.UpdateFlow(pahse, StateInfo, Info))
+					if (m_BulletToRest.UpdateFlow(phase, StateInfo, Info))
 					{
 						if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{
@@ -214,7 +214,7 @@ namespace Battle.Skill_0630
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(play_log);
+							phase.CommonPlayLogSetting(play_log);
 						}
 					}
 				}

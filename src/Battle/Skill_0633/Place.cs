@@ -106,7 +106,7 @@ namespace Battle.Skill_0633
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -185,14 +185,14 @@ namespace Battle.Skill_0633
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(play_log);
+							phase.CommonPlayLogSetting(play_log);
 						}
 					}
 				}
 				break;
 
 				case STATE.DECK_TO_BATTLE:
-					if (m_DeckToBattle.UpdateFlow(pahse, StateInfo, Info))
+					if (m_DeckToBattle.UpdateFlow(phase, StateInfo, Info))
 					{
 						if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{

@@ -144,7 +144,7 @@ namespace Battle
             }
 
 
-            public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+            public override bool Update( PhaseBase phase, Player current_player, Player target_player )
             {
                 bool result = false;
 
@@ -275,7 +275,7 @@ namespace Battle
                             //選択リストが正常に終了していない場合
                             if (Field.Instance.m_FieldUI.IsFadeActive()) break;
 
-                            if (m_DeckToBattle.UpdateFlow(pahse, StateInfo, Info))
+                            if (m_DeckToBattle.UpdateFlow(phase, StateInfo, Info))
                             {
                                 if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
                                 {
@@ -355,7 +355,7 @@ namespace Battle
                                 }
                                 else
                                 {
-                                    pahse.CommonPlayLogSetting(log_wait);
+                                    phase.CommonPlayLogSetting(log_wait);
                                 }
                             }
                             break;

@@ -148,7 +148,7 @@ namespace Battle
             }
 
 
-            public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+            public override bool Update( PhaseBase phase, Player current_player, Player target_player )
             {
                 bool result = false;
 
@@ -228,7 +228,7 @@ namespace Battle
                         break;
 
                     case STATE.LIFE_DROP:
-                        if( m_LifeToDrop.UpdateFlow( pahse, current_player, target_player ) )
+                        if( m_LifeToDrop.UpdateFlow( phase, current_player, target_player ) )
                         {
                             Field.Instance.m_FieldUI.FadeIn();
 
@@ -314,7 +314,7 @@ namespace Battle
                     case STATE.DROP_TO_BATTLE:
                         // On the playing side, a player with two or fewer life cards sends the log
                         // again here with the selections filled in.
-                        if (m_DropToBattle.UpdateFlow(pahse ,StateInfo, Info))
+                        if (m_DropToBattle.UpdateFlow(phase ,StateInfo, Info))
                         {
                             //プレイログ格納
                             if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))

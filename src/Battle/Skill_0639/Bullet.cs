@@ -115,7 +115,7 @@ namespace Battle
             }
 
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -213,7 +213,7 @@ namespace Battle
                                 }
                                 else
                                 {
-                                    pahse.CommonPlayLogSetting(log_wait);
+                                    phase.CommonPlayLogSetting(log_wait);
                                 }
                             }
 

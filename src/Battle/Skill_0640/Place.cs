@@ -93,7 +93,7 @@ namespace Battle
 			}
 
 			// スキル効果更新処理
-			public override bool Update(PhaseBase pahse,  Player current_player, Player target_player )
+			public override bool Update(PhaseBase phase,  Player current_player, Player target_player )
 			{
 				bool is_end = false;
 				switch( m_State ){
@@ -110,7 +110,7 @@ namespace Battle
 					}
 					break;
 				case STATE.DRAW_TO_LIFE:
-					if (m_DeckDrawToLife.UpdateFlow (pahse, current_player, target_player)) {
+					if (m_DeckDrawToLife.UpdateFlow (phase, current_player, target_player)) {
 						// Shuffling happens only after the draw flow reports it is done, so the
 						// new life card is part of the shuffle.
 						LifeShuffle(current_player);

@@ -106,7 +106,7 @@ namespace Battle
 			}
 
 			// スキル効果更新処理
-			public override bool Update(PhaseBase pahse,  Player current_player, Player target_player )
+			public override bool Update(PhaseBase phase,  Player current_player, Player target_player )
 			{
 				bool is_end = false;
 				switch( m_State ){
@@ -174,7 +174,7 @@ namespace Battle
 						}else{
 							// Logs that are not SKILL logs are handed to the phase so play order
 							// stays in step while waiting.
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 					break;

@@ -219,7 +219,7 @@ namespace Battle
 			}
 
 			// スキル効果更新処理
-			public override bool Update(PhaseBase pahse,  Player current_player, Player target_player )
+			public override bool Update(PhaseBase phase,  Player current_player, Player target_player )
 			{
 				bool is_end = false;
 				switch (m_State) {
@@ -228,7 +228,7 @@ namespace Battle
 					m_State = STATE.DRAW_WAIT;
 					break;
 				case STATE.DRAW_WAIT:
-					if (m_DeckDrawToHand.UpdateFlow (pahse, current_player, target_player)) {
+					if (m_DeckDrawToHand.UpdateFlow (phase, current_player, target_player)) {
 						is_end = true;
 					}
 					break;

@@ -135,7 +135,7 @@ namespace Battle
 				return false;
 			}
 			// スキル効果更新処理
-			public override bool Update(PhaseBase pahse,  Player current_player, Player target_player )
+			public override bool Update(PhaseBase phase,  Player current_player, Player target_player )
 			{
 				bool is_end = false;
 				switch (m_State) {
@@ -164,7 +164,7 @@ namespace Battle
 					m_State = STATE.DECK_TO_HAND;
 					break;
 				case STATE.DECK_TO_HAND:
-					if (m_DeckToHand.UpdateFlow (pahse, StateInfo, Card.Info)) {
+					if (m_DeckToHand.UpdateFlow (phase, StateInfo, Card.Info)) {
 						// デッキから手札へ加えるカード
 						bool is_play = PlayLog.Instance.IsPlayPlayerLog (PlayLogInfo);
 						int select_num = m_DeckToHand.m_SelectNum;
@@ -228,7 +228,7 @@ namespace Battle
 					}
 					break;
 				case STATE.DECK_TO_TAIL:
-					if (m_DeckToDeck.UpdateFlow (pahse, StateInfo, Card.Info, false)) {
+					if (m_DeckToDeck.UpdateFlow (phase, StateInfo, Card.Info, false)) {
 						bool is_play = PlayLog.Instance.IsPlayPlayerLog (PlayLogInfo);
 						int select_num = m_DeckToDeck.m_SelectNum;
 						if (is_play) {
@@ -272,7 +272,7 @@ namespace Battle
 							m_DeckToHand.StartFlow (false, current_player, target_player);
 							m_State = STATE.DECK_TO_HAND;
 						}else{
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 					break;

@@ -124,7 +124,7 @@ namespace Battle
 				return false;
 			}
 			// スキル効果更新処理
-			public override bool Update(PhaseBase pahse,  Player current_player, Player target_player )
+			public override bool Update(PhaseBase phase,  Player current_player, Player target_player )
 			{
 				bool is_end = false;
 				bool is_play = PlayLog.Instance.IsPlayPlayerLog (PlayLogInfo);

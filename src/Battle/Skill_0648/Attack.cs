@@ -90,7 +90,7 @@ namespace Battle.Skill_0648
       return( false );
     }
 
-    public override bool Update( PhaseBase pahse,  Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase,  Player current_player, Player target_player )
     {
       bool ret = false;
 
@@ -99,7 +99,7 @@ namespace Battle.Skill_0648
       if( m_DefState < DEF_STATE.UP
       &&  m_State != STATE.CONNECT_WAITING )
       {
-        base.Update( pahse, current_player, target_player );
+        base.Update( phase, current_player, target_player );
       }
       else
       {
@@ -146,7 +146,7 @@ namespace Battle.Skill_0648
               else
               {
                 // Logs that are not a skill choice are passed to the phase to handle.
-                pahse.CommonPlayLogSetting( log );
+                phase.CommonPlayLogSetting( log );
               }
             }
           }

@@ -140,7 +140,7 @@ namespace Battle.Skill_0649
     }
 
 
-    public override bool Update( PhaseBase pahse,  Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase,  Player current_player, Player target_player )
     {
       bool ret = false;
 
@@ -180,7 +180,7 @@ namespace Battle.Skill_0649
 
         case STATE.E2D:
         {
-          if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Card.Info ))
+          if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Card.Info ))
           {
             bool is_player_log = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 
@@ -239,7 +239,7 @@ namespace Battle.Skill_0649
 
         case STATE.BATTLE_BULLET_HAND:
         {
-          if( m_BothCBToHand.UpdateFlow( pahse, Card.Info, current_player, target_player ))
+          if( m_BothCBToHand.UpdateFlow( phase, Card.Info, current_player, target_player ))
           {
             if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ))
             {

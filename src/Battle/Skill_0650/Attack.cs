@@ -57,7 +57,7 @@ namespace Battle.Skill_0650
       return( false );
     }
 
-    public override bool Update( PhaseBase pahse,  Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase,  Player current_player, Player target_player )
     {
       bool ret = false;
 
@@ -65,7 +65,7 @@ namespace Battle.Skill_0650
       {
         case DEF_STATE.DRAW:
         {
-          if( m_DeckDrawToDrop.UpdateFlow( pahse, current_player, target_player ))
+          if( m_DeckDrawToDrop.UpdateFlow( phase, current_player, target_player ))
           {
             m_DefState = DEF_STATE.UP;
           }

@@ -104,7 +104,7 @@ namespace Battle.Skill_0651
       return( false );
     }
 
-    public override bool Update( PhaseBase pahse,  Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase,  Player current_player, Player target_player )
     {
       bool ret = false;
 
@@ -112,7 +112,7 @@ namespace Battle.Skill_0651
       {
         case STATE.DECK_DRAW:
         {
-          if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ))
+          if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ))
           {
             m_State = STATE.UP_PARAM;
           }

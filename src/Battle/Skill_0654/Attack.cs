@@ -39,14 +39,14 @@ namespace Battle.Skill_0654
       return skill;
     }
 
-    public override bool Update( PhaseBase pahse,  Player current_player, Player target_player )
+    public override bool Update( PhaseBase phase,  Player current_player, Player target_player )
     {
       bool ret = false;
       // The base attack runs to UP_WAITING first; the life check only happens after the +3000 is
       // applied.
       if( m_DefState != DEF_STATE.UP_WAITING )
       {
-        base.Update( pahse, current_player, target_player ); 
+        base.Update( phase, current_player, target_player ); 
       }
       else
       {
@@ -71,7 +71,7 @@ namespace Battle.Skill_0654
 
           case STATE.LIFE_DAMAGE:
           {
-            if( m_LifeDamage.UpdateFlow( pahse, Card.Info, current_player, target_player ))
+            if( m_LifeDamage.UpdateFlow( phase, Card.Info, current_player, target_player ))
             {
               m_State = STATE.END;
             }

@@ -114,14 +114,14 @@ namespace Battle.Skill_0656
             m_State = STATE.BATTLE_TO_HAND;
             return true;
         }
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
             switch (m_State)
             {
                 case STATE.WAIT:
-                    return base.Update(pahse, current_player, target_player);
+                    return base.Update(phase, current_player, target_player);
                 case STATE.BATTLE_TO_HAND:
                     if (m_BattleToHand.UpdateFlow(this.Card.Info, current_player, target_player))
                     {

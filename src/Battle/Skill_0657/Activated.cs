@@ -127,7 +127,7 @@ namespace Battle.Skill_0657
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -153,7 +153,7 @@ namespace Battle.Skill_0657
                     }
                     break;
                 case STATE.LIFE_DROP:
-                    if (m_LifeToDrop.UpdateFlow(pahse, current_player, target_player ))
+                    if (m_LifeToDrop.UpdateFlow(phase, current_player, target_player ))
                     {
                         bool is_send = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
 
@@ -189,7 +189,7 @@ namespace Battle.Skill_0657
                     }
                     break;
                 case STATE.DECK_TO_HAND:
-                    if (m_DeckToHand.UpdateFlow(pahse,this.StateInfo, Info))
+                    if (m_DeckToHand.UpdateFlow(phase,this.StateInfo, Info))
                     {
                         bool is_send = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
                         if (is_send)
@@ -237,7 +237,7 @@ namespace Battle.Skill_0657
                     }
                     break;
                 case STATE.DECK_TO_BATTLE:
-                    if (m_DeckToBattle.UpdateFlow(pahse, this.StateInfo, Info))
+                    if (m_DeckToBattle.UpdateFlow(phase, this.StateInfo, Info))
                     {
                         bool is_send = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
                         if (is_send)

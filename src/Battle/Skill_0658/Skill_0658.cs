@@ -103,7 +103,7 @@ namespace Battle.Skill_0658
             return false;
         }
 
-        public override bool Update(PhaseBase pahse,Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase,Player current_player, Player target_player)
         {
             bool ret = false;
 

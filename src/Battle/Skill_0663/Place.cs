@@ -97,7 +97,7 @@ namespace Battle.Skill_0663
             return false;
         }
 
-        public override bool Update(PhaseBase pahse,Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase,Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -105,7 +105,7 @@ namespace Battle.Skill_0663
             {
                                 case STATE.DRAW:
 
-                if (m_DeckDrawToHand.UpdateFlow(pahse, current_player,target_player))
+                if (m_DeckDrawToHand.UpdateFlow(phase, current_player,target_player))
                 {
                     m_State = STATE.END;
                 }

@@ -154,7 +154,7 @@ namespace Battle.Skill_0665
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false;
 
@@ -195,7 +195,7 @@ namespace Battle.Skill_0665
                     break;
 
                 case STATE.DROP_TO_DECK:
-                    if( m_DropToDeck.UpdateFlow(pahse, this.StateInfo, this.Card.Info, false))
+                    if( m_DropToDeck.UpdateFlow(phase, this.StateInfo, this.Card.Info, false))
                     {
                         bool is_send = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
                         if (is_send) {
@@ -248,7 +248,7 @@ namespace Battle.Skill_0665
                     break;
 
                 case STATE.DECK_TO_BATTLE:
-                    if (m_DeckToBattle.UpdateFlow(pahse, this.StateInfo,this.Card.Info))
+                    if (m_DeckToBattle.UpdateFlow(phase, this.StateInfo,this.Card.Info))
                     {
                         bool is_send = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
 
@@ -311,7 +311,7 @@ namespace Battle.Skill_0665
                         else
                         {
 
-                            pahse.CommonPlayLogSetting(load_log);
+                            phase.CommonPlayLogSetting(load_log);
                         }
                     }
                     break;

@@ -229,7 +229,7 @@ namespace Battle.Skill_0666
         /// <summary>
         /// スキル更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -539,7 +539,7 @@ namespace Battle.Skill_0666
                     break; // POWER_UP
 
                 case STATE.LIFE_DAMAGE:
-                    if(m_LifeDamage.UpdateFlow(pahse, Card.Info, current_player, target_player))
+                    if(m_LifeDamage.UpdateFlow(phase, Card.Info, current_player, target_player))
                     {
                         m_State = STATE.EXEC;
                     }
@@ -606,7 +606,7 @@ namespace Battle.Skill_0666
                         {
                             // A log that is not a SKILL log goes back to the phase to handle, and
                             // this skill keeps waiting.
-                            pahse.CommonPlayLogSetting(play_log);
+                            phase.CommonPlayLogSetting(play_log);
                         }
                     }
                     break; // CONNECT_WAITING

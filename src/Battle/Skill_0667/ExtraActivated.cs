@@ -143,7 +143,7 @@ namespace Battle.Skill_0667
         /// <summary>
         /// スキル更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -250,7 +250,7 @@ namespace Battle.Skill_0667
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(play_log);
+                            phase.CommonPlayLogSetting(play_log);
                         }
                     }
                     break; // CONNECT_WAITING
@@ -269,7 +269,7 @@ namespace Battle.Skill_0667
                     break; // DECK_DRAW_IN
 
                 case STATE.DECK_DRAW:
-                    if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.END;
                     }

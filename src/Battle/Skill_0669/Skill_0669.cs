@@ -36,7 +36,7 @@ namespace Battle.Skill_0669
         /// <summary>
         /// スキル更新
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool end = false;
 
@@ -63,7 +63,7 @@ namespace Battle.Skill_0669
             }
             else
             {
-                base.Update(pahse, current_player, target_player);
+                base.Update(phase, current_player, target_player);
             }
 
             return end; // スキル終了

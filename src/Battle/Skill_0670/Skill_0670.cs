@@ -187,11 +187,11 @@ namespace Battle.Skill_0670
 		/// <summary>
 		/// スキル実行
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -246,7 +246,7 @@ namespace Battle.Skill_0670
 					break;
 
 				case STATE.DRAW_ENERGY:
-					if (m_DeckDrawToEnergy.UpdateFlow(pahse, current_player, target_player))
+					if (m_DeckDrawToEnergy.UpdateFlow(phase, current_player, target_player))
 					{
 						m_State = STATE.END;
 					}

@@ -127,11 +127,11 @@ namespace Battle.Skill_0671
 		/// <summary>
 		/// スキル実行
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns></returns>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -206,7 +206,7 @@ namespace Battle.Skill_0671
 						m_EnergyToDrop.SelectCardListFlow.RandomCardSetFinish();
 						m_State = STATE.TIME_OUT_AFTER;
 					}
-					if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+					if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
 					{
 						OpponentSelectEnd(current_player, target_player);
 						//Playlog設定
@@ -290,7 +290,7 @@ namespace Battle.Skill_0671
 						{
 							// Logs other than skill logs are passed to the phase for normal
 							// handling.
-							pahse.CommonPlayLogSetting(retLog);
+							phase.CommonPlayLogSetting(retLog);
 						}
 					}
 					
@@ -499,11 +499,11 @@ namespace Battle.Skill_0671
 		/// <summary>
 		/// スキル実行
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -535,7 +535,7 @@ namespace Battle.Skill_0671
 					break;
 					
 				case STATE.ENERGY_TO_DROP:
-					if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+					if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
 					{
 						//Playlog設定
 						bool is_play_log = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
@@ -601,7 +601,7 @@ namespace Battle.Skill_0671
 						m_State = STATE.TIME_OUT_AFTER;
 					}
 
-					if (m_EnemyEnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+					if (m_EnemyEnergyToDrop.UpdateFlow(phase, StateInfo, Info))
 					{
 						OpponentSelectEnd(current_player, target_player);
 						//Playlog設定
@@ -663,7 +663,7 @@ namespace Battle.Skill_0671
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(retLog);
+							phase.CommonPlayLogSetting(retLog);
 						}
 					}
 					break;
@@ -720,11 +720,11 @@ namespace Battle.Skill_0671
 		/// <summary>
 		/// スキル実行
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns></returns>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -746,7 +746,7 @@ namespace Battle.Skill_0671
 			}
 			else
 			{
-				base.Update(pahse, current_player, target_player);
+				base.Update(phase, current_player, target_player);
 			}
 
 			return is_end;

@@ -119,14 +119,14 @@ namespace Battle.Skill_0673
 		/// <summary>
 		/// スキル実行
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			
 			switch( m_State )
 			{
 				case STATE.DECK_DRAW:
-					if( m_DeckDrawToEnergy.UpdateFlow( pahse, current_player, target_player ) )
+					if( m_DeckDrawToEnergy.UpdateFlow( phase, current_player, target_player ) )
 					{
 						m_State = STATE.END;
 					}

@@ -122,11 +122,11 @@ namespace Battle.Skill_0677
         /// <summary>
         /// スキル実行
         /// </summary>
-        /// <param name="pahse"></param>
+        /// <param name="phase"></param>
         /// <param name="current_player"></param>
         /// <param name="target_player"></param>
         /// <returns></returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
 			//増えたエナジーの分だけパワーアップ、一回だけ走ればいい
 			bool is_end = true;

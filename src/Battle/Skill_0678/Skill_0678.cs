@@ -208,7 +208,7 @@ namespace Battle.Skill_0678
         }
 
         // スキル動作更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -250,7 +250,7 @@ namespace Battle.Skill_0678
             case STATE.ENERGY_TO_DROP:
                 // Runs every frame until the drop flow finishes. The log entry is only written on
                 // completion, so it holds the final selection.
-                if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info) == true)
+                if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info) == true)
                 {
                     // ログに登録
                     bool is_input = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
@@ -333,7 +333,7 @@ namespace Battle.Skill_0678
                         m_State = STATE.TIME_OUT_AFTER;
                     }
 
-                    if (m_EnemyEnergyToDrop.UpdateFlow(pahse, StateInfo, Info) == true)
+                    if (m_EnemyEnergyToDrop.UpdateFlow(phase, StateInfo, Info) == true)
                     {
                         OpponentSelectEnd(current_player, target_player);
 
@@ -412,7 +412,7 @@ namespace Battle.Skill_0678
                         {
                             // A log that is not a skill entry is passed to the phase's common
                             // handler, and waiting continues.
-                            pahse.CommonPlayLogSetting(play_log);
+                            phase.CommonPlayLogSetting(play_log);
                         }
                     }
                 }

@@ -194,7 +194,7 @@ namespace Battle.Skill_0679
         }
 
         // スキル動作更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -204,7 +204,7 @@ namespace Battle.Skill_0679
             case STATE.OWN_BREAK:
                 {
                     // エネルギー行きが完了したか
-                    if (m_AddCardToEnergy.UpdateFlow(pahse, StateInfo, this.Card.Info, current_player, target_player) == true)
+                    if (m_AddCardToEnergy.UpdateFlow(phase, StateInfo, this.Card.Info, current_player, target_player) == true)
                     {
                         // 攻撃するカードからブレイクしたカードをリンク解除する処理
                         if (current_player.AttackCard != null && current_player.AttackCard.UID == this.Card.Info.UID)
@@ -272,7 +272,7 @@ namespace Battle.Skill_0679
 
             case STATE.DECK_TO_BATTLE:
                 {
-                    if (m_DeckToBattle.UpdateFlow(pahse, StateInfo, this.Card.Info) == true)
+                    if (m_DeckToBattle.UpdateFlow(phase, StateInfo, this.Card.Info) == true)
                     {
                         // ログに登録
                         bool is_input = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);
@@ -379,7 +379,7 @@ namespace Battle.Skill_0679
                 {
                     // The tail indices are logged only here. The count is not stored, because
                     // replay works it out again from the deck size and the battle pick.
-                    if (m_DeckToDeck.UpdateFlow(pahse, StateInfo, this.Card.Info, false) == true)
+                    if (m_DeckToDeck.UpdateFlow(phase, StateInfo, this.Card.Info, false) == true)
                     {
                         // ログに登録
                         bool is_input = PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo);

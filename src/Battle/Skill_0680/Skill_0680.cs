@@ -145,7 +145,7 @@ namespace Battle.Skill_0680
         }
 
         // スキル動作更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -226,7 +226,7 @@ namespace Battle.Skill_0680
 
             case STATE.ENERGY_TO_HAND:
                 {
-                    if (m_EnergyToHand.UpdateFlow(pahse, StateInfo, this.Card.Info) == true)
+                    if (m_EnergyToHand.UpdateFlow(phase, StateInfo, this.Card.Info) == true)
                     {
                         m_State = STATE.EXEC;
                     }
@@ -276,7 +276,7 @@ namespace Battle.Skill_0680
                         {
                             // A log that is not a skill entry goes to the phase's common handler,
                             // and waiting continues.
-                            pahse.CommonPlayLogSetting(play_log);
+                            phase.CommonPlayLogSetting(play_log);
                         }
                     }
                 }

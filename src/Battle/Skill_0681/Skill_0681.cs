@@ -152,7 +152,7 @@ namespace Battle.Skill_0681
         }
 
         // スキル動作更新
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 

@@ -115,7 +115,7 @@ namespace Battle.Skill_0682
 		//	aCurrent_player	自プレイヤー	
 		//	aTarget_player	プレイヤー
 		//====================================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end_flag = false;
 			switch( m_State )
@@ -124,7 +124,7 @@ namespace Battle.Skill_0682
 				case STATE.OWN_ENERGY:
 					// The flow reports true when the move is done, and END then finishes the skill
 					// one frame later.
-					if( m_AddCardToEnergy.UpdateFlow( pahse, StateInfo, Card.Info, current_player, target_player ) == true )
+					if( m_AddCardToEnergy.UpdateFlow( phase, StateInfo, Card.Info, current_player, target_player ) == true )
 					{
 						m_State = STATE.END;
 					}

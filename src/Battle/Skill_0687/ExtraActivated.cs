@@ -173,7 +173,7 @@ namespace Battle.Skill_0687
 		//	aCurrent_player	自プレイヤー	
 		//	aTarget_player	プレイヤー
 		//====================================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end_flag = false;
 			switch( m_State )
@@ -304,7 +304,7 @@ namespace Battle.Skill_0687
 					break;
 
 				case STATE.SELECT_TO_BATTLE:
-					if( m_SelectFlow.UpdateFlow( pahse, StateInfo, Card.Info ) == true )
+					if( m_SelectFlow.UpdateFlow( phase, StateInfo, Card.Info ) == true )
 					{
 						// Only the player who acts writes and sends the log, and the replaying
 						// side only reads it.
@@ -367,7 +367,7 @@ namespace Battle.Skill_0687
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( post_log );
+							phase.CommonPlayLogSetting( post_log );
 						}
 					}
 					break;

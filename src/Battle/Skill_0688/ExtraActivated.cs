@@ -140,7 +140,7 @@ namespace Battle.Skill_0688
 		//	aCurrent_player	自プレイヤー	
 		//	aTarget_player	プレイヤー
 		//====================================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			// The skill applies its effect in one frame and always ends at once.
 			bool end_flag = true;

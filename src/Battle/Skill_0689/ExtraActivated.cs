@@ -169,7 +169,7 @@ namespace Battle.Skill_0689
 		//	aCurrent_player	自プレイヤー	
 		//	aTarget_player	プレイヤー
 		//====================================================================================
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool end_flag = false;
 
@@ -337,7 +337,7 @@ namespace Battle.Skill_0689
 					break;
 
 				case STATE.SELECT_TO_BATTLE:
-					if( m_SelectFlow.UpdateFlow( pahse, StateInfo, Card.Info ) == true )
+					if( m_SelectFlow.UpdateFlow( phase, StateInfo, Card.Info ) == true )
 					{
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) == true )
 						{
@@ -398,7 +398,7 @@ namespace Battle.Skill_0689
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( post_log );
+							phase.CommonPlayLogSetting( post_log );
 						}
 					}
 					break;

@@ -71,13 +71,13 @@ namespace Battle.Skill_0690{
 		//------------------------------------
 		// 通常攻撃の実行 
 		//--------------------------------------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 			bool is_end = false;
 
 			// Until the defence state is UP the base class drives the attack, and this skill's
 			// steps do not advance.
 			if( m_DefState != DEF_STATE.UP ){
-				base.Update( pahse, current_player, target_player );		// 攻撃力ないので復帰待ち
+				base.Update( phase, current_player, target_player );		// 攻撃力ないので復帰待ち
 				return is_end;
 			}
 
@@ -209,7 +209,7 @@ namespace Battle.Skill_0690{
 						}else{
 							// A log of any other type is passed to the phase, and waiting goes on
 							// for the skill log.
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 				}
@@ -307,7 +307,7 @@ namespace Battle.Skill_0690{
 		}
 
 		//------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 			bool is_end = false;
 			switch( m_State ){
 			case STATE.UP_PARAM:

@@ -136,7 +136,7 @@ namespace Battle.Skill_0691{
 		}
 
 		//------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 			bool is_end = false;
 			switch( m_State ){
 			//--------------------------------------
@@ -171,7 +171,7 @@ namespace Battle.Skill_0691{
 				
 			//--------
 			case STATE.E2D:
-				if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Card.Info ) ){
+				if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Card.Info ) ){
 					bool is_play = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 					if( is_play ){
 						int select_num = m_EnergyToDrop.m_SelectNum;

@@ -103,7 +103,7 @@ namespace Battle.Skill_0692{
 		}
 
 		//------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 			bool is_end = false;
 			
 			// Read once per frame and used by every state below.
@@ -138,7 +138,7 @@ namespace Battle.Skill_0692{
 				break;
 			
 			case STATE.DECK_DRAW:
-				if(m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+				if(m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
 				{
 					int num_min_cost = 0;
 					for( int i = 0; i < target_player.CharacterCard.Count; i++ ){

@@ -77,7 +77,7 @@ namespace Battle.Skill_0693
 		}
 		
 		//------------------------------------
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 			bool is_end = false;
 			bool is_me = IsActiveTurnPlayer( StateInfo, current_player );
 			switch( m_State ){
@@ -142,14 +142,14 @@ namespace Battle.Skill_0693
 							m_DropToHand.StartFlow( is_me, current_player, target_player );
 							m_State = STATE.DROP_TO_HAND;
 						}else{
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 				}
 				break;
 				
 			case STATE.DROP_TO_HAND:
-				if( m_DropToHand.UpdateFlow( pahse, StateInfo, Info ) ){
+				if( m_DropToHand.UpdateFlow( phase, StateInfo, Info ) ){
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ){
 						int num = m_DropToHand.m_SelectNum;
 						// The count goes first so replay knows how many of the index slots that

@@ -93,7 +93,7 @@ namespace Battle.Skill_0693
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             switch (m_State)

@@ -77,7 +77,7 @@ namespace Battle.Skill_0694
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = true;
 
@@ -157,7 +157,7 @@ namespace Battle.Skill_0694
             return base.Start(current_player, target_player, log);
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             if (m_DefState == DEF_STATE.UP)
@@ -302,7 +302,7 @@ namespace Battle.Skill_0694
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(play_log_info);
+                                phase.CommonPlayLogSetting(play_log_info);
                             }
                         }
                         break;
@@ -343,7 +343,7 @@ namespace Battle.Skill_0694
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(enemy_play_log_info);
+                                phase.CommonPlayLogSetting(enemy_play_log_info);
                             }
                         }
                         break;
@@ -356,7 +356,7 @@ namespace Battle.Skill_0694
             }
             else
             {
-                base.Update(pahse, current_player, target_player);
+                base.Update(phase, current_player, target_player);
             }
             
             return is_end;

@@ -80,7 +80,7 @@ namespace Battle.Skill_0695
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             switch (m_State)
@@ -126,7 +126,7 @@ namespace Battle.Skill_0695
 
                 case STATE.OWN_DROP:
                 {
-                    if (m_AddCardToDrop.UpdateFlow(pahse, StateInfo, Card.Info, current_player, target_player))
+                    if (m_AddCardToDrop.UpdateFlow(phase, StateInfo, Card.Info, current_player, target_player))
                     {
                         int add_card_num = m_AddCardToDrop.GetSelectNum();
                         for (int i = 0; i < add_card_num; i++)
@@ -352,7 +352,7 @@ namespace Battle.Skill_0695
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             switch (m_State)
@@ -383,7 +383,7 @@ namespace Battle.Skill_0695
                     break;
 
                 case STATE.ENERGY_TO_DROP:
-                    if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
                     {
                         is_log_player = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
                         if (is_log_player)
@@ -513,7 +513,7 @@ namespace Battle.Skill_0695
                         }
                         else
                         {
-                            pahse.CommonPlayLogSetting(play_log_info);
+                            phase.CommonPlayLogSetting(play_log_info);
                         }
                     }
                     break;
@@ -563,7 +563,7 @@ namespace Battle.Skill_0695
             return kienzan;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
             if (m_DefState == DEF_STATE.UP)
@@ -581,7 +581,7 @@ namespace Battle.Skill_0695
             }
             else
             {
-                is_end = base.Update(pahse, current_player, target_player);
+                is_end = base.Update(phase, current_player, target_player);
             }
 
             return is_end;

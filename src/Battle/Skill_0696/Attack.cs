@@ -89,13 +89,13 @@ namespace Battle.Skill_0696
 		/// <summary>
 		/// 更新処理.
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool done = false;
 
 			if( m_DefState != DEF_STATE.UP )
 			{
-				base.Update( pahse, current_player, target_player );
+				base.Update( phase, current_player, target_player );
 			}
 			else
 			{
@@ -271,7 +271,7 @@ namespace Battle.Skill_0696
 							else
 							{
 								// 共通の処理
-								pahse.CommonPlayLogSetting( get_log );
+								phase.CommonPlayLogSetting( get_log );
 							}
 						}
 						break;
@@ -318,7 +318,7 @@ namespace Battle.Skill_0696
 							else
 							{
 								// 共通の処理
-								pahse.CommonPlayLogSetting( get_log0 );
+								phase.CommonPlayLogSetting( get_log0 );
 							}
 						}
 						break;

@@ -122,7 +122,7 @@ namespace Battle.Skill_0697
 		/// <summary>
 		/// 更新処理.
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool done = false;
 
@@ -315,7 +315,7 @@ namespace Battle.Skill_0697
 						else
 						{
 							// 共通の処理
-							pahse.CommonPlayLogSetting( get_log );
+							phase.CommonPlayLogSetting( get_log );
 						}
 					}
 					break;
@@ -369,7 +369,7 @@ namespace Battle.Skill_0697
 						else
 						{
 							// 共通の処理
-							pahse.CommonPlayLogSetting( get_log0 );
+							phase.CommonPlayLogSetting( get_log0 );
 						}
 					}
 					break;
@@ -550,7 +550,7 @@ namespace Battle.Skill_0697
 		/// <summary>
 		/// 更新処理.
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool done = false;
 
@@ -580,7 +580,7 @@ namespace Battle.Skill_0697
 
 				// トラッシュ後のエネルギーチェック
 				case STATE.ENERGY_TO_DROP:
-					if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) != false )
+					if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) != false )
 					{
 						bool write_log = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 						if( write_log != false )

@@ -102,7 +102,7 @@ namespace Battle.Skill_0699
 		/// <summary>
 		/// 更新処理.
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool done = false;
 
@@ -189,7 +189,7 @@ namespace Battle.Skill_0699
 						else
 						{
 							// 共通の処理
-							pahse.CommonPlayLogSetting( get_log );
+							phase.CommonPlayLogSetting( get_log );
 						}
 					}
 					break;

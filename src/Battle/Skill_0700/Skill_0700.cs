@@ -101,7 +101,7 @@ namespace Battle
             }
 
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {                
                 bool is_end = false;
 
@@ -144,7 +144,7 @@ namespace Battle
 
                     case STATE.DROP_TO_HAND:
                     {
-                        if(m_DropToHand.UpdateFlow(pahse, this.StateInfo, Card.Info))
+                        if(m_DropToHand.UpdateFlow(phase, this.StateInfo, Card.Info))
                         {      
                             if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo)) {
 
@@ -212,7 +212,7 @@ namespace Battle
                                 m_State = STATE.DROP_TO_HAND;
 
                             }else {
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
                         break;
@@ -341,7 +341,7 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool is_end = false;
 
@@ -413,7 +413,7 @@ namespace Battle
                                 m_HandToDrop.StartFlow(false);
                                 m_State = STATE.HAND_DROP;
                             }else {
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
                         break;

@@ -115,13 +115,13 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player) {
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player) {
                 
                 bool is_end = false;
 
                 switch(m_State) {
                     case STATE.LIFE_DRAW:
-                        if(m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player)) {
+                        if(m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player)) {
                         
                             //前衛選択可能
                             int select_count = 0;

@@ -164,7 +164,7 @@ namespace Battle.Skill_0703
 		}
 
 		//実行(継承用)
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 
@@ -258,7 +258,7 @@ namespace Battle.Skill_0703
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 

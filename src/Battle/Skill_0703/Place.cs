@@ -92,7 +92,7 @@ namespace Battle
             }
 
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {                
                 bool is_end = false;
 
@@ -134,7 +134,7 @@ namespace Battle
 
                     case STATE.DROP_TO_HAND:
                     {
-                        if(m_DropToHand.UpdateFlow(pahse, this.StateInfo, Card.Info))
+                        if(m_DropToHand.UpdateFlow(phase, this.StateInfo, Card.Info))
                         {      
                             if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo)) {
 
@@ -202,7 +202,7 @@ namespace Battle
                                 m_State = STATE.DROP_TO_HAND;
 
                             }else {
-                                pahse.CommonPlayLogSetting(log);
+                                phase.CommonPlayLogSetting(log);
                             }
                         }
                         break;

@@ -105,7 +105,7 @@ namespace Battle.Skill_0704
 		}
 
 		//実行(継承用)
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 
@@ -201,7 +201,7 @@ namespace Battle.Skill_0704
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;

@@ -123,7 +123,7 @@ namespace Battle.Skill_0711
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			switch( m_State )
@@ -265,7 +265,7 @@ namespace Battle.Skill_0711
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 			}

@@ -107,13 +107,13 @@ namespace Battle.Skill_0712
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool ret = false;
 			switch (m_State)
 			{
 			case STATE.DRAW_TO_HAND:
-				if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+				if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
 				{
 					m_DeckDrawToLife.StartFlow( LIFE_DRAW_PARAM );
 
@@ -121,7 +121,7 @@ namespace Battle.Skill_0712
 				}
 				break;
 			case STATE.DRAW_TO_LIFE:
-				if(m_DeckDrawToLife.UpdateFlow(pahse, current_player, target_player))
+				if(m_DeckDrawToLife.UpdateFlow(phase, current_player, target_player))
 				{
 					//ライフシャッフル処理
 					this.LifeShuffle(current_player);

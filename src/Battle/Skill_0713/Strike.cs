@@ -165,7 +165,7 @@ namespace Battle {
 			}
 			//-----------------------------------------------------
 			// 毎フレーム更新処理
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 				bool ret = false;
 
 				switch( m_State ){
@@ -232,7 +232,7 @@ namespace Battle {
 					break;
 
 				case STATE.E2D:
-					if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Card.Info))
+					if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Card.Info))
 					{	//次のエフェクトへ.
 						// The selection is written into the log only when playing live, so a
 						// replay keeps the selection it already has.
@@ -316,7 +316,7 @@ namespace Battle {
 					break;
 
 				case STATE.BATTLE_SET:
-					if( m_AddCardToBattle.UpdateFlow( pahse, StateInfo, m_SelectCard.Info, current_player, target_player ) ){
+					if( m_AddCardToBattle.UpdateFlow( phase, StateInfo, m_SelectCard.Info, current_player, target_player ) ){
 						if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{
 							// Only a single drop index is recorded for each pass through here.
@@ -370,7 +370,7 @@ namespace Battle {
 						{	//それ以外
 							// Log entries of other types are passed back to the phase, so they are
 							// not lost while this skill waits.
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;

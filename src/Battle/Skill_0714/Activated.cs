@@ -185,7 +185,7 @@ namespace Battle {
 			}
 			//-----------------------------------------------------
 			// 毎フレーム更新処理
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 				bool ret = false;
 
 				switch( m_State ){
@@ -294,7 +294,7 @@ namespace Battle {
 					break;
 
 				case STATE.DROP_TO_BATTLE:
-					if (m_DropToBattle.UpdateFlow(pahse, StateInfo, Card.Info))
+					if (m_DropToBattle.UpdateFlow(phase, StateInfo, Card.Info))
 					{
 						bool select_online = PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo);
 						if (select_online)

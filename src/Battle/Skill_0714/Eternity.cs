@@ -177,7 +177,7 @@ namespace Battle {
 			}
 			//-----------------------------------------------------
 			// 毎フレーム更新処理
-			public override bool Update( PhaseBase pahse, Player current_player, Player target_player ){
+			public override bool Update( PhaseBase phase, Player current_player, Player target_player ){
 				bool ret = false;
 
 				switch ( m_State ) {

@@ -116,7 +116,7 @@ namespace Battle.Skill_0715
 			}
 			return true;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -171,7 +171,7 @@ namespace Battle.Skill_0715
 				}
 				break;
 			case STATE.SKILL_UPDATE:
-				if(m_SkillFlow.UpdateInterrupt(pahse)){
+				if(m_SkillFlow.UpdateInterrupt(phase)){
 					m_State = STATE.HAND_TO_BATTLE;
 				}
 				break;

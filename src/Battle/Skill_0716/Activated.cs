@@ -126,7 +126,7 @@ namespace Battle.Skill_0716
 			}
 			return true;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -170,7 +170,7 @@ namespace Battle.Skill_0716
 				}
 				break;
 			case STATE.SKILL_UPDATE:
-				if(m_SkillFlow.UpdateInterrupt(pahse)){
+				if(m_SkillFlow.UpdateInterrupt(phase)){
 					m_State = STATE.HAND_TO_BATTLE;
 				}
 				break;

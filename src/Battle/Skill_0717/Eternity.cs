@@ -67,7 +67,7 @@ namespace Battle.Skill_0717
 			}
 			return false;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = true;
 			// The flag is set each time Update runs and the skill ends at once; Stop clears it.

@@ -99,7 +99,7 @@ namespace Battle.Skill_0719
 			}
 			return true;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -164,7 +164,7 @@ namespace Battle.Skill_0719
 					else{
 						// A log of another type is handed to the phase so it is not lost while
 						// waiting.
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;

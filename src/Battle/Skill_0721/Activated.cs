@@ -104,13 +104,13 @@ namespace Battle.Skill_0721
 			}
 			return true;
 		}
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
 			switch(m_State){
 			case STATE.LIFE_DROP:
-				if(m_LifeToDrop.UpdateFlow(pahse, current_player, target_player)){
+				if(m_LifeToDrop.UpdateFlow(phase, current_player, target_player)){
 					// The color test runs after the life drop, so the dropped life card is already
 					// in the drop pile and can be chosen.
 					if(current_player.HeroCard.Color == "4"){
@@ -162,7 +162,7 @@ namespace Battle.Skill_0721
 				}
 				break;
 			case STATE.DROP_TO_BATTLE:
-				if(m_DropToBattle.UpdateFlow(pahse, StateInfo, Info)){
+				if(m_DropToBattle.UpdateFlow(phase, StateInfo, Info)){
 					if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo)){
 						// Counts are written before their indices so the replay loops read the
 						// right number of entries.

@@ -148,7 +148,7 @@ namespace Battle
 			}
 
 			//更新
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool is_done = false;
 
@@ -293,7 +293,7 @@ namespace Battle
 						else
 						{
 							// 共通プレイログ判定
-							pahse.CommonPlayLogSetting(connect_play_log);
+							phase.CommonPlayLogSetting(connect_play_log);
 						}
 						break;
 					}

@@ -94,7 +94,7 @@ namespace Battle
 			}
 
 			//更新
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool is_done = false;
 
@@ -175,13 +175,13 @@ namespace Battle
 						else
 						{
 							// 共通プレイログ判定
-							pahse.CommonPlayLogSetting(connect_play_log);
+							phase.CommonPlayLogSetting(connect_play_log);
 						}
 						break;
 					}
 					break;
 				case STATE.DROP_TO_BATTLE:
-					if(m_DropToBattle.UpdateFlow(pahse, StateInfo, Info))
+					if(m_DropToBattle.UpdateFlow(phase, StateInfo, Info))
 					{
 						// プレイログ更新
 						if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
@@ -352,7 +352,7 @@ namespace Battle
 		}
 
 		//スキル更新
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_done = false;
 

@@ -157,7 +157,7 @@ public class ExtraActivated : SkillBase
 	//-----------------------------------
 	// 
 	//-----------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{
 		bool result = false;
 
@@ -259,7 +259,7 @@ public class ExtraActivated : SkillBase
 
 			case STATE.DECK_TO_BATTLE:
 				{
-					if( m_DeckToBattle.UpdateFlow( pahse,StateInfo, Card.Info ) )
+					if( m_DeckToBattle.UpdateFlow( phase,StateInfo, Card.Info ) )
 					{
 						bool is_play_log = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 						if( is_play_log )
@@ -320,7 +320,7 @@ public class ExtraActivated : SkillBase
 						{
 							// A log of any other type goes to the phase's shared handler, and
 							// waiting continues.
-							pahse.CommonPlayLogSetting( log_info );
+							phase.CommonPlayLogSetting( log_info );
 						}
 					}
 				}

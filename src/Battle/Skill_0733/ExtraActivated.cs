@@ -170,7 +170,7 @@ public class ExtraActivated : SkillBase
 	//-----------------------------------
 	// 
 	//-----------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{
 		bool result = false;
 
@@ -275,7 +275,7 @@ public class ExtraActivated : SkillBase
 
 			case STATE.DECK_TO_HAND:
 				{
-					if( m_DeckToHand.UpdateFlow( pahse, StateInfo, Card.Info ) )
+					if( m_DeckToHand.UpdateFlow( phase, StateInfo, Card.Info ) )
 					{
 						bool is_play_log = PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 						if( is_play_log )
@@ -321,7 +321,7 @@ public class ExtraActivated : SkillBase
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( log_info );
+							phase.CommonPlayLogSetting( log_info );
 						}
 					}
 				}

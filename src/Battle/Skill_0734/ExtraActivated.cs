@@ -138,7 +138,7 @@ public class ExtraActivated : SkillBase
 	//-----------------------------------
 	// 
 	//-----------------------------------
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{
 		bool result = true;
 		// Each call adds a new bonus and adds it to m_UpParam, so the boost grows on every Update

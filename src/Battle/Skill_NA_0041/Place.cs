@@ -121,7 +121,7 @@ namespace Skill_NA_0041
         /// <summary>
         /// スキル効果Update
         /// </summary>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool ret = false; // フロー終了
 
@@ -212,14 +212,14 @@ namespace Skill_NA_0041
                         else
                         {
                             // 別ログの場合、通常の送信処理
-                            pahse.CommonPlayLogSetting(log);
+                            phase.CommonPlayLogSetting(log);
                         }                    
                     }
                     break;
 
                 // 手札カードの選択する
                 case STATE.DECK_TO_HAND:
-                    if (m_DeckToHand.UpdateFlow(pahse, this.StateInfo, Info) == true)
+                    if (m_DeckToHand.UpdateFlow(phase, this.StateInfo, Info) == true)
                     {
                         // Only the player who made the choice records the picks and sends the log.
                         if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo) == true)

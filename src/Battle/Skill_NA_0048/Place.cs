@@ -105,7 +105,7 @@ namespace Battle.Skill_NA_0048
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 
@@ -173,14 +173,14 @@ namespace Battle.Skill_NA_0048
 						{
 							// Logs that are not skill logs are handed to the phase, and waiting
 							// goes on.
-							pahse.CommonPlayLogSetting( add_log );
+							phase.CommonPlayLogSetting( add_log );
 						}
 					}
 
 					break;
 
 				case STATE.DECK_TO_HAND:
-					if( m_DeckToHand.UpdateFlow( pahse, StateInfo, Info ) )
+					if( m_DeckToHand.UpdateFlow( phase, StateInfo, Info ) )
 					{
 						// Only the side that made the choice writes the log, so replayed choices
 						// are not logged a second time.

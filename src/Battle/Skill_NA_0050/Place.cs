@@ -100,7 +100,7 @@ namespace Battle.Skill_NA_0050
 			return false;
 		}
 
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 			switch( m_State )
@@ -188,7 +188,7 @@ namespace Battle.Skill_NA_0050
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( add_log );
+							phase.CommonPlayLogSetting( add_log );
 						}
 					}
 

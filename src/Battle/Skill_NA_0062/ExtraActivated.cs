@@ -122,7 +122,7 @@ namespace Battle.Skill_NA_0062
 		}
 
 		// スキルの発動を更新
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool ret = false;
 
@@ -240,7 +240,7 @@ namespace Battle.Skill_NA_0062
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting( add_log);
+							phase.CommonPlayLogSetting( add_log);
 						}
 					}
 					break;
@@ -259,7 +259,7 @@ namespace Battle.Skill_NA_0062
 					break;
 
 				case STATE.DECK_DRAW:
-					if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) )
+					if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) )
 					{
 						m_State = STATE.END;
 					}

@@ -177,13 +177,13 @@ namespace Battle.Skill_NA_0125
 
 		//================================================================
 		/*! @brief		スキルの更新
-		 *  @param[in]	pahse			フェーズの参照
+		 *  @param[in]	phase			フェーズの参照
 		 *	@param[in]	current_player	カレントプレイヤー
 		 *	@param[in]	target_player	相手プレイヤー
 		 *	@retval		true	起動による更新終了
 		 *	@retval		false	未完了
 		 */
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -254,7 +254,7 @@ namespace Battle.Skill_NA_0125
 				//============================
 				// 選択
 				//============================
-				if (m_DeckToBattle.UpdateFlow(pahse, StateInfo, Card.Info))
+				if (m_DeckToBattle.UpdateFlow(phase, StateInfo, Card.Info))
 				{
 					//============================
 					// キャラクターを出すか
@@ -350,7 +350,7 @@ namespace Battle.Skill_NA_0125
 					{
 						// Logs that are not skill logs are given to the phase, and the wait goes
 						// on.
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;
@@ -364,7 +364,7 @@ namespace Battle.Skill_NA_0125
                 //==========================
                 if (m_SkillFlow.CheckInterruptSkill(StateInfo, current_player, target_player))
                 {
-                    m_SkillFlow.StartAppearCounter(pahse, StateInfo, current_player, target_player);
+                    m_SkillFlow.StartAppearCounter(phase, StateInfo, current_player, target_player);
                     m_State = STATE.SKILL_UPDATE;
                 }
                 //==========================

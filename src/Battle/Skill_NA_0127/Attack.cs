@@ -91,7 +91,7 @@ namespace Battle.Skill_NA_0127
 		}
 
 		// 更新
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			bool is_play_player = m_StateInfo.IsPlayPlayer();
@@ -121,7 +121,7 @@ namespace Battle.Skill_NA_0127
 						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_ENERGY_REST);// 選ぶカード
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 						
 						Field.Instance.m_HandScrollList.End();					// スクロールバー無効
 				

@@ -77,7 +77,7 @@ namespace Battle.Skill_NA_0128
 		}
 
 		// 各スキルの発動
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			bool is_play_player = m_StateInfo.IsPlayPlayer();
@@ -88,7 +88,7 @@ namespace Battle.Skill_NA_0128
 				break;
 			case STATE.DRAW_WAIT:
 				// Polled every frame until the draw flow reports completion.
-				if(m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player)){	// 処理が終わったら
+				if(m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player)){	// 処理が終わったら
 					m_State = STATE.ENERGY_SELECT;	//その後処理して終了
 				}
 				break;
@@ -116,7 +116,7 @@ namespace Battle.Skill_NA_0128
 						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_ENERGY_REST);// 選ぶカード
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY );
 						
 						Field.Instance.m_HandScrollList.End();					// スクロールバー無効
 						m_State = STATE.ENERGY_SELECT_WAIT;

@@ -83,7 +83,7 @@ namespace Battle.Skill_NA_0128
 		}
 
 		// 更新
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = true;
 

@@ -92,7 +92,7 @@ namespace Battle.Skill_NA_0129
 		}
 
 		// 各スキルの発動
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			bool is_play_player = m_StateInfo.IsPlayPlayer();

@@ -109,7 +109,7 @@ namespace Battle.Skill_NA_0130
 			return false;
 		}
 		// 各スキルの発動
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 			switch( m_State ){

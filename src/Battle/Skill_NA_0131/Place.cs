@@ -99,7 +99,7 @@ namespace Battle
 			}
 			/// <summary>更新</summary>
 			/// <returns>TRUE = 終了</returns>
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool flow_end = false;
                 bool is_opp = m_StateInfo.IsPlayPlayer();
@@ -133,7 +133,7 @@ namespace Battle
 						Field.Instance.m_SelectCardListFlow.MaxNum = SELECT_NUM;
 						Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_ENERGY_REST);
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-						Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
+						Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 						Field.Instance.m_HandScrollList.End();	// 一応終了
 						m_State = STATE.ENERGY_SELECT_WAIT;
 					}
@@ -218,7 +218,7 @@ namespace Battle
 							{
 								// Non-skill logs that arrive while waiting are handed to the phase
 								// instead of being dropped.
-								pahse.CommonPlayLogSetting(log);
+								phase.CommonPlayLogSetting(log);
 							}
 						}
 						break;

@@ -152,13 +152,13 @@ namespace Battle
 			}
 			/// <summary>更新</summary>
 			/// <returns>TRUE = 終了</returns>
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool flow_end = false;
 				switch(m_State)
 				{
 				case STATE.DRAW:
-					if(m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+					if(m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
 					{
 						m_State = STATE.END;
 					}

@@ -120,7 +120,7 @@ namespace Battle
 			}
 			/// <summary>更新</summary>
 			/// <returns>TRUE = 終了</returns>
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool flow_end = false;
 				switch(m_State)
@@ -155,7 +155,7 @@ namespace Battle
 					m_State = STATE.DECK_TO_HAND;
 					break;
 				case STATE.DECK_TO_HAND:
-					if(m_DeckToHand.UpdateFlow(pahse, StateInfo, Info))
+					if(m_DeckToHand.UpdateFlow(phase, StateInfo, Info))
 					{
 						// The deck is shuffled after the search, whether or not a card was taken.
 						current_player.Deck.Shuffle();
@@ -202,7 +202,7 @@ namespace Battle
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;
@@ -390,13 +390,13 @@ namespace Battle
 			}
 			/// <summary>更新</summary>
 			/// <returns>TRUE = 終了</returns>
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool flow_end = false;
 				switch(m_State)
 				{
 				case STATE.DRAW:
-					pahse.SetActiveChoice(false);
+					phase.SetActiveChoice(false);
 					if(0 < m_DrawParam.m_Card)
 					{
 						TYPE type = m_DrawParam.m_Type;
@@ -427,7 +427,7 @@ namespace Battle
 						}
 						// The log is sent here only when the draw runs the deck out, so the other
 						// side still learns of the skill.
-						if(pahse.CheckDeckOut(current_player, target_player) && PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
+						if(phase.CheckDeckOut(current_player, target_player) && PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{
 							PlayLog.Instance.AddLog(PlayLogInfo);
 						}
@@ -481,7 +481,7 @@ namespace Battle
 						Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.NUM_MIN_MAX);
 						Field.Instance.m_SelectCardListFlow.SetSelectType(SelectCardList.TYPE.TARGET_ENERGY_REST);
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
-						Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
+						Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null);
 						Field.Instance.m_HandScrollList.End();	// 一応終了
 						m_State = STATE.ENERGY_SELECT_WAIT;
 					}
@@ -566,7 +566,7 @@ namespace Battle
 						}
 						else
 						{
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;

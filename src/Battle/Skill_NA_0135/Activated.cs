@@ -142,7 +142,7 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -224,7 +224,7 @@ namespace Battle
                             {
                                 // Logs that are not skills are handed to the phase so other
                                 // actions still take effect while this skill waits.
-                                pahse.CommonPlayLogSetting(info);
+                                phase.CommonPlayLogSetting(info);
                             }
                         }
                         break;

@@ -107,7 +107,7 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -115,7 +115,7 @@ namespace Battle
                 {
                     // デッキから３枚ドロップゾーンに送る
                     case STATE.DECK_TO_DROP:
-                        if (m_DeckDrawToDrop.UpdateFlow(pahse, current_player, target_player) == true)
+                        if (m_DeckDrawToDrop.UpdateFlow(phase, current_player, target_player) == true)
                         {
                             // The discard is chosen by the opponent, so the side that did not play
                             // the skill does the selecting.
@@ -227,7 +227,7 @@ namespace Battle
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(info);
+                                phase.CommonPlayLogSetting(info);
                             }
                         }
                         break;
@@ -240,7 +240,7 @@ namespace Battle
                             Field.Instance.DeckParamUpdate(current_player.Deck.GetRestNum(true), Info.PlayerType);
                             // Three cards leave the deck, so deck-out must be checked before the
                             // skill ends.
-                            pahse.CheckDeckOut(current_player, target_player);
+                            phase.CheckDeckOut(current_player, target_player);
                             Field.Instance.DropParamUpdate(current_player.DropCard.Count, Info.PlayerType);
                             m_State = STATE.END;
                         }

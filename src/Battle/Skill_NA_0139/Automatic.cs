@@ -108,7 +108,7 @@ namespace Battle
                 return false;
             }
 
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool result = false;
 
@@ -116,7 +116,7 @@ namespace Battle
                 {
                     // 山札から２枚引き、手札から１枚除外の選択
                     case STATE.DRAW:
-                        if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player) == true)
+                        if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player) == true)
                         {
                             // The non-operating side takes this branch after its draw and lets the
                             // AI choose the card to remove.
@@ -178,7 +178,7 @@ namespace Battle
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(info);
+                                phase.CommonPlayLogSetting(info);
                             }
                         }
                         break;

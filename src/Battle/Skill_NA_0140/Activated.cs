@@ -127,7 +127,7 @@ public class Activated : SkillBase
 
         return false;
 	}
-	public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+	public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 	{
 		bool is_end = false;
 
@@ -147,7 +147,7 @@ public class Activated : SkillBase
                 {
                     Field.Instance.m_FieldUI.SetConfirmWindowActive( false );
                     Field.Instance.m_FieldUI.SetConfirmButtonActive( false );
-                    m_EnergyPayFlow.Init( pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, cost_info, true );
+                    m_EnergyPayFlow.Init( phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, cost_info, true );
                     m_State = STATE.ENERGY_SELECT;
                 }
                 else
@@ -223,7 +223,7 @@ public class Activated : SkillBase
 
         case STATE.DECK_TO_BATTLE:
             {
-                bool is_end_battle = m_DeckToBattle.UpdateFlow( pahse, StateInfo, Card.Info );
+                bool is_end_battle = m_DeckToBattle.UpdateFlow( phase, StateInfo, Card.Info );
                 if( is_end_battle )
                 {
                     // Positions are renumbered after the card enters play. For example, three
@@ -267,7 +267,7 @@ public class Activated : SkillBase
                         PlayLogInfo = log;
                         m_State = STATE.ENERGY_IN;
                     }
-                    else { pahse.CommonPlayLogSetting( log ); }
+                    else { phase.CommonPlayLogSetting( log ); }
                 }
             }
             break;
@@ -293,7 +293,7 @@ public class Activated : SkillBase
 
                 if( m_SkillFlow.CheckInterruptSkill( StateInfo, current_player, target_player ) )
                 {
-                    m_SkillFlow.StartAppearCounter( pahse, StateInfo, current_player, target_player );
+                    m_SkillFlow.StartAppearCounter( phase, StateInfo, current_player, target_player );
                     m_State = STATE.SKILL_UPDATE;
                 }
                 else { m_State = STATE.END; }

@@ -164,7 +164,7 @@ namespace Battle.Skill_NA_0142
 
 		//毎フレームの処理.
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -225,7 +225,7 @@ namespace Battle.Skill_NA_0142
 
 				// ドロップゾーンからバトル.
 				case STATE.DROP_BATTLE:
-					if (m_DropToBattle.UpdateFlow(pahse, StateInfo, Info)) {
+					if (m_DropToBattle.UpdateFlow(phase, StateInfo, Info)) {
 						if(0 < m_DropToBattle.m_SelectNum){
 							// 選択したカードを行動済みに設定する
 							int last = current_player.CharacterCard.Count - 1;
@@ -273,7 +273,7 @@ namespace Battle.Skill_NA_0142
 						}
 						// それ以外（共通処理）.
 						else {
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;
@@ -290,7 +290,7 @@ namespace Battle.Skill_NA_0142
 				// 他スキルを割り込みをチェックする.
 				case STATE.SKILL_CHECK:
 					if (m_SkillFlow.CheckInterruptSkill(StateInfo, current_player, target_player)) {
-						m_SkillFlow.StartAppearCounter(pahse, StateInfo, current_player, target_player);
+						m_SkillFlow.StartAppearCounter(phase, StateInfo, current_player, target_player);
 						m_State = STATE.SKILL_UPDATE;
 					}
 					else {

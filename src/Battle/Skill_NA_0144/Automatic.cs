@@ -162,7 +162,7 @@ namespace Battle.Skill_NA_0144
 
 
 		//更新.
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -201,7 +201,7 @@ namespace Battle.Skill_NA_0144
 
 				// 移動するエネルギー選択終了待ち.
 				case STATE.ENERGY_SELECT_WAIT:
-					if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info)) {
+					if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info)) {
 						// The card just moved is assumed to be the last entry in the opponent's
 						// drop zone; it is set to unrested and moving.
 						if (target_player.DropCard.Count > 0) {
@@ -249,7 +249,7 @@ namespace Battle.Skill_NA_0144
 						}
 						// それ以外（共通処理）.
 						else {
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 						
 					}

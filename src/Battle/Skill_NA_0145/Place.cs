@@ -107,7 +107,7 @@ namespace Battle.Skill_NA_0145
 
 
 		//更新.
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool is_end = false;
 
@@ -180,7 +180,7 @@ namespace Battle.Skill_NA_0145
 						}
 						// それ以外（共通処理）.
 						else {
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;

@@ -156,7 +156,7 @@ namespace Battle.Skill_NA_0146
             }
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -253,7 +253,7 @@ namespace Battle.Skill_NA_0146
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(plog);
+                                phase.CommonPlayLogSetting(plog);
                             }
                         }
                     }

@@ -122,14 +122,14 @@ namespace Battle.Skill_NA_0147
             }
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
             switch (m_State)
             {
                 case STATE.LIFE_TO_HAND:
-                    if (m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.END;
                     }

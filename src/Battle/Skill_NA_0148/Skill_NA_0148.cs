@@ -110,7 +110,7 @@ namespace Battle.Skill_NA_0148
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -179,14 +179,14 @@ namespace Battle.Skill_NA_0148
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(plog);
+                                phase.CommonPlayLogSetting(plog);
                             }
                         }
                     }
                     break;
 
                 case STATE.DECK_TO_HAND:
-                    if (m_DeckToHand.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_DeckToHand.UpdateFlow(phase, StateInfo, Info))
                     {
                         if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo) == true)
                         {
@@ -443,7 +443,7 @@ namespace Battle.Skill_NA_0148
             return false;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -478,7 +478,7 @@ namespace Battle.Skill_NA_0148
 
                             Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
 
-                            Field.Instance.m_SelectCardListFlow.In(pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
+                            Field.Instance.m_SelectCardListFlow.In(phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY);
                             Field.Instance.m_HandScrollList.End();
 
                             m_State = STATE.ENERGY_SELECT_WAIT;
@@ -559,7 +559,7 @@ namespace Battle.Skill_NA_0148
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(plog);
+                                phase.CommonPlayLogSetting(plog);
                             }
                         }
                     }

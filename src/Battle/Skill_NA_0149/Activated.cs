@@ -183,7 +183,7 @@ namespace Battle
             }
 
             // 起動スキルの更新
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool is_end = false;
 
@@ -258,7 +258,7 @@ namespace Battle
                     // ドロップからバトルへ => 終了
                     case STATE.DROP_BATTLE:
                         {
-                            if (this.m_DropToBattle.UpdateFlow(pahse, this.StateInfo, this.Info))
+                            if (this.m_DropToBattle.UpdateFlow(phase, this.StateInfo, this.Info))
                             {
 
                                 // フェードアウト終わり
@@ -312,7 +312,7 @@ namespace Battle
                                 {
                                     // A log that is not a skill log is passed to the phase for the
                                     // usual handling, and waiting continues.
-                                    pahse.CommonPlayLogSetting(log);
+                                    phase.CommonPlayLogSetting(log);
                                 }
                             }
                         }
@@ -335,7 +335,7 @@ namespace Battle
                             if (this.m_SkillFlow.CheckInterruptSkill(this.StateInfo, current_player, target_player))
                             {
                                 // 臨時ターンスキルがある、フェーズを抜けてアピア臨時待ちを伝える
-                                this.m_SkillFlow.StartAppearCounter(pahse, this.StateInfo, current_player, target_player);
+                                this.m_SkillFlow.StartAppearCounter(phase, this.StateInfo, current_player, target_player);
                                 this.m_State = STATE.SKILL_UPDATE;
                             }
                             else

@@ -169,7 +169,7 @@ namespace Battle
             }
 
             // 起動スキルの更新
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool is_end = false;
 
@@ -269,7 +269,7 @@ namespace Battle
                     // デッキから引く
                     case STATE.DRAW_WAIT:
                         {
-                            if(this.m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                            if(this.m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                             {
                                 this.m_State = STATE.END;
                             }
@@ -315,7 +315,7 @@ namespace Battle
                                 }
                                 else
                                 {
-                                    pahse.CommonPlayLogSetting(log);
+                                    phase.CommonPlayLogSetting(log);
                                 }
                             }
                         }

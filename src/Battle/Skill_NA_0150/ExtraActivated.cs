@@ -137,7 +137,7 @@ namespace Battle
             }
 
             // 起動スキルの更新
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool is_end = false;
 

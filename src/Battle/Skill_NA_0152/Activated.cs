@@ -185,7 +185,7 @@ namespace Battle
             /// <summary>
             /// 更新
             /// </summary>
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool is_end = false;
 
@@ -208,7 +208,7 @@ namespace Battle
                         break;
 
                     case STATE.DRAW_WAIT:
-                        if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                        if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                         {
                             //ライフドローへ
                             if (PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_LIFE_NUM] > 0)
@@ -225,7 +225,7 @@ namespace Battle
                         break;
 
                     case STATE.LIFE_TO_HAND:
-                        if (m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                        if (m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player))
                         {
                             // 終了
                             m_State = STATE.END;
@@ -276,7 +276,7 @@ namespace Battle
                                 }
                                 else
                                 {
-                                    pahse.CommonPlayLogSetting(playLog);
+                                    phase.CommonPlayLogSetting(playLog);
                                 }
                             }
                         }

@@ -131,14 +131,14 @@ namespace Battle.Skill_NA_0152
 			return	true;
 		}
 
-		public override bool Update( PhaseBase pahse , Player current_player , Player target_player )
+		public override bool Update( PhaseBase phase , Player current_player , Player target_player )
 		{
 			bool is_end = false;
 
 			switch( m_State )
 			{
 			case STATE.DRAW :
-				pahse.SetActiveChoice(false);
+				phase.SetActiveChoice(false);
 				if( m_DrawParam.m_Card > 0 )
 				{
 					switch( m_DrawParam.m_Type )
@@ -169,7 +169,7 @@ namespace Battle.Skill_NA_0152
 					}
 
 					// デッキアウト判定
-					if( pahse.CheckDeckOut( current_player , target_player ) && PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
+					if( phase.CheckDeckOut( current_player , target_player ) && PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 					{
 						PlayLog.Instance.AddLog( PlayLogInfo );
 					}
@@ -232,7 +232,7 @@ namespace Battle.Skill_NA_0152
 					select_card_list.SetSelectType( SelectCardList.TYPE.NUM_MIN_MAX );
 					select_card_list.SetSelectType( SelectCardList.TYPE.TARGET_ENERGY_REST );
 					Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
-					select_card_list.In( pahse , current_player , Info.PlayerType , CardInfo.POSITION.ENERGY );
+					select_card_list.In( phase , current_player , Info.PlayerType , CardInfo.POSITION.ENERGY );
 					Field.Instance.m_HandScrollList.End();
 
 					m_State = STATE.ENERGY_SELECT_WAIT;
@@ -343,7 +343,7 @@ namespace Battle.Skill_NA_0152
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;

@@ -136,7 +136,7 @@ namespace Battle.Skill_NA_0153
 			return true;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{	// フローを更新。
 			bool is_end = false;
 
@@ -260,7 +260,7 @@ namespace Battle.Skill_NA_0153
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;

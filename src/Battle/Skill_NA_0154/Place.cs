@@ -119,7 +119,7 @@ namespace Battle.Skill_NA_0154
 			return	false;
 		}
 
-		public override bool Update( PhaseBase pahse , Player current_player , Player target_player )
+		public override bool Update( PhaseBase phase , Player current_player , Player target_player )
 		{
 			bool is_end = false;
 
@@ -197,7 +197,7 @@ namespace Battle.Skill_NA_0154
 					}
 					else
 					{
-						pahse.CommonPlayLogSetting( log );
+						phase.CommonPlayLogSetting( log );
 					}
 				}
 				break;
@@ -205,7 +205,7 @@ namespace Battle.Skill_NA_0154
 
 			// デッキから決められた個数が戦闘スロットへ行く
 			case STATE.DECK_TO_BATTLE :
-				if( m_DeckToBattle.UpdateFlow( pahse , StateInfo , Info ) )
+				if( m_DeckToBattle.UpdateFlow( phase , StateInfo , Info ) )
 				{
 					// コントロールはできないことに
 					if( m_DeckToBattle.m_SelectNum > 0 )
@@ -235,7 +235,7 @@ namespace Battle.Skill_NA_0154
 			case STATE.SKILL_CHECK :
 				if( m_SkillFlow.CheckInterruptSkill( StateInfo , current_player , target_player ) )
 				{
-					m_SkillFlow.StartAppearCounter( pahse , StateInfo , current_player , target_player );
+					m_SkillFlow.StartAppearCounter( phase , StateInfo , current_player , target_player );
 					m_State = STATE.SKILL_UPDATE;
 				}
 				else

@@ -106,7 +106,7 @@ namespace Battle
 
             // 毎フレーム更新
             // @ret = true : 終了
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bEnd = false;
 

@@ -120,7 +120,7 @@ namespace Battle
 
             // 毎フレーム更新
             // @ret = true : 終了
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bEnd = false;
 
@@ -186,13 +186,13 @@ namespace Battle
                             {
                                 // A non-skill log is handed to the phase, and the state stays
                                 // waiting for the skill log.
-                                pahse.CommonPlayLogSetting(ret_log);
+                                phase.CommonPlayLogSetting(ret_log);
                             }
                         }
                         break;
 
                     case STATE.DECK_TO_HAND:
-                        if (m_DeckToHand.UpdateFlow(pahse, this.StateInfo, Info))
+                        if (m_DeckToHand.UpdateFlow(phase, this.StateInfo, Info))
                         {
                             // The deck is shuffled after the search, once the looked-at cards are
                             // back in it.
@@ -467,7 +467,7 @@ namespace Battle
 
             // 毎フレーム更新
             // @ret = true : 終了
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bEnd = false;
 

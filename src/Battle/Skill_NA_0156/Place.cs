@@ -129,7 +129,7 @@ namespace Battle
 
             // 毎フレーム更新
             // @ret = true : 終了
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bEnd = false;
 
@@ -197,13 +197,13 @@ namespace Battle
                             // それ以外ならば
                             else
                             {
-                                pahse.CommonPlayLogSetting(ret_log);
+                                phase.CommonPlayLogSetting(ret_log);
                             }
                         }
                         break;
 
                     case STATE.DECK_TO_HAND:
-                        if (m_DeckToHand.UpdateFlow(pahse, this.StateInfo, Info))
+                        if (m_DeckToHand.UpdateFlow(phase, this.StateInfo, Info))
                         {
                             // Cards left over go to the bottom: picking 1 of 3 moves 2 cards.
                             for (int i = 0; i < HEAD_DRAW_NUM-m_DeckToHand.m_SelectNum; ++i ) {

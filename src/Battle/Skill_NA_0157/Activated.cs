@@ -132,7 +132,7 @@ namespace Battle
 
             // 毎フレーム更新
             // @ret = true : 終了
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool bEnd = false;
 
@@ -214,13 +214,13 @@ namespace Battle
                             // それ以外ならば
                             else
                             {
-                                pahse.CommonPlayLogSetting(ret_log);
+                                phase.CommonPlayLogSetting(ret_log);
                             }
                         }
                         break;
 
                     case STATE.DECK_TO_BATTLE:
-                        if (m_DeckToBattle.UpdateFlow(pahse, this.StateInfo, Info))
+                        if (m_DeckToBattle.UpdateFlow(phase, this.StateInfo, Info))
                         {
                             if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                             {
@@ -248,7 +248,7 @@ namespace Battle
                         // Skills set off by the new card on the field are handled before the skill
                         // finishes.
                         if( m_SkillFlow.CheckInterruptSkill( StateInfo, current_player, target_player )) {
-                            m_SkillFlow.StartAppearCounter( pahse, StateInfo, current_player, target_player );
+                            m_SkillFlow.StartAppearCounter( phase, StateInfo, current_player, target_player );
 
                             m_State = STATE.SKILL_UPDATE;
                         }

@@ -159,7 +159,7 @@ namespace Battle.Skill_NA_0157
         /// スキルの状態を更新を行います。
         /// </summary>
         /// <returns>動作/false:動作中; true:終了;</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -209,7 +209,7 @@ namespace Battle.Skill_NA_0157
                             {
                                 // Commands that are not skill commands are handed back to the
                                 // phase, and the skill keeps waiting.
-                                pahse.CommonPlayLogSetting(command);
+                                phase.CommonPlayLogSetting(command);
                             }
                         }
                     }

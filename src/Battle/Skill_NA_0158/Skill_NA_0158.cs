@@ -144,7 +144,7 @@ namespace Battle.Skill_NA_0158
         /// スキルの状態を更新を行います。
         /// </summary>
         /// <returns>動作/false:動作中; true:終了;</returns>
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -203,14 +203,14 @@ namespace Battle.Skill_NA_0158
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(command);
+                                phase.CommonPlayLogSetting(command);
                             }
                         }
                     }
                     break;
 
                 case STATE.DECK_TO_HAND:
-                    if (m_DeckToHand.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_DeckToHand.UpdateFlow(phase, StateInfo, Info))
                     {
                         // The deck is shuffled after the search is done.
                         current_player.Deck.Shuffle();
@@ -553,7 +553,7 @@ namespace Battle.Skill_NA_0158
         /// スキルの状態を更新を行います。
         /// </summary>
         /// <returns>動作/false:動作中; true:終了;</returns>
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -596,7 +596,7 @@ namespace Battle.Skill_NA_0158
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(command);
+                                phase.CommonPlayLogSetting(command);
                             }
                         }
                     }

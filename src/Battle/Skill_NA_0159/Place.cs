@@ -153,7 +153,7 @@ namespace Battle.Skill_NA_0159
         /// スキルの状態を更新を行います。
         /// </summary>
         /// <returns>動作/false:動作中; true:終了;</returns>
-        public override bool Update( PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update( PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
             switch (m_State)
@@ -218,14 +218,14 @@ namespace Battle.Skill_NA_0159
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(command);
+                                phase.CommonPlayLogSetting(command);
                             }
                         }
                     }
                     break;
 
                 case STATE.DECK_TO_HAND:
-                    if (m_DeckToHand.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_DeckToHand.UpdateFlow(phase, StateInfo, Info))
                     {
                         // Only the cards not taken go to the bottom. For example, with one
                         // selected, 3 - 1 = 2 cards are moved.

@@ -176,7 +176,7 @@ namespace Battle.Skill_NA_0160
 		/// <summary>
 		/// 更新
 		/// </summary>
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 
@@ -229,7 +229,7 @@ namespace Battle.Skill_NA_0160
 
 				case STATE.DROP_BATTLE:
 					//ドロップからバトルゾーンに2枚戻すフローを更新
-					if (m_DropToHand.UpdateFlow(pahse,StateInfo, Info)) {
+					if (m_DropToHand.UpdateFlow(phase,StateInfo, Info)) {
 						//対戦選択終了
 						OpponentSelectEnd(current_player, target_player);
 
@@ -278,7 +278,7 @@ namespace Battle.Skill_NA_0160
 						else {
 							// Logs of other types are passed on to the phase so they are not lost
 							// while this skill waits.
-							pahse.CommonPlayLogSetting(log);
+							phase.CommonPlayLogSetting(log);
 						}
 					}
 					break;

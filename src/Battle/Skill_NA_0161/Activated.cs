@@ -177,7 +177,7 @@ namespace Battle.Skill_NA_0161
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (this.m_State)
@@ -225,7 +225,7 @@ namespace Battle.Skill_NA_0161
 				}
 				break;
 			case Activated.STATE.DROP_BATTLE:
-				if (this.m_DropToHand.UpdateFlow(pahse, base.StateInfo, this.Info))
+				if (this.m_DropToHand.UpdateFlow(phase, base.StateInfo, this.Info))
 				{
 					base.OpponentSelectEnd(current_player, target_player);
 					if (this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_CHARACTER_INDEX] != -1)
@@ -284,7 +284,7 @@ namespace Battle.Skill_NA_0161
 					{
 						// Non-skill logs that arrive while waiting are handed to the phase's
 						// common handling.
-						pahse.CommonPlayLogSetting(log);
+						phase.CommonPlayLogSetting(log);
 					}
 				}
 				break;

@@ -79,13 +79,13 @@ namespace Battle.Skill_NA_0162
 			return false;
 		}
 
-		public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+		public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 		{
 			bool result = false;
 			switch (this.m_State)
 			{
 			case Automatic.STATE.LIFE_DROP:
-				if (this.m_LifeToDrop.UpdateFlow(pahse, target_player, current_player))
+				if (this.m_LifeToDrop.UpdateFlow(phase, target_player, current_player))
 				{
 					this.m_State = Automatic.STATE.PRESSURE;
 				}

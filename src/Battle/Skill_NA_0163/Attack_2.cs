@@ -109,12 +109,12 @@ namespace Battle.Skill_NA_0163
 		/// <summary>
 		/// 特殊宣言を更新したときに呼ばれる
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns>完了したら true</returns>
 		public override bool Update(
-			PhaseBase pahse,
+			PhaseBase phase,
 			Player current_player,
 			Player target_player
 		)

@@ -194,7 +194,7 @@ namespace Battle.Skill_NA_0164
 		/// <summary>
 		/// 特殊宣言を更新したときに呼ばれる
 		/// </summary>
-		/// <param name="pahse"></param>
+		/// <param name="phase"></param>
 		/// <param name="current_player"></param>
 		/// <param name="target_player"></param>
 		/// <returns>完了したら true</returns>

@@ -210,7 +210,7 @@ namespace Battle
 			// スキルのアップデート
 			//
 			public override bool Update(
-										PhaseBase pahse,
+										PhaseBase phase,
 										Player current_player,
 										Player target_player )
 			{
@@ -247,7 +247,7 @@ namespace Battle
 
 				// エナジー選択中
 				case STATE.ENERGY_SELECT_WAIT:
-					if( m_EnergyToDrop.UpdateFlow( pahse, StateInfo, Info ) ){
+					if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) ){
 						// The dropped energy is taken as the last entry of the drop pile, which
 						// assumes the flow appends it there.
 						if( target_player.DropCard.Count > 0 ){
@@ -304,7 +304,7 @@ namespace Battle
 						// その他
 						else {
 							// チャットなど処理を受けとる
-							pahse.CommonPlayLogSetting( connect_waiting_log );
+							phase.CommonPlayLogSetting( connect_waiting_log );
 						}
 					}
 					break;
@@ -558,7 +558,7 @@ namespace Battle
 			// スキルのアップデート
 			//
 			public override bool Update(
-										PhaseBase pahse,
+										PhaseBase phase,
 										Player current_player,
 										Player target_player )
 			{
@@ -611,7 +611,7 @@ namespace Battle
 
 				// ドロップから手札に加える
 				case STATE.DROP_BATTLE:
-					if( m_DropToHand.UpdateFlow( pahse, StateInfo, Info ) ){
+					if( m_DropToHand.UpdateFlow( phase, StateInfo, Info ) ){
 						OpponentSelectEnd( current_player, target_player );
 						m_State = STATE.END;
 					}
@@ -651,7 +651,7 @@ namespace Battle
 						// その他
 						else {
 							// チャットなど処理を受けとる
-							pahse.CommonPlayLogSetting( connect_waiting_log );
+							phase.CommonPlayLogSetting( connect_waiting_log );
 						}
 					}
 					break;

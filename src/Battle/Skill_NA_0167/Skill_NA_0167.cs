@@ -145,7 +145,7 @@ namespace Battle
 			// スキルのアップデート
 			//
 			public override bool Update(
-										PhaseBase pahse,
+										PhaseBase phase,
 										Player current_player,
 										Player target_player )
 			{
@@ -155,7 +155,7 @@ namespace Battle
 				{
 				// 山札から引く
 				case STATE.DRAW:
-					if( m_DeckDrawToHand.UpdateFlow( pahse, current_player, target_player ) ){
+					if( m_DeckDrawToHand.UpdateFlow( phase, current_player, target_player ) ){
 						m_State = STATE.END;
 					}
 					break;

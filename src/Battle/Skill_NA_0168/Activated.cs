@@ -177,7 +177,7 @@ namespace Battle
 			// スキルのアップデート
 			//
 			public override bool Update(
-										PhaseBase pahse,
+										PhaseBase phase,
 										Player current_player,
 										Player target_player )
 			{
@@ -188,7 +188,7 @@ namespace Battle
 				{
 				// 命から手札へ
 				case STATE.LIFE_TO_HAND:
-					if( m_LifeDrawToHand.UpdateFlow( pahse, current_player, target_player ) ){
+					if( m_LifeDrawToHand.UpdateFlow( phase, current_player, target_player ) ){
 						m_DeckToHand.TypeClear();  
 
 						// Only the turn player builds a fresh log and runs the selection; the
@@ -261,14 +261,14 @@ namespace Battle
 						// その他
 						else {
 							// チャットなど処理を受けとる
-							pahse.CommonPlayLogSetting( connect_waiting_log );
+							phase.CommonPlayLogSetting( connect_waiting_log );
 						}
 					}
 					break;
 
 				// カードを手札に加える
 				case STATE.DECK_TO_HAND:
-					if( m_DeckToHand.UpdateFlow( pahse, StateInfo, Info ) == true ){
+					if( m_DeckToHand.UpdateFlow( phase, StateInfo, Info ) == true ){
 						m_State = STATE.DECK_SHUFFLE;
 					}
 					break;

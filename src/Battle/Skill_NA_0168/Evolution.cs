@@ -151,14 +151,14 @@ namespace Battle.Skill_NA_0168
 		/// <summary>
 		/// 更新
 		/// </summary>
-		public override bool Update( PhaseBase pahse, Player current_player, Player target_player )
+		public override bool Update( PhaseBase phase, Player current_player, Player target_player )
 		{
 			bool is_end = false;
 
 			switch( m_State ) {
 			case STATE.DRAW:
 				{
-					pahse.SetActiveChoice( false );
+					phase.SetActiveChoice( false );
 
 					int deck_num = current_player.Deck.GetRestNum( false );
 					current_player.Deck.Draw( current_player.HandCard, DRAW_NUM );
@@ -184,7 +184,7 @@ namespace Battle.Skill_NA_0168
 
 					// On a deck out, the log is still sent when this client is the logging player,
 					// so the other side sees the same draw.
-					if( pahse.CheckDeckOut( current_player, target_player ) ) {
+					if( phase.CheckDeckOut( current_player, target_player ) ) {
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ) {
 							PlayLog.Instance.AddLog( PlayLogInfo );
 						}
@@ -235,7 +235,7 @@ namespace Battle.Skill_NA_0168
 						Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_MIN_MAX );
 						Field.Instance.m_SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_ENERGY_REST );
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE, false );
-						Field.Instance.m_SelectCardListFlow.In( pahse, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
+						Field.Instance.m_SelectCardListFlow.In( phase, current_player, Info.PlayerType, CardInfo.POSITION.ENERGY, null );
 						Field.Instance.m_HandScrollList.End();
 
 						m_State = STATE.ENERGY_SELECT_WAIT;
@@ -387,7 +387,7 @@ namespace Battle.Skill_NA_0168
 							// ENERGY_MOVE.
 							m_State = STATE.DRAW;
 						} else {
-							pahse.CommonPlayLogSetting( log );
+							phase.CommonPlayLogSetting( log );
 						}
 					}
 				}

@@ -194,7 +194,7 @@ namespace Battle
             /// スキル進行中, 終了時はtrueを返す
             /// </summary>
             //---------------------------------------------------------------------
-            public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+            public override bool Update(PhaseBase phase, Player current_player, Player target_player)
             {
                 bool ret = false;
 
@@ -239,7 +239,7 @@ namespace Battle
 
                     case STATE.BATTLE_WAIT:
                         // バトルへ投入
-                        if (m_AddCardToBattle.UpdateFlow(pahse, StateInfo, Info, current_player, target_player) == true)
+                        if (m_AddCardToBattle.UpdateFlow(phase, StateInfo, Info, current_player, target_player) == true)
                         {
                             m_State = STATE.SKILL_CHECK;
                         }
@@ -249,7 +249,7 @@ namespace Battle
                         // 割込みスキルチェック
                         if (m_SkillFlow.CheckInterruptSkill(StateInfo, current_player, target_player) == true)
                         {
-                            m_SkillFlow.StartAppearCounter(pahse, StateInfo, current_player, target_player);
+                            m_SkillFlow.StartAppearCounter(phase, StateInfo, current_player, target_player);
                             m_State = STATE.SKILL_UPDATE;
                         }
                         else

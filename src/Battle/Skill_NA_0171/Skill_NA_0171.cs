@@ -201,14 +201,14 @@ namespace Battle
             /// 終了時はtrueを返す
 			/// </summary>
 			//---------------------------------------------------------------------
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
 				switch (m_State)
 				{
 				case STATE.LIFE_TO_HAND:
-                    if (m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player) == true)
+                    if (m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player) == true)
                     {
                         m_State = STATE.POWER_UP;
                     }

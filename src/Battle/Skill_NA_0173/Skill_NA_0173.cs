@@ -564,7 +564,7 @@ namespace Battle
 			/// スキル進行中, 終了時はtrueを返す
 			/// </summary>
 			//---------------------------------------------------------------------
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = true;
 
@@ -997,14 +997,14 @@ namespace Battle
 			/// スキル進行中, 終了時はtrueを返す
 			/// </summary>
 			//---------------------------------------------------------------------
-			public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+			public override bool Update(PhaseBase phase, Player current_player, Player target_player)
 			{
 				bool ret = false;
 
 				switch (m_State)
 				{
 				case STATE.LIFE_TO_HAND:
-                    if (m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player) == true)
+                    if (m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player) == true)
                     {
                         // The border is tested after the draw, so it counts the life cards left,
                         // not the ones before it.

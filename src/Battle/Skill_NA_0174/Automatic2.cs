@@ -124,7 +124,7 @@ namespace Battle.Skill_NA_0174
             return true;
         }
 
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -161,7 +161,7 @@ namespace Battle.Skill_NA_0174
                     {
                         Field.Instance.m_FieldUI.SetConfirmButtonActive(false);
                         Field.Instance.m_FieldUI.SetConfirmWindowActive(false);
-                        m_EnergyPayFlow.Init(pahse, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, m_Cost, true);
+                        m_EnergyPayFlow.Init(phase, current_player, current_player.HeroCard.PlayerType, m_SelectCard, m_SelectCard.Card, true, m_Cost, true);
                         m_State = STATE.PAY_COST_WAIT;
                     }
                     break;
@@ -237,14 +237,14 @@ namespace Battle.Skill_NA_0174
                                 // -1 from the opponent or AI means the offer was declined, so the
                                 // skill ends without paying.
                                 if (PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_ENERGY_INDEX] != -1) {
-                                    m_EnergyPayFlow.Init(pahse, current_player, current_player.IsType(), m_SelectCard, m_SelectCard.Card, true, m_Cost, true, PlayLogInfo);
+                                    m_EnergyPayFlow.Init(phase, current_player, current_player.IsType(), m_SelectCard, m_SelectCard.Card, true, m_Cost, true, PlayLogInfo);
                                     m_State = STATE.PAY_COST_WAIT;
                                 } else {
                                     m_State = STATE.END;
                                 }
 
                             } else {
-                                pahse.CommonPlayLogSetting(result_log);
+                                phase.CommonPlayLogSetting(result_log);
                             }
                         }
                     }

@@ -152,7 +152,7 @@ namespace Battle.Skill_NA_0174
         }
 
         //返り値true:確定してスキルが正常動作中, false:スキル不成立の場合
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool result = false;
 
@@ -326,7 +326,7 @@ namespace Battle.Skill_NA_0174
         }
 
         //返り値true:確定してスキルが正常動作中, false:スキル不成立の場合
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             // The one-frame Update marks the skill as done; the effect itself comes from the
             // ENERGYREST skill type.

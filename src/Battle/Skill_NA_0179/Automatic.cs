@@ -141,7 +141,7 @@ namespace Battle.Skill_NA_0179
                 return (false);
             }
         }
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -198,14 +198,14 @@ namespace Battle.Skill_NA_0179
                 }
 
                 case STATE.LIFE_TO_HAND:
-                    if (m_LifeToHand.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_LifeToHand.UpdateFlow(phase, StateInfo, Info))
                     {
                         m_State = STATE.POWER_UP;
                     }
                     break;
 
                 case STATE.LIFE_TO_HAND_AI:
-                    if (m_LifeDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_LifeDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.POWER_UP;
                     }
@@ -263,7 +263,7 @@ namespace Battle.Skill_NA_0179
                             {
                                 // Logs of other kinds are handed back to the phase so they are not
                                 // lost while this skill waits.
-                                pahse.CommonPlayLogSetting(log_info);
+                                phase.CommonPlayLogSetting(log_info);
                             }
                         }
                     }

@@ -115,7 +115,7 @@ namespace Battle.Skill_NA_0181
                 return (false);
             }
         }
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -123,7 +123,7 @@ namespace Battle.Skill_NA_0181
             {
                 case STATE.DRAW:
                 {
-                    if (m_DeckDrawToHand.UpdateFlow(pahse, current_player, target_player))
+                    if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player))
                     {
                         m_State = STATE.END;
                     }
@@ -164,7 +164,7 @@ namespace Battle.Skill_NA_0181
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(log_info);
+                                phase.CommonPlayLogSetting(log_info);
                             }
                         }
                     }

@@ -172,7 +172,7 @@ namespace Battle.Skill_NA_0182
             }
             return (false);
         }
-        public override bool Update(PhaseBase pahse, Player current_player, Player target_player)
+        public override bool Update(PhaseBase phase, Player current_player, Player target_player)
         {
             bool is_end = false;
 
@@ -210,7 +210,7 @@ namespace Battle.Skill_NA_0182
                     break;
 
                 case STATE.ENERGY_SELECT_WAIT:
-                    if (m_EnergyToDrop.UpdateFlow(pahse, StateInfo, Info))
+                    if (m_EnergyToDrop.UpdateFlow(phase, StateInfo, Info))
                     {
                         // 相手のドロップ領域の最新を強制的に動かす
                         if (target_player.DropCard.Count > 0)
@@ -263,7 +263,7 @@ namespace Battle.Skill_NA_0182
                             }
                             else
                             {
-                                pahse.CommonPlayLogSetting(log_info);
+                                phase.CommonPlayLogSetting(log_info);
                             }
                         }
                     }
