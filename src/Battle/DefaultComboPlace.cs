@@ -158,7 +158,7 @@ namespace Battle {
 							// With four or more characters the confirm window and the lifted card
 							// are moved up so they do not overlap; the tween callback returns to
 							// BATTLE_SET once the move ends.
-							if(is_turn_player && current_player.CharacterCard.Count >= 4  ){
+							if(is_turn_player && current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX  ){
 								Field.Instance.m_FieldUI.SetConfirmWindowPos(250.0f);
 
 								m_SelectCard.SetMoveTween( new Vector3(0.0f, 75.0f, -300.0f), 0.5f, 0, true, 

@@ -109,7 +109,7 @@ namespace Battle
 						m_DefState = DEF_STATE.BATTLE_SET;
 
 						//4枚以上の場合、対戦相手にUIを見せるアニメーション開始
-						if( current_player.CharacterCard.Count >= 4 )
+						if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX )
 						{
 							Field.Instance.m_FieldUI.SetConfirmWindowPos(250);
 							this.Card.Info.SetState( CardInfo.STATE.CONTROL, true );

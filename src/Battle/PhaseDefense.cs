@@ -720,7 +720,7 @@ namespace Battle
 						m_FieldUI.SetSkillButton2Font( Resources.Load( StringTable.Instance.GetBuiltInFilePath( "font/FOT-RodinNTLGPro-B" ) ) as Font, 17 );
 						// Four or more cards on the field means it is full, so one must be
 						// discarded through CHARA_DROP_WINDOW before the new card can be placed.
-						if( m_TargetPlayer.CharacterCard.Count >= 4 )
+						if( m_TargetPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX )
 						{
 							m_State = STATE.CHARA_DROP_WINDOW;
 						}

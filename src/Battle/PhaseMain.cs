@@ -652,7 +652,7 @@ namespace Battle
 															}
 															else if (info2.IsState(CardInfo.STATE.FIELD) == true)
 															{
-																if (m_CurrentPlayer.CharacterCard.Count >= 4)
+																if (m_CurrentPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 																{
 																	is_ng = true;
 																}
@@ -660,7 +660,7 @@ namespace Battle
 														}
 														else
 														{
-															if (m_CurrentPlayer.CharacterCard.Count >= 4)
+															if (m_CurrentPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 															{
 																if (info2.IsBattleCard() == true || info2.IsState(CardInfo.STATE.FIELD) == true)
 																{

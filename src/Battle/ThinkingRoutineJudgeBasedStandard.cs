@@ -350,7 +350,7 @@ namespace Battle
             CardInfo TargetCardInfo = null;
 
             // Play stops once four characters are on the field.
-            if ( m_AIPlayer.CharacterCard.Count >= 4 )
+            if ( m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX )
             {
                 return false;
             }
@@ -394,7 +394,7 @@ namespace Battle
         {
             CardInfo TargetCardInfo = null;
 
-            if ( m_AIPlayer.CharacterCard.Count >= 4 )
+            if ( m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX )
             {
                 return false;
             }

@@ -92,7 +92,7 @@ namespace Battle
                         // The field is capped at four characters, and playing must leave at least
                         // one selectable energy. For example, with 3 selectable energy a cost-3
                         // card is refused while a cost-2 card is allowed.
-                        if (m_AIPlayer.CharacterCard.Count < 4 && m_AIPlayer.IsOKPayCost(m_AIPlayer.HandCard[i]) && (m_AIPlayer.GetSelectableEnergyCount() - m_AIPlayer.HandCard[i].Cost) > 0)
+                        if (m_AIPlayer.CharacterCard.Count < Defines.CHARA_PLACE_MAX && m_AIPlayer.IsOKPayCost(m_AIPlayer.HandCard[i]) && (m_AIPlayer.GetSelectableEnergyCount() - m_AIPlayer.HandCard[i].Cost) > 0)
                         {
                             select_cost_index = m_AIPlayer.GetPayCostCardList(m_AIPlayer.EnergyCard, m_AIPlayer.HandCard[i]);
                             // An empty payment list is accepted only for zero-cost cards; a costed

@@ -279,7 +279,7 @@ namespace Battle
 			}
 
 			// キャラが4枚なら手札のカードをプレイしない.
-			if (m_AIPlayer.CharacterCard.Count >= 4)
+			if (m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 			{
 				return false;
 			}

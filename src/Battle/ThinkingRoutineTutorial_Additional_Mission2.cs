@@ -135,7 +135,7 @@ namespace Battle
         {
             CardInfo cardInfo = null;
             // Four or more characters on the field blocks further plays from hand.
-            if (this.m_AIPlayer.CharacterCard.Count >= 4)
+            if (this.m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
             {
                 return false;
             }
@@ -196,7 +196,7 @@ namespace Battle
             {
                 return false;
             }
-            if (this.m_AIPlayer.CharacterCard.Count >= 4)
+            if (this.m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
             {
                 return false;
             }

@@ -405,7 +405,7 @@ namespace Battle
             CardInfo use_card   = null;
 
             // With 4 or more characters on the field, no hand card is played.
-            if (m_AIPlayer.CharacterCard.Count>=4)
+            if (m_AIPlayer.CharacterCard.Count>=Defines.CHARA_PLACE_MAX)
             {
                 return false;
             }
@@ -1153,7 +1153,7 @@ namespace Battle
                 {
                     execut_skill_flag = false;
                 }
-                if (!execut_skill_flag && m_AIPlayer.CharacterCard.Count >= 4)
+                if (!execut_skill_flag && m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                 {
                     execut_skill_flag = true;
                 }
@@ -1666,8 +1666,8 @@ namespace Battle
                     // withheld with 4+ life and fewer than 4 characters against enemy hero "127"
                     // or "128".
                     if ((card_info.Position == CardInfo.POSITION.HAND && !m_AIPlayer.HeroCard.IsEvert())||
-                        ((m_AIPlayer.LifeCard.Count >= 4 && m_TargetPlayer.HeroCard.SysID=="127" && m_AIPlayer.CharacterCard.Count<4)||
-                        (m_AIPlayer.LifeCard.Count >= 4 && m_TargetPlayer.HeroCard.SysID=="128" && m_AIPlayer.CharacterCard.Count<4)))
+                        ((m_AIPlayer.LifeCard.Count >= 4 && m_TargetPlayer.HeroCard.SysID=="127" && m_AIPlayer.CharacterCard.Count<Defines.CHARA_PLACE_MAX)||
+                        (m_AIPlayer.LifeCard.Count >= 4 && m_TargetPlayer.HeroCard.SysID=="128" && m_AIPlayer.CharacterCard.Count<Defines.CHARA_PLACE_MAX)))
                     {
                         card_score = 0;
                     }
@@ -1830,7 +1830,7 @@ namespace Battle
         {
             int skill_use_score = 0;
             //キャラ素出せて盤面を満たしたい
-            if(m_AIPlayer.CharacterCard.Count < 4)//まだ4枚出てないよ
+            if(m_AIPlayer.CharacterCard.Count < Defines.CHARA_PLACE_MAX)//まだ4枚出てないよ
             {
                 foreach (CardInfo cinfo in m_AIPlayer.HandCard)
                 {
@@ -1996,7 +1996,7 @@ namespace Battle
         {
             m_UseMixColorCombo = false;
 
-            if (m_AIPlayer.CharacterCard.Count >= 4)
+            if (m_AIPlayer.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
             {
                 return false;
             }

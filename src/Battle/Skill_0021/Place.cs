@@ -277,7 +277,7 @@ namespace Battle.Skill_0021
 						SetSelectFrame(false, m_TargetCard);
 						PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_HAND_INDEX] = m_TargetCard.Info.PosIndex;
 						//場に出せる最大枚数を超えた場合
-						if(current_player.CharacterCard.Count >= 4)
+						if(current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 						{
 							m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false);
 							m_State = STATE.BATTLE_DROP;
@@ -335,7 +335,7 @@ namespace Battle.Skill_0021
 									//対象カード
 									m_TargetCard = current_player.HandCard[card_index].Card;
 									//場に出せる最大枚数を超えた場合
-									if(current_player.CharacterCard.Count >= 4)
+									if(current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 									{
 										m_BattleToDrop.StartFlow(false, PlayLogInfo.Param[(int)SKILL_PARAM_0021.SELECT_DROP_INDEX], StateInfo.IsBattleChange, false);
 										m_State = STATE.BATTLE_DROP;

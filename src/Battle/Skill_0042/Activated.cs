@@ -231,8 +231,8 @@ public class Activated : SkillBase
 							PlayLogInfo.Param[ (int)SKILL_PARAM_0042.SELECT_DECK_INDEX_1 + i ] = m_SelectCard[ i ].Info.PosIndex;
 						}
 						// ドロップ枚数を計算
-						if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
-							PlayLogInfo.Param[ (int)SKILL_PARAM_0042.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - 4;
+						if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX ){
+							PlayLogInfo.Param[ (int)SKILL_PARAM_0042.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						}
 						m_DropCnt = 0;
 						m_State = STATE.BATTLE_DROP_CHECK;
@@ -266,8 +266,8 @@ public class Activated : SkillBase
 			case STATE.BATTLE_DROP_CHECK:
 				// The check repeats after each drop because CharacterCard shrinks each time; it
 				// loops until the count fits within four.
-				if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
-					m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+				if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX ){
+					m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 					if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) ){
 						m_BattleToDrop.StartFlow( true, 0, StateInfo.IsBattleChange, false, false );
 					}

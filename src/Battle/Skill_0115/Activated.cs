@@ -348,9 +348,9 @@ namespace Battle.Skill_0115
                             // The character area holds at most four cards, so any overflow must be
                             // dropped; with three cards in play and one picked, 1 + 3 - 4 = 0 and
                             // nothing is dropped.
-                            if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                            if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                             {
-                                PlayLogInfo.Param[(int)SKILL_PARAM_0115.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+                                PlayLogInfo.Param[(int)SKILL_PARAM_0115.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                             }
 
                             m_DropCnt = 0;
@@ -385,9 +385,9 @@ namespace Battle.Skill_0115
             case STATE.BATTLE_DROP_CHECK:
                 // Runs again after each drop; each drop shrinks CharacterCard by one, so m_DropNum
                 // reaches zero and the loop ends in DECK_MOVE.
-                if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                 {
-                    m_DropNum =m_SelectNum + current_player.CharacterCard.Count - 4;
+                    m_DropNum =m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 				    if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))		m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false);
                     else													m_BattleToDrop.StartFlow(false, m_DropIndex[m_DropCnt], StateInfo.IsBattleChange, false);

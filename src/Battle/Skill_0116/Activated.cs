@@ -346,9 +346,9 @@ namespace Battle.Skill_0116
 							}
 							// The battlefield holds four characters; anything past four must be
 							// dropped, e.g. 1 pick with 4 on field gives 1 drop.
-							if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+							if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0116.SELECT_DROP_NUM]	= m_SelectNum + current_player.CharacterCard.Count - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0116.SELECT_DROP_NUM]	= m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt	= 0;
@@ -386,9 +386,9 @@ namespace Battle.Skill_0116
 				{
 					// Rechecked after each drop; the loop ends once the field count plus picks
 					// falls to four.
-					if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						if(PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ))		
 						{
 							m_BattleToDrop.StartFlow( true, 0, StateInfo.IsBattleChange );

@@ -267,9 +267,9 @@ namespace Battle.Skill_0117
 							}
 							// The battlefield holds four characters; e.g. 2 picks with 3 on field
 							// gives 1 drop.
-							if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+							if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0117.SELECT_DROP_NUM]	= m_SelectNum + current_player.CharacterCard.Count - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0117.SELECT_DROP_NUM]	= m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 							
 							m_DropCnt	= 0;
@@ -304,9 +304,9 @@ namespace Battle.Skill_0117
 				case STATE.BATTLE_DROP_CHECK:
 				{
 					// Rechecked after each drop until the field count plus picks is four or less.
-					if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						if(PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ))		
 						{
 							m_BattleToDrop.StartFlow( true, 0, StateInfo.IsBattleChange );

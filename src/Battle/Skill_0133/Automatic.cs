@@ -204,9 +204,9 @@ namespace Battle.Skill_0133
 							}
 								
 							//バトルドロップ処理へ
-							if((m_SelectNum + current_player.CharacterCard.Count) > 4)
+							if((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0133.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0133.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
 							}
 								
 							m_DropCnt = 0;
@@ -220,9 +220,9 @@ namespace Battle.Skill_0133
 			case STATE.BATTLE_DROP_CHECK:
 				// Re-checked each loop: every finished BattleToDrop removes one character, so the
 				// sum drops until it is 4 or less.
-				if((m_SelectNum + current_player.CharacterCard.Count) > 4)
+				if((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
 				{
-						m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+						m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
 						
 						//自分であれば選択から、相手であればログから取得
 						if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))

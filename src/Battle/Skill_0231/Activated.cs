@@ -425,9 +425,9 @@ namespace Battle.Skill_0231
                                     this.PlayLogInfo.Param[(int)SKILL_PARAM_0231.SELECT_CHARA_INDEX + i] = m_SelectCard[i].Info.PosIndex;
                                 }
                                 //戦闘エリア溢れチェック
-                                if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                                if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                                 {
-                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0231.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0231.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                                 }
                             }
                             // 戦闘エリアキャラカード溢れチェック
@@ -469,9 +469,9 @@ namespace Battle.Skill_0231
                     // Each finished drop returns here, so this check repeats while selected plus
                     // present characters still exceed four. The acting player chooses each drop;
                     // the opponent replays the logged index for this m_DropCnt.
-                    if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                    if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                     {
-                        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+                        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                         if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                         {
                             m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false, false);

@@ -342,9 +342,9 @@ namespace Battle.Skill_0281
 						Player player = current_player;
 						// Battle holds at most 4 characters. For example, 4 on field plus 1 pick
 						// means 1 must be dropped first.
-						if (m_SelectNum + player.CharacterCard.Count > 4)
+						if (m_SelectNum + player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 						{
-							this.PlayLogInfo.Param[(int)SKILL_PARAM_0281.SELECT_DROP_NUM] = m_SelectNum + player.CharacterCard.Count - 4;
+							this.PlayLogInfo.Param[(int)SKILL_PARAM_0281.SELECT_DROP_NUM] = m_SelectNum + player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						}
 
 						m_DropCnt = 0;
@@ -403,9 +403,9 @@ namespace Battle.Skill_0281
 					Player player = current_player;
 					// This check is redone after each drop. The count goes down as characters
 					// leave, so the loop stops once the new card fits.
-					if (m_SelectNum + player.CharacterCard.Count > 4)
+					if (m_SelectNum + player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 					{
-						m_DropNum = m_SelectNum + player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						
 						// 選んだカードは自分のカードで移動は相手から
 						if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))

@@ -380,9 +380,9 @@ namespace Battle.Skill_0282
 							}
 
               // この次のログを先に出しておく
-              if ( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+              if ( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
               {
-								this.PlayLogInfo.Param[ (int)SKILL_PARAM_0282.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - 4;
+								this.PlayLogInfo.Param[ (int)SKILL_PARAM_0282.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
               }
 
 							m_DropCnt = 0;
@@ -428,9 +428,9 @@ namespace Battle.Skill_0282
 				{
 					// Checked again after every drop. The loop repeats until picked cards plus
 					// field creatures total 4 or fewer, so each pass trashes one creature.
-					if ( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+					if ( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
 					{
-              m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+              m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
               if ( PlayLog.Instance.IsPlayPlayerLog( this.PlayLogInfo ) )
               {
                 // The acting player chooses which creature to trash; a replay uses the logged

@@ -290,12 +290,12 @@ namespace Battle.Skill_0283
 							}
 
               // この次のログを先に出しておく
-              if ( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+              if ( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
               {
 								// Example: 1 picked card plus 4 on the field gives 5 - 4 = 1
 								// creature to trash. The count is logged before the drops
 								// themselves happen.
-								this.PlayLogInfo.Param[ (int)SKILL_PARAM_0283.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - 4;
+								this.PlayLogInfo.Param[ (int)SKILL_PARAM_0283.SELECT_DROP_NUM ] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
               }
 
 							m_DropCnt = 0;
@@ -337,9 +337,9 @@ namespace Battle.Skill_0283
 				case STATE.BATTLE_DROP_CHECK: // 選択したカードをトラッシュに
 				{
 					// Re-evaluated after each drop, so the field never ends above 4 creatures.
-					if ( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+					if ( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
 					{
-              m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+              m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
               if ( PlayLog.Instance.IsPlayPlayerLog( this.PlayLogInfo ) )
               {
                 m_BattleToDrop.StartFlow( true, 0, this.StateInfo.IsBattleChange, false, false );

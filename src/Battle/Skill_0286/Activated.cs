@@ -244,9 +244,9 @@ namespace Battle.Skill_0286
 							
 							// Field limit is four: one pick with four characters already out logs
 							// 1 + 4 - 4 = 1 drop.
-							if ( m_SelectNum + current_player.CharacterCard.Count > 4 )
+							if ( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0286.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count)-4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0286.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count)-Defines.CHARA_PLACE_MAX;
 							}
 							
 							m_DropCnt = 0;
@@ -290,9 +290,9 @@ namespace Battle.Skill_0286
 					
 					// Evaluated again after each drop; the field count shrinks, so the loop ends
 					// once pick plus field is four or less.
-					if ( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					if ( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropNum = (m_SelectNum + current_player.CharacterCard.Count)-4;
+						m_DropNum = (m_SelectNum + current_player.CharacterCard.Count)-Defines.CHARA_PLACE_MAX;
 						if ( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 						{
 							m_BattleToDrop.StartFlow( true, 0, StateInfo.IsBattleChange );

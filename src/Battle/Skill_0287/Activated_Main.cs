@@ -384,9 +384,9 @@ namespace Battle.Skill_0287
 
 							// At most 4 characters may be in the battle zone; with 4 already there
 							// and 1 chosen, SELECT_DROP_NUM is 1.
-							if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+							if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0287.SELECT_DROP_NUM] = ( m_SelectNum + current_player.CharacterCard.Count ) - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0287.SELECT_DROP_NUM] = ( m_SelectNum + current_player.CharacterCard.Count ) - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt		= 0;
@@ -479,9 +479,9 @@ namespace Battle.Skill_0287
 
 					// Checked again after each discard, so the loop ends once the count plus the
 					// incoming card is 4 or less.
-					if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropCnt = ( m_SelectNum + current_player.CharacterCard.Count ) - 4;
+						m_DropCnt = ( m_SelectNum + current_player.CharacterCard.Count ) - Defines.CHARA_PLACE_MAX;
 
 						//  自分の操作
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )

@@ -462,9 +462,9 @@ namespace Battle.Skill_0288
 
                             // The character area holds at most 4 cards. Example: 1 pick and 4
                             // characters gives 5, so 1 character must be dropped.
-                            if ((m_SelectNum + current_player.CharacterCard.Count) > 4)
+                            if ((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                             {
-                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0288.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_0288.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                             }
 
                             m_DropCnt = 0;
@@ -508,9 +508,9 @@ namespace Battle.Skill_0288
             case STATE.BATTLE_DROP_CHECK:
                 // Checked again after each drop. CharacterCard is one smaller each time, so the
                 // loop ends once the picks fit into 4 slots.
-                if ((m_SelectNum + current_player.CharacterCard.Count) > 4)
+                if ((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                 {
-                    m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                    m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                     if (is_play)
                     {
                         // The playing client lets the player choose which card to drop. The

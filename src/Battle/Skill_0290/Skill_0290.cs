@@ -401,7 +401,7 @@ namespace Battle.Skill_0290
 					// Four or more characters means the battle area is full, so one must be
 					// discarded before placing. The opponent takes that card from
 					// SELECT_DROP_INDEX.
-					if(current_player.CharacterCard.Count >= 4)
+					if(current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 					{// バトル場が４枚以上なら捨てる
 						if(m_StateInfo.IsPlayPlayer() == true)
 						{

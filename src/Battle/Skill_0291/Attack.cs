@@ -406,7 +406,7 @@ namespace Battle.Skill_0291
 
 					// The new card has not been added yet. Four or more means the area would
 					// overflow, so one battle card must be dropped first.
-					if( current_player.CharacterCard.Count >= 4 ) {
+					if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX ) {
 						if( m_StateInfo.IsPlayPlayer() ) {
 							m_State = STATE.CHARA_DROP_WINDOW;
 						}

@@ -254,8 +254,8 @@ namespace Battle
                             }
 
                             // ドロップが必要かどうか
-							if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
-                                PlayLogInfo.Param[(int) SKILL_PARAM_0292.SELECT_DROP_NUM]     = m_SelectNum + current_player.CharacterCard.Count - 4;          // ドロップ数
+							if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX ){
+                                PlayLogInfo.Param[(int) SKILL_PARAM_0292.SELECT_DROP_NUM]     = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;          // ドロップ数
                             }
 
 							m_DropCnt = 0;
@@ -296,8 +296,8 @@ namespace Battle
                 case STATE.BATTLE_DROP_CHECK:
                     // Rechecked after each drop, because the character count falls as cards leave
                     // and the loop stops at four.
-                    if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
-                        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+                    if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX ){
+                        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
                         if( PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo) ){
                             m_BattleToDrop.StartFlow( true,              0, StateInfo.IsBattleChange, false, false );

@@ -241,8 +241,8 @@ namespace Battle.Skill_0294
 							}
 
 							// 場の整理が必要かどうか
-							if(m_SelectNum + current_player.CharacterCard.Count > 4) {
-								PlayLogInfo.Param[(int)SKILL_PARAM_0294.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+							if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX) {
+								PlayLogInfo.Param[(int)SKILL_PARAM_0294.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt = 0;
@@ -325,8 +325,8 @@ namespace Battle.Skill_0294
 				case STATE.BATTLE_DROP_CHECK: {
 					// Re-checked after every drop, so the loop ends once the field plus the
 					// selection fits within 4.
-					if(m_SelectNum + current_player.CharacterCard.Count > 4) {
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+					if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX) {
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 						if(isSelectPlayer) {
 							m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false, false);

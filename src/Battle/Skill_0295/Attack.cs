@@ -247,8 +247,8 @@ namespace Battle.Skill_0295
 							}
 
 							// 場の整理が必要かどうか
-							if(m_SelectNum + current_player.CharacterCard.Count > 4) {
-								PlayLogInfo.Param[(int)SKILL_PARAM_0295.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+							if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX) {
+								PlayLogInfo.Param[(int)SKILL_PARAM_0295.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt = 0;
@@ -328,8 +328,8 @@ namespace Battle.Skill_0295
 				case STATE.BATTLE_DROP_CHECK: {
 					// The field holds at most 4; for example 3 on the field plus 1 chosen needs no
 					// clearing.
-					if(m_SelectNum + current_player.CharacterCard.Count > 4) {
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+					if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX) {
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 						if(isSelectPlayer) {
 							m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false, false);

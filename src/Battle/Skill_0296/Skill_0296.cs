@@ -251,9 +251,9 @@ namespace Battle.Skill_0296
 								// The character row holds at most 4 cards; the overflow is logged
 								// as the drop count. Example: 4 on the field plus 1 picked logs 1
 								// drop.
-								if( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+								if( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
 								{
-									PlayLogInfo.Param[ (int)SKILL_PARAM_0296.SELECT_DROP_NUM ]	= ( m_SelectNum + current_player.CharacterCard.Count ) - 4;
+									PlayLogInfo.Param[ (int)SKILL_PARAM_0296.SELECT_DROP_NUM ]	= ( m_SelectNum + current_player.CharacterCard.Count ) - Defines.CHARA_PLACE_MAX;
 								}
 
 								m_DropCnt			= 0;
@@ -292,9 +292,9 @@ namespace Battle.Skill_0296
 					// Rechecked after every drop. Each drop shrinks CharacterCard, so with 4 on
 					// the field and 1 pick the loop drops once, then 4 + 1 - 1 = 4 is no longer
 					// over and it moves on.
-					if( ( m_SelectNum + current_player.CharacterCard.Count ) > 4 )
+					if( ( m_SelectNum + current_player.CharacterCard.Count ) > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropNum				= ( m_SelectNum + current_player.CharacterCard.Count ) - 4;
+						m_DropNum				= ( m_SelectNum + current_player.CharacterCard.Count ) - Defines.CHARA_PLACE_MAX;
 
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 						{

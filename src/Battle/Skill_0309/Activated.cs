@@ -312,9 +312,9 @@ namespace Battle
 
                                     // With four characters and one pick, this logs 1 + 4 - 4 = 1
                                     // drop. Three characters and one pick log nothing.
-                                    if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                                    if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                                     {
-                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0309.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0309.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                                     }
 
                                     m_DropCnt = 0;
@@ -356,10 +356,10 @@ namespace Battle
                     case STATE.BATTLE_DROP_CHECK:
                         {
                             // ドロップ数確認
-                            if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                            if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                             {
                                 // バトルにいる自分はドロップへ
-                                m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                                m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                                 // Rechecked after each drop. CharacterCard shrinks each time, so
                                 // the loop ends once the count plus picks is four or fewer. The
                                 // recording side lets the player choose the card through the flow.

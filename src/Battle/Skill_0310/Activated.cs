@@ -373,9 +373,9 @@ namespace Battle
                                     }
 
                                     // For example, one pick with four characters logs one drop.
-                                    if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                                    if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                                     {
-                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0310.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0310.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                                     }
 
                                     m_DropCnt = 0;
@@ -417,10 +417,10 @@ namespace Battle
                     case STATE.BATTLE_DROP_CHECK:
                         {
                             // ドロップ数確認
-                            if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                            if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                             {
                                 // バトルにいる自分はドロップへ
-                                m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                                m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                                 if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                                 {
                                     m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange, false);

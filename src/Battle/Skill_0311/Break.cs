@@ -307,9 +307,9 @@ namespace Battle.Skill_0311
 
 							// The battle field holds four cards; any excess over four must be
 							// dropped before the chosen card enters.
-							if(m_SelectNum + current_player.CharacterCard.Count > 4)
+							if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0311.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0311.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt = 0;
@@ -358,9 +358,9 @@ namespace Battle.Skill_0311
 				{
 					// Rechecked after each drop; CharacterCard shrinks by one per drop, so the
 					// loop stops once the count fits four.
-					if(m_SelectNum + current_player.CharacterCard.Count > 4)
+					if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 					{
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						if(PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{
 							m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange);

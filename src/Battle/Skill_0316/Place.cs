@@ -311,9 +311,9 @@ namespace Battle.Skill_0316
 								PlayLogInfo.Param[(int)SKILL_PARAM_0316.SELECT_DECK_INDEX + index] = m_SelectCard[index].Info.PosIndex;
 							}
 
-							if(m_SelectNum + current_player.CharacterCard.Count > 4)
+							if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0316.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0316.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 							}
 
 							m_DropCnt = 0;
@@ -355,9 +355,9 @@ namespace Battle.Skill_0316
 
 				case STATE.BATTLE_DROP_CHECK:
 				{
-					if(m_SelectNum + current_player.CharacterCard.Count > 4)
+					if(m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 					{
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						if(m_StateInfo.IsPlayPlayer())
 						{
 							m_BattleToDrop.StartFlow(true, 0, StateInfo.IsBattleChange);

@@ -412,9 +412,9 @@ namespace Battle.Skill_0322
 
                             // The field holds four characters; for example, 4 in play plus 1
                             // picked gives DROP_NUM 1.
-                            if ( m_SelectNum + current_player.CharacterCard.Count > 4 )
+                            if ( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
                             {
-                                PlayLogInfo.Param[(int)SKILL_PARAM_0322.SELECT_DROP_NUM] =  m_SelectNum + current_player.CharacterCard.Count - 4;
+                                PlayLogInfo.Param[(int)SKILL_PARAM_0322.SELECT_DROP_NUM] =  m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                             }
 
                             m_DropCnt = 0;
@@ -469,9 +469,9 @@ namespace Battle.Skill_0322
                 case STATE.BATTLE_DROP_CHECK:
                     // Recomputed on each pass: after each drop the character count shrinks, so
                     // this repeats until the total is four or less.
-                    if ( m_SelectNum + current_player.CharacterCard.Count > 4 )
+                    if ( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
                     {
-                        m_DropNum =  m_SelectNum + current_player.CharacterCard.Count - 4;
+                        m_DropNum =  m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
                         if ( m_StateInfo.IsPlayPlayer() )
                         {

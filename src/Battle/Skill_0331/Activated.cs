@@ -237,9 +237,9 @@ namespace Battle
                                 // The character area holds four cards; any excess is the drop
                                 // count. Example: 1 selected + 4 on the field = 5, so one card
                                 // must be dropped.
-                                if ((this.m_SelectNum + current_player.CharacterCard.Count) > 4)
+                                if ((this.m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                                 {
-                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_NUM] = ((this.m_SelectNum + current_player.CharacterCard.Count) - 4);
+                                    this.PlayLogInfo.Param[(int)SKILL_PARAM_0331.SELECT_DROP_NUM] = ((this.m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX);
                                 }
                                 this.m_DropCnt = 0;
                                 this.m_State = STATE.BATTLE_DROP_CHECK;
@@ -272,9 +272,9 @@ namespace Battle
                     // Re-entered after each drop. CharacterCard.Count shrinks with every drop, so
                     // the loop ends once selection plus field fits in four.
                     case STATE.BATTLE_DROP_CHECK:
-                        if ((this.m_SelectNum + current_player.CharacterCard.Count) > 4)
+                        if ((this.m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                         {
-                            this.m_DropNum = ((this.m_SelectNum + current_player.CharacterCard.Count) - 4);
+                            this.m_DropNum = ((this.m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX);
                             if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                             {
                                 // The local player picks the card to drop (index 0 is a

@@ -265,9 +265,9 @@ namespace Battle.Skill_0446
 
         			            // A character area is limited to 4 here. For example, with 4
         			            // characters already on the field and 1 pick, 1 must be dropped.
-        			            if (m_SelectNum + current_player.CharacterCard.Count > 4)
+        			            if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
         			            {
-        				            this.PlayLogInfo.Param[(int)SKILL_PARAM_0309.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+        				            this.PlayLogInfo.Param[(int)SKILL_PARAM_0309.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
         			            }
 
         			            m_DropCnt = 0;
@@ -303,9 +303,9 @@ namespace Battle.Skill_0446
                     {
                         // This is re-checked after every drop. Once dropping brings the total to 4
                         // or fewer, the flow moves on.
-                        if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                        if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                         {
-        		            m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+        		            m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
         		            if (PlayLog.Instance.IsPlayPlayerLog(this.PlayLogInfo))
                             {
         			            // ドロップ選択

@@ -231,9 +231,9 @@ namespace Battle
 								}
 
 								// 超過枚数
-								if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+								if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 								{
-									PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_NUM ]	= m_SelectNum + current_player.CharacterCard.Count - 4;
+									PlayLogInfo.Param[ (int)SKILL_PARAM_0460.SELECT_DROP_NUM ]	= m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 								}
 							}
 
@@ -325,9 +325,9 @@ namespace Battle
 					// This is re-entered after every drop. Each drop lowers CharacterCard.Count
 					// until the total fits in four. The replaying side also stops once the logged
 					// drop indices run out.
-					if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					{
-						m_DropNum	= m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum	= m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 						if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
 						{

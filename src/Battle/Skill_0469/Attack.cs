@@ -387,10 +387,10 @@ namespace Battle.Skill_0469
 				// バトル中の枚数チェック
 				case STATE.BATTLE_DROP_CHECK:
 				// バトル中の枚数が４枚を超えないか
-				if( m_SelectNum + current_player.CharacterCard.Count > 4 ){
+				if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX ){
 					// Number of cards over the limit of 4. For example, 1 chosen plus 4 characters
 					// gives 1 to drop.
-					m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+					m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 					m_BattleToDrop.StartFlow( true, 0, StateInfo.IsBattleChange );
 					m_State = STATE.BATTLE_DROP;
 				}

@@ -284,9 +284,9 @@ namespace Battle
                                 
                                 // The field holds four characters; e.g. 4 on field plus 1 chosen
                                 // gives 1 card to drop first.
-                                if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+                                if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
                                 {
-                                    PlayLogInfo.Param[(int)SKILL_PARAM_0508.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+                                    PlayLogInfo.Param[(int)SKILL_PARAM_0508.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
                                 }
                             }
 
@@ -331,9 +331,9 @@ namespace Battle
                     {
                         // Re-evaluated after each drop: CharacterCard shrinks by one per drop, so
                         // the loop stops once the total reaches four.
-                        if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+                        if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
                         {
-                            m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+                            m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
                             if( PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo ) )
                             {                            
@@ -485,7 +485,7 @@ namespace Battle
             {
                 // The AI skips this when the deck has under five cards, the field already has four
                 // characters, or the hand is empty.
-                if( ( ai_player.Deck.GetRestNum( false ) < 5 ) || ( ai_player.CharacterCard.Count >= 4 ) || ( ai_player.HandCard.Count < 1 ) )
+                if( ( ai_player.Deck.GetRestNum( false ) < 5 ) || ( ai_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX ) || ( ai_player.HandCard.Count < 1 ) )
                 {
                     return null;
                 }

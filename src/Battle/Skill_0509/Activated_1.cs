@@ -318,7 +318,7 @@ namespace Battle.Skill_0509
 							}
 						}
 						// キャラ置き場が上限なら破棄するキャラをダイアログで選択させる
-						if( current_player.CharacterCard.Count >= 4 )
+						if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX )
 						{
 							if( StateInfo.IsPlayPlayer() )
 							{
@@ -608,7 +608,7 @@ namespace Battle.Skill_0509
 		private bool IsUseAISkill( Player ai_player, Player target_player )
 		{
 			//スキルでキャラ置き場がいっぱいならタスキの効果を使わない
-			if( ai_player.CharacterCard.Count == 4 )
+			if( ai_player.CharacterCard.Count == Defines.CHARA_PLACE_MAX )
 			{
 				return false;
 			}

@@ -274,9 +274,9 @@ namespace Battle.Skill_0511
 					    // The field holds at most 4 characters; any overflow is logged as the
 					    // number of field cards to discard. Example: 1 pick with 4 on the field
 					    // logs 1 discard.
-					    if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+					    if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 					    {
-						    PlayLogInfo.Param[(int)SKILL_PARAM_0511.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+						    PlayLogInfo.Param[(int)SKILL_PARAM_0511.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 					    }
 
 					    m_DropCnt					= 0;
@@ -315,9 +315,9 @@ namespace Battle.Skill_0511
 			case STATE.BATTLE_DROP_CHECK:
 				// Runs once per discard. The check repeats after each one, because every discard
 				// lowers CharacterCard.Count, until the field plus the picks fits in 4.
-				if( m_SelectNum + current_player.CharacterCard.Count > 4 )
+				if( m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX )
 				{
-					m_DropNum				= m_SelectNum + current_player.CharacterCard.Count - 4;
+					m_DropNum				= m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 					bool play_player3		= PlayLog.Instance.IsPlayPlayerLog( PlayLogInfo );
 					if( play_player3 )

@@ -306,9 +306,9 @@ namespace Battle.Skill_0516
                                     }
 
                                     //４以上になるなら、ドロップ
-                                    if ((m_SelectNum + current_player.CharacterCard.Count) > 4)
+                                    if ((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                                     {
-                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0516.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                                        this.PlayLogInfo.Param[(int)SKILL_PARAM_0516.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                                     }
 
                                     m_DropCnt = 0;
@@ -347,9 +347,9 @@ namespace Battle.Skill_0516
                 case STATE.BATTLE_DROP_CHECK:
                     {
                         //４以上になるなら、ドロップ
-                        if ((m_SelectNum + current_player.CharacterCard.Count) > 4)
+                        if ((m_SelectNum + current_player.CharacterCard.Count) > Defines.CHARA_PLACE_MAX)
                         {
-                            m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                            m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
 
                             if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
                             {

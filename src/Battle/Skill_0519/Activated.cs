@@ -419,7 +419,7 @@ namespace Battle
 								// A field of 4 or more characters is full. The local player picks
 								// the card to discard, while a replayed or AI turn takes the index
 								// stored in SELECT_DROP_INDEX.
-								if (current_player.CharacterCard.Count >= 4)
+								if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 								{
 									if (this.StateInfo.IsPlayPlayer() == true)
 									{
@@ -777,7 +777,7 @@ namespace Battle
 			private bool IsUseAISkill(Player ai_player, Player target_player)
 			{
 				//もしキャラ場がいっぱいだったら、スキルを使わない
-				if (ai_player.CharacterCard.Count == 4)
+				if (ai_player.CharacterCard.Count == Defines.CHARA_PLACE_MAX)
 				{
 					return false;
 				}

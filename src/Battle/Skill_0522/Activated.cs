@@ -332,9 +332,9 @@ namespace Battle.Skill_0522
 
 							// A row of more than 4 characters forces drops. Example: with 4
 							// characters on the field and 1 selected card, 1 drop is logged.
-							if (m_SelectNum + current_player.CharacterCard.Count > 4)
+							if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0522.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4; ;
+								PlayLogInfo.Param[(int)SKILL_PARAM_0522.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX; ;
 							}
 
 							m_DropCnt = 0;
@@ -373,9 +373,9 @@ namespace Battle.Skill_0522
 				case STATE.BATTLE_DROP_CHECK:
 					// Drops are capped by m_DropIndex.Length (1) and are checked again after each
 					// drop, because each drop makes the character row shorter.
-					if (m_SelectNum + current_player.CharacterCard.Count > 4 && m_DropCnt < m_DropIndex.Length)
+					if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX && m_DropCnt < m_DropIndex.Length)
 					{
-						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+						m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 						{
 							// The acting side chooses the drop itself; the replaying side uses the

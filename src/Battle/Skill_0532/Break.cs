@@ -312,9 +312,9 @@ namespace Battle.Skill_0532
 						// The battle area holds at most four cards, so placing m_SelectNum more
 						// forces the excess to be dropped first; with three cards in battle and
 						// one selected, 3 + 1 - 4 = 1 card must go.
-						if (m_SelectNum + current_player.CharacterCard.Count > 4)
+						if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 						{
-							PlayLogInfo.Param[(int)SKILL_PARAM_0532.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - 4;
+							PlayLogInfo.Param[(int)SKILL_PARAM_0532.SELECT_DROP_NUM] = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 						}
 						
 						m_DropCnt = 0;
@@ -356,9 +356,9 @@ namespace Battle.Skill_0532
 			case STATE.BATTLE_DROP_CHECK:
 			    // This check runs again after each drop, so the loop through BATTLE_DROP repeats
 			    // until the battle area plus the incoming cards fits within four.
-			    if (m_SelectNum + current_player.CharacterCard.Count > 4)
+			    if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
 			    {
-			        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - 4;
+			        m_DropNum = m_SelectNum + current_player.CharacterCard.Count - Defines.CHARA_PLACE_MAX;
 
 			        if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))
 			        {

@@ -329,9 +329,9 @@ namespace Battle.Skill_0534
 
                             // The character field holds at most 4 cards, so the surplus must be
                             // dropped; e.g. 1 selected + 4 on field means 1 drop.
-                            if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                            if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                             {
-                                PlayLogInfo.Param[(int)SKILL_PARAM_0534.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                                PlayLogInfo.Param[(int)SKILL_PARAM_0534.SELECT_DROP_NUM] = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
                             }
 
                             m_DropCnt = 0;
@@ -368,9 +368,9 @@ namespace Battle.Skill_0534
 
                     // Checked again after every drop, because each drop shrinks CharacterCard; the
                     // loop ends once the total fits within 4.
-                    if (m_SelectNum + current_player.CharacterCard.Count > 4)
+                    if (m_SelectNum + current_player.CharacterCard.Count > Defines.CHARA_PLACE_MAX)
                     {
-                        m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - 4;
+                        m_DropNum = (m_SelectNum + current_player.CharacterCard.Count) - Defines.CHARA_PLACE_MAX;
 
                         // 自分以外はあらかじめ保存した値を渡してあげる
                         if (PlayLog.Instance.IsPlayPlayerLog(PlayLogInfo))

@@ -291,7 +291,7 @@ namespace Battle {
 							// With 4 or more characters already in battle, AddBattlePlace
 							// presumably asks for a card to drop. The revealed card is moved aside
 							// and shrunk first, and the tween callback resumes BATTLE_SET.
-							if (is_select_online && current_player.CharacterCard.Count >= 4)
+							if (is_select_online && current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 							{	//バトルが無くなる
 								Field.Instance.m_FieldUI.SetConfirmWindowPos(250f);
 								m_SelectCard.SetMoveTween(new Vector3(0f, 50f, -300f), 0.5f, 0f, true, ()=> {

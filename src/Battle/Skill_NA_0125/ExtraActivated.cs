@@ -132,7 +132,7 @@ namespace Battle.Skill_NA_0125
 				//==============================
 				// キャラクターが上限
 				//==============================
-				if (current_player.CharacterCard.Count >= 4) { return SetReady(false); }
+				if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX) { return SetReady(false); }
 
 				//==============================
 				// メインフェイズかの判定

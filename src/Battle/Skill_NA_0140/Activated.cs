@@ -88,7 +88,7 @@ public class Activated : SkillBase
             if( Info.Position != CardInfo.POSITION.CHARACTER ) { return SetReady( false ); }
 
             // Four character cards is the cap, since the skill would add a fifth.
-            if( current_player.CharacterCard.Count >= 4 ) { return SetReady( false ); }
+            if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX ) { return SetReady( false ); }
             // The cost is one energy of color "3" plus one of color "0". AIPlayLog fills the two
             // energy slots in that same order.
             CardInfo.CostInfo cost_info = new CardInfo.CostInfo();

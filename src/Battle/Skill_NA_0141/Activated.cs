@@ -80,7 +80,7 @@ public class Activated : SkillBase
             // 自分のカードかチェック
             if( Info.Position != CardInfo.POSITION.CHARACTER ) { return SetReady( false ); }
 
-            if( current_player.CharacterCard.Count >= 4 ) { return SetReady( false ); }
+            if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX ) { return SetReady( false ); }
             // At least one card in hand is needed, because the skill discards one as part of its
             // cost.
             if( current_player.HandCard.Count < HAND_DROP ) { return SetReady( false ); }

@@ -90,7 +90,7 @@ namespace Battle
                     }
 
                     // キャラクター置き場にスキル以外 4（５）でもOK
-                    if (current_player.CharacterCard.Count >= 4)
+                    if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                     {
                         return (SetReady(false));
                     }

@@ -114,7 +114,7 @@ namespace Battle
                     }
 
                     // The skill is blocked when the player has 4 or more fighters in play.
-                    if (current_player.CharacterCard.Count >= 4)
+                    if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                     {
                         return SetReady(false);
                     }

@@ -76,7 +76,7 @@ namespace Battle.Skill_NA_0154
 					}
 
 					// 仲間が四人以上いるルトなら場に出せない
-					if(current_player.CharacterCard.Count >= 4)
+					if(current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
 					{
 						return false;
 					}

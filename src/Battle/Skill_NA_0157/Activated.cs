@@ -95,7 +95,7 @@ namespace Battle
                         return SetReady(false);
                     }
                     // 自分の場のキャラが4枚あるならば
-                    if (current_player.CharacterCard.Count >= 4) {
+                    if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX) {
                         return SetReady(false);
                     }
                     // 休息状態ならば

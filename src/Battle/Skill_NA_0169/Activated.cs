@@ -378,7 +378,7 @@ namespace Battle.Skill_NA_0169
 					else
 					{
 						// Playerが操作する時は差し替え作業を.
-						if (current_player.CharacterCard.Count >= 4) {
+						if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX) {
 							m_HandToBattle.StartFlow( is_player );
 							m_HandToBattle.SetTargetType( HandToBattle.TYPE.TARGET_LEVEL );
 							m_HandToBattle.TargetLevel = 0;

@@ -142,7 +142,7 @@ namespace Battle
                 }
                 // The character area holds at most four cards, so there must be a free slot to
                 // join.
-                if (current_player.CharacterCard.Count >= 4)
+                if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                 {
                     return false;
                 }

@@ -162,7 +162,7 @@ namespace Battle
 					return false;
 				}
                 // キャラクターエリアに空きスペースないかな
-                if (current_player.CharacterCard.Count >= 4)
+                if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                 {
                     return false;
                 }

@@ -155,7 +155,7 @@ namespace Battle.Skill_NA_0174 {
                     }
                     // With four characters placement is impossible, so the skill ends even if an
                     // eligible card is in hand.
-                    if (current_player.CharacterCard.Count >= 4)
+                    if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                     {
                         m_State = STATE.END;
                     }
@@ -360,7 +360,7 @@ namespace Battle.Skill_NA_0174 {
             // Defaults to -1, meaning no placement, when the stage is full or nothing qualifies.
             ai_log.Param[(int)SKILL_PARAM_SUB.SELECT_INDEX] = -1;
 
-            if (current_player.CharacterCard.Count >= 4)
+            if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
             {
                 return;
             }

@@ -103,7 +103,7 @@ namespace Battle.Skill_NA_0174
 
                 // Four characters is the limit checked here; with four or more in play the card
                 // cannot be placed.
-                if (current_player.CharacterCard.Count >= 4)
+                if (current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX)
                 {
                     return SetReady(false);
                 }

@@ -303,7 +303,7 @@ namespace Battle.Skill_NA_0178 {
 			}
 			
 			//キャラが４
-			if( current_player.CharacterCard.Count >= 4 ) {
+			if( current_player.CharacterCard.Count >= Defines.CHARA_PLACE_MAX ) {
 				return;
 			}
 			
