@@ -1389,9 +1389,9 @@ public class MenuStateCardDeckEdit : MenuStateBase
 		}
 
 		card_scroll.SetItemDragEnable(true);
-		// Deck cards start a drag when pulled down and bag cards when pulled up. 60 is passed as a
-		// second limit along with the direction.
-		card_scroll.SetItemDragVec(drag_vec, 60f);
+		// Deck cards start a drag when pulled down and bag cards when pulled up. The angle limit
+		// DRAG_CHECK_EULER_HALF is passed along with the direction.
+		card_scroll.SetItemDragVec(drag_vec, CardScroll.DRAG_CHECK_EULER_HALF);
 		card_scroll.SetLongPressEnable(false);
 
 		card_scroll.Init(set_list.Count, one_size);

@@ -1003,7 +1003,7 @@ public class MenuStateCardSell : MenuStateBase
 			clone_scroll.transform.SetParent(this.transform, false);
 		}
 		scroll.SetItemDragEnable(true);
-		scroll.SetItemDragVec(scroll_outside_dir, 60.0f);
+		scroll.SetItemDragVec(scroll_outside_dir, CardScroll.DRAG_CHECK_EULER_HALF);
 		scroll.SetLongPressEnable(false);
 		scroll.Init(list_info.Count, size_type);
 		scroll.SetBeginDragProc(begin_drag_proc);

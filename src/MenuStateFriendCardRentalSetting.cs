@@ -870,7 +870,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 
 		cardScrollObj.transform.SetParent(transform, false);
 		cardScroll.SetItemDragEnable(true);
-		cardScroll.SetItemDragVec(dragVec, 60.0F);
+		cardScroll.SetItemDragVec(dragVec, CardScroll.DRAG_CHECK_EULER_HALF);
 		cardScroll.SetLongPressEnable(false);
 		cardScroll.Init(cardList.Count, cardSize);
 		cardScroll.SetBeginDragProc(selectObjectProc);
