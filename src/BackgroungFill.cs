@@ -33,11 +33,11 @@ internal class BackgroungFill : MonoBehaviour
             {
                 if (is_anchor)
                 {
-                    adjust = 639 * (1.0f - scale.y) * 0.25f;
+                    adjust = GameDefine.SCREEN_H * (1.0f - scale.y) * 0.25f;
                 }
                 else
                 {
-                    adjust = 639 * (1.0f - scale.y) * 0.5f;
+                    adjust = GameDefine.SCREEN_H * (1.0f - scale.y) * 0.5f;
                 }
             }
             else if (side == SIDE.LEFT || side == SIDE.RIGHT)
@@ -45,9 +45,9 @@ internal class BackgroungFill : MonoBehaviour
                 // Extra width is split four ways; e.g. a 2:1 screen gives 1278 wide, (1278 - 1136)
                 // * 0.25 + 1 = 36.5.
                 float curr_aspect = (float)Screen.width / Screen.height;
-                float curr_width = curr_aspect * 639;
-                adjust = ((curr_width - 1136) * 0.25f) + 1f;
-                adjust += 1136 * (1f - scale.x) * 0.25f;
+                float curr_width = curr_aspect * GameDefine.SCREEN_H;
+                adjust = ((curr_width - GameDefine.SCREEN_W) * 0.25f) + 1f;
+                adjust += GameDefine.SCREEN_W * (1f - scale.x) * 0.25f;
             }
         }
         else
@@ -57,20 +57,20 @@ internal class BackgroungFill : MonoBehaviour
                 // E.g. a 4:3 portrait-height ratio of 0.75 gives 852 high and (852 - 639) * 0.25 =
                 // 53.25.
                 float curr_aspect = (float)Screen.height / Screen.width;
-                float curr_height = curr_aspect * 1136;
-                adjust = (curr_height - 639 * scale.y) * 0.25f;
+                float curr_height = curr_aspect * GameDefine.SCREEN_W;
+                adjust = (curr_height - GameDefine.SCREEN_H * scale.y) * 0.25f;
             }
             else if (side == SIDE.LEFT || side == SIDE.RIGHT)
             {
                 float curr_aspect = (float)Screen.width / Screen.height;
-                float curr_width = curr_aspect * 639;
-                adjust = (curr_width - 1136 * scale.x) * 0.25f + 1;
+                float curr_width = curr_aspect * GameDefine.SCREEN_H;
+                adjust = (curr_width - GameDefine.SCREEN_W * scale.x) * 0.25f + 1;
             }
             else if (side == SIDE.MOST_UP || side == SIDE.MOST_DOWN)
             {
                 float curr_aspect = (float)Screen.height / Screen.width;
-                float curr_height = curr_aspect * 1136;
-                adjust = (curr_height - 1136 * scale.x * 3f / 4f) * 0.25f;
+                float curr_height = curr_aspect * GameDefine.SCREEN_W;
+                adjust = (curr_height - GameDefine.SCREEN_W * scale.x * 3f / 4f) * 0.25f;
             }
         }
 

@@ -920,10 +920,10 @@ public class CCameraControl : MonoBehaviour {
         Rect rect = camera.rect;
 
         // Inputs are in a 1136x639 virtual screen; these turn them into fractions of that screen.
-        float x1 = (VirtualWidth/1136);
-        float y1 = (VirtualHeight/639);
-        float x2 = (SpriteWidth/1136);
-        float y2 = (SpriteHeight/639);
+        float x1 = (VirtualWidth/GameDefine.SCREEN_W);
+        float y1 = (VirtualHeight/GameDefine.SCREEN_H);
+        float x2 = (SpriteWidth/GameDefine.SCREEN_W);
+        float y2 = (SpriteHeight/GameDefine.SCREEN_H);
 
         // アスペクト比による補正を行う
         if (WindowRatio < PreferAspect)

@@ -64,7 +64,7 @@ internal class CanvasManager
         // add "Canvas Scaler" component
         CanvasScaler scaler = canvas.gameObject.AddComponent<CanvasScaler>();
         scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-        scaler.referenceResolution = new Vector2(1136f,639f);
+        scaler.referenceResolution = new Vector2(GameDefine.SCREEN_W,GameDefine.SCREEN_H);
 		// Expand scales by the smaller ratio, so all of 1136x639 stays visible. For example, a
 		// 1136x1278 screen gives scale 1.
 		scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;

@@ -451,7 +451,7 @@ public abstract class ConnectBase
 		scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
 		// The canvas scales from a 1136x639 layout and expands so the whole dialog stays on
 		// screen.
-		scaler.referenceResolution = new Vector2(1136, 639);
+		scaler.referenceResolution = new Vector2(GameDefine.SCREEN_W, GameDefine.SCREEN_H);
 		scaler.referencePixelsPerUnit = 1;
 
 		// The URL button needs both a URL and a button label.
@@ -554,7 +554,7 @@ public abstract class ConnectBase
 		CanvasScaler scaler = obj.AddComponent<CanvasScaler>();
 		scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
 		scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
-		scaler.referenceResolution = new Vector2(1136, 639);
+		scaler.referenceResolution = new Vector2(GameDefine.SCREEN_W, GameDefine.SCREEN_H);
 		scaler.referencePixelsPerUnit = 1;
 
 		CanvasDialog.BTN_TYPE type = CanvasDialog.BTN_TYPE.OK;

@@ -245,11 +245,11 @@ class CustomGUI
         // 1136.
         if (width <= 0)
         {
-            fWidth = ((float)DEFAULT_WIDTH / 1136);
+            fWidth = ((float)DEFAULT_WIDTH / GameDefine.SCREEN_W);
         }
         else
         {
-            fWidth = ((float)width / 1136);
+            fWidth = ((float)width / GameDefine.SCREEN_W);
         }
         // Example: the default 220 on a 2048-wide screen gives 220 / 1136 × 2048 ≈ 396 pixels, cut
         // down to an integer.
@@ -265,11 +265,11 @@ class CustomGUI
         float fHeight = (float)0.2;
         if (height <= 0)
         {
-            fHeight = ((float)DEFAULT_HEIGHT / 639);
+            fHeight = ((float)DEFAULT_HEIGHT / GameDefine.SCREEN_H);
         }
         else
         {
-            fHeight = ((float)height / 639);
+            fHeight = ((float)height / GameDefine.SCREEN_H);
         }
         // Example: the default 42 on a 1536-high screen gives 42 / 639 × 1536 ≈ 100 pixels.
         return (int)(fHeight * Screen.height);

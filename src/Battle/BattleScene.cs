@@ -1747,7 +1747,7 @@ namespace Battle
                 Vector3 boundsPanelScale = new Vector3(1 - (newAreaMin.x * 2), 1 - newAreaMin.y, 1);
                 // Shifts the panel up by half the bottom inset in a 639-unit-high space. Example:
                 // bottom 0.04 gives y = 12.78.
-                Vector3 boundsPanelPoistion = new Vector3(0, (639 * newAreaMin.y) * 0.5f, 0);
+                Vector3 boundsPanelPoistion = new Vector3(0, (GameDefine.SCREEN_H * newAreaMin.y) * 0.5f, 0);
                 m_Field.m_BattleBoundsPanelRectTrans.localScale = boundsPanelScale;
                 m_Field.m_BattleBoundsPanelRectTrans.localPosition = boundsPanelPoistion;
             

@@ -573,7 +573,7 @@ namespace Battle
 		{
 			// Default UI camera size. WIDTH_LONG keeps 1136×639, and HEIGHT_LONG uses the screen
 			// width at 4:3, e.g. 1536 wide gives 1152 high.
-			Vector2 camera_size = new Vector2(1136, 639);
+			Vector2 camera_size = new Vector2(GameDefine.SCREEN_W, GameDefine.SCREEN_H);
 			switch (size)
 			{
 			case BattleScene.SCREEN_SIZE_TYPE.WIDTH_LONG:
