@@ -217,7 +217,7 @@ public class CanvasCardDecoration : MonoBehaviour
 
         // Counts above 99 show as 99, e.g. 150 shows as 99; values below zero pass through
         // unchanged.
-        m_CardNumWindow.SetText(StringTable.Instance.GetFormat("format_card_num", Mathf.Min(card_num, 99)));
+        m_CardNumWindow.SetText(StringTable.Instance.GetFormat("format_card_num", Mathf.Min(card_num, GameDefine.ONE_CARD_VIEW_MAX)));
     }
 
 
@@ -233,7 +233,7 @@ public class CanvasCardDecoration : MonoBehaviour
         }
 
         // Each count is capped on its own, e.g. (120, 5) shows 99 and 5.
-        m_CardNumWindow.SetText(StringTable.Instance.GetFormat("format_sell_card_num", Mathf.Min(degital_card_num, 99), Mathf.Min(real_card_num, 99)));
+        m_CardNumWindow.SetText(StringTable.Instance.GetFormat("format_sell_card_num", Mathf.Min(degital_card_num, GameDefine.ONE_CARD_VIEW_MAX), Mathf.Min(real_card_num, GameDefine.ONE_CARD_VIEW_MAX)));
     }
 
 

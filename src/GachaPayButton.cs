@@ -49,7 +49,7 @@ class GachaPayButton : MonoBehaviour {
 				head = StringTable.Instance.GetText("menu_gacha_pay_head_zenny");
 				// Owned amounts are capped before dividing by the price, so the count is figured
 				// from the capped value.
-				ownValue = Mathf.Min( UserStatusManager.data.money, 999999999 );
+				ownValue = Mathf.Min( UserStatusManager.data.money, GameDefine.ZENNY_VIEW_MAX );
 				break;
 			case PAY_TYPE.GENKIDAMA:
 				head = StringTable.Instance.GetText("menu_gacha_pay_head_genki");
@@ -59,7 +59,7 @@ class GachaPayButton : MonoBehaviour {
 				}
 
 				// DAILY_POINT has no case, so it leaves ownValue at 0 and head empty.
-				ownValue = Mathf.Min( UserStatusManager.data.jewel, 99999999);
+				ownValue = Mathf.Min( UserStatusManager.data.jewel, GameDefine.GENKIDAMA_VIEW_MAX);
 				break;
 		}
 

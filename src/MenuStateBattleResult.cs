@@ -87,7 +87,7 @@ public class MenuStateBattleResult : MenuStateBase
 		m_ResultParam = new ResultParameter();
 		// Win totals are capped at 9999 for display. Rank matches and solo missions replace this
 		// value below with their own count, under the same cap.
-		m_ResultParam.m_WinNum = Mathf.Min(UserStatusManager.data.win_count,9999);
+		m_ResultParam.m_WinNum = Mathf.Min(UserStatusManager.data.win_count,GameDefine.BATTLE_COUNT_VIEW_MAX);
 		m_BattleNumFormat = StringTable.Instance.GetText("menu_battle_result_score_unit");
 
 		if(m_StateTitleText != null)
@@ -181,7 +181,7 @@ public class MenuStateBattleResult : MenuStateBase
 
 			m_RankerClass.SetView(RankerTable.Get(befoeRankId.ToString()), beforeStar);
 
-			m_ResultParam.m_WinNum = Mathf.Min(UserStatusManager.data.ranked_match_win_count,9999);
+			m_ResultParam.m_WinNum = Mathf.Min(UserStatusManager.data.ranked_match_win_count,GameDefine.BATTLE_COUNT_VIEW_MAX);
 		}
 		if (m_IsSoloMission)
 		{
@@ -195,7 +195,7 @@ public class MenuStateBattleResult : MenuStateBase
 			effect.enabled = false;
 			
 			//ソロミッションの結果は座布団の数になる
-			m_ResultParam.m_WinNum = Mathf.Min(Battle.Setting.Instance.m_SoloAdventureFinishData.m_data.cleared_count, 9999);
+			m_ResultParam.m_WinNum = Mathf.Min(Battle.Setting.Instance.m_SoloAdventureFinishData.m_data.cleared_count, GameDefine.BATTLE_COUNT_VIEW_MAX);
 		}
 
 		// 各演出開始

@@ -1132,7 +1132,7 @@ public class MenuStateCardSell : MenuStateBase
 		// 売却枚数と売却金額を表示
 		m_SellCardNumText.text = StringTable.Instance.GetFormat("format_card_num", sell_num);
 		// The shown price is capped at 999,999,999; the amount actually paid is not capped here.
-		m_SellCardZennyText.text = string.Format("{0:#,0}", Mathf.Min(sell_money, 999999999)) + StringTable.Instance.GetText("menu_card_sell_zenny");
+		m_SellCardZennyText.text = string.Format("{0:#,0}", Mathf.Min(sell_money, GameDefine.ZENNY_VIEW_MAX)) + StringTable.Instance.GetText("menu_card_sell_zenny");
 	}
 
 	private void UpdateOwnNumView()

@@ -65,10 +65,10 @@ public class MenuStateGachaPaySelect : MenuStateBase
 			if ( m_ParentScene.m_GachaType == GameDefine.GACHA_TYPE.EVENT ) { 
 				title = StringTable.Instance.GetText( "menu_showngasha_text" );
 			}
-			gachaSet.Set( title, GachaPaySet.PayType.Genkidama, gashaData.jewel, Mathf.Min(UserStatusManager.data.jewel, 99999999), 1, 10, m_ParentScene.m_GachaType, gashaData.start_at, gashaData.end_at );
+			gachaSet.Set( title, GachaPaySet.PayType.Genkidama, gashaData.jewel, Mathf.Min(UserStatusManager.data.jewel, GameDefine.GENKIDAMA_VIEW_MAX), 1, 10, m_ParentScene.m_GachaType, gashaData.start_at, gashaData.end_at );
 		}
 		else {
-			gachaSet.Set( StringTable.Instance.GetText( "menu_gacha_title_normal" ), GachaPaySet.PayType.Zenny, gashaData.money, Mathf.Min(UserStatusManager.data.money, 999999999), 1, 10, m_ParentScene.m_GachaType, -1, -1 );
+			gachaSet.Set( StringTable.Instance.GetText( "menu_gacha_title_normal" ), GachaPaySet.PayType.Zenny, gashaData.money, Mathf.Min(UserStatusManager.data.money, GameDefine.ZENNY_VIEW_MAX), 1, 10, m_ParentScene.m_GachaType, -1, -1 );
 		}
 		m_GachaPaySet = gachaSet;
 
@@ -264,7 +264,7 @@ public class MenuStateGachaPaySelect : MenuStateBase
 			case GachaPayButton.PAY_TYPE.DAILY_POINT:
 			case GachaPayButton.PAY_TYPE.GENKIDAMA:
 				int execNum = btn.GetExexNum();
-				if( UserCardDataManager.GetNumHasCard() + execNum > 18000 ){
+				if( UserCardDataManager.GetNumHasCard() + execNum > GameDefine.CARD_HAS_MAX ){
 					UnityEngine.GameObject canvasDialog = Instantiate( m_ParentScene.m_CanvasDialogPrefab );
 					canvasDialog.transform.SetParent( this.transform, false );
 					m_CanvasDialog = canvasDialog.GetComponent< CanvasDialog >();

@@ -389,7 +389,7 @@ public class MenuStateHome : MenuStateBase
 
 		// Scanning is only allowed below 18000 held cards. Otherwise a dialog is shown, and
 		// sethasmax returns to UPDATE when it is dismissed.
-		if (UserCardDataManager.GetNumHasCard() < 18000)
+		if (UserCardDataManager.GetNumHasCard() < GameDefine.CARD_HAS_MAX)
 		{
 			ReqChangeState( MenuSceneMain.MenuState.ScanTop );
 			StateOut();

@@ -173,7 +173,7 @@ class MyRecord : MonoBehaviour
 		this.m_TenkaitiLeagueStarNumText.text = string_table.GetFormat("format_star_num", Mathf.Max(0, view_data.m_Star));
 
 		this.m_TotalWinRankText.text = (view_data.m_TotalWinRankOrder < 0) ? outside_rank_text : view_data.m_TotalWinRankOrder + place;
-		this.m_TotalWinNumText.text = string_table.GetFormat("format_win_num", Mathf.Max(0, Mathf.Min(9999, view_data.m_WinCount)));
+		this.m_TotalWinNumText.text = string_table.GetFormat("format_win_num", Mathf.Max(0, Mathf.Min(GameDefine.BATTLE_COUNT_VIEW_MAX, view_data.m_WinCount)));
 
 		return is_tenkaiti;
 	}

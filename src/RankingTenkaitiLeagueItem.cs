@@ -31,7 +31,7 @@ class RankingTenkaitiLeagueItem : MonoBehaviour
     if (m_StarNum != null)
       m_StarNum.text = StringTable.Instance.GetFormat("format_star_num", new object[1]
       {
-        Mathf.Max(0, Mathf.Min(9999, rank.m_Star))
+        Mathf.Max(0, Mathf.Min(GameDefine.TENKAITI_LEAGUE_STAR_VIEW_MAX, rank.m_Star))
       });
   }
 

@@ -86,7 +86,7 @@ class SoloAdventureButton : MonoBehaviour
       {
         m_Rect = starObj.AddComponent<RectTransform>()
       };
-      this.m_StarDic[idx].m_Rect.sizeDelta = Vector2.one * 26f;
+      this.m_StarDic[idx].m_Rect.sizeDelta = Vector2.one * STAR_SIZE;
       this.m_StarDic[idx].m_CustomImage = starObj.AddComponent<CustomImage>();
       starObj.GetComponent<RectTransform>().SetParent(this.m_StarBgRect, false);
     }

@@ -75,16 +75,16 @@ public class UserStatusDialog : MonoBehaviour {
 		// shows as 9999.
 		m_RandomWinNumText.text	= str.GetFormat(
 									  "menu_battle_result_score_unit",
-									  Mathf.Min(data.win_count, 9999)
+									  Mathf.Min(data.win_count, GameDefine.BATTLE_COUNT_VIEW_MAX)
 								  );
 		m_RankWinNumText.text	= str.GetFormat(
 									  "menu_battle_result_score_unit",
-									  Mathf.Min(data.ranked_match_win_count, 9999)
+									  Mathf.Min(data.ranked_match_win_count, GameDefine.BATTLE_COUNT_VIEW_MAX)
 								  );
 		// Owned cards are capped at 18000 before formatting.
 		m_OwnCardNumText.text	= str.GetFormat(
 									  "menu_card_list_own_card_num_format",
-									  Mathf.Min(UserCardDataManager.GetNumHasCard(), 18000)
+									  Mathf.Min(UserCardDataManager.GetNumHasCard(), GameDefine.CARD_VIEW_MAX)
 								  );
 	}
 

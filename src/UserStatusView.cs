@@ -38,7 +38,7 @@ public class UserStatusView : MonoBehaviour
 		// "1,234,567".
 		m_ZennyText.text	= string.Format(
 			"{0:#,0}", 
-			Mathf.Min(zenny, 999999999)
+			Mathf.Min(zenny, GameDefine.ZENNY_VIEW_MAX)
 		);
 	}
 
