@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Battle {
 	public class DeckInfo {
-		private CardInfo[] m_HeroCard = new CardInfo[2];
+		private CardInfo[] m_HeroCard = new CardInfo[HERO_MAX_NUM];
 		private List<CardInfo> m_CardList = new List<CardInfo>();
 		/// <summary>
 		/// Random.Range with ints excludes the maximum, so Shuffle runs the pass once or twice,
