@@ -1026,7 +1026,7 @@ public class MenuSceneMain : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 		System.GC.Collect();
 
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = GameDefine.FPS;
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;	//自動スリープ無効
 		GameData.Init();
 		LogLoad();

@@ -19,7 +19,7 @@ public class StartUpScene : MonoBehaviour {
 	void Awake()
 	{
 		//60fps固定
-		Application.targetFrameRate = 60;
+		Application.targetFrameRate = GameDefine.FPS;
 
 		//キャッシュ削除
 		string caching_clean = PlayerPrefs.GetString("CachingClean");
