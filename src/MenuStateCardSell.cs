@@ -188,8 +188,8 @@ public class MenuStateCardSell : MenuStateBase
 				// The payout is added after the binder save. The total is capped at 2,000,000,000,
 				// which still fits in an int (max 2,147,483,647).
 				UserStatusManager.data.money += money;
-				if(UserStatusManager.data.money > 2000000000) {
-					UserStatusManager.data.money = 2000000000;
+				if(UserStatusManager.data.money > GameDefine.ZENNY_MAX) {
+					UserStatusManager.data.money = GameDefine.ZENNY_MAX;
 				}
 				UserStatusManager.Save();
 				UserStatusView.status_update = true;

@@ -217,7 +217,7 @@ internal class UserStatusManager : ParamSaveLoad
         money = long.Parse( money_str );
 
         // Capped at 2,000,000,000 so the int cast below cannot overflow (int max 2,147,483,647).
-        if ( money > 2000000000 ) money = 2000000000;
+        if ( money > GameDefine.ZENNY_MAX ) money = GameDefine.ZENNY_MAX;
 
         data.money							= (int)money;
 
@@ -478,9 +478,9 @@ internal class UserStatusManager : ParamSaveLoad
     {
         long money = data.money;
         money += ( data.jewel * 300 );
-        if ( money > 2000000000 )
+        if ( money > GameDefine.ZENNY_MAX )
         {
-            data.money = 2000000000;
+            data.money = GameDefine.ZENNY_MAX;
         }
         else
         {

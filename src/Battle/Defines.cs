@@ -95,9 +95,9 @@ namespace Battle
                 UserStatusManager.data.money += PREPARE_ORDER_TIME;
                 // Money is capped at 2,000,000,000, below int.MaxValue (2,147,483,647), so one
                 // later addition stays within int range.
-                if (UserStatusManager.data.money > 2000000000)
+                if (UserStatusManager.data.money > GameDefine.ZENNY_MAX)
                 {
-                    UserStatusManager.data.money = 2000000000;
+                    UserStatusManager.data.money = GameDefine.ZENNY_MAX;
                 }
                 UserStatusManager.Save();
 
@@ -137,9 +137,9 @@ namespace Battle
                                 if (reward_data[j].mission_id == mission_data[i].id)
                                 {
                                     UserStatusManager.data.money += reward_data[j].money;
-                                    if (UserStatusManager.data.money > 2000000000)
+                                    if (UserStatusManager.data.money > GameDefine.ZENNY_MAX)
                                     {
-                                        UserStatusManager.data.money = 2000000000;
+                                        UserStatusManager.data.money = GameDefine.ZENNY_MAX;
                                     }
                                     break;
                                 }
