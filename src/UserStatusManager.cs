@@ -477,7 +477,7 @@ internal class UserStatusManager : ParamSaveLoad
     public static void JewelToMoney()
     {
         long money = data.money;
-        money += ( data.jewel * 300 );
+        money += ( data.jewel * GameDefine.JEWEL_MONEY );
         if ( money > GameDefine.ZENNY_MAX )
         {
             data.money = GameDefine.ZENNY_MAX;
