@@ -167,7 +167,7 @@ public class StateChangeButton : MonoBehaviour
 		{
 			// This is the number of draws the current money covers, at 300 per draw. Integer
 			// division rounds down, so 899 gives 2.
-			money = UserStatusManager.data.money / 300;
+			money = UserStatusManager.data.money / GameDefine.NORMAL_GACHA_PRICE;
 		}
 		// The text is capped at two digits. 150 draws shows "99+" on the wider background; 0 or
 		// less hides the badge.
