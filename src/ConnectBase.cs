@@ -16,7 +16,7 @@ public abstract class ConnectBase
 	/// all connections.
 	/// </summary>
 	public static string m_SortingLayer = "Top";
-	public static int m_SortingOrder = 500;
+	public static int m_SortingOrder = GameDefine.SORT_ORDER_SYSTEM;
 
 	/// <summary>
 	/// The callback receives the connection itself and the parsed reply, and it runs after

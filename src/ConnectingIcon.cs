@@ -13,7 +13,7 @@ public class ConnectingIcon : MonoBehaviour
 	/// Shows a single indicator: any existing one is destroyed first. Does nothing while a forced
 	/// display is active, so a later Disp cannot replace it.
 	/// </summary>
-	public static void Disp(int _layer = 0, string _sortingLayer = "Top", int _sortingOrder = 500)
+	public static void Disp(int _layer = 0, string _sortingLayer = "Top", int _sortingOrder = GameDefine.SORT_ORDER_SYSTEM)
 	{
 		if (m_DispForceNow) return;
 
@@ -63,7 +63,7 @@ public class ConnectingIcon : MonoBehaviour
 	}
 
 
-	public static void DispForce(int _layer = 0, string _sortingLayer = "Top", int _sortingOrder = 500)
+	public static void DispForce(int _layer = 0, string _sortingLayer = "Top", int _sortingOrder = GameDefine.SORT_ORDER_SYSTEM)
 	{
 		// Disp runs before the flag is set, otherwise its own forced check would return early.
 		Disp(_layer, _sortingLayer, _sortingOrder);

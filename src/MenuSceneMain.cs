@@ -1150,7 +1150,7 @@ public class MenuSceneMain : MonoBehaviour
 					ins_obj.transform.SetParent(m_MainBoundsPanelTrans, false);
 					var dialog = ins_obj.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");
-					dialog.SetOrderInLayer(500);
+					dialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 					dialog.AddFade();
 					string message = StringTable.Instance.GetText("menu_date_change");
 					dialog.Init(message, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
@@ -1196,7 +1196,7 @@ public class MenuSceneMain : MonoBehaviour
 
 							CanvasDialog dialog = ins_obj.GetComponent<CanvasDialog>();
 							dialog.m_Canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-							dialog.m_Canvas.sortingOrder = 500;
+							dialog.m_Canvas.sortingOrder = GameDefine.SORT_ORDER_SYSTEM;
 							dialog.Init(message, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.MIDIUM);
 							dialog.AddFade(new Color(0,0,0,1));
 							dialog.Open();

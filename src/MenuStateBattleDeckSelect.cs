@@ -233,7 +233,7 @@ public class MenuStateBattleDeckSelect : MenuStateBase
                         dialog_go.transform.SetParent(transform, false);
                         var dialog = dialog_go.GetComponent<CanvasDialog>();
                         dialog.SetSortingLayer("Top");
-                        dialog.SetOrderInLayer(500);
+                        dialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
                         dialog.AddFade();
                         dialog.Init(StringTable.Instance.GetText("menu_tutorial_confirm"), CanvasDialog.BTN_TYPE.YES_NO, CanvasDialog.SIZE_TYPE.MIDIUM);
                         dialog.Open();

@@ -303,7 +303,7 @@ public class MenuStateBattleTop : MenuStateBase
 					dialog_go.transform.SetParent(this.transform, false);
 					CanvasDialog dialog = dialog_go.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");
-					dialog.SetOrderInLayer(500);
+					dialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 					dialog.AddFade();
 					dialog.Init(StringTable.Instance.GetText("menu_tutorial_confirm"),
 						CanvasDialog.BTN_TYPE.YES_NO,
@@ -350,7 +350,7 @@ public class MenuStateBattleTop : MenuStateBase
 					dialog_go.transform.SetParent(this.transform, false);
 					CanvasDialog dialog = dialog_go.GetComponent<CanvasDialog>();
 					dialog.SetSortingLayer("Top");
-					dialog.SetOrderInLayer(500);
+					dialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 					dialog.AddFade();
 					dialog.Init(StringTable.Instance.GetText("menu_english_only"),
 						CanvasDialog.BTN_TYPE.OK,

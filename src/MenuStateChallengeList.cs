@@ -79,7 +79,7 @@ public class MenuStateChallengeList : MenuStateBase
 		m_CanvasDialog.SetSortingLayer("Top");
 		// This shared dialog is reused by the EMPTY phase; the others create and destroy their
 		// own.
-		m_CanvasDialog.SetOrderInLayer(500);
+		m_CanvasDialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 
 		m_UpdateInfoTime = Time.time;
 	}

@@ -38,7 +38,7 @@ internal class MenuStateInit : MenuStateBase
 		dialog_obj.transform.SetParent(this.transform, false);
 		m_CanvasDialog = dialog_obj.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer( "Top" );
-		m_CanvasDialog.SetOrderInLayer( 500 );
+		m_CanvasDialog.SetOrderInLayer( GameDefine.SORT_ORDER_SYSTEM );
 
 		// 最終ログイン時間
 		PlayerPrefs.SetString("login_time",UtilityFunc.GetNowTimeUnix().ToString());

@@ -24,7 +24,7 @@ class MenuStateInitConnect : MenuStateBase {
 		dialog.transform.SetParent(this.transform, false);
 		m_CanvasDialog = dialog.GetComponent<CanvasDialog>();
 		m_CanvasDialog.SetSortingLayer("Top");
-		m_CanvasDialog.SetOrderInLayer(500);
+		m_CanvasDialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 
 		SetPhase(PHASE.CONNECT);
 	}

@@ -615,7 +615,7 @@ namespace Battle
             go.transform.SetParent(m_TopCanvas.transform, false);
 			CanvasDialog canvas_dialog = go.GetComponent<CanvasDialog>();
 			canvas_dialog.SetSortingLayer("Top");
-			canvas_dialog.SetOrderInLayer(500);
+			canvas_dialog.SetOrderInLayer(GameDefine.SORT_ORDER_SYSTEM);
 			canvas_dialog.Init(text, CanvasDialog.BTN_TYPE.OK, CanvasDialog.SIZE_TYPE.LARGE);
 			canvas_dialog.AddFade();
 			canvas_dialog.Open();
