@@ -60,7 +60,7 @@ public class DontDestroyManager : SingletonMonoBehaviour<DontDestroyManager>
 			canvas.worldCamera = Camera.main;
 			canvas.planeDistance = 1000;
 			canvas.sortingLayerName = "Top";
-			canvas.sortingOrder = 300;
+			canvas.sortingOrder = GameDefine.SORT_ORDER_FADE;
 		}
 		
 		if( m_CanvasDialogPrefab == null )

@@ -336,7 +336,7 @@ public class MenuSceneMain : MonoBehaviour
 			m_BgCanvas.gameObject.layer = LayerMask.NameToLayer("MenuBG");
 			m_BgCanvas.renderMode = RenderMode.ScreenSpaceCamera;
 			m_BgCanvas.worldCamera = m_BgCamera;
-			m_BgCanvas.sortingOrder = 100;
+			m_BgCanvas.sortingOrder = GameDefine.MENU_SORT_ORDER_BG_FRAME;
 			m_BgCanvas.planeDistance = -m_BgCamera.transform.position.z;
 			m_BgCanvasTrans = m_BgCanvas.transform;
 		}
@@ -480,7 +480,7 @@ public class MenuSceneMain : MonoBehaviour
 			bg_object.transform.SetParent(rtrans_bg_parent, false);
 			MenuSprite menu_bg_sprite = bg_object.GetComponent<MenuSprite>();
 			menu_bg_sprite.SetSortingLayer(m_MainCanvas.sortingLayerName);
-			menu_bg_sprite.SetSortingOrder(-50);
+			menu_bg_sprite.SetSortingOrder(GameDefine.MENU_SORT_ORDER_BG);
 			menu_bg_sprite.ChangeAnime(m_BgAnimation, true);
 		}
 	}
