@@ -190,6 +190,6 @@ class MenuStateNameEdit : MenuStateBase {
     private void EndEditNameText(string text)
     {
         // Cuts the text to 8 on leaving the field; the text can be longer while it is being typed.
-        m_IdEventTextChanged.GetInputField().text = UtilityFunc.StringRoundDown(text, 8);
+        m_IdEventTextChanged.GetInputField().text = UtilityFunc.StringRoundDown(text, GameDefine.PLAYER_NAME_LENGTH_MAX);
     }
 }
