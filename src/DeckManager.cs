@@ -775,7 +775,7 @@ internal class DeckManager : ParamSaveLoad {
     }
     public static int DeckMaxNum(){
         // There are 5 base slots plus the added slots. For example, 2 added slots give 7.
-        return 5 + DigitalItemDeckSlotManager.GetAddDeckSlot();
+        return GameDefine.DECK_NUM_MAX + DigitalItemDeckSlotManager.GetAddDeckSlot();
     }
     //デッキスロット増加
     public static void AddDeck(){

@@ -344,11 +344,11 @@ public class MenuStateCardDeckList : MenuStateBase
 		// base deck count is under 5. With 6 decks and 2 item slots the base is 4, so the tab just
 		// past the last one means "add deck". This must stay the same test UpdateTabView uses to
 		// append the add tab.
-		bool t_NewAdd = t_DeckMaxNum < 5 && id == m_DeckTabList.GetTabNum();
+		bool t_NewAdd = t_DeckMaxNum < GameDefine.DECK_NUM_MAX && id == m_DeckTabList.GetTabNum();
 
 		// Both conditions can never be true together because t_NewAdd already requires
 		// t_DeckMaxNum < 5, so this branch is never entered.
-		if (t_NewAdd && t_DeckMaxNum >= 5) {
+		if (t_NewAdd && t_DeckMaxNum >= GameDefine.DECK_NUM_MAX) {
 			Debug.LogError("Failed OnPointerClickDeckTab !!!!! id:" + id + " tab_num:" + m_DeckTabList.GetTabNum() + " deck_num:" + m_DeckNum + " limited_deck_num:" + m_LimitedDeckNum);
 			return;
 			
@@ -1047,7 +1047,7 @@ public class MenuStateCardDeckList : MenuStateBase
 		}
 		
 		// デッキ追加を行うことが出来るかの確認　デッキの最大数-デッキ拡張アイテムでデッキが増えている場合(デッキの最大数が５デッキ以下なら row_countは変動しないはず)
-		if (m_DeckNum - DigitalItemDeckSlotManager.GetAddDeckSlot() < 5) {
+		if (m_DeckNum - DigitalItemDeckSlotManager.GetAddDeckSlot() < GameDefine.DECK_NUM_MAX) {
 			// 「追加」タブ
 			t_TabName.Add(t_StrTable.GetText("menu_card_list_tab_name_add"));
 		}	
