@@ -635,7 +635,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 
 		// The clone is scaled to 1.2x to show it has been picked up. A successful drop into the
 		// bag scales it back to 1.
-		LeanTween.scale(m_DragCardRoot, Vector3.one * 1.2f, 0.1f).setEase(LeanTweenType.easeOutExpo);
+		LeanTween.scale(m_DragCardRoot, Vector3.one * GameDefine.TOUCH_SCALE, 0.1f).setEase(LeanTweenType.easeOutExpo);
 
 		m_CanvasFollowInput = m_DragCardRoot.AddComponent<CanvasFollowInput>();
 		m_CanvasFollowInput.m_MyRect = drag_rect;

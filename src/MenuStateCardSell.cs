@@ -559,7 +559,7 @@ public class MenuStateCardSell : MenuStateBase
 		// The pivot and anchors are centred so that the follow offset and the scale tween act
 		// around the card's middle.
 		card_rect.pivot = card_rect.anchorMin = card_rect.anchorMax = Vector2.one * 0.5f;
-		LeanTween.scale(m_DragCardRoot, Vector3.one * 1.2f, 0.1f).setEase(LeanTweenType.easeOutExpo);
+		LeanTween.scale(m_DragCardRoot, Vector3.one * GameDefine.TOUCH_SCALE, 0.1f).setEase(LeanTweenType.easeOutExpo);
 		m_CanvasFollowInput = m_DragCardRoot.AddComponent<CanvasFollowInput>();
 		m_CanvasFollowInput.m_MyRect = card_rect;
 		m_CanvasFollowInput.m_ViewCanvas = m_ParentScene.m_MainCanvas;

@@ -344,7 +344,7 @@ internal class MenuStateFriendCardRentalSetting : MenuStateBase
 		RectTransform rectTransform = m_DragCardRoot.GetComponent<RectTransform>();
 		rectTransform.pivot = rectTransform.anchorMin = rectTransform.anchorMax = Vector2.one * 0.5F;
 
-		LeanTween.scale(m_DragCardRoot, Vector3.one * 1.2F, 0.1F).setEase(LeanTweenType.easeOutExpo);
+		LeanTween.scale(m_DragCardRoot, Vector3.one * GameDefine.TOUCH_SCALE, 0.1F).setEase(LeanTweenType.easeOutExpo);
 
 		m_CanvasFollowInput = m_DragCardRoot.AddComponent<CanvasFollowInput>();
 		m_CanvasFollowInput.m_MyRect = rectTransform;
