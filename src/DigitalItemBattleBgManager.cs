@@ -230,7 +230,7 @@ internal class DigitalItemBattleBgManager : ParamSaveLoad
 	/// </summary>
 	public static bool Save(ref List<T_digital_item_data> _data)
 	{
-		var tmplist = DigitalItemSave.GetSaveData(16, _data);
+		var tmplist = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_BG, _data);
 		//ファイルセーブ
 		if (!Save<List<T_digital_item_data_save> >(FILE_NAME, tmplist))
 		{

@@ -175,7 +175,7 @@ class DigitalItemBattleEffectManager : ParamSaveLoad
     {
         // 8 is the most battle effects this file can hold. Items beyond that are left out of the
         // saved file.
-        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(8, _data);
+        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_EFFECT, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
             Debug.Log("Failded Save " + FILE_NAME);
@@ -370,7 +370,7 @@ class DigitalItemCardSleeveManager : ParamSaveLoad
     static public bool Save(ref List<T_digital_item_data> _data)
     {
         // 21 is the most card sleeves this file can hold.
-        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(21, _data);
+        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_SLEEVE, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
             Debug.Log("Failded Save " + FILE_NAME);
@@ -564,7 +564,7 @@ class DigitalItemDeckSlotManager : ParamSaveLoad
     {
         // 3 is the most extra deck slots this file can hold. GetAddDeckSlot counts owned entries
         // from the same list.
-        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(3, _data);
+        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_DECK, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
             Debug.Log("Failded Save " + FILE_NAME);
@@ -734,7 +734,7 @@ class DigitalItemMatchingMessageManager : ParamSaveLoad
     static public bool Save(ref List<T_digital_item_data> _data)
     {
         // 39 is the most matching messages this file can hold.
-        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(39, _data);
+        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_MESSAGE, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
             Debug.Log("Failded Save " + FILE_NAME);
@@ -909,7 +909,7 @@ class DigitalItemMenuCharManager : ParamSaveLoad
     static public bool Save(ref List<T_digital_item_data> _data)
     {
         // 114 is the most menu characters this file can hold.
-        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(114, _data);
+        List<T_digital_item_data_save> send_data = DigitalItemSave.GetSaveData(GameDefine.DEGIITEM_MAX_ICON, _data);
         if (!ParamSaveLoad.Save(FILE_NAME, send_data))
         {
             Debug.Log("Failded Save " + FILE_NAME);
