@@ -70,7 +70,7 @@ internal class UserCardDataManager: ParamSaveLoad
     /// <summary>
     /// Each file holds 6000 slots, so the files hold 3 * 6000 = 18000 cards at most.
     /// </summary>
-    private static int								FILE_NUM						= 3;
+    private static int								FILE_NUM						= GameDefine.CARD_BLOCK_NUM;
 	private static readonly string					INFO_FILE_NAME					= "CardBinderDataInfo";
 	private static readonly string					FILE_NAME						= "CardBinderData";
 
@@ -264,7 +264,7 @@ internal class UserCardDataManager: ParamSaveLoad
             List<T_card_binder_data> card_data = GetLoadData( data_save );
             data.AddRange( card_data );
              
-            pos -= 6000;
+            pos -= GameDefine.CARD_HAS_BLOCK_MAX;
             if ( pos <= 0 )
             {
                 break;
@@ -305,8 +305,8 @@ internal class UserCardDataManager: ParamSaveLoad
         {
             // Every file is written as a full 6000-slot array, and the unused slots keep their '/'
             // fill.
-            T_card_binder_data_save[] save_data = new T_card_binder_data_save[6000];
-            for ( int j = 0; j < 6000; j++ )
+            T_card_binder_data_save[] save_data = new T_card_binder_data_save[GameDefine.CARD_HAS_BLOCK_MAX];
+            for ( int j = 0; j < GameDefine.CARD_HAS_BLOCK_MAX; j++ )
             {
                 save_data[j] = new T_card_binder_data_save();
             }
@@ -314,10 +314,10 @@ internal class UserCardDataManager: ParamSaveLoad
             int s_num = 0;
             // Takes a full 6000 only while more than 6000 remain. Exactly 6000 puts everything in
             // this file and ends the loop.
-            if ( ( num - 6000 ) > 0 )
+            if ( ( num - GameDefine.CARD_HAS_BLOCK_MAX ) > 0 )
             {
-                num -= 6000;
-                s_num = 6000;
+                num -= GameDefine.CARD_HAS_BLOCK_MAX;
+                s_num = GameDefine.CARD_HAS_BLOCK_MAX;
             }
             else
             {
@@ -367,8 +367,8 @@ internal class UserCardDataManager: ParamSaveLoad
 
         for ( int i = 0; i < FILE_NUM; i++ )
         {
-            T_card_binder_data_save[] save_data = new T_card_binder_data_save[6000];
-            for ( int j = 0; j < 6000; j++ )
+            T_card_binder_data_save[] save_data = new T_card_binder_data_save[GameDefine.CARD_HAS_BLOCK_MAX];
+            for ( int j = 0; j < GameDefine.CARD_HAS_BLOCK_MAX; j++ )
             {
                 save_data[j] = new T_card_binder_data_save();
             }
@@ -378,10 +378,10 @@ internal class UserCardDataManager: ParamSaveLoad
             {
                 s_num = 0;
             }
-            else if ( ( num - 6000 ) > 0 )
+            else if ( ( num - GameDefine.CARD_HAS_BLOCK_MAX ) > 0 )
             {
-                num -= 6000;
-                s_num = 6000;
+                num -= GameDefine.CARD_HAS_BLOCK_MAX;
+                s_num = GameDefine.CARD_HAS_BLOCK_MAX;
             }
             else
             {
@@ -466,8 +466,8 @@ internal class UserCardDataManager: ParamSaveLoad
     /// </summary>
     private static T_card_binder_data_save[]      GetSaveData( List<T_card_binder_data> data_list )
     {
-        T_card_binder_data_save[] save_data = new T_card_binder_data_save[6000];
-        for ( int i = 0; i < 6000; i++ )
+        T_card_binder_data_save[] save_data = new T_card_binder_data_save[GameDefine.CARD_HAS_BLOCK_MAX];
+        for ( int i = 0; i < GameDefine.CARD_HAS_BLOCK_MAX; i++ )
         {
             save_data[i] = new T_card_binder_data_save();
         }
