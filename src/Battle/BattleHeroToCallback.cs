@@ -83,7 +83,7 @@ namespace Battle
 					{
 						if( !Field.Instance.m_FieldUI.IsFadeActive() ) { Field.Instance.m_FieldUI.FadeIn(); }
 						Field.Instance.m_FieldUI.SetConfirmWindowActive( true );
-						Field.Instance.m_FieldUI.SetConfirmWindowPos( 190 );
+						Field.Instance.m_FieldUI.SetConfirmWindowPos( Defines.CONFRIM_WIN_UP_Y );
 						Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 						if( !m_EnableSkip )

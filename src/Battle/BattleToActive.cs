@@ -82,7 +82,7 @@ namespace Battle
 					if( m_IsPlay )
 					{
 						Field.Instance.m_FieldUI.SetConfirmWindowActive( true );
-						Field.Instance.m_FieldUI.SetConfirmWindowPos( 190 );
+						Field.Instance.m_FieldUI.SetConfirmWindowPos( Defines.CONFRIM_WIN_UP_Y );
 						Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText("Battle_Confirm_Select_Active"));
 						Field.Instance.m_FieldUI.SetNextButtonType( FieldUI.NEXT_TYPE.DECIDE );
 						// Without skip, the decide button starts invalid and is only enabled once

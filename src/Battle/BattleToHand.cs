@@ -86,7 +86,7 @@ namespace Battle
 				{
 					// 確認ウィンドウを表示
 					Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-					Field.Instance.m_FieldUI.SetConfirmWindowPos(190f);
+					Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);
 					Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_ToHand"));
 
 					// OKボタン表示

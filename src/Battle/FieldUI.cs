@@ -1807,7 +1807,7 @@ namespace Battle
 					m_ConfirmDialog.SetActive(false);
 					// The position goes back to y = 190 after every close, so a position set with
 					// SetConfirmWindowPos lasts for one opening only.
-					SetConfirmWindowPos(190.0f);//位置初期化
+					SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);//位置初期化
 
 					if(comp_func != null){ comp_func(); }
 				});

@@ -1062,8 +1062,8 @@ namespace Battle
 
 						Field.Instance.m_FieldUI.FadeIn(0.4f);
 						Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText( "Battle_Union_Confirm" ) );
-						Field.Instance.m_FieldUI.SetConfirmButtonBluePos( -170 );
-						Field.Instance.m_FieldUI.SetConfirmButtonRedPos( -170 );
+						Field.Instance.m_FieldUI.SetConfirmButtonBluePos( Defines.CONFRIM_BUTTON_DOWN_Y );
+						Field.Instance.m_FieldUI.SetConfirmButtonRedPos( Defines.CONFRIM_BUTTON_DOWN_Y );
 						Field.Instance.m_FieldUI.SetConfirmWindowActive( true, null );
 						Field.Instance.m_FieldUI.SetConfirmButtonActive( true );
 						// The red button cancels: the card goes back to normal and the flow ends
@@ -1155,8 +1155,8 @@ namespace Battle
 				{
 					// The buttons are moved back to -40 only after the window has closed, which
 					// undoes the -170 set for this dialog.
-					Field.Instance.m_FieldUI.SetConfirmButtonBluePos( -40 );
-					Field.Instance.m_FieldUI.SetConfirmButtonRedPos( -40 );
+					Field.Instance.m_FieldUI.SetConfirmButtonBluePos( Defines.CONFRIM_BUTTON_UP_Y );
+					Field.Instance.m_FieldUI.SetConfirmButtonRedPos( Defines.CONFRIM_BUTTON_UP_Y );
 				} );
 				Field.Instance.m_FieldUI.SetConfirmButtonActive( false );
 			}

@@ -400,7 +400,7 @@ namespace Battle
 				Field.Instance.m_FieldUI.SetConfirmText(m_ConfirmText);
 				// The window goes to 190 when the playing player owns the zone being picked from,
 				// and to -90 otherwise.
-				Field.Instance.m_FieldUI.SetConfirmWindowPos(state_info.PlayPlayerID == m_CurrentPlayer.Info.ID ? 190f : -90f);
+				Field.Instance.m_FieldUI.SetConfirmWindowPos(state_info.PlayPlayerID == m_CurrentPlayer.Info.ID ? Defines.CONFRIM_WIN_UP_Y : Defines.CONFRIM_WIN_DOWN_Y);
 				Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
 				// EXTRA_IGNORE is set only for moves to CHARACTER or BULLET. Otherwise the list
 				// keeps whatever type it was last given, or the type set by TypeClear.

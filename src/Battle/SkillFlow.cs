@@ -239,7 +239,7 @@ namespace Battle
                         });
                         Field.Instance.m_FieldUI.FadeIn(0.4f);
                         Field.Instance.m_FieldUI.SetSkillConfirmActive(true, m_Button1, m_Button2, true);
-                        Field.Instance.m_FieldUI.SetConfirmWindowPos(190);
+                        Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);
                         Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Skill"));
                         Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
                         m_SelectPlayer = player;

@@ -87,7 +87,7 @@ namespace Battle
 					if (this.m_IsPlay)
 					{
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-						Field.Instance.m_FieldUI.SetConfirmWindowPos(-90f);
+						Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
 
 						string txt = StringTable.Instance.GetText("Battle_Confirm_Select_Break");
 						if (this.m_TotalCost != -1)

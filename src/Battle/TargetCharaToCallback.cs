@@ -79,7 +79,7 @@ namespace Battle
 							Field.Instance.m_FieldUI.FadeIn(0.4f);
 						}
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-						Field.Instance.m_FieldUI.SetConfirmWindowPos(-90.0f);
+						Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
 						Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
 						if (m_EnableSkip == false) {

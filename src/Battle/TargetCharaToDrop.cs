@@ -86,7 +86,7 @@ namespace Battle
 					if (this.m_IsPlay)
 					{
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-						Field.Instance.m_FieldUI.SetConfirmWindowPos(-90f);
+						Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
 						Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Drop"));
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);
 						// With skip off, confirm stays disabled until the maximum number of cards

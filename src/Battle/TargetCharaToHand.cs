@@ -63,7 +63,7 @@ namespace Battle
 			case STATE.SELECT_HAND_IN:
 				if (m_IsPlay) {
 					Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-					Field.Instance.m_FieldUI.SetConfirmWindowPos(-90f);
+					Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
 					Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_ToHand"));
 
 					Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);

@@ -240,8 +240,8 @@ namespace Battle
 						Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText( "Battle_Upgrade_Confirm" ) );
 						// Both buttons are moved to -170 while the dialog shows; WindowClose puts
 						// them back at -40.
-						Field.Instance.m_FieldUI.SetConfirmButtonBluePos( -170f );
-						Field.Instance.m_FieldUI.SetConfirmButtonRedPos( -170f );
+						Field.Instance.m_FieldUI.SetConfirmButtonBluePos( Defines.CONFRIM_BUTTON_DOWN_Y );
+						Field.Instance.m_FieldUI.SetConfirmButtonRedPos( Defines.CONFRIM_BUTTON_DOWN_Y );
 						Field.Instance.m_FieldUI.SetConfirmWindowActive( true );
 						Field.Instance.m_FieldUI.SetConfirmButtonActive( true );
 						Field.Instance.m_FieldUI.SetConfirmButtonRedCallBack( ()=>
@@ -337,8 +337,8 @@ namespace Battle
 				// The buttons are moved back only when the window-close callback fires.
 				Field.Instance.m_FieldUI.SetConfirmWindowActive( false, ()=>
                 {
-					Field.Instance.m_FieldUI.SetConfirmButtonBluePos( -40f );
-					Field.Instance.m_FieldUI.SetConfirmButtonRedPos( -40f );
+					Field.Instance.m_FieldUI.SetConfirmButtonBluePos( Defines.CONFRIM_BUTTON_UP_Y );
+					Field.Instance.m_FieldUI.SetConfirmButtonRedPos( Defines.CONFRIM_BUTTON_UP_Y );
 				} );
 				Field.Instance.m_FieldUI.SetConfirmButtonActive( false );
 			}

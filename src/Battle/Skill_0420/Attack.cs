@@ -200,7 +200,7 @@ namespace Battle.Skill_0420
                         Field.Instance.m_FieldUI.FadeIn(0.4f);
                         Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
                         Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-                        Field.Instance.m_FieldUI.SetConfirmWindowPos(-90);
+                        Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
                         // Setting DECIDE and then INVALID leaves the button disabled until a valid
                         // target is chosen.
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);

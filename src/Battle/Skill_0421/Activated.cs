@@ -229,7 +229,7 @@ namespace Battle.Skill_0421
 
                         Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
                         Field.Instance.m_FieldUI.SetConfirmWindowActive(true, null);
-                        Field.Instance.m_FieldUI.SetConfirmWindowPos(-90.0f);
+                        Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE, false);
                         // Starts with the confirm button invalid until a target is picked.
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID, false);

@@ -269,7 +269,7 @@ namespace Battle
                         Field.Instance.m_FieldUI.FadeIn(0.4f);
                         Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));          //確認テキストセット
                         Field.Instance.m_FieldUI.SetConfirmWindowActive(true);                    //確認ウインドウの表示
-                        Field.Instance.m_FieldUI.SetConfirmWindowPos(-90.0f);
+                        Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_DOWN_Y);
                         Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.DECIDE);        //決定ボタンに設定
                         // Overrides the DECIDE just set so the button stays disabled until a
                         // target is chosen.

@@ -470,7 +470,7 @@ namespace Battle.Skill_0666
                     });
 
                     Field.Instance.m_FieldUI.SetSkillEffectConfirmActive(true, FONT_SIZE, FONT_LINE_SPACING);
-                    Field.Instance.m_FieldUI.SetConfirmWindowPos(190.0f);
+                    Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);
 
                     Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Skill")); // 「発効する効果を選択してください。」
                     Field.Instance.m_FieldUI.SetConfirmWindowActive(true);

@@ -282,7 +282,7 @@ namespace Battle.Skill_NA_0164
 							Field.Instance.m_FieldUI.FadeIn();
 						}
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-						Field.Instance.m_FieldUI.SetConfirmWindowPos(190f);
+						Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);
 						Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID);
 						PlayerCardSetLayer(current_player, "BattleTop");
@@ -464,7 +464,7 @@ namespace Battle.Skill_NA_0164
 					{
 						Field.Instance.m_FieldUI.FadeIn();
 						Field.Instance.m_FieldUI.SetConfirmWindowActive(true);
-						Field.Instance.m_FieldUI.SetConfirmWindowPos(190f);
+						Field.Instance.m_FieldUI.SetConfirmWindowPos(Defines.CONFRIM_WIN_UP_Y);
 						Field.Instance.m_FieldUI.SetConfirmText(StringTable.Instance.GetText("Battle_Confirm_Select_Target"));
 						Field.Instance.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID);
 						PlayerCardSetLayer(target_player, "BattleTop", true);

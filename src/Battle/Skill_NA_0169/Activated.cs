@@ -254,7 +254,7 @@ namespace Battle.Skill_NA_0169
 
 				// フォント変更.
 				Field.Instance.m_FieldUI.SetSkillEffectConfirmActive( true, FONT_SIZE, FONT_LINE_SPACING );
-				Field.Instance.m_FieldUI.SetConfirmWindowPos( 190 );
+				Field.Instance.m_FieldUI.SetConfirmWindowPos( Defines.CONFRIM_WIN_UP_Y );
 				Field.Instance.m_FieldUI.SetConfirmText( StringTable.Instance.GetText( "Battle_Skill_0169_AddSkillText" ) );	// 追加効果を選択してください.
 				Field.Instance.m_FieldUI.SetConfirmWindowActive( true );
 
