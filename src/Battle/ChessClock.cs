@@ -28,8 +28,8 @@ namespace Battle
 		{
 			for( int cnt=0; cnt < m_PlayerTimer.Length; ++cnt ) 
 			{
-				m_PlayerTimer[cnt] = 140.0f;
-				m_PlayerTimeMax[cnt] = 140.0f;
+				m_PlayerTimer[cnt] = Defines.TURN_ALLOTTED_TIME;
+				m_PlayerTimeMax[cnt] = Defines.TURN_ALLOTTED_TIME;
 			}
 			m_IsStop = true;
 		}
@@ -57,8 +57,8 @@ namespace Battle
 		{
 			if(!m_IsLimitless)
 			{
-				m_PlayerTimer[(int)type] = 140.0f;
-				m_PlayerTimeMax[(int)type] = 140.0f;
+				m_PlayerTimer[(int)type] = Defines.TURN_ALLOTTED_TIME;
+				m_PlayerTimeMax[(int)type] = Defines.TURN_ALLOTTED_TIME;
 			}
 		}
 
