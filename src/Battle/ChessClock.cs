@@ -43,8 +43,8 @@ namespace Battle
 			m_IsLimitless = true;
 			for( int cnt=0; cnt < m_PlayerTimer.Length; ++cnt ) 
 			{
-				m_PlayerTimer[cnt] = 999.0f;
-				m_PlayerTimeMax[cnt] = 999.0f;
+				m_PlayerTimer[cnt] = Defines.LIMITLESS_TIME;
+				m_PlayerTimeMax[cnt] = Defines.LIMITLESS_TIME;
 			}
 		}
 
