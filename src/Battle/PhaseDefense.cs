@@ -168,7 +168,7 @@ namespace Battle
 			m_FieldUI.ChangePlayerView( true );
 
 			ChessClock.Instance.StopTime();
-			ChessClock.Instance.SetTime( m_TargetPlayerType, 60.0f );
+			ChessClock.Instance.SetTime( m_TargetPlayerType, Defines.DEFENSE_ALLOTTED_TIME );
 
 			// テロップ設定
 			if( is_play_player ) SetTelopText( StringTable.Instance.GetText( "Phase_enemy_00" ) );
@@ -1112,7 +1112,7 @@ namespace Battle
 
 			// The defender's clock is reset to 60 seconds, then the turn goes back to the attacker
 			// with the clock stopped.
-			ChessClock.Instance.SetTime( m_TargetPlayerType, 60.0f );
+			ChessClock.Instance.SetTime( m_TargetPlayerType, Defines.DEFENSE_ALLOTTED_TIME );
 			ChessClock.Instance.CountStart( m_CurrentPlayerType );
 			ChessClock.Instance.StopTime();
 

@@ -71,7 +71,7 @@ namespace Battle
                 // Gives the player whose turn just ended a 60-second clock and resets the
                 // opponent's, then returns true so the phase machine moves to START.
                 case STATE.END:
-                    SingletonMonoBehaviour<ChessClock>.Instance.SetTime(m_CurrentPlayerType, 60f);
+                    SingletonMonoBehaviour<ChessClock>.Instance.SetTime(m_CurrentPlayerType, Defines.DEFENSE_ALLOTTED_TIME);
                     SingletonMonoBehaviour<ChessClock>.Instance.ResetTime(m_TargetPlayerType);
                     result = true;
                     break;

@@ -789,7 +789,7 @@ namespace Battle
                         // player gets 60 seconds for the match.
                         SingletonMonoBehaviour<ChessClock>.Instance.SetAllCount(false);
                         SingletonMonoBehaviour<ChessClock>.Instance.ResetTime(this.m_CurrentPlayerType);
-                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_TargetPlayerType, 60f);
+                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_TargetPlayerType, Defines.DEFENSE_ALLOTTED_TIME);
                         // Returning true ends the phase, and End() then chooses the next phase.
                         result = true;
                         break;

@@ -1099,7 +1099,7 @@ namespace Battle
 			m_QuakeParam.Reset();
 			UtilityFunc.SetLayerRecursively( Field.Instance.m_OldBulletArea, LayerMask.NameToLayer( "Default" ) );
 			// The turn passes to the target player with a fresh 60-second clock.
-			SingletonMonoBehaviour<ChessClock>.Instance.SetTime(m_TargetPlayerType, 60.0f);
+			SingletonMonoBehaviour<ChessClock>.Instance.SetTime(m_TargetPlayerType, Defines.DEFENSE_ALLOTTED_TIME);
 			// Predicted life at or below zero ends the game whatever next phase was set.
 			return m_TargetLife <= 0 ? StateInfo.PHASE.JUDGE : m_NextPhase;
 		}
