@@ -285,8 +285,8 @@ namespace Battle
                         }
                         // Each side gets 30 seconds on the chess clock for the mulligan decision.
                         // END later gives the second player 60 seconds.
-                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_CurrentPlayerType, 30f);
-                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_TargetPlayerType, 30f);
+                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_CurrentPlayerType, Defines.PREPARE_ALLOTTED_TIME);
+                        SingletonMonoBehaviour<ChessClock>.Instance.SetTime(this.m_TargetPlayerType, Defines.PREPARE_ALLOTTED_TIME);
                         DSM.Play("SE", "17_cardshuffle2");
                         this.m_CurrentPlayer.Deck.Shuffle();
                         this.m_TargetPlayer.Deck.Shuffle();
