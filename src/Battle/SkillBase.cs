@@ -1394,7 +1394,7 @@ namespace Battle
         {
             // The base response time is 30. Five more are added only after cooperation, and only
             // when current_player holds the play right.
-            int at_time = 30;
+            int at_time = Defines.OPPONENT_ALLOTTED_TIME;
             // This uses the StateInfo field stored by BaseIsExecute, so BaseIsExecute must have
             // run before this method.
             if (is_coop_after && IsActiveTurnPlayer(StateInfo, current_player))
