@@ -641,14 +641,14 @@ namespace Battle
 
 					// A 10-pixel drift restarts the press timer. A press therefore has to stay
 					// within 10 pixels for more than 0.4 seconds to open the detail.
-					if( dist >= 10 )
+					if( dist >= Defines.DETAIL_TOUCH_MOVE )
 					{
 						m_TouchStart	= touch_info.pos;
 						m_TouchTime		= Time.time;
 					}
 					else
 					{
-						if( Time.time - m_TouchTime > 0.4f )
+						if( Time.time - m_TouchTime > Defines.DETAIL_TOUCH_TIME )
 						{
 							Card info_card = GetTouchCard( touch_info.pos );
 
