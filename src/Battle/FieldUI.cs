@@ -1722,7 +1722,7 @@ namespace Battle
 			
 			// The common fade stops at 0.7 alpha, so the field stays faintly visible behind
 			// dialogs.
-			LeanTween.value( m_FadePanelCommon.gameObject, 0.0f, 0.7f, time ).setOnUpdate( SetFadeAlpha );
+			LeanTween.value( m_FadePanelCommon.gameObject, 0.0f, Defines.FADE_ALPHA, time ).setOnUpdate( SetFadeAlpha );
 		}
 		
 		/// ////////////////////////////////////////////////////////////////////////

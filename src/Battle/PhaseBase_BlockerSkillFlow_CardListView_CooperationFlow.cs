@@ -942,7 +942,7 @@ namespace Battle
 					m_Card.SetRotateTween( m_Card.GetPositionRotate( tmpCardInfo ), 0.6f );
 
 					m_Card.SetScaleTween( m_Card.GetPositionScale( tmpCardInfo ), 0.6f );
-					LeanTween.value( m_Card.gameObject, 0.7f, 0.0f, 0.4f ).setOnUpdate(
+					LeanTween.value( m_Card.gameObject, Defines.FADE_ALPHA, 0.0f, 0.4f ).setOnUpdate(
 						Field.Instance.m_FieldUI.SetFadeAlpha ).setOnComplete( () =>
 					{
 						Field.Instance.m_FieldUI.SetFadeActive( false );

@@ -120,7 +120,7 @@ namespace Battle
                     Field.Instance.m_FieldUI.SetFadeAlpha(0);
                     // The fade overlay goes from alpha 0 to 0.7 over 0.4 s. The tween is bound to
                     // the card object.
-                    LeanTween.value(m_Card.gameObject, 0, 0.7f, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
+                    LeanTween.value(m_Card.gameObject, 0, Defines.FADE_ALPHA, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
 
                     m_CardRotY = 0;
                     m_DefState = EVERT.WAIT;
@@ -327,7 +327,7 @@ namespace Battle
                 Field.Instance.m_FieldUI.SetFadeActive(true);
                 Field.Instance.m_FieldUI.SetFadeColor(new Color(0.01171875f, 0.0390625f, 0.14453125f, 0));
                 Field.Instance.m_FieldUI.SetFadeAlpha(0);
-                LeanTween.value(m_Card.gameObject, 0, 0.7f, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
+                LeanTween.value(m_Card.gameObject, 0, Defines.FADE_ALPHA, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
 
                 m_CardRotY = 0;
                 m_State = EVOLUTION.WAIT;

@@ -175,7 +175,7 @@ public partial class PhaseBase {
                     m_Card.SetScaleTween(m_Card.GetPositionScale(card_info), 0.6f, 0.0f);
 
                     //Fade後始末
-                    LeanTween.value(m_Card.gameObject, 0.7f, 0.0f, 0.4f).
+                    LeanTween.value(m_Card.gameObject, Defines.FADE_ALPHA, 0.0f, 0.4f).
                    setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha).
                    setOnComplete(() =>
                    {

@@ -266,7 +266,7 @@ namespace Battle
                         if (!this.m_OrderAnim.IsAnimPlaying())
                         {
                             this.m_OrderAnim.gameObject.SetActive(false);
-                            LeanTween.value(this.m_Root, 0.7f, 0f, 0.2f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha)).setOnComplete(delegate
+                            LeanTween.value(this.m_Root, Defines.FADE_ALPHA, 0f, 0.2f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha)).setOnComplete(delegate
                             {
                                 this.m_State = PhasePrepare.STATE.DECK;
                                 this.m_FieldUI.SetFadeActive(false);
@@ -372,7 +372,7 @@ namespace Battle
                         // order fade.
                         this.m_FieldUI.SetFadeActive(true);
                         this.m_FieldUI.SetFadeAlpha(0f);
-                        LeanTween.value(this.m_Root, 0f, 0.7f, 0.4f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha));
+                        LeanTween.value(this.m_Root, 0f, Defines.FADE_ALPHA, 0.4f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha));
                         int playRestNum = this.m_PlayPlayer.Deck.GetRestNum(false);
                         // Draw adds cards to HandCard. The loop reads the resulting Count, so a
                         // deck with fewer cards yields a smaller hand.
@@ -607,7 +607,7 @@ namespace Battle
                             Field.Instance.m_SelectFrame[j].transform.SetParent(this.m_Root.transform, false);
                             Field.Instance.m_SelectFrame[j].gameObject.SetActive(false);
                         }
-                        LeanTween.value(this.m_Root, 0.7f, 0f, 0.2f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha)).setOnComplete(delegate
+                        LeanTween.value(this.m_Root, Defines.FADE_ALPHA, 0f, 0.2f).setOnUpdate(new System.Action<float>(this.m_FieldUI.SetFadeAlpha)).setOnComplete(delegate
                         {
                             this.m_FieldUI.SetFadeActive(false);
                         });

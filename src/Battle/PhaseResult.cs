@@ -272,11 +272,11 @@ namespace Battle
 							break;
 						}
 					}
-					LeanTween.value(m_Root, 0.0f, 0.7f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha);
+					LeanTween.value(m_Root, 0.0f, Defines.FADE_ALPHA, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha);
 					break;
 
 				default:
-					LeanTween.value(m_Root, 0.0f, 0.7f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha);
+					LeanTween.value(m_Root, 0.0f, Defines.FADE_ALPHA, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha);
 					break;
 			}
 
@@ -498,7 +498,7 @@ namespace Battle
 			case STATE.POWER_END_SKILL:
 				if( m_SkillFlow.CheckSkill( m_StateInfo, m_CurrentPlayer, m_TargetPlayer ) )
 				{
-					float start_alpha	= 0.7f;
+					float start_alpha	= Defines.FADE_ALPHA;
 					float end_alpha		= 0.0f;
 					float time			= 0.4f;
 					if (Setting.Instance.m_EffectID[(int)m_CurrentPlayerType] == "6")
@@ -556,7 +556,7 @@ namespace Battle
 					}
 
 					float start_alpha	= 0.0f;
-					float end_alpha		= 0.7f;
+					float end_alpha		= Defines.FADE_ALPHA;
 					float time			= 0.4f;
 					m_FieldUI.SetBattleFadeActive( true );
 					m_FieldUI.SetBattleFadeAlpha( start_alpha );
@@ -691,11 +691,11 @@ namespace Battle
 							break;
 						}
 					}
-					LeanTween.value(m_Root, 0.7f, 0.0f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha).setOnComplete(() => { m_FieldUI.SetBattleFadeActive(false); });
+					LeanTween.value(m_Root, Defines.FADE_ALPHA, 0.0f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha).setOnComplete(() => { m_FieldUI.SetBattleFadeActive(false); });
 					break;
 
 				default:
-					LeanTween.value(m_Root, 0.7f, 0.0f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha).setOnComplete(() => { m_FieldUI.SetBattleFadeActive(false); });
+					LeanTween.value(m_Root, Defines.FADE_ALPHA, 0.0f, 0.4f).setOnUpdate(m_FieldUI.SetBattleFadeAlpha).setOnComplete(() => { m_FieldUI.SetBattleFadeActive(false); });
 					break;
 				}
 

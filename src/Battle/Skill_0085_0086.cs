@@ -156,7 +156,7 @@ namespace Battle
 						Field.Instance.m_FieldUI.SetFadeActive(true);
 						
 						Field.Instance.m_FieldUI.SetFadeAlpha(0f);
-						LeanTween.value(this.Card.gameObject, 0 , 0.7f, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
+						LeanTween.value(this.Card.gameObject, 0 , Defines.FADE_ALPHA, 0.4f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha);
 					
 						if ( !current_player.HeroCard.IsState(CardInfo.STATE.REST)
 						 && CardTable.IsContainChar(current_player.HeroCard.CharaID, TARGET_CHARA_ID)
@@ -313,7 +313,7 @@ namespace Battle
 
 						// Fade back after 0.5s, then return the matching cards to the Default
 						// layer and drop the frame.
-						LeanTween.value(this.Card.gameObject, 0.7f , 0f, 0.2f).setDelay(0.5f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha).setOnComplete(delegate()
+						LeanTween.value(this.Card.gameObject, Defines.FADE_ALPHA , 0f, 0.2f).setDelay(0.5f).setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha).setOnComplete(delegate()
 						{
 							if ( CardTable.IsContainChar(current_player.HeroCard.CharaID, TARGET_CHARA_ID) )
 							{

@@ -218,7 +218,7 @@ namespace Battle
 					card.Info.SetState(CardInfo.STATE.MOVE, true);
 					card.SetDelay(interval);
 
-					LeanTween.value(card.gameObject, 0.7f, 0f, 0.2f)
+					LeanTween.value(card.gameObject, Defines.FADE_ALPHA, 0f, 0.2f)
 						.setDelay(0.5f + interval)
 						.setOnUpdate(Field.Instance.m_FieldUI.SetFadeAlpha)
 						.setOnComplete(()=> {
