@@ -131,7 +131,7 @@ namespace Battle
         {
           Field.Instance.m_ConfirmDialog.SetActive(true);
           Field.Instance.m_ConfirmDialog.transform.localScale = new Vector3(1f, 0f, 1f);
-          LeanTween.scale(Field.Instance.m_ConfirmDialog.gameObject, new Vector3(1f, 1f, 1f), 0.3f).setEase(LeanTweenType.easeOutExpo).setOnComplete(
+          LeanTween.scale(Field.Instance.m_ConfirmDialog.gameObject, new Vector3(1f, 1f, 1f), Defines.UI_OPEN_TIME).setEase(LeanTweenType.easeOutExpo).setOnComplete(
             () =>
             {
               m_IsDialogOpen = true;

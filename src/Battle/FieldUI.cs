@@ -1248,19 +1248,19 @@ namespace Battle
 				LeanTween.cancel(m_SkillButton_Back.gameObject);
 
 				//拡大表示
-				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillEvent_1.SetEnable(true);
 				}
 				               );	
-				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillEvent_2.SetEnable(true);
 				}
 				               );	
-				LeanTween.scale( m_SkillButton_Back.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_Back.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillBackEvent.SetEnable(true);
@@ -1292,19 +1292,19 @@ namespace Battle
 				m_SkillBackEvent.SetEnable(false);
 
 				//縮小非表示
-				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillButton_1.SetActive(false);
 				}
 				               );
-				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillButton_2.SetActive(false);
 				}
 				               );	
-				LeanTween.scale( m_SkillButton_Back.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_Back.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> 
 				               {
 					m_SkillButton_Back.SetActive(false);
@@ -1348,13 +1348,13 @@ namespace Battle
 				LeanTween.cancel(m_SkillButton_2.gameObject);
 				
 				//拡大表示
-				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> 
 					               {
 						m_SkillEvent_1.SetEnable(true);
 					}
 					               );	
-				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> 
 					               {
 						m_SkillEvent_2.SetEnable(true);
@@ -1387,13 +1387,13 @@ namespace Battle
 				m_SkillText_2.lineSpacing = m_Skill2LineSpacingTmp;
 				
 				//縮小非表示
-				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_1.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> 
 					               {
 						m_SkillButton_1.SetActive(false);
 					}
 					               );
-				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SkillButton_2.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> 
 					               {
 						m_SkillButton_2.SetActive(false);
@@ -1790,7 +1790,7 @@ namespace Battle
 				LeanTween.cancel(m_ConfirmDialog.gameObject,false);
 				
 				//拡大表示
-				LeanTween.scale( m_ConfirmDialog.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmDialog.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> {
 				               if(comp_func != null){ comp_func(); }
 				});
@@ -1802,7 +1802,7 @@ namespace Battle
 				LeanTween.cancel(m_ConfirmDialog.gameObject,false);
 				
 				//縮小非表示
-				LeanTween.scale( m_ConfirmDialog.gameObject, new Vector3( 1.0f, 0.0f, 1.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmDialog.gameObject, new Vector3( 1.0f, 0.0f, 1.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 				.setOnComplete( ()=> {
 					m_ConfirmDialog.SetActive(false);
 					// The position goes back to y = 190 after every close, so a position set with
@@ -1834,9 +1834,9 @@ namespace Battle
 				LeanTween.cancel(m_ConfirmButtonRed.gameObject);
 
 				//拡大表示
-				LeanTween.scale( m_ConfirmButtonBlue.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmButtonBlue.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_BlueEvent.SetEnable(true); } );
-				LeanTween.scale( m_ConfirmButtonRed.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmButtonRed.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_RedEvent.SetEnable(true); } );
 			}
 			else
@@ -1850,13 +1850,13 @@ namespace Battle
 				m_BlueEvent.SetEnable(false);
 
 				//縮小非表示
-				LeanTween.scale( m_ConfirmButtonBlue.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmButtonBlue.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_ConfirmButtonBlue.SetActive(false); } );
 				
 				m_RedEvent.SetEnable(false);
 
 				//縮小非表示
-				LeanTween.scale( m_ConfirmButtonRed.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_ConfirmButtonRed.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_ConfirmButtonRed.SetActive(false); } );
 			}
 		}
@@ -1891,9 +1891,9 @@ namespace Battle
 				LeanTween.cancel(m_SelectButtonR.gameObject);
 
 				//拡大表示
-				LeanTween.scale( m_SelectButtonL.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SelectButtonL.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_SelectLEvent.SetEnable(true); } );
-				LeanTween.scale( m_SelectButtonR.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SelectButtonR.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_SelectREvent.SetEnable(true); } );
 			}
 			else
@@ -1907,13 +1907,13 @@ namespace Battle
 				m_SelectLEvent.SetEnable(false);
 
 				//縮小非表示
-				LeanTween.scale( m_SelectButtonL.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SelectButtonL.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_SelectButtonL.SetActive(false); } );
 
 				m_SelectREvent.SetEnable(false);
 
 				//縮小非表示
-				LeanTween.scale( m_SelectButtonR.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_SelectButtonR.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_SelectButtonR.SetActive(false); } );
 			}
 		}
@@ -1935,7 +1935,7 @@ namespace Battle
 				m_LeaderCheckButton.transform.localScale = new Vector3(0.0f,0.0f,0.0f);
 
 				//拡大表示
-				LeanTween.scale( m_LeaderCheckEvent.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), 0.3f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_LeaderCheckEvent.gameObject, new Vector3( 1.0f, 1.0f, 1.0f ), Defines.UI_OPEN_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { } );
 			}
 			else
@@ -1945,7 +1945,7 @@ namespace Battle
 				m_LeaderCheckButton.transform.localScale = new Vector3(1.0f,1.0f,1.0f);
 
 				//縮小非表示
-				LeanTween.scale( m_LeaderCheckButton.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), 0.2f ).setEase( LeanTweenType.easeOutExpo  )
+				LeanTween.scale( m_LeaderCheckButton.gameObject, new Vector3( 0.0f, 0.0f, 0.0f ), Defines.UI_CLOSE_TIME ).setEase( LeanTweenType.easeOutExpo  )
 					.setOnComplete( ()=> { m_LeaderCheckButton.SetActive(false); } );
 			}
 		}

@@ -200,7 +200,7 @@ namespace Battle
                     UpdateSelectCardNum();
 
                     Field.Instance.m_EnergyWindow.transform.localScale = new Vector3(1.0f, 0.0f, 1.0f);
-                    LeanTween.scale(Field.Instance.m_EnergyWindow, new Vector3(1.0f, 1.0f, 1.0f), 0.3f);
+                    LeanTween.scale(Field.Instance.m_EnergyWindow, new Vector3(1.0f, 1.0f, 1.0f), Defines.UI_OPEN_TIME);
                 }
 
                 m_Phase.m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID, false);

@@ -302,7 +302,7 @@ namespace Battle
                             // DIALOG_WAIT has no case, so taps are ignored until the 0.3 s tween's
                             // completion sets WAIT.
                             Field.Instance.m_ConfirmDialog.transform.localScale = new Vector3(1f, 0f, 1f);
-                            LeanTween.scale(Field.Instance.m_ConfirmDialog.gameObject, new Vector3(1, 1f, 1), 0.3f).setEase(LeanTweenType.easeOutExpo).setOnComplete(() =>
+                            LeanTween.scale(Field.Instance.m_ConfirmDialog.gameObject, new Vector3(1, 1f, 1), Defines.UI_OPEN_TIME).setEase(LeanTweenType.easeOutExpo).setOnComplete(() =>
                             {
                                 m_State = STATE.WAIT;
                             });
