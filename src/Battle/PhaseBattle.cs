@@ -1715,7 +1715,7 @@ namespace Battle {
 		/// <summary>
 		/// カードを移動アニメで移動する
 		/// </summary>
-		private void MoveCard(Card card, Vector3 returnPos, System.Action finishProc, float sec = 0.3f)
+		private void MoveCard(Card card, Vector3 returnPos, System.Action finishProc, float sec = Defines.DEFAULT_CARD_MOVE_TIME)
 		{
 			card.SetSortingLayer("Card");
 			card.Info.SetState(CardInfo.STATE.NON_SELECT, false);
