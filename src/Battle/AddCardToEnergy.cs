@@ -151,7 +151,7 @@ namespace Battle
                         }
                         else
                         {
-                            target.Info.BarricadeDamage(1, delay, delay + 1.8f, () =>
+                            target.Info.BarricadeDamage(1, delay, delay + Defines.BARRICADE_BREAK_TIME, () =>
                             {
                                 m_SelectCnt++;
                             });

@@ -327,7 +327,7 @@ namespace Battle
                             && m_IsBreak
                             )
                         {
-                            select_card.Info.BarricadeDamage(1, delay, delay + 1.8f, () =>
+                            select_card.Info.BarricadeDamage(1, delay, delay + Defines.BARRICADE_BREAK_TIME, () =>
                             {
                                 m_BreakCnt++;
                             });

@@ -175,7 +175,7 @@ namespace Battle
 						// バリアパーツの場合は1回だけ攻撃可能に
 						else
 						{
-							target_player.BulletCard[i].BarricadeDamage( 1, delay, delay + 1.8f, ()=>{
+							target_player.BulletCard[i].BarricadeDamage( 1, delay, delay + Defines.BARRICADE_BREAK_TIME, ()=>{
 								m_BarricadeCnt++;
 							});
 							// Counts the barrier hits started. DROP_MOVE waits until the callbacks
@@ -220,7 +220,7 @@ namespace Battle
 						// バリアパーツの場合は1回だけ攻撃可能に
 						else
 						{
-							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + 1.8f, ()=>{
+							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + Defines.BARRICADE_BREAK_TIME, ()=>{
 								m_BarricadeCnt++;
 							});
 							m_BarricadeNum++;

@@ -723,7 +723,7 @@ namespace Battle
 							}
 							else
 							{
-								m_CurrentPlayer.TargetCard.BarricadeDamage( 1, 0.0f, 1.8f, () =>
+								m_CurrentPlayer.TargetCard.BarricadeDamage( 1, 0.0f, Defines.BARRICADE_BREAK_TIME, () =>
 								{
 									m_State = STATE.ATTACK_END_SKILL;
 								} );

@@ -351,7 +351,7 @@ namespace Battle
 						}
 						else
 						{
-							card.Info.BarricadeDamage(1, acc_delay, acc_delay + 1.8f, delegate ()
+							card.Info.BarricadeDamage(1, acc_delay, acc_delay + Defines.BARRICADE_BREAK_TIME, delegate ()
 							{
 								this.m_BreakCnt++;
 							});

@@ -332,7 +332,7 @@ namespace Battle
 						}
 						else
 						{
-							m_SelectCard[i].Info.BarricadeDamage(1, acc_delay, acc_delay + 1.8f, delegate ()
+							m_SelectCard[i].Info.BarricadeDamage(1, acc_delay, acc_delay + Defines.BARRICADE_BREAK_TIME, delegate ()
 							{
 								m_BarricadeCnt++;
 							});

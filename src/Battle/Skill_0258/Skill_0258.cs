@@ -261,7 +261,7 @@ namespace Battle.Skill_0258
 						{
 							// A barricaded character takes one barricade damage and is not moved;
 							// the counter rises when the damage animation finishes.
-							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + 1.8f, delegate {
+							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + Defines.BARRICADE_BREAK_TIME, delegate {
 								m_BarricadeCnt++;
 							});
 							m_BarricadeNum++;

@@ -245,7 +245,7 @@ namespace Battle.Skill_0259
 						}
 						else
 						{
-							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + 1.8f, delegate {
+							target_player.CharacterCard[i].BarricadeDamage( 1, delay, delay + Defines.BARRICADE_BREAK_TIME, delegate {
 								m_BarricadeCnt++;
 							});
 							m_BarricadeNum++;
