@@ -650,7 +650,7 @@ namespace Battle {
 										LayerMask.NameToLayer("BattleTop"),
 										effect_delay );
 			DSM.PlayDelayed("SE", "78_OpenCardRareAppear", effect_delay, false);
-			Card.StartCoroutine( BarricadeDamageCoroutine( damage, delay - 0.4f, cmp_func ) );
+			Card.StartCoroutine( BarricadeDamageCoroutine( damage, delay - Defines.BARRICADE_DISP_PLATE_TIME, cmp_func ) );
 		}
 
 		// コルーチン
@@ -663,7 +663,7 @@ namespace Battle {
 
 			// UI更新
 			IsUpdateParam = true;
-			yield return new WaitForSeconds( 0.4f );
+			yield return new WaitForSeconds( Defines.BARRICADE_DISP_PLATE_TIME );
 
 			// バリケードカードをスクリプト側からのみ消滅
 			if( cmp_func != null ) cmp_func();
