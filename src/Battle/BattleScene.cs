@@ -1721,7 +1721,7 @@ namespace Battle
 		bool IsSyncTimeOut(float start_time)
 		{
 			float resumeTime = m_ResumeTime - m_ResumeStartTime;
-			if(Time.realtimeSinceStartup - start_time - resumeTime - m_ReconnectTime  > 10.0f)
+			if(Time.realtimeSinceStartup - start_time - resumeTime - m_ReconnectTime  > Defines.TIMEOUT_TIME)
 			{
 				return true;
 			}
