@@ -372,7 +372,7 @@ namespace Battle
 			{
 				m_PlayerRoot[i] = new GameObject( "Player_"+i );
 				m_PlayerRoot[i].transform.parent = m_Root.transform;
-				m_PlayerRoot[i].transform.localPosition = new Vector3( 40f, 0f, 0f );
+				m_PlayerRoot[i].transform.localPosition = new Vector3( Defines.PLAYER_ROOT_X, 0f, 0f );
 				
 				// ヒーローカード
 				CardInfo[] cardinfo = m_PlayerList[i].Deck.GetHero();

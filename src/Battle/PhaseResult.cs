@@ -960,11 +960,11 @@ namespace Battle
 				// Both player roots return to the same position. The first tween's completion
 				// alone drives the next state.
 				Field.Instance.m_IsPlayerRootChange = false;
-				LeanTween.move(Field.Instance.m_PlayerRoot[0], new Vector3(40.0f, 0.0f, 0.0f), 0.3f).setOnComplete(() =>
+				LeanTween.move(Field.Instance.m_PlayerRoot[0], new Vector3(Defines.PLAYER_ROOT_X, 0.0f, 0.0f), 0.3f).setOnComplete(() =>
 				{
 					m_State = STATE.BATTLE_END_SKILL;
 				});
-				LeanTween.move(Field.Instance.m_PlayerRoot[1], new Vector3(40.0f, 0.0f, 0.0f), 0.3f);
+				LeanTween.move(Field.Instance.m_PlayerRoot[1], new Vector3(Defines.PLAYER_ROOT_X, 0.0f, 0.0f), 0.3f);
 				m_State = STATE.FORMATION_RETURN_WAIT;
 				break;
 
