@@ -114,7 +114,7 @@ namespace Battle
             // frame.
             this.m_FirstDrawNum = 6;
             // Each player gets this many life cards, dealt from the deck after the mulligan.
-            this.m_StartLifeNum = 8;
+            this.m_StartLifeNum = Defines.START_PLAYER_LIFE;
             // The players are resolved before base.Init, so the base class already sees both of
             // them.
             this.m_PlayPlayer = Field.Instance.GetPlayer(this.m_StateInfo.PlayPlayerID);
