@@ -112,7 +112,7 @@ namespace Battle
             // The opening hand size. The hand layout and the select frames in DRAW only cover
             // indices 0 to 5, so raising this leaves the extra cards without a layout slot or a
             // frame.
-            this.m_FirstDrawNum = 6;
+            this.m_FirstDrawNum = Defines.FIRST_DRWA_NUM;
             // Each player gets this many life cards, dealt from the deck after the mulligan.
             this.m_StartLifeNum = Defines.START_PLAYER_LIFE;
             // The players are resolved before base.Init, so the base class already sees both of
