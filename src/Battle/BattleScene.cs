@@ -639,7 +639,7 @@ namespace Battle
 		void CreateDeck(ref List<CardInfo> card_list, ref CardInfo[] hero_card, int _playerId, Defines.PLAYER _playerType, List<NetworkCardInfo> network_cardList)
 		{
 			card_list.Clear();
-			for(int i=0; i<50; ++i)
+			for(int i=0; i<Defines.DECK_NUM; ++i)
 			{
 				CardInfo card_info = new CardInfo();
 				card_info.SysID = network_cardList[i].SysID;
@@ -649,7 +649,7 @@ namespace Battle
 			for(int i=0; i<hero_card.Length; ++i)
 			{
 				CardInfo card_info = new CardInfo();
-				card_info.SysID = network_cardList[i+50].SysID;
+				card_info.SysID = network_cardList[i+Defines.DECK_NUM].SysID;
 				hero_card[i] = card_info;
 			}
 			
@@ -1547,7 +1547,7 @@ namespace Battle
 			int player_pos_index = 0;
 			// Exactly 50 deck entries are read. A list shorter than 50 throws
 			// ArgumentOutOfRangeException, and entries past 50 are ignored.
-			for(int i=0; i<50; ++i)
+			for(int i=0; i<Defines.DECK_NUM; ++i)
 			{
 				CardInfo card_info = new CardInfo();
 				card_info.UID = network_cardList[i].UID;

@@ -868,7 +868,7 @@ namespace Battle
 				else{
 					m_DeckNumber[i].SetShardMaterial( m_DeckNumber[0].GetMaterial() );
 				}
-				m_DeckNumber[i].SetNumber( 50 );
+				m_DeckNumber[i].SetNumber( Defines.DECK_NUM );
 				deckNum.SetActive( false );
 				
 				path = StringTable.Instance.GetBuiltInFilePath( "prefab/battle/DropNumber" );
