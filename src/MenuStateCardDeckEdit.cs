@@ -529,7 +529,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 		int deck_num = CardSystemInfo.CalcSumAll(m_DeckCardList);
 		bool is_have_leader = m_DeckLeaderCardInfo != null;
 
-		if (deck_num == 50 && is_have_leader)
+		if (deck_num == Battle.Defines.DECK_NUM && is_have_leader)
 		{
 			m_IsCancel = false;
 			SetPhase(PHASE.CONNECT_EDIT_DECK_FINISH);
@@ -541,11 +541,11 @@ public class MenuStateCardDeckEdit : MenuStateBase
 			string text = string.Empty;
 			// If the deck is not below 50 and a leader exists, but the count still isn't 50, none
 			// of these branches match. The dialog then opens with empty text.
-			if (deck_num < 50 && !is_have_leader)
+			if (deck_num < Battle.Defines.DECK_NUM && !is_have_leader)
 			{
 				text = table.GetText("menu_card_deck_edit_decide_warning_incorrect");
 			}
-			else if (deck_num < 50)
+			else if (deck_num < Battle.Defines.DECK_NUM)
 			{
 				text = table.GetText("menu_card_deck_edit_battle_num_small_warning");
 			}
@@ -751,7 +751,7 @@ public class MenuStateCardDeckEdit : MenuStateBase
 		{
 			int card_num = CardSystemInfo.CalcSumAll(m_DeckCardList);
 			if(!card_is_leader)
-				drag_result = card_num < 50;
+				drag_result = card_num < Battle.Defines.DECK_NUM;
 			else
 				drag_result = true;
 		}

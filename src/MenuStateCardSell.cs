@@ -355,7 +355,7 @@ public class MenuStateCardSell : MenuStateBase
 			if(except_deck_set != null && except_deck_set.Count > 0) {
 				// The scan stops early once a leader has been found and at least 50 battle cards
 				// are counted, since the result can no longer change.
-				for(int i = 0, max = except_deck_set.Count; i < max && (!is_equip_leader || have_num < 50); i++) {
+				for(int i = 0, max = except_deck_set.Count; i < max && (!is_equip_leader || have_num < Battle.Defines.DECK_NUM); i++) {
 					// card_type_id "1" marks a leader; leaders never count toward the 50 battle
 					// cards.
 					if(except_deck_set[i].m_Card.card_type_id == "1") {
@@ -384,7 +384,7 @@ public class MenuStateCardSell : MenuStateBase
 
 			// Selling is refused when no leader would remain or fewer than 50 counted battle cards
 			// would remain. Both reasons can appear in one message.
-			if(!is_equip_leader || have_num < 50) {
+			if(!is_equip_leader || have_num < Battle.Defines.DECK_NUM) {
 				// リーダー、デッキ枚数が足りない
 				string warning_msg = String.Empty;
 				if(!is_equip_leader) {
