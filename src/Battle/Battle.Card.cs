@@ -73,7 +73,7 @@ namespace Battle {
       // カメラ
       private Camera m_MainCamera;
       // コストの色
-      private SpriteRenderer[] m_CostColor = new SpriteRenderer[6];
+      private SpriteRenderer[] m_CostColor = new SpriteRenderer[Defines.COST_COLOR_MAX];
       // パワーオブジェクト
       private GameObject m_PowerPlate;
       // コストオブジェクト
@@ -120,7 +120,7 @@ namespace Battle {
           // The cost plate must have children named CostText and CostColor_0 to CostColor_5; a
           // missing one fails at once.
           m_CostText = m_CostPlate.transform.Find("CostText").gameObject.GetComponent<MenuText>();
-          for (int i = 0; i < 6; ++i) {
+          for (int i = 0; i < Defines.COST_COLOR_MAX; ++i) {
             m_CostColor[i] = m_CostPlate.transform.Find(string.Format("CostColor_{0}", i)).gameObject.GetComponent<SpriteRenderer>();
             m_CostColor[i].enabled = false;
           }
@@ -519,7 +519,7 @@ namespace Battle {
       private void SetCostPlate(int cost, CardInfo.CostInfo cost_info)
       {
         // 一旦非表示
-        for (int i = 0; i < 6; ++i) {
+        for (int i = 0; i < Defines.COST_COLOR_MAX; ++i) {
           m_CostColor[i].enabled = false;
         }
         // コスト数を設定して表示する

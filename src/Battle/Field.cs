@@ -135,7 +135,7 @@ namespace Battle
 		public Text m_EnergyText = null;
 		public Text m_EnergyNumber = null;
 		public Text m_EnergyTitleText = null;
-		public CustomImage[] m_EnergyColor = new CustomImage[ 6 ];
+		public CustomImage[] m_EnergyColor = new CustomImage[ Defines.COST_COLOR_MAX ];
 		// TutorialDialog
 		public TutorialDialog m_TutorialDialog = null;
 		// TurnChangeAnim
@@ -909,7 +909,7 @@ namespace Battle
 				m_EnergyTitleText.fontSize = 14;
 			}
 			
-			for( int i = 0; i < 6; i++ )
+			for( int i = 0; i < Defines.COST_COLOR_MAX; i++ )
 			{
 				m_EnergyColor[i] = numRoot.transform.Find( "CostColor_" + i ).gameObject.GetComponent<CustomImage>();
 			}

@@ -444,7 +444,7 @@ namespace Battle
 
                 // All six icon slots are moved and hidden first, so icons left over from a larger
                 // earlier selection do not remain.
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < Defines.COST_COLOR_MAX; i++)
                 {
                     Vector3 color_pos = Field.Instance.m_EnergyColor[i].transform.localPosition;
                     Field.Instance.m_EnergyColor[i].transform.localPosition = new Vector3(27 + i * 26 + my_offset, color_pos.y, color_pos.z);
