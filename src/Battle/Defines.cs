@@ -92,7 +92,7 @@ namespace Battle
                 UserStatusManager.data.win_count++;
                 UserStatusManager.data.lose_count--;
                 // お金の更新
-                UserStatusManager.data.money += PREPARE_ORDER_TIME;
+                UserStatusManager.data.money += GameDefine.WIN_MONEY;
                 // Money is capped at 2,000,000,000, below int.MaxValue (2,147,483,647), so one
                 // later addition stays within int range.
                 if (UserStatusManager.data.money > GameDefine.ZENNY_MAX)
