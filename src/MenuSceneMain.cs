@@ -1174,7 +1174,7 @@ public class MenuSceneMain : MonoBehaviour
 				if (m_ReqChangeState)
 				{
 					// 解凍前の状態を確認
-					if( SessionDataManager.IsExistUpdateFile() && m_ChangeState != MenuState.BattleResult )
+					if( SessionDataManager.IsJumpToTitle() && m_ChangeState != MenuState.BattleResult )
 					{
 						if (m_ChangeState != MenuState.TournamentTop || string.IsNullOrEmpty(Battle.Setting.Instance.m_TournamentFinishData.result))
 						{

@@ -36,10 +36,7 @@ public class SessionDataManager
 		return m_CommonData;
 	}
 
-	/// <summary>
-	/// This reports the jump_to_title flag despite its name.
-	/// </summary>
-	public static bool IsExistUpdateFile(){
+	public static bool IsJumpToTitle(){
 		return m_CommonData.jump_to_title;
 	}
 
