@@ -136,7 +136,7 @@ internal class MenuStateCreateAccount : MenuStateBase
 							// Stored as "id,password", encrypted and then Base64 encoded. Leaving
 							// the toggle off clears any saved value.
 							string idPass = m_IDInputText.text + "," + m_PassInputText.text;
-							idPass = System.Convert.ToBase64String(StringEncrypter.EncryptString(idPass, "USER_ID_KEY_PLACEHOLDER", "USER_ID_SALT_PLACEHOLDER", false));
+							idPass = System.Convert.ToBase64String(StringEncrypter.EncryptString(idPass, "ENCRYPT_KEY_PLACEHOLDER", "ENCRYPT_IV_PLACEHOLDER", false));
 							PlayerPrefs.SetString("SAVE_ENCRYPT_ID_PASS", idPass);
 						}
 						else

@@ -169,6 +169,64 @@ public class DataTests
 		Assert.False(DeckManager.Load());
 	}
 
+	static T Part<T>(string name, Transform parent = null) where T : Component
+	{
+		GameObject obj = new GameObject(name, typeof(RectTransform), typeof(T));
+		if (parent != null) obj.transform.SetParent(parent, false);
+		return obj.GetComponent<T>();
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+	}
+
+	// A sign-up with the save toggle on: OK on the completion dialog saves the login where the title
+	// screen reads it back with its key, so the next start fills in the ID and password.
+	[Fact]
+	public void SignUpWithSaveOnLeavesTheLoginTheTitleReadsBack()
+	{
+		StandInLoop.Reset();
+		// The dialog prefab's parts, kept under an inactive holder as a prefab is never awake.
+		Transform holder = new GameObject("Prefabs").transform;
+		holder.gameObject.SetActive(false);
+		CanvasDialog dialog = Part<CanvasDialog>("CanvasDialog", holder);
+		CanvasButton button = Part<CanvasButton>("CanvasButton", holder);
+		Set(button, "m_BtnText", button.gameObject.AddComponent<UnityEngine.UI.Text>());
+		button.m_EventBtn = button.gameObject.AddComponent<EventButtonScale>();
+		dialog.m_Canvas = dialog.gameObject.AddComponent<Canvas>();
+		Set(dialog, "m_BgRectTrans", Part<RectTransform>("Bg", dialog.transform));
+		Set(dialog, "m_CanvasGroup", dialog.gameObject.AddComponent<CanvasGroup>());
+		Set(dialog, "m_DialogTextPrefab", Part<HyphenationJpn>("DialogText", holder).gameObject);
+		Set(dialog, "m_CanvasButtonPrefab", button.gameObject);
+		new GameObject("MenuScene").AddComponent<MenuSceneMain>().m_CanvasDialogPrefab = dialog.gameObject;
+
+		var screen = new GameObject("MenuStateCreateAccount").AddComponent<MenuStateCreateAccount>();
+		var id = Part<UnityEngine.UI.InputField>("ID");
+		var pass = Part<UnityEngine.UI.InputField>("Pass");
+		var save = Part<UnityEngine.UI.Toggle>("Save");
+		id.text = "player01";
+		pass.text = "pass1234";
+		save.isOn = true;
+		Set(screen, "m_IDInputText", id);
+		Set(screen, "m_PassInputText", pass);
+		Set(screen, "m_IDSaveToggle", save);
+		// Registration succeeded and the completion dialog is next.
+		Set(screen, "createAccountFlg", true);
+		var dialogPhase = System.Enum.Parse(typeof(MenuStateCreateAccount).GetNestedType("PHASE", BindingFlags.NonPublic), "DIALOG");
+		typeof(MenuStateBase).GetField("m_Phase", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(screen, (int)dialogPhase);
+		typeof(MenuStateCreateAccount).GetMethod("UpdateProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, null);
+
+		// OK on the dialog.
+		CanvasDialog shown = screen.GetComponentInChildren<CanvasDialog>();
+		((System.Action)typeof(CanvasDialog).GetField("m_OnPointerClick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shown))();
+
+		// As MenuStateTitle's Start reads the saved login.
+		string key = (string)typeof(MenuStateTitle).GetField("ID_PASS_ENCRYPT_KEY", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		string iv = (string)typeof(MenuStateTitle).GetField("ID_PASS_ENCRYPT_IV", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		Assert.Equal("player01,pass1234", StringEncrypter.DecryptString(PlayerPrefs.GetString("SAVE_ENCRYPT_ID_PASS", string.Empty), key, iv, false));
+	}
+
 	// A request answers on the frame loop, never inside its constructor, with the reply parsed.
 	[Fact]
 	public void RequestCallsBackOnTheFrameLoopWithTheParsedReply()
