@@ -60,13 +60,13 @@ public class FrienedScroll : UIBehaviour
 	}
 
 	/// <summary>
-	/// Keeps the caller's list by reference. Clear() empties the previously stored list, which is
-	/// the caller's earlier list if one was set.
+	/// Copies the caller's list into the scroll's own list, so the caller's lists keep their
+	/// friends, and a later change to one shows only once it is set again.
 	/// </summary>
 	public void SetFriendInfoList(List<FriendListInfo> friend_list)
 	{
 		m_FriendList.Clear();
-		m_FriendList = friend_list;
+		m_FriendList.AddRange(friend_list);
 	}
 
 	//========================================

@@ -131,6 +131,24 @@ public class MenuPartsTests
 		Assert.Equal(new[] { "1", "2" }, cards.Select(card => card.m_Card.id));
 	}
 
+	// The friend list screen hands the scroll its list, then again after a reload.
+	[Fact]
+	public void FriendScrollLeavesTheCallersListsTheirFriends()
+	{
+		StandInLoop.Reset();
+		var scroll = new GameObject("FriendScroll").AddComponent<FrienedScroll>();
+		var first = new List<FriendListInfo> { new FriendListInfo { m_Id = "1", m_MenuCharId = "1" } };
+		var reloaded = new List<FriendListInfo> { new FriendListInfo { m_Id = "2", m_MenuCharId = "2" } };
+
+		scroll.SetFriendInfoList(first);
+		first.Add(new FriendListInfo { m_Id = "3", m_MenuCharId = "3" });
+		scroll.SetFriendInfoList(first);
+		scroll.SetFriendInfoList(reloaded);
+
+		Assert.Equal(new[] { "1", "3" }, first.Select(friend => friend.m_Id));
+		Assert.Single(reloaded);
+	}
+
 	// A friend lends more cards than the panel has slots: the slots show the first ones.
 	[Fact]
 	public void RentalCardPanelFillsItsSlotsWhenAFriendLendsMoreCards()
