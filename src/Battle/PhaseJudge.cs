@@ -152,12 +152,9 @@ namespace Battle
             // ボタン
             m_FieldUI.SetNextButtonType(FieldUI.NEXT_TYPE.INVALID, false);
 
-            // This picks a server-report state from whether mission data loaded, but the next line
-            // always overwrites it with ANIM_START, so the CONNECT_END states are not entered from
-            // Init.
+            // The result is reported to the server first: the mission report when mission data
+            // loaded, the battle report otherwise. Both go on to ANIM_START.
             m_State = Field.Instance.m_MissionData.IsLoadFinish == false ? STATE.CONNECT_END : STATE.CONNECT_END_MISSION;
-
-            m_State = STATE.ANIM_START;
 
             return true;
         }
