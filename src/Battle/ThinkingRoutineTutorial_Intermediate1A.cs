@@ -485,9 +485,6 @@ namespace Battle
 					// TutorialLog loops again.
 					if (phase == StateInfo.PHASE.BATTLE && phase_state == 19)
 					{
-						// Set in the success branch here, unlike the other bullet steps, so the
-						// later dialogs are skipped after the first bullet.
-						m_IsBreakFlow = true;
 						log.LogType = PlayLogInfo.TYPE.BATTLE_BULLET;
 						// Param[0] of 0 selects the first bullet slot.
 						log.Param[0] = 0;
@@ -495,6 +492,7 @@ namespace Battle
 					}
 					else
 					{
+						m_IsBreakFlow = true;
 						s_MainStep = (int)TURN1_STEP.ATTACK_2;
 					}
 					break;

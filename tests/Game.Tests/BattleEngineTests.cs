@@ -375,6 +375,55 @@ public class BattleEngineTests
 		Assert.True(high.IsState(CardInfo.STATE.USE_BULLET));
 	}
 
+	// 中級1Aのチュートリアル: CPUが予定どおり最初のバレットを撃っても、ダイアログ4はその場面まで待つ
+	[Fact]
+	public void TheIntermediate1ACpusScriptedBulletKeepsTheLaterDialogs()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		Setting.Instance.m_IsTutorial = true;
+		Setting.Instance.m_TutorialStage = TutorialApplication.TutorialStage.Intermediate1;
+		new GameObject("Camera").AddComponent<CCameraControl>();
+		GameObject scene_obj = new GameObject("BattleScene");
+		scene_obj.SetActive(false);
+		Field field = new Field(scene_obj.AddComponent<BattleScene>(), new MissionData());
+		field.AddPlayer(new PlayerInfo(1, "player", 0, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		// バトルフェイズのバレット待ち(19)
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.BATTLE;
+		PhaseBattle battle = new PhaseBattle();
+		typeof(PhaseBattle).GetField("m_State", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(battle, PhaseBattle.STATE.BULLET_WAITING);
+		typeof(Field).GetField("m_StateInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(field, state);
+		((PhaseBase[])typeof(Field).GetField("m_PhaseArray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field))[(int)StateInfo.PHASE.BATTLE] = battle;
+		ThinkingRoutineManager manager = new GameObject("AI").AddComponent<ThinkingRoutineManager>();
+		manager.Init(state);
+		manager.AddThinkingRoutine(cpu, me, true);
+		// 1ターン目のBULLET_1まで進んだところ
+		System.Type routine = typeof(ThinkingRoutineTutorial_Intermediate1A);
+		FieldInfo turn = routine.GetField("s_MainTurn", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo step = routine.GetField("s_MainStep", BindingFlags.NonPublic | BindingFlags.Static);
+		System.Type steps = routine.GetNestedType("TURN1_STEP", BindingFlags.NonPublic);
+		turn.SetValue(null, System.Enum.Parse(turn.FieldType, "TURN1"));
+		step.SetValue(null, (int)System.Enum.Parse(steps, "BULLET_1"));
+
+		PlayLogInfo log = null;
+		for (int i = 0; i < 300 && log == null; i++)
+		{
+			log = manager.ThinkingBullet(cpu, null);
+			StandInLoop.Frame();
+		}
+		Assert.Equal(PlayLogInfo.TYPE.BATTLE_BULLET, log.LogType);
+
+		// TUTORIAL_4はバトルのバレット待ちまで飛ばさずに待つ
+		int tutorial_4 = (int)System.Enum.Parse(steps, "TUTORIAL_4");
+		step.SetValue(null, tutorial_4);
+		Assert.False(manager.SetUpCommonTutorialDialog(cpu, StateInfo.PHASE.MAIN, 0));
+		Assert.Equal(tutorial_4, step.GetValue(null));
+	}
+
 	[Fact]
 	public void ABrokenCardLeavesItsZoneForTheDropZone()
 	{
