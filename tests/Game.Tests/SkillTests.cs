@@ -38,6 +38,42 @@ public class SkillTests
 		return new Deck(ref hero, ref cards);
 	}
 
+	// プレハブのカード: 表と裏の面、パワー・スキル・選択の板
+	static Card MakeView(CardInfo info)
+	{
+		GameObject obj = new GameObject("Card");
+		obj.SetActive(false);
+		Card card = obj.AddComponent<Card>();
+		card.m_Front = new GameObject("Front");
+		card.m_Back = new GameObject("Back");
+		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		GameObject power = new GameObject("PowerText");
+		power.AddComponent<TextMesh>();
+		power.AddComponent<MeshRenderer>();
+		power.AddComponent<MenuText>();
+		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
+		{
+			GameObject plate_obj = new GameObject(plate);
+			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, plate_obj);
+			if (plate == "m_PowerPlate") power.transform.SetParent(plate_obj.transform, false);
+		}
+		obj.SetActive(true);
+		info.ImageID = info.SysID;
+		card.SetCard(info, null);
+		return card;
+	}
+
+	// エフェクトのプレハブ(シーンのEffectManagerが持つもの)
+	static void AddEffects()
+	{
+		EffectManager effects = new GameObject("Effect").AddComponent<EffectManager>();
+		foreach (FieldInfo prefab in typeof(EffectManager).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			if (prefab.FieldType == typeof(GameObject)) prefab.SetValue(effects, new GameObject(prefab.Name).AddComponent<ParticleSystem>().gameObject);
+		}
+	}
+
 	// カード"6"のスキルはSkillListから作られ、アタック時のドローで山札最後の1枚を引くと山札切れになる
 	[Fact]
 	public void RegisteredDrawSkillOfACardDrawsItsLastDeckCardAndDecksOut()
@@ -121,5 +157,39 @@ public class SkillTests
 		Assert.Equal(2, card.SkillList.Count);
 		Assert.Equal("_1", card.SkillList[0].TextLabel);
 		Assert.Equal("_2", card.SkillList[1].TextLabel);
+	}
+
+	// 04弾の破壊スキル: アタック中のカードに+5000、ターン終了で別のプレイヤーを渡されても、上げたプレイヤーから下げる
+	[Fact]
+	public void TheBreakBoostOfSkill0101ComesOffThePlayerItWasGivenTo()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		AddEffects();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 1));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		CardInfo card = MakeCard(53, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillBase skill = Battle.Skill_0101.Break.Create();
+		skill.Info = card;
+		card.SkillList.Add(skill);
+		me.AppendList(me.CharacterCard, card);
+		MakeView(card);
+		me.AttackCard = card;
+
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(null, me, cpu));
+		card.SetState(CardInfo.STATE.MOVE, false);
+		Assert.True(skill.Update(null, me, cpu));
+		Assert.Equal(5000, me.AttackTotalPower);
+
+		// ターン終了: 相手のプレイヤーを渡されて解除する
+		Assert.False(skill.Start(cpu, me, null));
+		Assert.Equal(0, me.AttackTotalPower);
+		Assert.Equal(0, cpu.AttackTotalPower);
 	}
 }

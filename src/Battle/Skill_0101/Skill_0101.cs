@@ -65,10 +65,10 @@ namespace Battle.Skill_0101 {
 			}
 		}
 		public override bool Start( Player current_player , Player target_player , PlayLogInfo log ) {
-			// Stored before the branch so Stop removes the boost from the same player it was given
-			// to.
-			m_CurrentPlayer = current_player;
 			if( m_State == STATE.NONE ) {
+				// Stored only at activation so Stop removes the boost from the same player it was
+				// given to.
+				m_CurrentPlayer = current_player;
 				//多重起動防止
 				m_State = STATE.ACTIVE;
 				
