@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Battle;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SkillTests
@@ -72,6 +73,29 @@ public class SkillTests
 		{
 			if (prefab.FieldType == typeof(GameObject)) prefab.SetValue(effects, new GameObject(prefab.Name).AddComponent<ParticleSystem>().gameObject);
 		}
+	}
+
+	// バトルUIのプレハブが持つ部品: 確認ウィンドウと2択ボタン、次へボタン、フェード(Initはプレハブを読むので通さない)
+	static FieldUI AddFieldUI()
+	{
+		GameObject root = new GameObject("FieldUI");
+		root.SetActive(false);
+		FieldUI ui = root.AddComponent<FieldUI>();
+		foreach (FieldInfo part in typeof(FieldUI).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			if (part.FieldType == typeof(GameObject)) part.SetValue(ui, new GameObject(part.Name));
+			else if (part.FieldType == typeof(Image) || part.FieldType == typeof(BattleEventButton)) part.SetValue(ui, new GameObject(part.Name).AddComponent(part.FieldType));
+		}
+		GameObject[] labels = (GameObject[])typeof(FieldUI).GetField("m_NextTextObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+		for (int i = 0; i < labels.Length; ++i) labels[i] = new GameObject("Label").AddComponent<Image>().gameObject;
+		CanvasTextWindow text = new GameObject("ConfirmText").AddComponent<CanvasTextWindow>();
+		text.m_BgRect = text.gameObject.AddComponent<RectTransform>();
+		Text label = new GameObject("Text").AddComponent<Text>();
+		typeof(CanvasTextWindow).GetField("m_Text", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(text, label);
+		typeof(CanvasTextWindow).GetField("m_TextRect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(text, label.gameObject.AddComponent<RectTransform>());
+		typeof(FieldUI).GetField("m_ConfirmText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, text);
+		Field.Instance.m_FieldUI = ui;
+		return ui;
 	}
 
 	// カード"6"のスキルはSkillListから作られ、アタック時のドローで山札最後の1枚を引くと山札切れになる
@@ -191,5 +215,37 @@ public class SkillTests
 		Assert.False(skill.Start(cpu, me, null));
 		Assert.Equal(0, me.AttackTotalPower);
 		Assert.Equal(0, cpu.AttackTotalPower);
+	}
+
+	// カード"18"のオート: 確認に赤(いいえ)で答えると、スキルのログは1つだけ送られる
+	[Fact]
+	public void AnsweringNoToSkillNa0018SendsOneSkillLog()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		FieldUI ui = AddFieldUI();
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 1));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		PlayLog.Instance.SetPlayPlayer(me);
+		CardInfo card = MakeCard(54, "18", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillBase skill = Battle.Skill_NA_0018.Automatic.Create();
+		skill.Info = card;
+		skill.StateInfo = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(null, me, cpu));
+		// 確認ウィンドウの赤ボタンを押す
+		typeof(FieldUI).GetMethod("RedButtonCallBack", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, new object[] { null, null });
+		Assert.False(skill.Update(null, me, cpu));
+		Assert.True(skill.Update(null, me, cpu));
+
+		PlayLogInfo log = Assert.Single(PlayLog.Instance.GetLogList());
+		Assert.Equal(PlayLogInfo.TYPE.SKILL, log.LogType);
+		Assert.Equal(0, log.Param[(int)Battle.Skill_NA_0018.Automatic.SKILL_PARAM_SUB.SELECT_CONFIRM]);
 	}
 }

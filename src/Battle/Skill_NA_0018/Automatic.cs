@@ -321,9 +321,6 @@ namespace Skill_NA_0018
                         SingletonMonoBehaviour<ChessClock>.Instance.StopTime();
                         Field.Instance.m_FieldUI.FadeOut(null, 0.2f);
                         PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_CONFIRM] = (int)SKILL_PARAM_SELECT.NO;
-                        // The NO path adds the log here and again in LIFE_DRAW_CONFIRM_OUT, so a
-                        // NO answer is added twice.
-                        PlayLog.Instance.AddLog(PlayLogInfo);
                         m_State = STATE.LIFE_DRAW_CONFIRM_OUT;
                     };
                     Field.Instance.m_FieldUI.SetConfirmButtonRedCallBack(red_button);
