@@ -403,13 +403,9 @@ namespace Battle
 					()=>
 					{
 						// Hero
-						if( CardTable.IsFeatureKami( current_player.HeroCard.FeatureID ) )
-						{
-							// 英雄
-							current_player.HeroCard.Card.SetLayer( LayerMask.NameToLayer("Default"));
-							current_player.HeroCard.SetState(CardInfo.STATE.DIM,false);
-							current_player.HeroCard.IsUpdateParam = true;
-						}
+						current_player.HeroCard.Card.SetLayer( LayerMask.NameToLayer("Default"));
+						current_player.HeroCard.SetState(CardInfo.STATE.DIM,false);
+						current_player.HeroCard.IsUpdateParam = true;
 
 						// 場のキャラクター
 						for(int i=0; i<current_player.CharacterCard.Count; i++)
