@@ -248,4 +248,62 @@ public class SkillTests
 		Assert.Equal(PlayLogInfo.TYPE.SKILL, log.LogType);
 		Assert.Equal(0, log.Param[(int)Battle.Skill_NA_0018.Automatic.SKILL_PARAM_SUB.SELECT_CONFIRM]);
 	}
+
+	// カード"139"のオート: 対人戦の相手側は、2枚引いた後に相手がログで選んだ手札を除外する(コンボパワーの一番高いカードではない)
+	[Fact]
+	public void SkillNa0139RemovesTheHandCardTheOpponentLoggedInPvp()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		Setting.Instance.m_IsPvp = true;
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		AddFieldUI();
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		field.m_HandRoot = new GameObject("HandCardRoot");
+		GameObject deck_number = new GameObject("DeckNumber");
+		deck_number.AddComponent<TextMesh>();
+		deck_number.AddComponent<MeshRenderer>();
+		field.m_DeckNumber[1] = deck_number.AddComponent<MenuText>();
+		field.m_SelectFrame[0] = new GameObject("SelectFrame").AddComponent<Sprite2D>();
+		field.m_HandScrollList = new HandScrollList(null, null);
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "opponent", 3, false), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
+		Player me = field.GetPlayer(1);
+		Player opponent = field.GetPlayer(2);
+		PlayLog.Instance.SetPlayPlayer(me);
+		CardInfo strong = MakeCard(250, "0", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.HAND);
+		strong.AddUpComboPower(5000);
+		CardInfo logged = MakeCard(251, "0", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.HAND);
+		opponent.AppendList(opponent.HandCard, strong);
+		opponent.AppendList(opponent.HandCard, logged);
+		foreach (CardInfo own in opponent.HandCard) MakeView(own);
+		foreach (CardInfo own in opponent.Deck.GetCard(CardInfo.POSITION.DECK)) MakeView(own);
+		CardInfo card = MakeCard(252, "139", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.BULLET);
+		SkillBase skill = Battle.Skill_NA_0139.Automatic.Create();
+		skill.Info = card;
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		skill.StateInfo = state;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+
+		// 相手の端末から届いたスキルのログ: 手札の2枚目を除外
+		PlayLogInfo log = new PlayLogInfo(state);
+		log.LogStateInfo.PlayPlayerID = 2;
+		log.LogType = PlayLogInfo.TYPE.SKILL;
+		log.Param[(int)Battle.Skill_NA_0139.Automatic.SKILL_PARAM_SUB.SELECT_INDEX_1] = 1;
+		PlayLog.Instance.AddLog(log);
+
+		Assert.True(skill.Start(opponent, me, null));
+		Assert.False(skill.Update(phase, opponent, me));
+		Assert.False(skill.Update(phase, opponent, me));
+		Assert.Equal(4, opponent.HandCard.Count);
+		foreach (CardInfo hand in opponent.HandCard) hand.SetState(CardInfo.STATE.MOVE, false);
+		for (int i = 0; i < 5; ++i) Assert.False(skill.Update(phase, opponent, me));
+
+		Assert.Equal(3, opponent.HandCard.Count);
+		Assert.DoesNotContain(logged, opponent.HandCard);
+		Assert.Contains(strong, opponent.HandCard);
+	}
 }

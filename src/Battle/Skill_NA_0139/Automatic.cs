@@ -118,10 +118,15 @@ namespace Battle
                     case STATE.DRAW:
                         if (m_DeckDrawToHand.UpdateFlow(phase, current_player, target_player) == true)
                         {
-                            // The non-operating side takes this branch after its draw and lets the
-                            // AI choose the card to remove.
+                            // The non-operating side takes these branches after its draw: in PvP it
+                            // removes the card logged by the operating side, otherwise the AI
+                            // chooses the card to remove.
                             bool operation_player = IsOperationPlayer(this.StateInfo, current_player);
-                            if(!operation_player)
+                            if(!operation_player && Setting.Instance.m_IsPvp)
+                            {
+                                m_HandToException.m_SelectHandIndex = this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_INDEX_1];
+                            }
+                            else if(!operation_player)
                             {//AI
                                 List<CardInfo> candidate_list= new List<CardInfo>(current_player.HandCard);
                                 // Picks the hand card with the highest ComboPower, which may be
@@ -141,6 +146,14 @@ namespace Battle
                     case STATE.HAND_EXCEPTION:
                         if (m_HandToException.UpdateFlow(this.Info, current_player) == true)
                         {
+                            // The operating side logs the removed hand index for the other side.
+                            if (IsOperationPlayer(this.StateInfo, current_player))
+                            {
+                                this.PlayLogInfo = new PlayLogInfo(this.StateInfo);
+                                this.PlayLogInfo.LogType = PlayLogInfo.TYPE.SKILL;
+                                this.PlayLogInfo.Param[(int)SKILL_PARAM_SUB.SELECT_INDEX_1] = m_HandToException.m_SelectHandIndex;
+                                PlayLog.Instance.AddLog(this.PlayLogInfo);
+                            }
                             m_State = STATE.END;
                         }
                         break;
