@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Battle;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SkillTests
@@ -36,6 +37,65 @@ public class SkillTests
 			cards.Add(MakeCard(first_uid + 1 + i, "0", type, player_id, CardInfo.POSITION.DECK));
 		}
 		return new Deck(ref hero, ref cards);
+	}
+
+	// プレハブのカード: 表と裏の面、パワー・スキル・選択の板
+	static Card MakeView(CardInfo info)
+	{
+		GameObject obj = new GameObject("Card");
+		obj.SetActive(false);
+		Card card = obj.AddComponent<Card>();
+		card.m_Front = new GameObject("Front");
+		card.m_Back = new GameObject("Back");
+		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		GameObject power = new GameObject("PowerText");
+		power.AddComponent<TextMesh>();
+		power.AddComponent<MeshRenderer>();
+		power.AddComponent<MenuText>();
+		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
+		{
+			GameObject plate_obj = new GameObject(plate);
+			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, plate_obj);
+			if (plate == "m_PowerPlate") power.transform.SetParent(plate_obj.transform, false);
+		}
+		obj.SetActive(true);
+		info.ImageID = info.SysID;
+		card.SetCard(info, null);
+		return card;
+	}
+
+	// エフェクトのプレハブ(シーンのEffectManagerが持つもの)
+	static void AddEffects()
+	{
+		EffectManager effects = new GameObject("Effect").AddComponent<EffectManager>();
+		foreach (FieldInfo prefab in typeof(EffectManager).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			if (prefab.FieldType == typeof(GameObject)) prefab.SetValue(effects, new GameObject(prefab.Name).AddComponent<ParticleSystem>().gameObject);
+		}
+	}
+
+	// バトルUIのプレハブが持つ部品: 確認ウィンドウと2択ボタン、次へボタン、フェード(Initはプレハブを読むので通さない)
+	static FieldUI AddFieldUI()
+	{
+		GameObject root = new GameObject("FieldUI");
+		root.SetActive(false);
+		FieldUI ui = root.AddComponent<FieldUI>();
+		foreach (FieldInfo part in typeof(FieldUI).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			if (part.FieldType == typeof(GameObject)) part.SetValue(ui, new GameObject(part.Name));
+			else if (part.FieldType == typeof(Image) || part.FieldType == typeof(BattleEventButton)) part.SetValue(ui, new GameObject(part.Name).AddComponent(part.FieldType));
+		}
+		GameObject[] labels = (GameObject[])typeof(FieldUI).GetField("m_NextTextObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+		for (int i = 0; i < labels.Length; ++i) labels[i] = new GameObject("Label").AddComponent<Image>().gameObject;
+		CanvasTextWindow text = new GameObject("ConfirmText").AddComponent<CanvasTextWindow>();
+		text.m_BgRect = text.gameObject.AddComponent<RectTransform>();
+		Text label = new GameObject("Text").AddComponent<Text>();
+		typeof(CanvasTextWindow).GetField("m_Text", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(text, label);
+		typeof(CanvasTextWindow).GetField("m_TextRect", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(text, label.gameObject.AddComponent<RectTransform>());
+		typeof(FieldUI).GetField("m_ConfirmText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, text);
+		Field.Instance.m_FieldUI = ui;
+		return ui;
 	}
 
 	// カード"6"のスキルはSkillListから作られ、アタック時のドローで山札最後の1枚を引くと山札切れになる
@@ -121,5 +181,129 @@ public class SkillTests
 		Assert.Equal(2, card.SkillList.Count);
 		Assert.Equal("_1", card.SkillList[0].TextLabel);
 		Assert.Equal("_2", card.SkillList[1].TextLabel);
+	}
+
+	// 04弾の破壊スキル: アタック中のカードに+5000、ターン終了で別のプレイヤーを渡されても、上げたプレイヤーから下げる
+	[Fact]
+	public void TheBreakBoostOfSkill0101ComesOffThePlayerItWasGivenTo()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		AddEffects();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 1));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		CardInfo card = MakeCard(53, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillBase skill = Battle.Skill_0101.Break.Create();
+		skill.Info = card;
+		card.SkillList.Add(skill);
+		me.AppendList(me.CharacterCard, card);
+		MakeView(card);
+		me.AttackCard = card;
+
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(null, me, cpu));
+		card.SetState(CardInfo.STATE.MOVE, false);
+		Assert.True(skill.Update(null, me, cpu));
+		Assert.Equal(5000, me.AttackTotalPower);
+
+		// ターン終了: 相手のプレイヤーを渡されて解除する
+		Assert.False(skill.Start(cpu, me, null));
+		Assert.Equal(0, me.AttackTotalPower);
+		Assert.Equal(0, cpu.AttackTotalPower);
+	}
+
+	// カード"18"のオート: 確認に赤(いいえ)で答えると、スキルのログは1つだけ送られる
+	[Fact]
+	public void AnsweringNoToSkillNa0018SendsOneSkillLog()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		FieldUI ui = AddFieldUI();
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 1));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		PlayLog.Instance.SetPlayPlayer(me);
+		CardInfo card = MakeCard(54, "18", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillBase skill = Battle.Skill_NA_0018.Automatic.Create();
+		skill.Info = card;
+		skill.StateInfo = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(null, me, cpu));
+		// 確認ウィンドウの赤ボタンを押す
+		typeof(FieldUI).GetMethod("RedButtonCallBack", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ui, new object[] { null, null });
+		Assert.False(skill.Update(null, me, cpu));
+		Assert.True(skill.Update(null, me, cpu));
+
+		PlayLogInfo log = Assert.Single(PlayLog.Instance.GetLogList());
+		Assert.Equal(PlayLogInfo.TYPE.SKILL, log.LogType);
+		Assert.Equal(0, log.Param[(int)Battle.Skill_NA_0018.Automatic.SKILL_PARAM_SUB.SELECT_CONFIRM]);
+	}
+
+	// カード"139"のオート: 対人戦の相手側は、2枚引いた後に相手がログで選んだ手札を除外する(コンボパワーの一番高いカードではない)
+	[Fact]
+	public void SkillNa0139RemovesTheHandCardTheOpponentLoggedInPvp()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		Setting.Instance.m_IsPvp = true;
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		AddFieldUI();
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		field.m_HandRoot = new GameObject("HandCardRoot");
+		GameObject deck_number = new GameObject("DeckNumber");
+		deck_number.AddComponent<TextMesh>();
+		deck_number.AddComponent<MeshRenderer>();
+		field.m_DeckNumber[1] = deck_number.AddComponent<MenuText>();
+		field.m_SelectFrame[0] = new GameObject("SelectFrame").AddComponent<Sprite2D>();
+		field.m_HandScrollList = new HandScrollList(null, null);
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
+		field.AddPlayer(new PlayerInfo(2, "opponent", 3, false), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
+		Player me = field.GetPlayer(1);
+		Player opponent = field.GetPlayer(2);
+		PlayLog.Instance.SetPlayPlayer(me);
+		CardInfo strong = MakeCard(250, "0", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.HAND);
+		strong.AddUpComboPower(5000);
+		CardInfo logged = MakeCard(251, "0", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.HAND);
+		opponent.AppendList(opponent.HandCard, strong);
+		opponent.AppendList(opponent.HandCard, logged);
+		foreach (CardInfo own in opponent.HandCard) MakeView(own);
+		foreach (CardInfo own in opponent.Deck.GetCard(CardInfo.POSITION.DECK)) MakeView(own);
+		CardInfo card = MakeCard(252, "139", Defines.PLAYER.ENEMY_1, 2, CardInfo.POSITION.BULLET);
+		SkillBase skill = Battle.Skill_NA_0139.Automatic.Create();
+		skill.Info = card;
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		skill.StateInfo = state;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+
+		// 相手の端末から届いたスキルのログ: 手札の2枚目を除外
+		PlayLogInfo log = new PlayLogInfo(state);
+		log.LogStateInfo.PlayPlayerID = 2;
+		log.LogType = PlayLogInfo.TYPE.SKILL;
+		log.Param[(int)Battle.Skill_NA_0139.Automatic.SKILL_PARAM_SUB.SELECT_INDEX_1] = 1;
+		PlayLog.Instance.AddLog(log);
+
+		Assert.True(skill.Start(opponent, me, null));
+		Assert.False(skill.Update(phase, opponent, me));
+		Assert.False(skill.Update(phase, opponent, me));
+		Assert.Equal(4, opponent.HandCard.Count);
+		foreach (CardInfo hand in opponent.HandCard) hand.SetState(CardInfo.STATE.MOVE, false);
+		for (int i = 0; i < 5; ++i) Assert.False(skill.Update(phase, opponent, me));
+
+		Assert.Equal(3, opponent.HandCard.Count);
+		Assert.DoesNotContain(logged, opponent.HandCard);
+		Assert.Contains(strong, opponent.HandCard);
 	}
 }
