@@ -96,6 +96,57 @@ public class SkillTests
 		Assert.Single(me.HandCard);
 	}
 
+	static MenuText MakeNumber(string name)
+	{
+		GameObject obj = new GameObject(name);
+		obj.AddComponent<TextMesh>();
+		return obj.AddComponent<MenuText>();
+	}
+
+	static Field MakeField(int deck_num, out Player me, out Player cpu)
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.m_DeckNumber[0] = MakeNumber("DeckNumber");
+		field.m_DropNumber[0] = MakeNumber("DropNumber");
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, deck_num));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, deck_num));
+		me = field.GetPlayer(1);
+		cpu = field.GetPlayer(2);
+		return field;
+	}
+
+	// Skill_0118の配置時ドローは、リーダーが色"4"でサイヤ人のときだけ引き、条件を満たさない配置では始まらない
+	[Fact]
+	public void Skill0118DrawsOnPlacementOnlyForAYellowSaiyanLeader()
+	{
+		MakeField(1, out Player me, out Player cpu);
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		CardInfo card = MakeCard(60, "118", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		me.AppendList(me.CharacterCard, card);
+
+		SkillBase failed = Battle.Skill_0118.Place.Create();
+		failed.Info = card;
+		Assert.False(failed.BaseIsExecute(state, me, cpu));
+		Assert.False(failed.Start(me, cpu, null));
+		Assert.Empty(me.HandCard);
+
+		me.HeroCard.Color = "4";
+		me.HeroCard.FeatureID = "サイヤ人";
+		SkillBase skill = Battle.Skill_0118.Place.Create();
+		skill.Info = card;
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(phase, me, cpu));
+		Assert.Single(me.HandCard);
+	}
+
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない
 	[Fact]
 	public void ADeckCardWithoutAnNaSkillGetsNoSkills()

@@ -13,6 +13,7 @@ namespace Battle.Skill_0118
 		{
 			NONE		= 0,
 			PLACE		,
+			PLACE_EXEC	,
 			DRAW		,
 			END			,
 		}
@@ -76,8 +77,8 @@ namespace Battle.Skill_0118
 				{
 					return false;
 				}
-				// Set before the hero checks, so a failed check still leaves the state at PLACE
-				// and a later Start can begin the draw.
+				// Set before the hero checks, so a failed check leaves the state at PLACE, which
+				// no later IsExecute or Start moves on.
 				m_State	= STATE.PLACE;
 				if( current_player.HeroCard.Color != "4" )
 				{
@@ -87,6 +88,7 @@ namespace Battle.Skill_0118
 				{
 					return false;
 				}
+				m_State	= STATE.PLACE_EXEC;
 				return true;
 			}	
 			return false;
@@ -99,7 +101,7 @@ namespace Battle.Skill_0118
 		{
 			// Saved for IsSkillExecute, which gets no player argument.
 			m_CurrentPlayer = current_player;
-			if( m_State == STATE.PLACE )
+			if( m_State == STATE.PLACE_EXEC )
 			{
 				m_State	= STATE.DRAW;
 				return true;
