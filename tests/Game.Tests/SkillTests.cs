@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Battle;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SkillTests
@@ -96,6 +97,22 @@ public class SkillTests
 		Assert.Single(me.HandCard);
 	}
 
+	// 場のカードの表示(プレハブが持つ表と裏の面)を情報に結ぶ
+	static Card MakeView(CardInfo info)
+	{
+		GameObject obj = new GameObject("Card");
+		obj.SetActive(false);
+		Card view = obj.AddComponent<Card>();
+		view.m_Front = new GameObject("Front");
+		view.m_Back = new GameObject("Back");
+		view.m_Front.AddComponent<MeshRenderer>();
+		view.m_Back.AddComponent<MeshRenderer>();
+		obj.SetActive(true);
+		typeof(Card).GetField("m_CardInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, info);
+		info.Card = view;
+		return view;
+	}
+
 	static MenuText MakeNumber(string name)
 	{
 		GameObject obj = new GameObject(name);
@@ -145,6 +162,51 @@ public class SkillTests
 		Assert.True(skill.Start(me, cpu, null));
 		Assert.False(skill.Update(phase, me, cpu));
 		Assert.Single(me.HandCard);
+	}
+
+	// Skill_0581は選んだ神のエネルギーをドロップへ置く(相手側はログの選択を再生する)
+	[Fact]
+	public void Skill0581PutsThePickedKamiEnergyInTheDropZone()
+	{
+		Field field = MakeField(3, out Player me, out Player cpu);
+		// 場の初期化が作るものと、画面のエネルギー枚数(UIのプレハブが持つもの)
+		field.m_SelectCardListFlow = new PhaseBase.SelectCardListFlow();
+		GameObject ui = new GameObject("FieldUI");
+		ui.SetActive(false);
+		field.m_FieldUI = ui.AddComponent<FieldUI>();
+		foreach (string name in new[] { "m_EnergyNumber", "m_EnergyAllNumber" })
+		{
+			Text[] numbers = (Text[])typeof(FieldUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field.m_FieldUI);
+			numbers[0] = new GameObject(name).AddComponent<Text>();
+			numbers[0].text = "1";
+		}
+		PlayLog.Instance.SetPlayPlayer(cpu);
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		CardInfo card = MakeCard(60, "581", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		me.AppendList(me.CharacterCard, card);
+		CardInfo energy = MakeCard(61, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.ENERGY);
+		energy.FeatureID = "神";
+		MakeView(energy);
+		me.AppendList(me.EnergyCard, energy);
+
+		SkillBase skill = Battle.Skill_0581.Activated.Create();
+		skill.Info = card;
+		skill.Card = MakeView(card);
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		PlayLogInfo log = new PlayLogInfo(state);
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_ENERGY_NUM] = 1;
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1] = 0;
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_DROP_NUM] = 0;
+		Assert.True(skill.Start(me, cpu, log));
+		for (int i = 0; i < 20 && !skill.Update(phase, me, cpu); i++) energy.SetState(CardInfo.STATE.MOVE, false);
+
+		Assert.Empty(me.EnergyCard);
+		Assert.Same(energy, Assert.Single(me.DropCard));
+		Assert.Equal(CardInfo.POSITION.DROP, energy.Position);
+		Assert.Equal(3, me.Deck.GetRestNum(true));
 	}
 
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない

@@ -42,7 +42,7 @@ namespace Battle.Skill_0581
 		readonly int	SELECT_ENERGY_NUM = 1;
 		readonly int	SELECT_DROP_NUM = 2;
 		
-		EnergyToDeck    m_EnergyToDeck = new EnergyToDeck();
+		EnergyToDrop    m_EnergyToDeck = new EnergyToDrop();
 		DropToEnergy    m_DropToEnergy = new DropToEnergy();
 
 		//生成
@@ -208,14 +208,14 @@ namespace Battle.Skill_0581
 						}
 					}
 
-					m_EnergyToDeck.StartFlow( is_play_player ,current_player, target_player, string.Empty );
+					m_EnergyToDeck.StartFlow( is_play_player ,current_player, target_player );
 					m_State = STATE.ENERGY_TO_DROP;
 				}
 				break;
 			case STATE.ENERGY_TO_DROP:
 				{
-					// The chosen energy card goes to the deck through EnergyToDeck.
-					if( m_EnergyToDeck.UpdateFlow( phase, StateInfo, Info, true ) == true )
+					// The chosen energy card goes to the drop zone through EnergyToDrop.
+					if( m_EnergyToDeck.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						//既にセレクト登録があるかチェック
 						if( is_play_player == true )
