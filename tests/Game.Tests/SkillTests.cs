@@ -159,6 +159,8 @@ public class SkillTests
 		SkillBase skill = Battle.Skill_0118.Place.Create();
 		skill.Info = card;
 		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		// 先に動いた別のスキルの後の再チェックでも一覧に残る
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
 		Assert.True(skill.Start(me, cpu, null));
 		Assert.False(skill.Update(phase, me, cpu));
 		Assert.Single(me.HandCard);

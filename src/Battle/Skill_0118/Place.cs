@@ -91,6 +91,11 @@ namespace Battle.Skill_0118
 				m_State	= STATE.PLACE_EXEC;
 				return true;
 			}	
+			// A passed check stays listed through the rechecks until Start moves it on.
+			if( m_State == STATE.PLACE_EXEC )
+			{
+				return true;
+			}
 			return false;
 		}
 		
