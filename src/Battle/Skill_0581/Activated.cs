@@ -42,7 +42,7 @@ namespace Battle.Skill_0581
 		readonly int	SELECT_ENERGY_NUM = 1;
 		readonly int	SELECT_DROP_NUM = 2;
 		
-		EnergyToDrop    m_EnergyToDeck = new EnergyToDrop();
+		EnergyToDrop    m_EnergyToDrop = new EnergyToDrop();
 		DropToEnergy    m_DropToEnergy = new DropToEnergy();
 
 		//生成
@@ -183,17 +183,17 @@ namespace Battle.Skill_0581
 			case STATE.IN:
 				{
 					//エナジードロップ演出を決める.
-					m_EnergyToDeck.TypeClear();
+					m_EnergyToDrop.TypeClear();
 
 					//プレイヤー
 					if( is_play_player == true )
 					{
-						m_EnergyToDeck.SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
+						m_EnergyToDrop.SelectCardListFlow.SetSelectType( SelectCardList.TYPE.NUM_NEED );
 						// Both select types are set, so the pick must be exactly one card and must
 						// carry the 神 feature.
-						m_EnergyToDeck.SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_FEATURE );
-						m_EnergyToDeck.SelectCardListFlow.NeedNum = SELECT_ENERGY_NUM;
-						m_EnergyToDeck.SelectCardListFlow.AddTargetFeatureID( "神" );
+						m_EnergyToDrop.SelectCardListFlow.SetSelectType( SelectCardList.TYPE.TARGET_FEATURE );
+						m_EnergyToDrop.SelectCardListFlow.NeedNum = SELECT_ENERGY_NUM;
+						m_EnergyToDrop.SelectCardListFlow.AddTargetFeatureID( "神" );
 					}
 					//対戦相手
 					else
@@ -201,31 +201,31 @@ namespace Battle.Skill_0581
 						// On the replaying side, the picks are read back from the log instead of
 						// asking the player.
 						int num = PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_NUM];
-						m_EnergyToDeck.m_SelectNum = num;
+						m_EnergyToDrop.m_SelectNum = num;
 						for( int i = 0; i < num; i++ )
 						{
-							m_EnergyToDeck.AddSelectIndex( PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1 + i] );
+							m_EnergyToDrop.AddSelectIndex( PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1 + i] );
 						}
 					}
 
-					m_EnergyToDeck.StartFlow( is_play_player ,current_player, target_player );
+					m_EnergyToDrop.StartFlow( is_play_player ,current_player, target_player );
 					m_State = STATE.ENERGY_TO_DROP;
 				}
 				break;
 			case STATE.ENERGY_TO_DROP:
 				{
 					// The chosen energy card goes to the drop zone through EnergyToDrop.
-					if( m_EnergyToDeck.UpdateFlow( phase, StateInfo, Info ) == true )
+					if( m_EnergyToDrop.UpdateFlow( phase, StateInfo, Info ) == true )
 					{
 						//既にセレクト登録があるかチェック
 						if( is_play_player == true )
 						{
 							//セーブ
-							int num = m_EnergyToDeck.m_SelectNum;
+							int num = m_EnergyToDrop.m_SelectNum;
 							PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_NUM] = num;
 							for( int i = 0; i < num; i++ )
 							{
-								PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1 + i] = m_EnergyToDeck.m_SelectIndex[i];
+								PlayLogInfo.Param[(int)SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1 + i] = m_EnergyToDrop.m_SelectIndex[i];
 							}
 						}
 						
