@@ -156,6 +156,120 @@ public class SkillTests
 		Assert.Single(me.HandCard);
 	}
 
+	// 場のカードの表示(プレハブが持つ表と裏の面)を情報に結ぶ
+	static Card MakeView(CardInfo info)
+	{
+		GameObject obj = new GameObject("Card");
+		obj.SetActive(false);
+		Card view = obj.AddComponent<Card>();
+		view.m_Front = new GameObject("Front");
+		view.m_Back = new GameObject("Back");
+		view.m_Front.AddComponent<MeshRenderer>();
+		view.m_Back.AddComponent<MeshRenderer>();
+		obj.SetActive(true);
+		typeof(Card).GetField("m_CardInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, info);
+		info.Card = view;
+		return view;
+	}
+
+	static MenuText MakeNumber(string name)
+	{
+		GameObject obj = new GameObject(name);
+		obj.AddComponent<TextMesh>();
+		return obj.AddComponent<MenuText>();
+	}
+
+	static Field MakeField(int deck_num, out Player me, out Player cpu)
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.m_DeckNumber[0] = MakeNumber("DeckNumber");
+		field.m_DropNumber[0] = MakeNumber("DropNumber");
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, deck_num));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, deck_num));
+		me = field.GetPlayer(1);
+		cpu = field.GetPlayer(2);
+		return field;
+	}
+
+	// Skill_0118の配置時ドローは、リーダーが色"4"でサイヤ人のときだけ引き、条件を満たさない配置では始まらない
+	[Fact]
+	public void Skill0118DrawsOnPlacementOnlyForAYellowSaiyanLeader()
+	{
+		MakeField(1, out Player me, out Player cpu);
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		CardInfo card = MakeCard(60, "118", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		me.AppendList(me.CharacterCard, card);
+
+		SkillBase failed = Battle.Skill_0118.Place.Create();
+		failed.Info = card;
+		Assert.False(failed.BaseIsExecute(state, me, cpu));
+		Assert.False(failed.Start(me, cpu, null));
+		Assert.Empty(me.HandCard);
+
+		me.HeroCard.Color = "4";
+		me.HeroCard.FeatureID = "サイヤ人";
+		SkillBase skill = Battle.Skill_0118.Place.Create();
+		skill.Info = card;
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		// 先に動いた別のスキルの後の再チェックでも一覧に残る
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.False(skill.Update(phase, me, cpu));
+		Assert.Single(me.HandCard);
+	}
+
+	// Skill_0581は選んだ神のエネルギーをドロップへ置く(相手側はログの選択を再生する)
+	[Fact]
+	public void Skill0581PutsThePickedKamiEnergyInTheDropZone()
+	{
+		Field field = MakeField(3, out Player me, out Player cpu);
+		// 場の初期化が作るものと、画面のエネルギー枚数(UIのプレハブが持つもの)
+		field.m_SelectCardListFlow = new PhaseBase.SelectCardListFlow();
+		GameObject ui = new GameObject("FieldUI");
+		ui.SetActive(false);
+		field.m_FieldUI = ui.AddComponent<FieldUI>();
+		foreach (string name in new[] { "m_EnergyNumber", "m_EnergyAllNumber" })
+		{
+			Text[] numbers = (Text[])typeof(FieldUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field.m_FieldUI);
+			numbers[0] = new GameObject(name).AddComponent<Text>();
+			numbers[0].text = "1";
+		}
+		PlayLog.Instance.SetPlayPlayer(cpu);
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		CardInfo card = MakeCard(60, "581", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		me.AppendList(me.CharacterCard, card);
+		CardInfo energy = MakeCard(61, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.ENERGY);
+		energy.FeatureID = "神";
+		MakeView(energy);
+		me.AppendList(me.EnergyCard, energy);
+
+		SkillBase skill = Battle.Skill_0581.Activated.Create();
+		skill.Info = card;
+		skill.Card = MakeView(card);
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		PlayLogInfo log = new PlayLogInfo(state);
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_ENERGY_NUM] = 1;
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_ENERGY_INDEX_1] = 0;
+		log.Param[(int)Battle.Skill_0581.Activated.SKILL_PARAM_0581.SELECT_DROP_NUM] = 0;
+		Assert.True(skill.Start(me, cpu, log));
+		for (int i = 0; i < 20 && !skill.Update(phase, me, cpu); i++) energy.SetState(CardInfo.STATE.MOVE, false);
+
+		Assert.Empty(me.EnergyCard);
+		Assert.Same(energy, Assert.Single(me.DropCard));
+		Assert.Equal(CardInfo.POSITION.DROP, energy.Position);
+		Assert.Equal(3, me.Deck.GetRestNum(true));
+	}
+
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない
 	[Fact]
 	public void ADeckCardWithoutAnNaSkillGetsNoSkills()
