@@ -26,6 +26,31 @@ public class SkillTests
 		return card;
 	}
 
+	// プレハブのカード(表と裏の面、パワー・スキル・選択の板)に情報をのせる
+	static Card MakeView(CardInfo info)
+	{
+		GameObject obj = new GameObject("Card");
+		obj.SetActive(false);
+		Card card = obj.AddComponent<Card>();
+		card.m_Front = new GameObject("Front");
+		card.m_Back = new GameObject("Back");
+		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+		GameObject power = new GameObject("PowerText");
+		power.AddComponent<TextMesh>();
+		power.AddComponent<MeshRenderer>();
+		power.AddComponent<MenuText>();
+		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
+		{
+			GameObject plate_obj = new GameObject(plate);
+			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, plate_obj);
+			if (plate == "m_PowerPlate") power.transform.SetParent(plate_obj.transform, false);
+		}
+		obj.SetActive(true);
+		card.SetCard(info, null);
+		return card;
+	}
+
 	static Deck MakeDeck(Defines.PLAYER type, int player_id, int first_uid, int card_num)
 	{
 		CardInfo[] hero = new CardInfo[] { MakeCard(first_uid, "0", type, player_id, CardInfo.POSITION.HERO) };
@@ -94,6 +119,46 @@ public class SkillTests
 		// 移動中の間は効果に進まない
 		Assert.False(skill.Update(phase, me, cpu));
 		Assert.Single(me.HandCard);
+	}
+
+	// 起動中のまま次のターンになったカード"95"のスキルは、改めて条件を見てから使える
+	[Fact]
+	public void AnActivatedSkillLeftRunningIsCheckedAgainOnTheNextTurn()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 3));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		CardInfo card = MakeCard(60, "95", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		card.FeatureID = "フリーザ軍";
+		card.ImageID = "95";
+		SkillBase skill = Battle.Skill_NA_0095.Activated.Create();
+		skill.Info = card;
+		card.SkillList.Add(skill);
+		me.AppendList(me.CharacterCard, card);
+		MakeView(card);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+		Assert.True(skill.IsRunning(me, cpu));
+
+		// 相手のターンでは使えない
+		state.ChangeNextPlayer();
+		Assert.False(skill.BaseIsExecute(state, me, cpu));
+		Assert.False(skill.IsReady);
+		Assert.False(skill.IsRunning(me, cpu));
+
+		// 自分のターンのメインフェイズでは使える
+		state.ChangeNextPlayer();
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.IsReady);
 	}
 
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない

@@ -205,12 +205,12 @@ namespace Battle.Skill_NA_0095
                 return SetReady(true);
             }
 
-            // The skill has been active since an earlier turn, so it is reset and true is returned
-            // to release the stale state.
+            // The skill has been active since an earlier turn, so it is reset and checked again as
+            // a new activation.
             if (m_ExecTurn != state_info.Turn)
             {
                 Reset();
-                return true;
+                return IsExecute(state_info, current_player, target_player);
             }
 
             return SetReady(false);
