@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Battle;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SkillTests
@@ -159,6 +160,63 @@ public class SkillTests
 		state.ChangeNextPlayer();
 		Assert.True(skill.BaseIsExecute(state, me, cpu));
 		Assert.True(skill.IsReady);
+	}
+
+	// カード"171"の効果(パワーとクリティカル)は、ターンの途中でカードが場を離れるとどちらも消える
+	[Fact]
+	public void APowerAndCriticalSkillGoTogetherWhenTheCardLeavesMidTurn()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		// パワーアップの演出のプレハブ(シーンが持つもの)
+		EffectManager effects = new GameObject("EffectManager").AddComponent<EffectManager>();
+		GameObject upper = new GameObject("Skill_Upper_Field");
+		upper.AddComponent<ParticleSystem>();
+		typeof(EffectManager).GetField("Skill_Upper_Field", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(effects, upper);
+		Field field = Field.Instance;
+		// ライフの枚数表示とフェードの板(UIのプレハブが持つもの)
+		field.m_FieldUI = new GameObject("FieldUI").AddComponent<FieldUI>();
+		Text[] life_number = { new GameObject("Life0").AddComponent<Text>(), new GameObject("Life1").AddComponent<Text>() };
+		life_number[0].text = life_number[1].text = "0";
+		typeof(FieldUI).GetField("m_LifeNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(field.m_FieldUI, life_number);
+		Image fade = new GameObject("Fade").AddComponent<Image>();
+		fade.gameObject.SetActive(false);
+		typeof(FieldUI).GetField("m_FadePanelCommon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(field.m_FieldUI, fade);
+		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 3));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		for (int i = 0; i < 2; ++i)
+		{
+			me.AppendList(me.LifeCard, MakeCard(70 + i, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.LIFE));
+		}
+		CardInfo card = MakeCard(60, "171", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		card.ImageID = "171";
+		SkillBase skill = Battle.Skill_NA_0171.Activated.Create();
+		skill.Info = card;
+		card.SkillList.Add(skill);
+		me.AppendList(me.CharacterCard, card);
+		MakeView(card);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+		for (int i = 0; i < 10 && !skill.Update(phase, me, cpu); i++)
+		{
+			me.HandCard.ForEach(info => info.SetState(CardInfo.STATE.MOVE, false));
+		}
+		Assert.Equal(5000, card.UpPower);
+		Assert.IsType<Battle.Skill_NA_0171.Critical>(card.SkillList[1]);
+
+		// メインフェイズのうちに手札へ戻る
+		card.SkillReset();
+		Assert.Equal(0, card.UpPower);
+		Assert.Same(skill, Assert.Single(card.SkillList));
 	}
 
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない

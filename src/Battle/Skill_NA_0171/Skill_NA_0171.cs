@@ -120,7 +120,8 @@ namespace Battle
 			//---------------------------------------------------------------------
 			public override bool IsExecute(StateInfo state_info, Player current_player, Player target_player)
 			{
-                // Kept so Stop can check for the turn end without having a StateInfo passed to it.
+                // The state of the last check. Stop does not read it: it removes the added skill
+                // whenever it lowers the power.
                 m_StateInfo = state_info;
 
                 if (m_State == STATE.NONE)
@@ -283,15 +284,12 @@ namespace Battle
                     {
                         for (int i = ExecutedList.Count - 1; i >= 0; i--)
                         {
-                            // The added skill is removed only at turn end; otherwise the entry
-                            // stays and Stop can remove it later.
-                            if (IsEndTurn(m_StateInfo))
-                            {
-                                // Removes by the saved position, so this is correct only if
-                                // nothing before that position was added or removed since.
-                                Info.SkillList.RemoveAt(m_AddSkillIndex);
-                                ExecutedList.RemoveAt(i);
-                            }
+                            // The added skill goes together with the power, whether Stop runs at
+                            // turn end or earlier, since the flag cleared below ends the effect.
+                            // Removes by the saved position, so this is correct only if
+                            // nothing before that position was added or removed since.
+                            Info.SkillList.RemoveAt(m_AddSkillIndex);
+                            ExecutedList.RemoveAt(i);
                         }
                     }
 
