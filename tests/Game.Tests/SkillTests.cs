@@ -351,6 +351,47 @@ public class SkillTests
 		Assert.Same(skill, Assert.Single(card.SkillList));
 	}
 
+	// カード"173"の効果(ダブルストライクと2回攻撃)も、ターンの途中でカードが場を離れるとどちらも消える
+	[Fact]
+	public void ADoubleStrikeAndDoubleAttackGoWhenTheCardLeavesMidTurn()
+	{
+		MakeField(3, out Player me, out Player cpu);
+		AddEffects();
+		FieldUI ui = AddFieldUI();
+		ui.SetFadeActive(false);
+		Text[] life_number = (Text[])typeof(FieldUI).GetField("m_LifeNumber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+		life_number[0] = new GameObject("Life0").AddComponent<Text>();
+		life_number[0].text = "0";
+		me.HeroCard.FeatureID = "サイヤ人";
+		for (int i = 0; i < 2; ++i)
+		{
+			me.AppendList(me.LifeCard, MakeCard(70 + i, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.LIFE));
+		}
+		CardInfo card = MakeCard(60, "173", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
+		SkillBase skill = Battle.Skill_NA_0173.Activated.Create();
+		skill.Info = card;
+		card.SkillList.Add(skill);
+		me.AppendList(me.CharacterCard, card);
+		MakeView(card);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		PhaseMain phase = new PhaseMain();
+		phase.SetInfo(null, null, state, 1, null);
+		Assert.True(skill.BaseIsExecute(state, me, cpu));
+		Assert.True(skill.Start(me, cpu, null));
+		for (int i = 0; i < 10 && !skill.Update(phase, me, cpu); i++)
+		{
+			me.HandCard.ForEach(info => info.SetState(CardInfo.STATE.MOVE, false));
+		}
+		Assert.IsType<Battle.Skill_NA_0169.DoubleStrike>(card.SkillList[1]);
+		Assert.IsType<Battle.Skill_NA_0130.DoubleAttack>(card.SkillList[2]);
+
+		// メインフェイズのうちに手札へ戻る
+		card.SkillReset();
+		Assert.Same(skill, Assert.Single(card.SkillList));
+	}
+
 	// 固定デッキのカード"26"にはNAのスキルがなく、番号のスキル(Skill_0026)は付かない
 	[Fact]
 	public void ADeckCardWithoutAnNaSkillGetsNoSkills()

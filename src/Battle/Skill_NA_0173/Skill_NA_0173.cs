@@ -1104,21 +1104,17 @@ namespace Battle
                         // Each loop goes through every entry, not just the one it added. The first
                         // loop can empty ExecutedList so the second loop does nothing, and removal
                         // by saved position depends on the list not having shifted.
+                        // The added skills go whether Stop runs at turn end or earlier, since the
+                        // flag cleared below ends the effect.
                         for (int i = ExecutedList.Count - 1; i >= 0; i--)
                         {
-                            if (IsEndTurn(m_StateInfo))
-                            {
-                                Info.SkillList.RemoveAt(m_AddDoubleStrikeIndex);
-                                ExecutedList.RemoveAt(i);
-                            }
+                            Info.SkillList.RemoveAt(m_AddDoubleStrikeIndex);
+                            ExecutedList.RemoveAt(i);
                         }
                         for (int i = ExecutedList.Count - 1; i >= 0; i--)
                         {
-                            if (IsEndTurn(m_StateInfo))
-                            {
-                                Info.SkillList.RemoveAt(m_AddDoubleAttackSkillIndex);
-                                ExecutedList.RemoveAt(i);
-                            }
+                            Info.SkillList.RemoveAt(m_AddDoubleAttackSkillIndex);
+                            ExecutedList.RemoveAt(i);
                         }
                     }
 
