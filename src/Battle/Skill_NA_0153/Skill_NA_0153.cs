@@ -295,14 +295,11 @@ namespace Battle.Skill_NA_0153
 						{
 							var data = ExecutedList[i].CardInfo;
 
-							// ターン終了で解除できるか。
-							if (IsEndTurn(m_StateInfo))
-							{
-								// スキルを消す
-								m_CurrentPlayer.HeroCard.SkillList.RemoveAt(m_AddSkillIndex);
-								ExecutedList.RemoveAt(i);
-
-							}
+							// The added skill goes together with the power, whether Stop runs at turn
+							// end or earlier, since the flag cleared below ends the effect.
+							// スキルを消す
+							m_CurrentPlayer.HeroCard.SkillList.RemoveAt(m_AddSkillIndex);
+							ExecutedList.RemoveAt(i);
 						}
 					}
 					m_IsUpParam = false;
