@@ -527,7 +527,7 @@ namespace Battle.Skill_NA_0169
 		public override void Stop()
 		{
 			// The effects are reverted only if the power-up was actually applied. The DoubleStrike
-			// is removed only at turn end, once for each executed entry.
+			// goes with the power, at turn end or earlier, once for each executed entry.
 			if( m_Select_Type == USE_SKILL_TYPE.POWERUP && m_IsExecute )
 			{
 				CommonFieldPowerDown( m_CurrentPlayer, POWER_UP_PARAM, Card, false );
@@ -536,12 +536,10 @@ namespace Battle.Skill_NA_0169
 					{
 						CardInfo	info = ExecutedList[i].CardInfo;
 
-						if( IsEndTurn( m_StateInfo ) ) {
-							// skillを削除
-							Info.SkillList.RemoveAt( m_AddDoubleStrikeIndex );
-							// 削除したらリストを消す.
-							ExecutedList.RemoveAt( i );
-						}
+						// skillを削除
+						Info.SkillList.RemoveAt( m_AddDoubleStrikeIndex );
+						// 削除したらリストを消す.
+						ExecutedList.RemoveAt( i );
 					}
 				}
 				m_IsExecute = false;
