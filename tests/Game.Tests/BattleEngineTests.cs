@@ -98,7 +98,7 @@ public class BattleEngineTests
 	}
 
 	// プレハブのカード: 表と裏の面、パワー・スキル・選択の板
-	static T MakeView<T>() where T : Card
+	internal static T MakeView<T>() where T : Card
 	{
 		GameObject obj = new GameObject(typeof(T).Name);
 		obj.SetActive(false);

@@ -39,27 +39,10 @@ public class SkillTests
 		return new Deck(ref hero, ref cards);
 	}
 
-	// プレハブのカード: 表と裏の面、パワー・スキル・選択の板
+	// プレハブのカード(BattleEngineTestsのもの)に情報をのせる
 	static Card MakeView(CardInfo info)
 	{
-		GameObject obj = new GameObject("Card");
-		obj.SetActive(false);
-		Card card = obj.AddComponent<Card>();
-		card.m_Front = new GameObject("Front");
-		card.m_Back = new GameObject("Back");
-		card.m_Front.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-		card.m_Back.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-		GameObject power = new GameObject("PowerText");
-		power.AddComponent<TextMesh>();
-		power.AddComponent<MeshRenderer>();
-		power.AddComponent<MenuText>();
-		foreach (string plate in new[] { "m_PowerPlate", "m_SkillPlate", "m_SelectPlate" })
-		{
-			GameObject plate_obj = new GameObject(plate);
-			typeof(Card).GetField(plate, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(card, plate_obj);
-			if (plate == "m_PowerPlate") power.transform.SetParent(plate_obj.transform, false);
-		}
-		obj.SetActive(true);
+		Card card = BattleEngineTests.MakeView<Card>();
 		info.ImageID = info.SysID;
 		card.SetCard(info, null);
 		return card;
@@ -216,9 +199,7 @@ public class SkillTests
 		Field field = MakeField(3, out Player me, out Player cpu);
 		// 場の初期化が作るものと、画面のエネルギー枚数(UIのプレハブが持つもの)
 		field.m_SelectCardListFlow = new PhaseBase.SelectCardListFlow();
-		GameObject ui = new GameObject("FieldUI");
-		ui.SetActive(false);
-		field.m_FieldUI = ui.AddComponent<FieldUI>();
+		AddFieldUI();
 		foreach (string name in new[] { "m_EnergyNumber", "m_EnergyAllNumber" })
 		{
 			Text[] numbers = (Text[])typeof(FieldUI).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(field.m_FieldUI);
@@ -258,18 +239,9 @@ public class SkillTests
 	[Fact]
 	public void AnActivatedSkillLeftRunningIsCheckedAgainOnTheNextTurn()
 	{
-		StandInLoop.Reset();
-		Setting.Instance.Clear();
-		new GameObject("Cameras").AddComponent<CCameraControl>();
-		new GameObject("BattleScene").AddComponent<BattleScene>();
-		Field field = Field.Instance;
-		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 3));
-		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
-		Player me = field.GetPlayer(1);
-		Player cpu = field.GetPlayer(2);
+		MakeField(3, out Player me, out Player cpu);
 		CardInfo card = MakeCard(60, "95", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
 		card.FeatureID = "フリーザ軍";
-		card.ImageID = "95";
 		SkillBase skill = Battle.Skill_NA_0095.Activated.Create();
 		skill.Info = card;
 		card.SkillList.Add(skill);
@@ -294,39 +266,20 @@ public class SkillTests
 		Assert.True(skill.IsReady);
 	}
 
-	// カード"171"の効果(パワーとクリティカル)は、ターンの途中でカードが場を離れるとどちらも消える
-	[Fact]
-	public void APowerAndCriticalSkillGoTogetherWhenTheCardLeavesMidTurn()
+	// 場のキャラクターのスキルを、ライフ2枚でメインフェイズに最後まで動かす(パワーアップの演出とライフ表示、フェードの板はプレハブのもの)
+	static CardInfo RunInMainPhase(string sys_id, SkillBase skill, Player me, Player cpu)
 	{
-		StandInLoop.Reset();
-		Setting.Instance.Clear();
-		new GameObject("Cameras").AddComponent<CCameraControl>();
-		new GameObject("BattleScene").AddComponent<BattleScene>();
-		// パワーアップの演出のプレハブ(シーンが持つもの)
-		EffectManager effects = new GameObject("EffectManager").AddComponent<EffectManager>();
-		GameObject upper = new GameObject("Skill_Upper_Field");
-		upper.AddComponent<ParticleSystem>();
-		typeof(EffectManager).GetField("Skill_Upper_Field", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(effects, upper);
-		Field field = Field.Instance;
-		// ライフの枚数表示とフェードの板(UIのプレハブが持つもの)
-		field.m_FieldUI = new GameObject("FieldUI").AddComponent<FieldUI>();
-		Text[] life_number = { new GameObject("Life0").AddComponent<Text>(), new GameObject("Life1").AddComponent<Text>() };
-		life_number[0].text = life_number[1].text = "0";
-		typeof(FieldUI).GetField("m_LifeNumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(field.m_FieldUI, life_number);
-		Image fade = new GameObject("Fade").AddComponent<Image>();
-		fade.gameObject.SetActive(false);
-		typeof(FieldUI).GetField("m_FadePanelCommon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(field.m_FieldUI, fade);
-		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 3));
-		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 3));
-		Player me = field.GetPlayer(1);
-		Player cpu = field.GetPlayer(2);
+		AddEffects();
+		FieldUI ui = AddFieldUI();
+		ui.SetFadeActive(false);
+		Text[] life_number = (Text[])typeof(FieldUI).GetField("m_LifeNumber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+		life_number[0] = new GameObject("Life0").AddComponent<Text>();
+		life_number[0].text = "0";
 		for (int i = 0; i < 2; ++i)
 		{
 			me.AppendList(me.LifeCard, MakeCard(70 + i, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.LIFE));
 		}
-		CardInfo card = MakeCard(60, "171", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
-		card.ImageID = "171";
-		SkillBase skill = Battle.Skill_NA_0171.Activated.Create();
+		CardInfo card = MakeCard(60, sys_id, Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
 		skill.Info = card;
 		card.SkillList.Add(skill);
 		me.AppendList(me.CharacterCard, card);
@@ -342,6 +295,16 @@ public class SkillTests
 		{
 			me.HandCard.ForEach(info => info.SetState(CardInfo.STATE.MOVE, false));
 		}
+		return card;
+	}
+
+	// カード"171"の効果(パワーとクリティカル)は、ターンの途中でカードが場を離れるとどちらも消える
+	[Fact]
+	public void APowerAndCriticalSkillGoTogetherWhenTheCardLeavesMidTurn()
+	{
+		MakeField(3, out Player me, out Player cpu);
+		SkillBase skill = Battle.Skill_NA_0171.Activated.Create();
+		CardInfo card = RunInMainPhase("171", skill, me, cpu);
 		Assert.Equal(5000, card.UpPower);
 		Assert.IsType<Battle.Skill_NA_0171.Critical>(card.SkillList[1]);
 
@@ -356,34 +319,9 @@ public class SkillTests
 	public void ADoubleStrikeAndDoubleAttackGoWhenTheCardLeavesMidTurn()
 	{
 		MakeField(3, out Player me, out Player cpu);
-		AddEffects();
-		FieldUI ui = AddFieldUI();
-		ui.SetFadeActive(false);
-		Text[] life_number = (Text[])typeof(FieldUI).GetField("m_LifeNumber", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
-		life_number[0] = new GameObject("Life0").AddComponent<Text>();
-		life_number[0].text = "0";
 		me.HeroCard.FeatureID = "サイヤ人";
-		for (int i = 0; i < 2; ++i)
-		{
-			me.AppendList(me.LifeCard, MakeCard(70 + i, "0", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.LIFE));
-		}
-		CardInfo card = MakeCard(60, "173", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
 		SkillBase skill = Battle.Skill_NA_0173.Activated.Create();
-		skill.Info = card;
-		card.SkillList.Add(skill);
-		me.AppendList(me.CharacterCard, card);
-		MakeView(card);
-
-		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
-		state.Phase = StateInfo.PHASE.MAIN;
-		PhaseMain phase = new PhaseMain();
-		phase.SetInfo(null, null, state, 1, null);
-		Assert.True(skill.BaseIsExecute(state, me, cpu));
-		Assert.True(skill.Start(me, cpu, null));
-		for (int i = 0; i < 10 && !skill.Update(phase, me, cpu); i++)
-		{
-			me.HandCard.ForEach(info => info.SetState(CardInfo.STATE.MOVE, false));
-		}
+		CardInfo card = RunInMainPhase("173", skill, me, cpu);
 		Assert.IsType<Battle.Skill_NA_0169.DoubleStrike>(card.SkillList[1]);
 		Assert.IsType<Battle.Skill_NA_0130.DoubleAttack>(card.SkillList[2]);
 
