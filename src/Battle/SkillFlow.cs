@@ -1076,9 +1076,9 @@ namespace Battle
 
             if (this.CheckSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.DROP, m_CurrentPlayer.DropCard.Count))
                 m_UpdateSkill = true;
-            // The EXTRA position is bounded by the hand count, not by an extra-zone count. Any
-            // EXTRA card whose PosIndex is greater than HandCard.Count is not scanned.
-            if (this.CheckSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.EXTRA, m_CurrentPlayer.HandCard.Count))
+            // An EXTRA card keeps the hand PosIndex it had, which gaps left in the hand can put
+            // past HandCard.Count, so the EXTRA slots are bounded by the card count instead.
+            if (this.CheckSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.EXTRA, Field.Instance.m_CardList.Count))
                 m_UpdateSkill = true;
 
 			// Pressure skills are re-evaluated for both players after every scan, through
@@ -1190,7 +1190,7 @@ namespace Battle
             if (this.CheckSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.DROP, m_TargetPlayer.DropCard.Count))
                 m_UpdateSkill = true;
 
-            if (this.CheckSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.EXTRA, m_TargetPlayer.HandCard.Count))
+            if (this.CheckSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.EXTRA, Field.Instance.m_CardList.Count))
                 m_UpdateSkill = true;
 
 			this.PressureReCheck();
@@ -1381,7 +1381,7 @@ namespace Battle
 
             if (this.InterruptSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.DROP, m_CurrentPlayer.DropCard.Count))
                 m_UpdateSkill = true;
-            if (this.InterruptSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.EXTRA, m_CurrentPlayer.HandCard.Count))
+            if (this.InterruptSkillExecute(is_recheck, m_CurrentPlayer, m_TargetPlayer, m_CurrentSkillList, CardInfo.POSITION.EXTRA, Field.Instance.m_CardList.Count))
                 m_UpdateSkill = true;
 
 			this.PressureReCheck();
@@ -1506,7 +1506,7 @@ namespace Battle
             if (this.InterruptSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.DROP, m_TargetPlayer.DropCard.Count))
                 m_UpdateSkill = true;
 
-            if (this.InterruptSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.EXTRA, m_TargetPlayer.HandCard.Count))
+            if (this.InterruptSkillExecute(is_recheck, m_TargetPlayer, m_CurrentPlayer, m_TargetSkillList, CardInfo.POSITION.EXTRA, Field.Instance.m_CardList.Count))
                 m_UpdateSkill = true;
 
 			this.PressureReCheck();

@@ -209,6 +209,44 @@ public class BattleEngineTests
 		Assert.Same(counter, flow.Selected);
 	}
 
+	// バレットに出た手札の空きが詰められないまま、手札の最後の1枚をエクストラで使っても、そのスキルは発動の一覧に入る
+	[Fact]
+	public void AnExtraCardPlayedPastAGapInTheHandHasItsSkillChecked()
+	{
+		StandInLoop.Reset();
+		Setting.Instance.Clear();
+		new GameObject("Cameras").AddComponent<CCameraControl>();
+		new GameObject("BattleScene").AddComponent<BattleScene>();
+		Field field = Field.Instance;
+		field.AddPlayer(new PlayerInfo(1, "player", 0, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100));
+		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
+		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
+		Player me = field.GetPlayer(1);
+		Player cpu = field.GetPlayer(2);
+		CardInfo extra = MakeCard(152, Defines.PLAYER.PLAY, 1, "1", 0);
+		extra.Type = "3";
+		extra.SkillList.Add(Battle.Skill_NA_0062.ExtraActivated.Create());
+		extra.SkillList[0].Info = extra;
+		foreach (CardInfo card in new[] { MakeCard(150, Defines.PLAYER.PLAY, 1, "1", 0), MakeCard(151, Defines.PLAYER.PLAY, 1, "1", 0), extra })
+		{
+			me.AppendList(me.HandCard, card);
+			Card view = MakeView<Card>();
+			view.SetCard(card, null);
+			field.m_CardList.Add(view);
+		}
+
+		// 1枚目はバレットへ(手札から外すだけ)、3枚目はエクストラへ(残りの手札は詰める)
+		me.HandCard[0].Position = CardInfo.POSITION.BULLET;
+		me.HandCard.RemoveAt(0);
+		extra.Position = CardInfo.POSITION.EXTRA;
+		me.TrimList(me.HandCard, CardInfo.POSITION.HAND);
+		Assert.Equal(2, extra.PosIndex);
+
+		StateInfo state = new StateInfo(0, 1, 2, new int[] { 1, 2 });
+		state.Phase = StateInfo.PHASE.MAIN;
+		Assert.True(new SkillFlow().CheckSkill(state, me, cpu));
+	}
+
 	// カード"129"のアップグレードは演出が終わると待機に戻り、同じカードでもう一度アップグレードできる
 	[Fact]
 	public void AnUpgradeSkillCanStartAgainAfterItsEffect()
