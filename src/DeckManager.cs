@@ -454,13 +454,13 @@ internal class DeckManager : ParamSaveLoad {
 
 			tmp_data[deck_index].Add( card_system );
 		}
-		// Save rebuilds data from savedata through ConvToDeckData, so on success this assignment
-		// is replaced and only what T_deck_data holds survives. If Save fails, data keeps the
-		// parsed decks and the method returns false.
-		data = tmp_data;//変更を反映
+		// Save also rebuilds data from savedata through ConvToDeckData, whose rows carry no
+		// borrowed flag, so the parsed decks are put in data after it and a friend card stays in
+		// its deck. If Save fails, data is left as it was and the method returns false.
 		if( ! Save(ref savedata ) ) {//Json情報をファイルに保存
 			return false;
 		}
+		data = tmp_data;//変更を反映
 
 		return true;
 	}
@@ -532,8 +532,8 @@ internal class DeckManager : ParamSaveLoad {
             } 
 
             CardSystemInfo card_system = new CardSystemInfo( card_id );
-            // Saved rows carry no borrowed flag, so a row with a real user_has_card_id goes
-            // through the owned-card lookup.
+            // Saved rows carry no borrowed flag, so a friend card read back by Load goes through
+            // the owned-card lookup and is left out until ParseJson reads the server's decks again.
             if( savedata.start_at != -1 ) {//期間限定デッキカードの場合
                 card_system.m_UniqueData.Add( new CardSystemInfo.UniqueData( user_has_card_id, savedata.start_at, savedata.end_at ) );
                 card_system.m_IsTimeLimited = true;

@@ -135,6 +135,27 @@ public class DataTests
 		}
 	}
 
+	// A card borrowed from a friend in the server's deck is still in the deck as a friend card
+	// once ParseJson has saved, not looked up among the owned cards and dropped.
+	[Fact]
+	public void BorrowedCardInAParsedDeckStaysAFriendCard()
+	{
+		StandInLoop.Reset();
+		try
+		{
+			Assert.True(DeckManager.Instance.ParseJson(LitJson.JsonMapper.ToObject(
+				"[{\"deck_index\":\"1\",\"index\":\"0\",\"card_id\":\"101\",\"user_has_card_id\":\"77\",\"is_borrowed\":\"true\"}]")));
+
+			CardSystemInfo card = Assert.Single(DeckManager.Instance.GetDeck(1));
+			Assert.True(card.m_IsFriendCard);
+			Assert.Equal("77", card.m_UniqueData[0].m_UniqueId);
+		}
+		finally
+		{
+			DeckManager.DataDelete();
+		}
+	}
+
 	// As the deck edit screen lists a deck: copies are stacked by type, then expired time-limited
 	// copies are dropped. A friend copy of a card beside a time-limited copy stays its own entry.
 	[Fact]
