@@ -213,16 +213,7 @@ public class BattleEngineTests
 	[Fact]
 	public void AnExtraCardPlayedPastAGapInTheHandHasItsSkillChecked()
 	{
-		StandInLoop.Reset();
-		Setting.Instance.Clear();
-		new GameObject("Cameras").AddComponent<CCameraControl>();
-		new GameObject("BattleScene").AddComponent<BattleScene>();
-		Field field = Field.Instance;
-		field.AddPlayer(new PlayerInfo(1, "player", 0, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100));
-		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200));
-		field.m_PlayerRoot = new[] { new GameObject("Player_0"), new GameObject("Player_1") };
-		Player me = field.GetPlayer(1);
-		Player cpu = field.GetPlayer(2);
+		Field field = SkillTests.MakeField(1, out Player me, out Player cpu);
 		CardInfo extra = MakeCard(152, Defines.PLAYER.PLAY, 1, "1", 0);
 		extra.Type = "3";
 		extra.SkillList.Add(Battle.Skill_NA_0062.ExtraActivated.Create());

@@ -146,7 +146,7 @@ public class SkillTests
 		return obj.AddComponent<MenuText>();
 	}
 
-	static Field MakeField(int deck_num, out Player me, out Player cpu)
+	internal static Field MakeField(int deck_num, out Player me, out Player cpu)
 	{
 		StandInLoop.Reset();
 		Setting.Instance.Clear();
@@ -395,16 +395,8 @@ public class SkillTests
 	[Fact]
 	public void AnsweringNoToSkillNa0018SendsOneSkillLog()
 	{
-		StandInLoop.Reset();
-		Setting.Instance.Clear();
-		new GameObject("Cameras").AddComponent<CCameraControl>();
-		new GameObject("BattleScene").AddComponent<BattleScene>();
-		Field field = Field.Instance;
+		MakeField(1, out Player me, out Player cpu);
 		FieldUI ui = AddFieldUI();
-		field.AddPlayer(new PlayerInfo(1, "player", 3, false), MakeDeck(Defines.PLAYER.PLAY, 1, 100, 1));
-		field.AddPlayer(new PlayerInfo(2, "cpu", 0, true), MakeDeck(Defines.PLAYER.ENEMY_1, 2, 200, 1));
-		Player me = field.GetPlayer(1);
-		Player cpu = field.GetPlayer(2);
 		PlayLog.Instance.SetPlayPlayer(me);
 		CardInfo card = MakeCard(54, "18", Defines.PLAYER.PLAY, 1, CardInfo.POSITION.CHARACTER);
 		SkillBase skill = Battle.Skill_NA_0018.Automatic.Create();
